@@ -1,0 +1,15 @@
+namespace Main_0006_Gallanex.Docs
+{
+    /// <summary>
+    /// Members have no explicit values, so Buy is 0 and Sale is 1. Reordering or inserting members
+    /// changes the stored numbers of existing waybills, so add new members only at the end.
+    /// </summary>
+    [global::Ragtime.Metadata.MetadataAttribute("H4sIAAAAAAAACm2PPU7DQBCFr7KaGic2ssGF1xH22hJFKAiCerCXyJLXtvyDcAcF5wBxghQpAlHIFcYn4QosCQgJ0YxGb943eu9jvfUmdypnt7JusrLgYI1MYLJIyjQr5hy69sZwYeJ7UdEppp1Fw+Ec522m5GgqW0yxxYMfISxrCew05RA7lnMSCGEI03QNW9ixEUTxoXFkm8INwjg6dmxgZ6hkU2EiOYgyafYChyvsgyzPL/pKgu/pC5t1SmHdc6AXWtGW0YYW9EZrPZd6f6dXYON9yKlU17L+/hR0PbAQq3bXjZ6Ge1oNj9q/BHaJeactuu5/5AxzXeUXfabF8PAHtXbo+Iv1PwF5kuNtSgEAAA==", false)]
+    [global::Ragtime.Metadata.MetadataLocationAttribute("MyFirstApplication.Main", "Docs.WayBillType", "Docs.WayBillType", (string)null)]
+    [global::Ragtime.Metadata.MetadataItemAttribute(typeof(WayBillType), "f515abdd-d008-4d4f-bef2-640d8bcfe754", "")]
+    public enum WayBillType
+    {
+        Buy,
+        Sale
+    }
+}

@@ -1,0 +1,6 @@
+namespace Docs
+{
+    public partial class WayBill
+    {
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.CodeDom.Compiler;
+using Ragtime.Metadata;
+
+namespace Ragtime.Metadata.Dto
+{
+        /// <summary>
+        /// Точка обмена данными Ragtime.DataPorts.DataPort (точка данных)
+        /// </summary>
+        [GeneratedCode("Ragtime", "0")]
+        public class DataPort : Item
+        {
+                /// <summary>
+                /// Полное имя
+                /// </summary>
+                public string FullName { get; set; }
+
+                /// <summary>
+                /// Идентификатор
+                /// </summary>
+                public Guid Id { get; set; }
+
+                /// <summary>
+                /// Имя в БД
+                /// </summary>
+                public string DbName { get; set; }
+
+                /// <summary>
+                /// Пространство имен
+                /// </summary>
+                public string Namespace { get; set; }
+
+                /// <summary>
+                /// Класс
+                /// </summary>
+                public string Class { get; set; }
+
+                /// <summary>
+                /// Имя
+                /// </summary>
+                public string Name { get; set; }
+
+                /// <summary>
+                /// Имя на русском языке
+                /// </summary>
+                public string NameRu { get; set; }
+
+                /// <summary>
+                /// Множественное имя
+                /// </summary>
+                public string NamePlural { get; set; }
+
+                /// <summary>
+                /// Группа
+                /// </summary>
+                public string Group { get; set; }
+
+                /// <summary>
+                /// Пользовательский интерфейс
+                /// </summary>
+                public DataPortUi Ui { get; set; }
+
+                /// <summary>
+                /// Документация
+                /// </summary>
+                public Documentation Doc { get; set; }
+
+                /// <summary>
+                /// Признак того, что тип метаданных не доступен в прикладном коде
+                /// </summary>
+                public bool Internal { get; set; }
+
+                /// <summary>
+                /// Настройки видимости и редактирования
+                /// </summary>
+                public Security Security { get; set; }
+
+                /// <summary>
+                /// Параметры точки данных
+                /// </summary>
+                public Parameter[] Parameters { get; set; }
+
+                /// <summary>
+                /// Запись результата обработки точки данных
+                /// </summary>
+                public DataClass Record { get; set; }
+
+        }
+
+}

@@ -1,0 +1,95 @@
+#pragma warning disable CS0246
+#pragma warning disable CS0105
+using System;
+using System.Collections.Generic;
+using System.CodeDom.Compiler;
+using System.Linq;
+using System.Security.Principal;
+using Ragtime.Calculation;
+using Ragtime.Data;
+using Ragtime.Metadata;
+using Ragtime.Security;
+using Ragtime.Serialization;
+using Ragtime.ViewModel;
+using Ragtime.TableViewer;
+using Ragtime.Annotations;
+using Ragtime.ImportExport;
+using LinqToDB;
+using LinqToDB.Mapping;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+
+namespace Ragtime.RefObject
+{
+	public partial class NumeratorData
+    {
+		/// <summary>
+		/// Compares two records field by field into an EntityDiff. Results accumulate in one
+		/// builder, so an instance serves a single Get call.
+		/// </summary>
+		public class Diff
+		{
+			EntityDiff.Builder _Result = new EntityDiff.Builder();
+			/// <summary>
+			/// Both records must be non-null, because their fields are read without null checks.
+			/// </summary>
+			public EntityDiff Get(NumeratorData a, NumeratorData b)
+			{
+				CompareNumeratorData(a, b);
+				return _Result.Build();
+			}
+
+			#region NumeratorData
+			bool CompareNumeratorData(NumeratorData a, NumeratorData b)
+			{
+				// Uses |= rather than || so every field's flag is set even after the first
+				// difference. Log and Slaves are not compared.
+				bool op = false;
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Ref"), a.Ref != b.Ref);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("FamilyRef"), a.FamilyRef != b.FamilyRef);
+				// Strings compare by value with !=, so null against "" counts as a change.
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Presentation"), a.Presentation != b.Presentation);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Hidden"), a.Hidden != b.Hidden);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Ver"), a.Ver != b.Ver);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Killed"), a.Killed != b.Killed);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("LookupText"), a.LookupText != b.LookupText);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("NumeratorId"), a.NumeratorId != b.NumeratorId);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Number"), a.Number != b.Number);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("FullNumber"), a.FullNumber != b.FullNumber);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("IsFree"), a.IsFree != b.IsFree);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("IsUser"), a.IsUser != b.IsUser);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("ParseFailed"), a.ParseFailed != b.ParseFailed);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("DimensionsHash"), a.DimensionsHash != b.DimensionsHash);
+				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("DimensionsData"), a.DimensionsData != b.DimensionsData);
+				return op;
+			}
+
+			/// <summary>
+			/// Order matters, so the same records in another order count as changed. A shared
+			/// reference means unchanged; one null list or differing counts means changed.
+			/// Comparison stops at the first differing pair.
+			/// </summary>
+			bool CompareNumeratorData(IReadOnlyList<NumeratorData> a, IReadOnlyList<NumeratorData> b)
+			{
+				bool op = false;
+				if ((object)a == (object)b) op = false;
+				else if (a == null || b == null) op = true;
+				else if (a.Count != b.Count) op = true;
+				else
+				{
+					for (int i = 0; i < a.Count; i++)
+                    {
+						if(CompareNumeratorData(a[i], b[i]))
+                        {
+							op = true;
+							break;
+                        }
+                    }
+				}
+				return _Result.Set(NumeratorData.Metadata, op);
+			}
+			#endregion
+        }
+    }
+}

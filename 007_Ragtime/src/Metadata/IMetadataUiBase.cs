@@ -1,0 +1,10 @@
+namespace Ragtime.Metadata
+{
+    /// <summary>
+    /// Presentation data for a metadata object.
+    /// </summary>
+    public interface IMetadataUiBase
+    {
+        string Caption { get; }
+    }
+}

@@ -1,0 +1,34 @@
+using Ragtime.Metadata;
+using Ragtime.Dev.CSharp;
+using Ragtime.Dev.RuleSet;
+using Ragtime.Dev.TableViewer;
+
+namespace Ragtime.Dev.RefObject {
+  public class DbToolBuilder: Ragtime.Dev.TableLike.DbToolBuilder<DevObject> {
+    public DbToolBuilder(DevObject devObject, string tranId) : base(devObject, devObject.Metadata, tranId) {
+      // Emits the state enum next to the tool class. The enum's full name is removed from
+      // Dependencies because it is now declared here.
+      ClassSatellite = e => {
+        if(e is Ragtime.Metadata.RefObject) {
+          BlankLine();
+          using(WriteBlock($"public enum {@_.Metadata.Name}State")) {
+            foreach(var loop in @_.Metadata.StateModel.StateEnum.Members) {
+              XmlDoc(loop.Doc);
+              WriteLine($"{loop.Name} = {loop.Value},");
+            }
+          }
+          Dependencies.Remove(@_.Metadata.FullName+"State");
+        }
+      };
+      // One DbTool field is exposed per table part, named after the part.
+      ToolMethods = e => {
+        if(e is Ragtime.Metadata.RefObject) {
+          BlankLine();
+          foreach(var tablePart in @_.Metadata.TableParts) {
+            WriteLine($"public {tablePart.Name}.DbTool {tablePart.Name} = new {tablePart.Name}.DbTool();");
+          }
+        }
+      };
+    }
+  }
+}

@@ -1,0 +1,20 @@
+using Ragtime.Dev.Filestorage;
+using static System.Environment;
+
+namespace Ragtime.Dev.RmXQuery
+{
+    public class DevObject: Dev.DevObject<Metadata.RmXQuery>
+    {
+        /// <summary>
+        /// The analysis text and the table list both come from the same TableLike metadata tree.
+        /// </summary>
+        public override string PrepareCodeAnalisys() => new AnalysisBuilder(this).Text;
+        public override System.Collections.Generic.IEnumerable<(string typeName, System.Guid id, object entity)> GetTables() => AnalysisBuilder.GetTable(Metadata);
+
+        protected override string GenerateBackend() => new BackendFileBuilder(this).Text;
+
+        protected override string GenerateWeb() => new WebFileBuilder(this).Text;
+
+        public override string GenerateCli() => new CliFileBuilder(this).Text;
+    }
+}

@@ -1,0 +1,18 @@
+using Ragtime.Metadata;
+using Lib.Ragtime;
+
+namespace Ragtime.Dev.Trait {
+  /// <summary>
+  /// The client-side file holds only the preamble and an empty main namespace.
+  /// </summary>
+  class CliFileBuilder: CliBuilder<DevObject> {
+    public CliFileBuilder(DevObject devObject) : base(devObject) { }
+
+    public override void Run() {
+      Preamble();
+      using (MainNamespace()) {
+      }
+    }
+
+  }
+}

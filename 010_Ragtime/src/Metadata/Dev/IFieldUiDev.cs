@@ -1,0 +1,12 @@
+using Ragtime.Dev.CodeInfo;
+
+namespace Ragtime.Metadata.Dev
+{
+    /// <summary>
+    /// Hook for attaching code-analysis information to a field's UI settings at design time.
+    /// </summary>
+    public interface IFieldUiDev
+    {
+        void SetCodeInfo(FieldUi value);
+    }
+}

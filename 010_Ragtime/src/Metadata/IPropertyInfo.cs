@@ -1,0 +1,11 @@
+namespace Ragtime.Metadata
+{
+  public interface IPropertyInfo
+  {
+    /// <summary>
+    /// Explicit and Assigned are kept as separate flags.
+    /// </summary>
+    bool Explicit { get; }
+    bool Assigned { get; }
+  }
+}

@@ -1,0 +1,106 @@
+namespace Ragtime.Private {
+    using System.Linq;
+    using System.Linq.Expressions;
+    
+    
+    /// <summary>
+    /// Сервисные методы для типа Ragtime.SignSheet.SignGathering
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Ragtime", "0")]
+    [Ragtime.DataService.ServiceAttribute("Ragtime.SignSheet.SignGathering")]
+    internal class _f4aa85ff384a4338b0a5fcb3b17a06e9_DataService : Ragtime.DataService.HandlerBase {
+        
+        /// <summary>
+        /// Получение данных для таблицы в представлении таблицы
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("GetTableData_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void GetTableData(Ragtime.DataService.Call call) {
+            Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignGathering>();
+            Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
+            handler.Run(r_args, idbq);
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+        }
+        
+        /// <summary>
+        /// Получение возможных значений функционального фильтра для колонки
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("GetFilterValues_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void GetFilterValues(Ragtime.DataService.Call call) {
+            Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignGathering>();
+            Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
+            object[] vals = handler.Run(r_args, idbq);
+            call.SetResult(vals, true);
+        }
+        
+        /// <summary>
+        /// Выделить все строки в таблице представления
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("SelectAll_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void SelectAll(Ragtime.DataService.Call call) {
+            Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
+            IQueryable<string> ids = idbq.Where(r_args.SubsetFilter).Where(r_args.UserFilter).Select(Ragtime.TableViewer.NodeId.GetSelector<Ragtime.SignSheet.SignGathering>());
+            call.SetResult(ids.ToArray());
+        }
+        
+        /// <summary>
+        /// Получить данные по их идентификаторам
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("GetByNodeId_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void GetByNodeId(Ragtime.DataService.Call call) {
+            string[] nodeIds = call.GetParam<string[]>("nodeIds");
+            IQueryable<Ragtime.SignSheet.SignGathering> tbl = Ragtime.SignSheet.SignGathering.PermittedRecords();
+            IQueryable<Ragtime.SignSheet.SignGathering> idbq = tbl.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignGathering>(nodeIds));
+            call.SetResult(idbq.ToArray());
+        }
+        
+        /// <summary>
+        /// Открыть документ
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("OpenInstance_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void OpenInstance(Ragtime.DataService.Call call) {
+        }
+        
+        /// <summary>
+        /// Закрыть документ
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("CloseInstance_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void CloseInstance(Ragtime.DataService.Call call) {
+        }
+        
+        /// <summary>
+        /// Экспорт в Excel
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("ExcelExport_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void ExcelExport(Ragtime.DataService.Call call) {
+            Ragtime.TableViewer.ExcelExportArgs<Ragtime.SignSheet.SignGathering> args = call.GetParam<Ragtime.TableViewer.ExcelExportArgs<Ragtime.SignSheet.SignGathering>>("args");
+            call.SetResult(new Ragtime.TableViewer.ExcelExportHandler().Run(args));
+        }
+        
+        /// <summary>
+        /// Получить сводную информацию
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("GetTotals_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void GetTotals(Ragtime.DataService.Call call) {
+            Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignGathering>();
+            Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
+            handler.Run(r_args, idbq);
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+        }
+        
+        /// <summary>
+        /// Получить количество видимых строк таблицы для представления
+        /// </summary>
+        [Ragtime.DataService.MethodAttribute("GetRowCount_f4aa85ff384a4338b0a5fcb3b17a06e9")]
+        public static void GetRowCount(Ragtime.DataService.Call call) {
+            Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignGathering>();
+            Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
+            handler.Run(r_args, idbq);
+            call.SetResult(handler.Result);
+        }
+    }
+}
