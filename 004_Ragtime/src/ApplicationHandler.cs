@@ -82,7 +82,7 @@ namespace Ragtime
                 return Task.FromResult(0);
         }
 
-        public void InitializeUnit(Unit unit, int stage)
+        public void InitializeUnit(Runtime.Unit unit, int stage)
         {
             // Stage 1 registers each unit's catalog, services, guards, jobs and resources. Stage 2
             // runs the Init handlers, so every unit is registered before any Init handler runs.
@@ -106,7 +106,7 @@ namespace Ragtime
             }
         }
 
-        public void StartUnit(Unit unit)
+        public void StartUnit(Runtime.Unit unit)
         {
             // When no database is configured, no database scope is opened and handlers marked
             // UseDb are skipped. Handlers that don't need the database always run.

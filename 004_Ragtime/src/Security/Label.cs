@@ -494,11 +494,11 @@ namespace Ragtime.Security
         /// <summary>
         /// Data service proxy
         /// </summary>
-        [DataService.Service("Ragtime.Security.Label")]
+        [Ragtime.DataService.Service("Ragtime.Security.Label")]
         internal class ΞDataServiceΞ
         {
-            [DataService.Method]
-            public static void Query(DataService.Call call)
+            [Ragtime.DataService.Method]
+            public static void Query(Ragtime.DataService.Call call)
             {
                 var result = Ragtime.Data.DynamicFilterHelper.Where(Label.PermittedRecords(), call.TryGetParam<Ragtime.Data.DynamicFilter<Label>>("filter")).ToArray();
                 call.SetResult(result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));

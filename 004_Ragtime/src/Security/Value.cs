@@ -336,7 +336,7 @@ public static Event<WriteEventHandler<A.Value>> AfterWrite = new Event<WriteEven
           public Guid[] LabelThumbprintSet;
     }
 
-    [DataService.ServiceAttribute("Ragtime.Security.Value")]
+    [Ragtime.DataService.ServiceAttribute("Ragtime.Security.Value")]
     internal class ΞDataServiceΞ
     {
         [Ragtime.DataService.MethodAttribute]
