@@ -55,10 +55,13 @@ public class ByteArrayBuilder: IDisposable
     }
 
   [MethodImpl(MethodImplOptions.AggressiveInlining)]
-  public byte[] Build(bool thenDispose = true, bool aligned = false)
+  public byte[] Build(bool thenDispose = true, bool aligned = false, bool reverse = false)
     {
-    // Unlike ToBytes, this disposes by default.
-    return ToBytes(thenDispose, aligned);
+    // Unlike ToBytes, this disposes by default. With reverse the bytes come last to first.
+    var result = ToBytes(thenDispose, aligned);
+    if(reverse)
+      Array.Reverse(result);
+    return result;
     }
 
   [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -855,7 +855,7 @@ namespace RefBooks {
 			[MethodAttribute]
 			public static void Queryb183f792a4e84b08907b267725d86457(Call call) {
 				var result = ref_cmn_Mat.PermittedRecords().Where(call.TryGetParam<DynamicFilter<ref_cmn_Mat>>("filter")).ToArray();
-				call.SetResult(result, new SerializerSettings(false, true, SerializationDepth.Json));
+				call.SetResult(result, new SerializerSettings(false, true, SerializationDepth.Object));
 			}
 		}
 		public class Diff {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using LinqToDB;
 using System.Linq;
 using System.Linq.Expressions;
 using LinqToDB.Data;

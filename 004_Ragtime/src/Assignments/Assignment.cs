@@ -1109,7 +1109,7 @@ namespace Ragtime.Assignments
         }
         private static void _Delete(Guid @ref)
         {
-            Table().Where(_ => _.Ref == @ref).Delete();
+            LinqToDB.LinqExtensions.Delete(Table().Where(_ => _.Ref == @ref));
         }
         void IRefObject._Delete()
         {

@@ -20,7 +20,7 @@ namespace Ragtime.Dashboard
 					Dashboard.PermittedRecords(),
 					call.TryGetParam<DynamicFilter<Dashboard>>("filter")
 					).ToArray();
-				call.SetResult(data, new SerializerSettings(false, true, SerializationDepth.Standard));
+				call.SetResult(data, new SerializerSettings(false, true, SerializationDepth.Object));
 			}
 		}
 	}

@@ -179,7 +179,7 @@ namespace Ragtime.Data
                 options = new BulkCopyOptions();
             // The bulk copy type is always forced to MultipleRows, overriding whatever the
             // caller's options set.
-            options.BulkCopyType = BulkCopyType.MultipleRows;
+            options = options with { BulkCopyType = BulkCopyType.MultipleRows };
             var profiler = Ragtime.Debug.Config.Get().Profiling.BulkCopyEnabled ? MiniProfiler.Current : null;
             using (profiler?.StepIf("BulkCopy", 1, true))
                 return Current.BulkCopy<T>(options, data);
@@ -215,13 +215,13 @@ namespace Ragtime.Data
             Provider = Provider.Create(providerName, this);
         }
 
-        private Database(IDataProvider provider, IDbTransaction transaction)
+        private Database(IDataProvider provider, System.Data.Common.DbTransaction transaction)
             : base(provider, transaction)
         {
             Provider = Provider.Create(provider.Name, this);
         }
 
-        private Database(IDataProvider provider, IDbConnection connection)
+        private Database(IDataProvider provider, System.Data.Common.DbConnection connection)
             : base(provider, connection)
         {
             Provider = Provider.Create(provider.Name, this);
@@ -398,14 +398,14 @@ namespace Ragtime.Data
                     return;
                 DataConnection.TraceSwitch.Level = System.Diagnostics.TraceLevel.Verbose;
 
-                DataConnection.OnTrace = Handler;
+                DataConnection.DefaultOnTraceConnection = Handler;
             }
 
             public static Database CreateDatabase(Config.DbSettings settings)
             {
                 Error.ThrowIf(!Utils.startswith(settings.ProviderName, "SqlServer"), 
                     "Профилирование поддерживается только для SqlServer. Поддержка других sql-серверов возможа, но не пока реализована");
-                var provider = new SqlServerDataProvider("", SqlServerVersion.v2012);
+                var provider = SqlServerTools.GetDataProvider(SqlServerVersion.v2012, LinqToDB.DataProvider.SqlServer.SqlServerProvider.MicrosoftDataSqlClient);
                 var conn = provider.CreateConnection(settings.ConnectionString) as System.Data.Common.DbConnection;
                 var profiledConn = new ProfiledDbConnection(conn, MiniProfiler.Current);
                 var dataConnection = new Database(provider, profiledConn) { IsMarsEnabled = true };

@@ -5,7 +5,6 @@ using LinqToDB;
 using LinqToDB.Expressions;
 using LinqToDB.Linq;
 using LinqToDB.Mapping;
-using LinqToDB.SqlProvider;
 
 
 public static class Sql

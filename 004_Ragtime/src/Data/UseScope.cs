@@ -90,9 +90,9 @@ public class UseScope : IDisposable
       // Fractional seconds are truncated, so 1.9 s becomes 1.
       var val = (int)value.TotalSeconds;
 
+      // The setter applies it to the current command too, so a command that already exists picks
+      // up the new value.
       db.CommandTimeout = val;
-      // Set on the current command too, so a command that already exists picks up the new value.
-      db.Command.CommandTimeout = val;
     }
 
 
@@ -103,7 +103,6 @@ public class UseScope : IDisposable
         var val = _Timeouts.Pop();
         var db = Database;
         db.CommandTimeout = val;
-        db.Command.CommandTimeout = val;
       }
     }
 

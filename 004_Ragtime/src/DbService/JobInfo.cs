@@ -254,7 +254,7 @@ namespace Ragtime.DbService
 			public static void Query ( DataService.Call call )
 			{
 				var records = PermittedRecords ().Where ( call.TryGetParam<DynamicFilter<JobInfo>> ( "filter" ) ).ToArray ();
-				call.SetResult ( records, new Serialization.SerializerSettings ( false, true, Serialization.SerializationDepth.None ) );
+				call.SetResult ( records, new Serialization.SerializerSettings ( false, true, Serialization.SerializationDepth.Object ) );
 			}
 		}
 	}

@@ -10,7 +10,7 @@ namespace Ragtime.Enum {
         /// </summary>
         public override bool Ready => !Database.InServiceMode;
         protected override bool IsEmpty(int value) => false; // 0 is a valid enum value.
-        protected override IEnumerable<(int Value, string Text)> GetPresentations(ISet<int> values, Guid typeId) {
+        protected override IEnumerable<(int, string)> GetPresentations(ISet<int> values, Guid typeId) {
             // ToArray runs the query while the MARS clone is in scope; the returned Select is lazy
             // but only walks the already-loaded array, so it is safe after disposal.
             using (Database.UseMarsClone()) {

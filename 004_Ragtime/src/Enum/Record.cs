@@ -273,7 +273,7 @@ namespace Ragtime.Enum
             {
                 var records = Record.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<Record>>("filter")).ToArray();
 
-                call.SetResult(records, new SerializerSettings(useJsonProperties: true, typeNameHandling: TypeNameHandling.None));
+                call.SetResult(records, new SerializerSettings(direct: true, typeNameHandling: TypeNameHandling.None));
             }
         }
 

@@ -119,17 +119,17 @@ namespace Ragtime.ImportExport
                 return;
             }
             var settings = new SerializerSettings(
-                isJsonEnabled: false,
-                isXmlEnabled: false,
-                xmlDepth: SerializationDepth.RefOnly,
-                addTypeToJson: true,
-                machencode: false,
-                indent: true,
-                xsiNil: true,
+                direct: false,
+                presentations: false,
+                depth: SerializationDepth.Full,
+                @internal: true,
+                @readonly: false,
+                useClientOffset: true,
+                prettyLook: true,
                 typeNameHandling: Newtonsoft.Json.TypeNameHandling.Objects,
                 traceWriter: null,
                 nullValueHandling: Newtonsoft.Json.NullValueHandling.Ignore,
-                ignoreRef: Ignore);
+                ignore: Ignore);
             File.WriteAllText(Path.Combine(workDir, fileName), Serialization.Service.Serialize(entity, settings));
             foreach (var slave in entity.GetSlaves())
                 Queue(slave);

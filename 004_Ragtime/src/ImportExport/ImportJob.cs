@@ -158,7 +158,7 @@ namespace Ragtime.ImportExport
 		{
 			try
 			{
-				var settings = new SerializerSettings(false, true, SerializationDepth.List, true, false, true, false, TypeNameHandling.Objects, null, NullValueHandling.Include, null);
+				var settings = new SerializerSettings(false, true, SerializationDepth.Full, true, false, true, false, TypeNameHandling.Objects, null, NullValueHandling.Include, null);
 
 				var content = File.ReadAllText(GetFilePath(key));
 				var entity = Service.Deserialize<IImportable>(content, settings);

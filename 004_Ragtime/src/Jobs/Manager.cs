@@ -332,13 +332,13 @@ namespace Ragtime.Jobs
 
 		private static string Serialize<T>(T value)
 		{
-			return SP.Serialize(value, new SerializerSettings (false, false, SerializationDepth.None , true, false, true, false));
+			return SP.Serialize(value, new SerializerSettings (false, false, SerializationDepth.Full , true, false, true, false));
 		}
 
 		private static T Deserialize<T>(string value) where T: class
 		{
 			if (value == null) return null;
-			return SP.Deserialize<T>(value, new SerializerSettings(false, true, SerializationDepth.Item, true, false, true, false));
+			return SP.Deserialize<T>(value, new SerializerSettings(false, true, SerializationDepth.Full, true, false, true, false));
 		}
 
 		/// <summary>

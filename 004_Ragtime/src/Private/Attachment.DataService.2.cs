@@ -24,7 +24,7 @@ namespace Ragtime.Private
 			var srcs    = Attachment.ApplyParameters(Attachment.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetFilterValues_f8bb1fcbe30f4748a4918f38475bcd3c")]
@@ -91,7 +91,7 @@ namespace Ragtime.Private
 			var srcs    = Attachment.ApplyParameters(Attachment.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetRowCount_f8bb1fcbe30f4748a4918f38475bcd3c")]

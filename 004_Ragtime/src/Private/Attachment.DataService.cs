@@ -24,7 +24,7 @@ namespace Ragtime.Private
 			var srcs    = Log.PermittedRecords();
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetFilterValues_7830e46c9d814dff9f34ee379dd0bb84")]
@@ -91,7 +91,7 @@ namespace Ragtime.Private
 			var srcs    = Log.PermittedRecords();
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetRowCount_7830e46c9d814dff9f34ee379dd0bb84")]

@@ -24,7 +24,7 @@ namespace Ragtime.Private
 			var srcs    = AttachmentType.ApplyParameters(AttachmentType.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetFilterValues_e107b01947a441c5a35a52fec13c5160")]
@@ -91,7 +91,7 @@ namespace Ragtime.Private
 			var srcs    = AttachmentType.ApplyParameters(AttachmentType.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetRowCount_e107b01947a441c5a35a52fec13c5160")]

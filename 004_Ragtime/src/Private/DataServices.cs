@@ -22,7 +22,7 @@ namespace Ragtime.Private
 	 		GetTableDataArgs<Record, object> args = call.GetParam<GetTableDataArgs<Record, object>>("args");
 	 		IQueryable<Record> rows = Record.PermittedRecords();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetFilterValues_6b6fda221eda4e22b635c0b8284c95ca")]
@@ -80,7 +80,7 @@ namespace Ragtime.Private
 	 		GetTotalsArgs<Record, object> args = call.GetParam<GetTotalsArgs<Record, object>>("args");
 	 		IQueryable<Record> rows = Record.PermittedRecords();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetRowCount_6b6fda221eda4e22b635c0b8284c95ca")]
@@ -108,7 +108,7 @@ namespace Ragtime.Private
 	 		GetTableDataArgs<Doc, object> args = call.GetParam<GetTableDataArgs<Doc, object>>("args");
 	 		IQueryable<Doc> rows = Doc.Records();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetFilterValues_4b2dcc8e3afe48ccac98c5005908b954")]
@@ -166,7 +166,7 @@ namespace Ragtime.Private
 	 		GetTotalsArgs<Doc, object> args = call.GetParam<GetTotalsArgs<Doc, object>>("args");
 	 		IQueryable<Doc> rows = Doc.Records();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetRowCount_4b2dcc8e3afe48ccac98c5005908b954")]
@@ -194,7 +194,7 @@ namespace Ragtime.Private
 	 		GetTableDataArgs<DocType, object> args = call.GetParam<GetTableDataArgs<DocType, object>>("args");
 	 		IQueryable<DocType> rows = DocType.Records();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetFilterValues_9a5df5a6f0234c76a7ad48de76605403")]
@@ -252,7 +252,7 @@ namespace Ragtime.Private
 	 		GetTotalsArgs<DocType, object> args = call.GetParam<GetTotalsArgs<DocType, object>>("args");
 	 		IQueryable<DocType> rows = DocType.Records();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetRowCount_9a5df5a6f0234c76a7ad48de76605403")]
@@ -280,7 +280,7 @@ namespace Ragtime.Private
 	 		GetTableDataArgs<Label, object> args = call.GetParam<GetTableDataArgs<Label, object>>("args");
 	 		IQueryable<Label> rows = Label.PermittedRecords();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetFilterValues_ac9d250f13a54dbfa10ffaf1a55add2a")]
@@ -338,7 +338,7 @@ namespace Ragtime.Private
 	 		GetTotalsArgs<Label, object> args = call.GetParam<GetTotalsArgs<Label, object>>("args");
 	 		IQueryable<Label> rows = Label.PermittedRecords();
 	 		h.Run(args, rows);
-	 		call.SetResult(h.Result, new SerializerSettings(autoJoin: false, forceFirstIsEmbedded: true, serializationDepth: SerializationDepth.HeaderAndProperties, cacheSerializer: false, failOnDepthExceeded: false, referential: true, outputCollectionType: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, excludeCollectionSerializationFor: null));
+	 		call.SetResult(h.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: Newtonsoft.Json.TypeNameHandling.None, traceWriter: null, nullValueHandling: Newtonsoft.Json.NullValueHandling.Include, ignore: null));
 		}
 
 		[Method("GetRowCount_ac9d250f13a54dbfa10ffaf1a55add2a")]

@@ -24,7 +24,7 @@ namespace Ragtime.Private
 			var srcs    = Discussion.ApplyParameters(Discussion.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetFilterValues_eccdfcc54f6e4db19acae2dbb82383d4")]
@@ -91,7 +91,7 @@ namespace Ragtime.Private
 			var srcs    = Discussion.ApplyParameters(Discussion.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
-			call.SetResult(handler.Result, new SerializerSettings(includeCollectionCount: true));
+			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
 		[Method("GetRowCount_eccdfcc54f6e4db19acae2dbb82383d4")]

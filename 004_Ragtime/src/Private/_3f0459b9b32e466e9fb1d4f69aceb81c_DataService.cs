@@ -23,7 +23,7 @@ namespace Ragtime.Private
         
         handler.Run(args, initial);
 
-	      var settings = new SerializerSettings(false, true, SerializationDepth.TreeDepth, false, false, true);
+	      var settings = new SerializerSettings(false, true, SerializationDepth.Object, false, false, true);
         call.SetResult(handler.Result, settings);
     }
 
@@ -93,7 +93,7 @@ namespace Ragtime.Private
         
         handler.Run(args, initial);
         
-	      var settings = new SerializerSettings(false, true, SerializationDepth.TreeDepth, false, false, true);
+	      var settings = new SerializerSettings(false, true, SerializationDepth.Object, false, false, true);
         call.SetResult(handler.Result, settings);
     }
 

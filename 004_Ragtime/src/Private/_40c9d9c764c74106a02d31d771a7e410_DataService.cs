@@ -20,7 +20,7 @@ namespace Ragtime.Private
 
             handler.Run(arguments, records);
 
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.None));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object));
         } // method
 
         [Method("GetFilterValues_40c9d9c764c74106a02d31d771a7e410")]
@@ -90,7 +90,7 @@ namespace Ragtime.Private
 
             handler.Run(arguments, records);
 
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.None));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object));
         } // method
 
         [Method("GetRowCount_40c9d9c764c74106a02d31d771a7e410")]

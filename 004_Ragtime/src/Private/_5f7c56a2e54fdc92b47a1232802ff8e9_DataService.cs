@@ -17,7 +17,7 @@ namespace Ragtime.Private
             var records = Ragtime.DataPort.Instance<Ragtime.WhatsNew.WhatsNew.Record>.GetQueryableData(arguments.InstanceId);
             handler.Run(arguments, records);
 
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.None));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object));
         } // method
 
         [Method("GetFilterValues_5f7c56a2e54fdc92b47a1232802ff8e9")]
@@ -83,7 +83,7 @@ namespace Ragtime.Private
             var records = Ragtime.DataPort.Instance<Ragtime.WhatsNew.WhatsNew.Record>.GetQueryableData(arguments.InstanceId);
             handler.Run(arguments, records);
 
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.None));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object));
         } // method
 
         [Method("GetRowCount_5f7c56a2e54fdc92b47a1232802ff8e9")]

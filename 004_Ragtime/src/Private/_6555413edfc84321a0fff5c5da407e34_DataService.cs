@@ -21,7 +21,7 @@ namespace Ragtime.Private
 
             handler.Run(arguments, records);
 
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.None));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object));
         } // method
 
         [Method("GetFilterValues_6555413edfc84321a0fff5c5da407e34")]
@@ -94,7 +94,7 @@ namespace Ragtime.Private
 
             handler.Run(arguments, records);
 
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.None));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object));
         } // method
 
         [Method("GetRowCount_6555413edfc84321a0fff5c5da407e34")]

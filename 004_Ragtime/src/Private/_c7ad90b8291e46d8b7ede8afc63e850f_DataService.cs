@@ -29,10 +29,7 @@ namespace Ragtime.Private
 
             call.SetResult(
                 handler.Result, 
-                new SerializerSettings(
-                    authoritative: false, 
-                    alternateZero: true,
-                    depth: FullChained));
+                new SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
 
         [Method("GetFilterValues_c7ad90b8291e46d8b7ede8afc63e850f")]
@@ -107,10 +104,7 @@ namespace Ragtime.Private
 
             call.SetResult(
                 handler.Result, 
-                new SerializerSettings(
-                    authoritative: false,
-                    alternateZero: true,
-                    depth: FullChained));
+                new SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
 
         [Method("GetRowCount_c7ad90b8291e46d8b7ede8afc63e850f")]

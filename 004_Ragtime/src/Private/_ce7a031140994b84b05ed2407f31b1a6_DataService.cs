@@ -27,10 +27,7 @@ namespace Ragtime.Private
 
             call.SetResult(
                 handler.Result, 
-                new SerializerSettings(
-                    authoritative: false, 
-                    alternateZero: true,
-                    depth: FullChained));
+                new SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
 
         [Method("GetFilterValues_ce7a031140994b84b05ed2407f31b1a6")]
@@ -97,10 +94,7 @@ namespace Ragtime.Private
 
             call.SetResult(
                 handler.Result, 
-                new SerializerSettings(
-                    authoritative: false,
-                    alternateZero: true,
-                    depth: FullChained));
+                new SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
 
         [Method("GetRowCount_ce7a031140994b84b05ed2407f31b1a6")]

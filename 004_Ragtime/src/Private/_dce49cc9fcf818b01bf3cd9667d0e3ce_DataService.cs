@@ -27,10 +27,7 @@ namespace Ragtime.Private
 
             call.SetResult(
                 handler.Result, 
-                new SerializerSettings(
-                    authoritative: false, 
-                    alternateZero: true,
-                    depth: FullChained));
+                new SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
 
         [Method("GetFilterValues_dce49cc9fcf818b01bf3cd9667d0e3ce")]
@@ -98,10 +95,7 @@ namespace Ragtime.Private
 
             call.SetResult(
                 handler.Result, 
-                new SerializerSettings(
-                    authoritative: false,
-                    alternateZero: true,
-                    depth: FullChained));
+                new SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
 
         [Method("GetRowCount_dce49cc9fcf818b01bf3cd9667d0e3ce")]

@@ -1074,7 +1074,7 @@ public void Store()
 		{
 			var result = AttachmentType.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<AttachmentType>>("filter"))
                 .ToArray();
-			call.SetResult(result, new Serialization.SerializerSettings(withLog: false));
+			call.SetResult(result, new Serialization.SerializerSettings());
         }
 	}
 

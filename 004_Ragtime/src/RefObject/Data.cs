@@ -266,12 +266,12 @@ namespace Ragtime.RefObject
             Guid[] refs = Table<IReferencable>(entityType).Select(_ => _.Ref).ToArray();
 
             var typeId = Cataloque.GetId(entityType);
-            Presentation.Service.Load(typeId, refs);
+            Ragtime.Presentation.Service.Load(typeId, refs);
 
             return
                 refs.Select(
                         @ref =>
-                        new TextItem { Value = @ref, Text = Presentation.Service.Get(typeId, @ref) })
+                        new TextItem { Value = @ref, Text = Ragtime.Presentation.Service.Get(typeId, @ref) })
                     .ToArray();
         }
 

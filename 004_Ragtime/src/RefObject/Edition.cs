@@ -22,7 +22,6 @@ using Ragtime;
 using Ragtime.Data;
 using Ragtime.Runtime;
 using Ragtime.Serialization;
-using Ragtime.Serialization.Json.Converters;
 
 using Ragtime.Security;
 
@@ -103,10 +102,8 @@ namespace Ragtime.RefObject
 
             var entity = Ragtime.Serialization.Service.Deserialize(type, snapshot,
                 new SerializerSettings(
-                    includeReadOnly: false,
-                    includeTypeInfo: true,
-                    depth: SerializationDepth.Full,
-                    deepJsonIdRef: true
+                    typeNameHandling: TypeNameHandling.Auto,
+                    depth: SerializationDepth.Full
                 ));
 
             if(entity is IHasEditions)
@@ -122,12 +119,10 @@ namespace Ragtime.RefObject
         {
             var serializer = Ragtime.Serialization.Service.GetSerializer(
                 new SerializerSettings(
-                    includeReadOnly: false,
-                    includeTypeInfo: true,
-                    depth: SerializationDepth.Full,
-                    deepJsonIdRef: true
+                    typeNameHandling: TypeNameHandling.Auto,
+                    depth: SerializationDepth.Full
                 ),
-                Phase.Read
+                Phase.Serialize
             );
 
             return snapshot == null ? default(T) : snapshot.ToObject<T>(serializer);
@@ -136,10 +131,8 @@ namespace Ragtime.RefObject
         public static string Serialize<T>(T entity)
         {
             return Ragtime.Serialization.Service.Serialize(entity, new SerializerSettings(
-                includeReadOnly: false,
-                includeTypeInfo: true,
-                depth: SerializationDepth.Normal,
-                deepJsonIdRef: true
+                typeNameHandling: TypeNameHandling.Auto,
+                depth: SerializationDepth.Full
             ));
         }
 
@@ -862,11 +855,8 @@ namespace Ragtime.RefObject
                 var result = Ragtime.Data.DynamicFilterHelper.Where(Edition.PermittedRecords(), call.TryGetParam<Ragtime.Data.DynamicFilter<Edition>>("filter")).ToArray();
 
                 call.SetResult(result, new SerializerSettings(
-                    includeReadOnly: false,
-                    includeTypeInfo: true,
-                    depth: SerializationDepth.Shallow,
-                    deepJsonIdRef: false,
-                    enumValuesAsStrings: true
+                    typeNameHandling: TypeNameHandling.Auto,
+                    depth: SerializationDepth.Object
                 ));
             }
         }

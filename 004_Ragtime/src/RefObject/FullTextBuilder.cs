@@ -18,7 +18,7 @@ namespace Ragtime.RefObject
 
         public FullTextBuilder AddPresentation(Guid typeId, object value)
         {
-            return Add(Presentation.Service.Get(typeId, value, null), false);
+            return Add(Ragtime.Presentation.Service.Get(typeId, value, null), false);
         }
 
         /// <summary>

@@ -32,14 +32,14 @@ namespace Ragtime.RefObject
             {
                 this.CanCancel(true);
 
-                Presentation.Service.Load(this.TypeId, this.Refs);
+                Ragtime.Presentation.Service.Load(this.TypeId, this.Refs);
                 MethodInfo repost = Cataloque.GetType(this.TypeId).GetMethod("_Repost");
 
                 foreach(Guid @ref in this.Refs)
                 {
                     if(this.CancellationRequested) break;
 
-                    string toProcess = Presentation.Service.Get(this.TypeId, @ref);
+                    string toProcess = Ragtime.Presentation.Service.Get(this.TypeId, @ref);
                     this.SetProgress(toProcess);
 
                     try { repost.Invoke(null, new object[] { @ref, true }); }

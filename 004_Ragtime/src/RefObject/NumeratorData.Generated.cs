@@ -25,7 +25,6 @@ using LinqToDB.Mapping;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
-using Layout = Ragtime.ViewModel.Layout;
 namespace Ragtime.RefObject
 {
 	[GeneratedCode("Ragtime", "0")]

@@ -461,7 +461,7 @@ namespace Ragtime.RefObject
 					res = res.Where(_ => _.NumeratorId == filter.NumeratorId);
 				if(filter.NumeratorIdSet != null)
 					res = res.Where(_ =>  filter.NumeratorIdSet.Contains(_.NumeratorId));
-				res.Delete();
+				LinqToDB.LinqExtensions.Delete(res);
 
 				var afterDeleteHandler = AfterDelete.Delegate;
 				if (afterDeleteHandler != null)
@@ -519,7 +519,7 @@ namespace Ragtime.RefObject
 					.Where(call.TryGetParam<DynamicFilter<NumeratorExtension>>("filter"))
 					.ToArray();
 
-				call.SetResult(result, new Serialization.SerializerSettings(keepRecursiveLinks: true));
+				call.SetResult(result, new Serialization.SerializerSettings());
 			}
 		}
 

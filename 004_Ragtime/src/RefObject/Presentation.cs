@@ -1,7 +1,5 @@
 using Ragtime.Data;
-using Ragtime.Diagnostics;
 using Ragtime.Presentation;
-using Ragtime.Scripts;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

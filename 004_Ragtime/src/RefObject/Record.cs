@@ -365,7 +365,7 @@ namespace Ragtime.RefObject
       public static void Query( Call call )
       {
         var ds = PermittedRecords().Where( call.TryGetParam<DynamicFilter<Record>>( "filter" ) ).ToArray();
-        call.SetResult( ds, new SerializerSettings( serializeBasePropertiesInCollection: true ) );
+        call.SetResult( ds, new SerializerSettings( ) );
       }
     }
 

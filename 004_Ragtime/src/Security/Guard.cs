@@ -117,12 +117,7 @@ namespace Ragtime.Security
         public object BuildEntity(string json)
         {
             var type = Label.GetTypeFor(typeof(GuardedEntity));
-            return Service.Deserialize(type, json, new SerializerSettings
-            {
-                Depth = SerializationDepth.NoMethods,
-                UseCamelCase = true,
-                UseReferencing = false
-            });
+            return Service.Deserialize(type, json, new SerializerSettings(direct: true));
         }
 
 

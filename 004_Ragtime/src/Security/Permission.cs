@@ -330,7 +330,7 @@ public class PermissionObject
 						call.TryGetParam<DynamicFilter<Permission>>("filter")).ToArray();
 					
 					call.SetResult(r, 
-						new SerializerSettings(includeTypeName: true));
+						new SerializerSettings(typeNameHandling: Newtonsoft.Json.TypeNameHandling.Objects));
 				}
 			}
 	}

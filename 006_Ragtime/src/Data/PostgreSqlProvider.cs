@@ -78,7 +78,7 @@ namespace Ragtime.Data {
       /// The column name is written into the SQL text and must match LOOKUP_INDEX. The query is
       /// passed as a parameter.
       /// </summary>
-      [Sql.Extension("\"LookupIndex\" @@ to_tsquery({query})", IsPredicate = true, ServerSideOnly = true)]
+      [LinqToDB.Sql.Extension("\"LookupIndex\" @@ to_tsquery({query})", IsPredicate = true, ServerSideOnly = true)]
       private bool IsMatch([ExprParameter]string query) {
         throw new OperationError("3B3D10EC6B9A", "Invalid call to server-side only method");
       }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Ragtime.Linq;
 using Ragtime.Metadata;
 
 namespace Ragtime.Presentation

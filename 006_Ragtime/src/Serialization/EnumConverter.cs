@@ -18,7 +18,7 @@ namespace Ragtime.Serialization
                 objectType = objectType.GetGenericArguments()[0];
             var value = reader.Value;
             if (value == null)
-                return Enum.ToObject(objectType, 0);
+                return System.Enum.ToObject(objectType, 0);
             if (value.GetType() == objectType)
                 return value;
             if (value.GetType() == typeof(String))
@@ -26,9 +26,9 @@ namespace Ragtime.Serialization
                 // Only numeric strings are accepted; a member name such as "Red" becomes zero.
                 if (!Int32.TryParse((String)value, out int v))
                     v = 0;
-                return Enum.ToObject(objectType, v);
+                return System.Enum.ToObject(objectType, v);
             }
-            return Enum.ToObject(objectType, value);
+            return System.Enum.ToObject(objectType, value);
         }
 
         public override void WriteJson(JsonWriter writer, Object value, JsonSerializer serializer) => writer.WriteValue(value);

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Serialization;
 using Ragtime.Metadata;
 using System;
 using System.IO;
-using static Ragtime.Domain;
 
 namespace Ragtime.Serialization
 {

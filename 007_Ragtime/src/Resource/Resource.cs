@@ -155,14 +155,14 @@ namespace Ragtime.Resource
 			return PREFIX + "--" + resourceId;
 		}
 
-		private LiteCollection<Item> Items
+		private ILiteCollection<Item> Items
 		{
 			get
 			{
-				return Utils.Cached(ref ΞItems, () => this.Database.GetCollection<Item>(PREFIX + "--" + "Items"));
+				return Utils.Cached(ref ΞItems, () => this.Database.GetCollection<Item>(PREFIX + "__" + "Items"));
 			}
 		}
-		LiteCollection<Item> ΞItems;
+		ILiteCollection<Item> ΞItems;
 		
 		const string PREFIX = "Ragtime_Resources";
 	}

@@ -33,7 +33,7 @@ namespace Ragtime.Trace
 		[Column]
 		public long N { get; set; }
 
-		[Column(DataType = DataType.DateTime2)]
+		[Column(DataType = LinqToDB.DataType.DateTime2)]
 		public DateTime Time { get; set; }
 		
 		/// <summary>
@@ -65,7 +65,7 @@ namespace Ragtime.Trace
 		[Column(Length = 200)]
 		public string Text { get; set; }
 
-		[Column(DataType = DataType.NVarChar, Length = int.MaxValue)]
+		[Column(DataType = LinqToDB.DataType.NVarChar, Length = int.MaxValue)]
 		public string LongText { get; set; }
 
 		/// <summary>
@@ -286,9 +286,9 @@ namespace Ragtime.Trace
 			}
 		}
 		
-		public static LiteCollection<Record> GetCollection(LiteDatabase db)
+		public static ILiteCollection<Record> GetCollection(LiteDatabase db)
 		{
-			return db.GetCollection<Record>("Ragtime_Trace--Records");
+			return db.GetCollection<Record>("Ragtime_Trace__Records");
 		}
 		
 		static void Purge()

@@ -19,6 +19,8 @@ namespace Ragtime.Data
 		int? _Scale;
 
 		#endregion
+		public ColumnDeclarationAttribute() { }
+		public ColumnDeclarationAttribute(string fieldName, string name, DataType dataType) { FieldName = fieldName; Name = name; DataType = dataType; }
 		public string FieldName { get; set; }
 		public string Name { get; set; }
 		public DataType DataType { get; set; }

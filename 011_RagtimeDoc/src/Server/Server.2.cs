@@ -11,7 +11,7 @@ namespace Ragtime.Doc.Server
         public static readonly Server Default = new Server();
 
         private static readonly IMemoryCache _Cache =
-            new MemoryCache(new MemoryCacheOptions());
+            new Microsoft.Extensions.Caching.Memory.MemoryCache(new MemoryCacheOptions());
 
         private IReadOnlyList<IProvider> _Providers;
         private ISecurityProvider _SecurityProvider;

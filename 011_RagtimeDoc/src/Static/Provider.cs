@@ -41,14 +41,14 @@ public class Provider : IProvider
 
 
 
-    (bool exists, Guid reference) IProvider.GetPageRef(string pageId)
+    (bool success, Guid pageRef) IProvider.GetPageRef(string pageId)
     {
         var page = Container.GetPageById(pageId);
         if (page is null) return (false, Guid.Empty);
         return (true, CreateRefFromPageId(page.Id));
     }
 
-    (bool exists, PageDto page) IProvider.GetPage(string pageId, bool editorMode)
+    (bool success, PageDto page) IProvider.GetPage(string pageId, bool editorMode)
     {
         var page = Container.GetPageById(pageId);
         if (page is null) return (false, null);
@@ -93,7 +93,7 @@ public class Provider : IProvider
         }
     }
 
-    (bool exists, IEnumerable<(string Id, string Title)> path) IProvider.GetPagePath(string pageId, bool editorMode)
+    (bool success, IEnumerable<(string, string)> value) IProvider.GetPagePath(string pageId, bool editorMode)
     {
         var branch = GetBranch(pageId);
         // A page without a hierarchy node reports not found even if the page itself exists.
@@ -101,7 +101,7 @@ public class Provider : IProvider
         return (true, branch.Select(e => (e.Id, e.Title)));
     }
 
-    (bool exists, HierarchyDto hierarchy) IProvider.GetHierarchy(string hierarchyId, bool editorMode)
+    (bool success, HierarchyDto value) IProvider.GetHierarchy(string hierarchyId, bool editorMode)
     {
         // Parent id to child list for all nodes, rebuilt after 15 idle minutes. Every node gets an
         // entry even without children, and a parent seen before its own record gets one early.
@@ -172,14 +172,14 @@ public class Provider : IProvider
         return result;
     }
 
-    (bool exists, byte[] content) IProvider.GetAttachment(string pageId, string name, bool editorMode)
+    (bool success, byte[] bytes) IProvider.GetAttachment(string pageId, string name, bool editorMode)
     {
         // The pattern binds and tests in one step; attachment is non-null after this line.
         if (Container.GetPageAttachment(pageId, name) is var attachment && attachment is null) return (false, null);
         return (true, attachment.Content);
     }
 
-    (bool exists, (Image info, byte[] content)) IProvider.GetImage(string imageId)
+    (bool success, (Image image, byte[] bytes) result) IProvider.GetImage(string imageId)
     {
         if (Container.GetImageById(imageId) is var info && info is null) return (false, (null, null));
         var stream = new MemoryStream();
@@ -187,7 +187,7 @@ public class Provider : IProvider
         return (true, (info, stream.ToArray()));
     }
 
-    (bool exists, PageContent content) IProvider.GetPageContent(string pageId, bool editorMode)
+    (bool success, PageContent page) IProvider.GetPageContent(string pageId, bool editorMode)
     {
         if (Container.GetPageContent(pageId) is var page && page is null) return (false, null);
         return (true, page);
@@ -216,7 +216,7 @@ public class Provider : IProvider
 
 
 
-    private static readonly IMemoryCache _Cache = new MemoryCache(new MemoryCacheOptions());
+    private static readonly IMemoryCache _Cache = new Microsoft.Extensions.Caching.Memory.MemoryCache(new MemoryCacheOptions());
 
 
 

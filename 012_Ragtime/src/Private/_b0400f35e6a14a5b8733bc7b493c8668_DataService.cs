@@ -22,7 +22,7 @@ namespace Ragtime.Private
 			var query = Page.ApplyParameters(Page.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, query);
-			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.All));
+			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.Object));
 		}
 
 		[Method("GetFilterValues_b0400f35e6a14a5b8733bc7b493c8668")]
@@ -89,7 +89,7 @@ namespace Ragtime.Private
 			var query = Page.ApplyParameters(Page.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, query);
-			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.All));
+			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.Object));
 		}
 
 		[Method("GetRowCount_b0400f35e6a14a5b8733bc7b493c8668")]

@@ -22,7 +22,7 @@ namespace Ragtime.Private
 			var query = Book.ApplyParameters(Book.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, query);
-			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.All));
+			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.Object));
 		}
 
 		[Method("GetFilterValues_e08617fd990240bba609dc2e9655797e")]
@@ -89,7 +89,7 @@ namespace Ragtime.Private
 			var query = Book.ApplyParameters(Book.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, query);
-			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.All));
+			call.SetResult(handler.Result, new SerializerSettings(false, true, SerializationDepth.Object));
 		}
 
 		[Method("GetRowCount_e08617fd990240bba609dc2e9655797e")]

@@ -1673,14 +1673,14 @@ namespace Ragtime.Exchange
 			public static void Query40bf66960be447fdb0f597699f993a00(Ragtime.DataService.Call call)
 			{
 				IS[] data = IS.PermittedRecords().Where(call.TryGetParam<DynamicFilter<IS>>("filter")).ToArray();
-				call.SetResult(data, new SerializerSettings(json: true));
+				call.SetResult(data, new SerializerSettings());
 			}
 			
 			[Ragtime.DataService.MethodAttribute]
 			public static void Query978ce158f7cf7af619b3bdb2842ee438(Ragtime.DataService.Call call)
 			{
 				IS.Param[] data = IS.Param.PermittedRecords().Where(call.TryGetParam<DynamicFilter<IS.Param>>("filter")).ToArray();
-				call.SetResult(data, new SerializerSettings(json: true));
+				call.SetResult(data, new SerializerSettings());
 			}
 		}
 		

@@ -1195,7 +1195,7 @@ namespace Ragtime.Exchange
             public static void Query3afb193593c24e74b9724fcd95470cc6(DataService.Call call)
             {
                 var result = Ragtime.Data.DynamicFilterHelper.Where(Ragtime.Exchange.Message.PermittedRecords(), call.TryGetParam<Ragtime.Data.DynamicFilter<Ragtime.Exchange.Message>>("filter")).ToArray();
-                call.SetResult(result, new SerializerSettings(false, true, SerializationDepth.Permitted, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+                call.SetResult(result, new SerializerSettings(false, true, SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
             }
         }
 

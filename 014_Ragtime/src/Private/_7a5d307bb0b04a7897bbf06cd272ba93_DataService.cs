@@ -19,7 +19,7 @@ namespace Ragtime.Private
             GetTableDataHandler<MailerLog> handler = new GetTableDataHandler<MailerLog>();
             GetTableDataArgs<MailerLog, object> args = call.GetParam<GetTableDataArgs<MailerLog, object>>("args");
             handler.Run(args, MailerLog.PermittedRecords());
-            call.SetResult(handler.Result, new SerializerSettings(isMinimal: false, hideWriteonly: true));
+            call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
         }
 
         [Method("GetFilterValues_7a5d307bb0b04a7897bbf06cd272ba93")]
@@ -79,7 +79,7 @@ namespace Ragtime.Private
             GetTotalsHandler<MailerLog> handler = new GetTotalsHandler<MailerLog>();
             GetTotalsArgs<MailerLog, object> args = call.GetParam<GetTotalsArgs<MailerLog, object>>("args");
             handler.Run(args, MailerLog.PermittedRecords());
-            call.SetResult(handler.Result, new SerializerSettings(isMinimal: false, hideWriteonly: true));
+            call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
         }
 
         [Method("GetRowCount_7a5d307bb0b04a7897bbf06cd272ba93")]

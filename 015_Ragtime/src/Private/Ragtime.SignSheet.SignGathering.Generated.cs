@@ -19,7 +19,7 @@ namespace Ragtime.Private {
             Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
             IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
             handler.Run(r_args, idbq);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
         /// <summary>
@@ -88,7 +88,7 @@ namespace Ragtime.Private {
             Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
             IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
             handler.Run(r_args, idbq);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
         /// <summary>

@@ -19,7 +19,7 @@ namespace Ragtime.Private {
             Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering.Participant, object> r_args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
             IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
             handler.Run(r_args, idbq);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
         /// <summary>
@@ -88,7 +88,7 @@ namespace Ragtime.Private {
             Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering.Participant, object> r_args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
             IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
             handler.Run(r_args, idbq);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
         /// <summary>

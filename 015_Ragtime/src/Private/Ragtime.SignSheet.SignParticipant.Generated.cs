@@ -19,7 +19,7 @@ namespace Ragtime.Private {
             Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
             IQueryable<Ragtime.SignSheet.SignParticipant> idbq = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), r_args.Parameters);
             handler.Run(r_args, idbq);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
         /// <summary>
@@ -88,7 +88,7 @@ namespace Ragtime.Private {
             Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
             IQueryable<Ragtime.SignSheet.SignParticipant> idbq = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), r_args.Parameters);
             handler.Run(r_args, idbq);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(ignoreReadOnly: false, inlineDeps: true, depth: Ragtime.Serialization.SerializationDepth.Immediate));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
         /// <summary>

@@ -299,7 +299,7 @@ namespace Ragtime.SignSheet
 			if(this.Presentation == null || this.Presentation == "") this.Presentation = Name ?? "";
 		}
 
-		public static string PresentationOf(Guid @ref, string defaultValue = "(неизвестно)") => Service.Get(new Guid("2d574b57-aa82-4ed5-94c0-36263294cd72"), @ref, null) ?? defaultValue;
+		public static string PresentationOf(Guid @ref, string defaultValue = "(неизвестно)") => Ragtime.Presentation.Service.Get(new Guid("2d574b57-aa82-4ed5-94c0-36263294cd72"), @ref, null) ?? defaultValue;
 
 		[Runtime.Init]
 		private static void ΞPresentationInitΞ()
@@ -307,7 +307,7 @@ namespace Ragtime.SignSheet
 			var typeId = new Guid("2d574b57-aa82-4ed5-94c0-36263294cd72");
 			OnMakeNew.Add((e, sourceRef) => e.Presentation = null, "Presentation", new [] {"Numerator"});
 			OnComplete.Add(e => e.GeneratePresentation(), "Presentation", new [] {"Numerator"});
-			Service.RegisterProvider(typeId, Ragtime.RefObject.Presentation.Provider);
+			Ragtime.Presentation.Service.RegisterProvider(typeId, Ragtime.RefObject.Presentation.Provider);
 			AfterStore.Add(e => Record.Update(e), "Presentation", new [] {"Numerator"});
 			AfterDelete.Add((@ref, getOld) => Record.Update(typeId, @ref), "Presentation", new [] {"Numerator"});
 		}
@@ -404,7 +404,7 @@ namespace Ragtime.SignSheet
 	            }
 	            return old; 
 	        };
-			Ragtime.RefObject.EntityDiff diff = null;
+			EntityDiff diff = null;
 			Func<EntityDiff> getDiff = () =>
 			{
 				if(diff == null) diff = new Diff().Get(getOld(), this);
@@ -1046,7 +1046,7 @@ namespace Ragtime.SignSheet
 			public static void Query2d574b57aa824ed594c036263294cd72(Ragtime.DataService.Call call)
 			{
 				var result = SignRole.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<SignRole>>("filter")).ToArray();
-				call.SetResult(result, new SerializerSettings(preserveReferences: true));
+				call.SetResult(result, new SerializerSettings());
 			}
 		}
 	}

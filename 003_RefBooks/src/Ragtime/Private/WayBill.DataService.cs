@@ -17,7 +17,7 @@ namespace Ragtime.Private {
       var args = call.GetParam<GetTableDataArgs<WayBill, WayBill.Parameters>>("args");
       var query = WayBill.ApplyParameters(WayBill.PermittedRecords(true), args.Parameters);
       handler.Run(args, query);
-      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
     }
 
     [Ragtime.DataService.Method("GetFilterValues_0a5c7cc152c3400ab0e8aed6cabfcdb0")] //5
@@ -67,7 +67,7 @@ namespace Ragtime.Private {
       var args = call.GetParam<GetTotalsArgs<WayBill, WayBill.Parameters>>("args");
       var query = WayBill.ApplyParameters(WayBill.PermittedRecords(true), args.Parameters);
       handler.Run(args, query);
-      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
     }
 
     [Ragtime.DataService.Method("GetRowCount_0a5c7cc152c3400ab0e8aed6cabfcdb0")] //20

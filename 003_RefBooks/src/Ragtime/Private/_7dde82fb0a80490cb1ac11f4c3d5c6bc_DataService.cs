@@ -17,7 +17,7 @@ namespace Ragtime.Private
             Ragtime.TableViewer.GetTableDataArgs<global::Regs.MatBalanceReg, object> args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<global::Regs.MatBalanceReg, object>>("args");
             System.Linq.IQueryable<global::Regs.MatBalanceReg> collection = global::Regs.MatBalanceReg.PermittedRecords();
             handler.Run(args, collection);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Shallow, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
         }
         
         [Ragtime.DataService.MethodAttribute("GetFilterValues_7dde82fb0a80490cb1ac11f4c3d5c6bc")]
@@ -73,7 +73,7 @@ namespace Ragtime.Private
             Ragtime.TableViewer.GetTotalsArgs<global::Regs.MatBalanceReg, object> args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<global::Regs.MatBalanceReg, object>>("args");
             System.Linq.IQueryable<global::Regs.MatBalanceReg> collection = global::Regs.MatBalanceReg.PermittedRecords();
             handler.Run(args, collection);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Shallow, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
         }
         
         [Ragtime.DataService.MethodAttribute("GetRowCount_7dde82fb0a80490cb1ac11f4c3d5c6bc")]

@@ -17,7 +17,7 @@ namespace Ragtime.Private
             Ragtime.TableViewer.GetTableDataArgs<global::Docs.WayBill.MatLine, object> args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<global::Docs.WayBill.MatLine, object>>("args");
             System.Linq.IQueryable<global::Docs.WayBill.MatLine> collection = global::Docs.WayBill.MatLine.PermittedRecords(true);
             handler.Run(args, collection);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Shallow, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
         }
         
         [Ragtime.DataService.MethodAttribute("GetFilterValues_ee3ce48df9ccbbecf7e556c2d8807297")]
@@ -73,7 +73,7 @@ namespace Ragtime.Private
             Ragtime.TableViewer.GetTotalsArgs<global::Docs.WayBill.MatLine, object> args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<global::Docs.WayBill.MatLine, object>>("args");
             System.Linq.IQueryable<global::Docs.WayBill.MatLine> collection = global::Docs.WayBill.MatLine.PermittedRecords(true);
             handler.Run(args, collection);
-            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Shallow, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+            call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
         }
         
         [Ragtime.DataService.MethodAttribute("GetRowCount_ee3ce48df9ccbbecf7e556c2d8807297")]

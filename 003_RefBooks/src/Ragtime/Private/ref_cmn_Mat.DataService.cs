@@ -17,7 +17,7 @@ namespace Ragtime.Private {
       var args = call.GetParam<GetTableDataArgs<ref_cmn_Mat, ref_cmn_Mat.Parameters>>("args");
       var query = ref_cmn_Mat.ApplyParameters(ref_cmn_Mat.PermittedRecords(true), args.Parameters);
       handler.Run(args, query);
-      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
     }
 
     [Ragtime.DataService.Method("GetFilterValues_b183f792a4e84b08907b267725d86457")] //5
@@ -67,7 +67,7 @@ namespace Ragtime.Private {
       var args = call.GetParam<GetTotalsArgs<ref_cmn_Mat, ref_cmn_Mat.Parameters>>("args");
       var query = ref_cmn_Mat.ApplyParameters(ref_cmn_Mat.PermittedRecords(true), args.Parameters);
       handler.Run(args, query);
-      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
     }
 
     [Ragtime.DataService.Method("GetRowCount_b183f792a4e84b08907b267725d86457")] //20

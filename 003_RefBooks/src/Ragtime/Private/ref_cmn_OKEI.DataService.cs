@@ -17,7 +17,7 @@ namespace Ragtime.Private {
       var args = call.GetParam<GetTableDataArgs<ref_cmn_OKEI, ref_cmn_OKEI.Parameters>>("args");
       var query = ref_cmn_OKEI.ApplyParameters(ref_cmn_OKEI.PermittedRecords(true), args.Parameters);
       handler.Run(args, query);
-      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
     }
 
     [Ragtime.DataService.Method("GetFilterValues_3b879463f03c4940a229adfb0dfc3b97")] //5
@@ -67,7 +67,7 @@ namespace Ragtime.Private {
       var args = call.GetParam<GetTotalsArgs<ref_cmn_OKEI, ref_cmn_OKEI.Parameters>>("args");
       var query = ref_cmn_OKEI.ApplyParameters(ref_cmn_OKEI.PermittedRecords(true), args.Parameters);
       handler.Run(args, query);
-      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+      call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
     }
 
     [Ragtime.DataService.Method("GetRowCount_3b879463f03c4940a229adfb0dfc3b97")] //20

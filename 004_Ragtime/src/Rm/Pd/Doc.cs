@@ -200,7 +200,7 @@ namespace Ragtime.Rm.Pd
             /// <summary>
             /// Получить значения для провайдера
             /// </summary>
-            protected override IEnumerable<(Key Key, string Presentation)> GetPresentations(ISet<Key> values, Guid typeId)
+            protected override IEnumerable<(Key, string)> GetPresentations(ISet<Key> values, Guid typeId)
             {
                 var keys = values.Select(a => a.Id).ToArray();
                 using (Database.UseMarsClone())

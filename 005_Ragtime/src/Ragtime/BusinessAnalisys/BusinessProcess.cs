@@ -1411,7 +1411,7 @@ namespace Ragtime.BusinessAnalisys
             public static void Query3a3a116df9eb43dfb1671450fddea4e0( DataService.Call call )
             {
                 var records = BusinessProcess.PermittedRecords().Where( call.TryGetParam<DynamicFilter<BusinessProcess>>("filter") ).ToArray();
-                call.SetResult( records, new Serialization.SerializerSettings(validate: false, applyRules: true, depth: Serialization.SerializationDepth.Normal, sort: false, forceDeep: false, lookupEnabled: true, forceNotDeep : false ) ) ;
+                call.SetResult( records, new Serialization.SerializerSettings(depth: Serialization.SerializationDepth.Object) ) ;
             }
 
         }        

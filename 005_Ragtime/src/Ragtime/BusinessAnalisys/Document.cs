@@ -2385,21 +2385,21 @@ namespace Ragtime.BusinessAnalisys
       public static void Querycc3f89d840ee4a43b2e66c35296334a6(Ragtime.DataService.Call call)
       {
         var candidates = Document.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<Document>>("filter")).ToArray();
-        call.SetResult(candidates, new global::Ragtime.Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+        call.SetResult(candidates, new global::Ragtime.Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
       }
 
       [Ragtime.DataService.Method]
       public static void Query5e3e26fcda32b040e5d450e892597917(Ragtime.DataService.Call call)
       {
         var candidates = Document.StateModelState.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<Document.StateModelState>>("filter")).ToArray();
-        call.SetResult(candidates, new global::Ragtime.Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+        call.SetResult(candidates, new global::Ragtime.Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
       }
 
       [Ragtime.DataService.Method]
       public static void Query28085eb376a38c0ea6a04966dfe6a545(Ragtime.DataService.Call call)
       {
         var candidates = Document.StateModelTransition.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<Document.StateModelTransition>>("filter")).ToArray();
-        call.SetResult(candidates, new global::Ragtime.Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+        call.SetResult(candidates, new global::Ragtime.Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
       }
     }
     #endregion

@@ -364,7 +364,7 @@ namespace Ragtime.BusinessAnalisys
 			public static void Queryc577ce9df96144039086b09ef6889fbd(Ragtime.DataService.Call call)
 			{
 				var result = PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<Event>>("filter")).ToArray();
-				call.SetResult(result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Default, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+				call.SetResult(result, new Ragtime.Serialization.SerializerSettings(false, true, Ragtime.Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
 			}
 		}
 

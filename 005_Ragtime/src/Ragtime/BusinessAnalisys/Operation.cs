@@ -1358,7 +1358,7 @@ namespace Ragtime.BusinessAnalisys
 				new SerializerSettings(
 					false,
 					true,
-					SerializationDepth.LoadTableParts,
+					SerializationDepth.Full,
 					true,
 					false,
 					true,
@@ -1383,7 +1383,7 @@ namespace Ragtime.BusinessAnalisys
 					new SerializerSettings(
 						false,
 						true,
-						SerializationDepth.LoadTableParts,
+						SerializationDepth.Full,
 						true,
 						false,
 						true,

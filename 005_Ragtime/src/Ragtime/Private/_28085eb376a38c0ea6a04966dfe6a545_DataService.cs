@@ -12,7 +12,7 @@ namespace Ragtime.Private {
             var args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.BusinessAnalisys.Document.StateModelTransition, System.Object>>("args");
             var permitted = Ragtime.BusinessAnalisys.Document.StateModelTransition.PermittedRecords( true );
             handler.Run( args, permitted );
-            call.SetResult( handler.Result, new Serialization.SerializerSettings( ) { WithID = true } );
+            call.SetResult( handler.Result, new Serialization.SerializerSettings(depth: Serialization.SerializationDepth.Object) );
         }
         [Ragtime.DataService.MethodAttribute("GetFilterValues_28085eb376a38c0ea6a04966dfe6a545")]
         public static void GetFilterValues(Ragtime.DataService.Call call) {
@@ -52,7 +52,7 @@ namespace Ragtime.Private {
             var args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.BusinessAnalisys.Document.StateModelTransition, System.Object>>("args");
             var permitted = Ragtime.BusinessAnalisys.Document.StateModelTransition.PermittedRecords( true );
             handler.Run( args, permitted );
-            call.SetResult( handler.Result, new Serialization.SerializerSettings( ) { WithID = true} );
+            call.SetResult( handler.Result, new Serialization.SerializerSettings(depth: Serialization.SerializationDepth.Object) );
         }
         [Ragtime.DataService.MethodAttribute("GetRowCount_28085eb376a38c0ea6a04966dfe6a545")]
         public static void GetRowCount(Ragtime.DataService.Call call) {

@@ -11,7 +11,7 @@ namespace Ragtime.Private {
             var args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.BusinessAnalisys.BusinessProcess, Ragtime.BusinessAnalisys.BusinessProcess.Parameters>>("args");
             var permitted = Ragtime.BusinessAnalisys.BusinessProcess.ApplyParameters( Ragtime.BusinessAnalisys.BusinessProcess.PermittedRecords( true ), args.Parameters );
             handler.Run( args, permitted );
-            call.SetResult( handler.Result, new Serialization.SerializerSettings( ) { WithID = true } );
+            call.SetResult( handler.Result, new Serialization.SerializerSettings(depth: Serialization.SerializationDepth.Object) );
         }
         [Ragtime.DataService.MethodAttribute("GetFilterValues_3a3a116df9eb43dfb1671450fddea4e0")]
         public static void GetFilterValues(Ragtime.DataService.Call call) {
@@ -51,7 +51,7 @@ namespace Ragtime.Private {
             var args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.BusinessAnalisys.BusinessProcess, Ragtime.BusinessAnalisys.BusinessProcess.Parameters>>("args");
             var permitted = Ragtime.BusinessAnalisys.BusinessProcess.ApplyParameters( Ragtime.BusinessAnalisys.BusinessProcess.PermittedRecords( true ), args.Parameters );
             handler.Run( args, permitted );
-            call.SetResult( handler.Result, new Serialization.SerializerSettings( ) { WithID = true} );
+            call.SetResult( handler.Result, new Serialization.SerializerSettings(depth: Serialization.SerializationDepth.Object) );
         }
         [Ragtime.DataService.MethodAttribute("GetRowCount_3a3a116df9eb43dfb1671450fddea4e0")]
         public static void GetRowCount(Ragtime.DataService.Call call) {

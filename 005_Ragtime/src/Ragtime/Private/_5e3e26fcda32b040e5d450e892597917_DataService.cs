@@ -29,7 +29,7 @@ namespace Ragtime.Private
 			GetTableDataArgs<Document.StateModelState, object> args = call.GetParam<GetTableDataArgs<Document.StateModelState, object>>("args");
 			var baseQuery = Document.StateModelState.PermittedRecords(true);
 			handler.Run(args, baseQuery);
-			call.SetResult(handler.Result, new SerializerSettings(compact: false, recordByReference: true, depth: SerializationDepth.Shallow, decimalBeDouble: false, encryptValues: false, nonpublic: true, nativeValues: false, referenceTypeNames: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
+			call.SetResult(handler.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetFilterValues_5e3e26fcda32b040e5d450e892597917")]
@@ -84,7 +84,7 @@ namespace Ragtime.Private
 			GetTotalsArgs<Document.StateModelState, object> args = call.GetParam<GetTotalsArgs<Document.StateModelState, object>>("args");
 			var baseQuery = Document.StateModelState.PermittedRecords(true);
 			handler.Run(args, baseQuery);
-			call.SetResult(handler.Result, new SerializerSettings(compact: false, recordByReference: true, depth: SerializationDepth.Shallow, decimalBeDouble: false, encryptValues: false, nonpublic: true, nativeValues: false, referenceTypeNames: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
+			call.SetResult(handler.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetRowCount_5e3e26fcda32b040e5d450e892597917")]

@@ -29,7 +29,7 @@ namespace Ragtime.Private
 			GetTableDataArgs<Role, Role.Parameters> args = call.GetParam<GetTableDataArgs<Role, Role.Parameters>>("args");
 			var baseQuery = Role.ApplyParameters(Role.PermittedRecords(true), args.Parameters);
 			handler.Run(args, baseQuery);
-			call.SetResult(handler.Result, new SerializerSettings(compact: false, recordByReference: true, depth: SerializationDepth.Shallow, decimalBeDouble: false, encryptValues: false, nonpublic: true, nativeValues: false, referenceTypeNames: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
+			call.SetResult(handler.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetFilterValues_a1b1973d0a4f4413bf70807ede1ab144")]
@@ -84,7 +84,7 @@ namespace Ragtime.Private
 			GetTotalsArgs<Role, Role.Parameters> args = call.GetParam<GetTotalsArgs<Role, Role.Parameters>>("args");
 			var baseQuery = Role.ApplyParameters(Role.PermittedRecords(true), args.Parameters);
 			handler.Run(args, baseQuery);
-			call.SetResult(handler.Result, new SerializerSettings(compact: false, recordByReference: true, depth: SerializationDepth.Shallow, decimalBeDouble: false, encryptValues: false, nonpublic: true, nativeValues: false, referenceTypeNames: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
+			call.SetResult(handler.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetRowCount_a1b1973d0a4f4413bf70807ede1ab144")]

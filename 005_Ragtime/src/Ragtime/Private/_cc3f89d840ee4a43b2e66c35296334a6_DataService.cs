@@ -29,7 +29,7 @@ namespace Ragtime.Private
 			GetTableDataArgs<Document, Document.Parameters> args = call.GetParam<GetTableDataArgs<Document, Document.Parameters>>("args");
 			var baseQuery = Document.ApplyParameters(Document.PermittedRecords(true), args.Parameters);
 			handler.Run(args, baseQuery);
-			call.SetResult(handler.Result, new SerializerSettings(compact: false, recordByReference: true, depth: SerializationDepth.Shallow, decimalBeDouble: false, encryptValues: false, nonpublic: true, nativeValues: false, referenceTypeNames: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
+			call.SetResult(handler.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetFilterValues_cc3f89d840ee4a43b2e66c35296334a6")]
@@ -84,7 +84,7 @@ namespace Ragtime.Private
 			GetTotalsArgs<Document, Document.Parameters> args = call.GetParam<GetTotalsArgs<Document, Document.Parameters>>("args");
 			var baseQuery = Document.ApplyParameters(Document.PermittedRecords(true), args.Parameters);
 			handler.Run(args, baseQuery);
-			call.SetResult(handler.Result, new SerializerSettings(compact: false, recordByReference: true, depth: SerializationDepth.Shallow, decimalBeDouble: false, encryptValues: false, nonpublic: true, nativeValues: false, referenceTypeNames: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
+			call.SetResult(handler.Result, new SerializerSettings(direct: false, presentations: true, depth: SerializationDepth.Object, @internal: false, @readonly: false, useClientOffset: true, prettyLook: false, typeNameHandling: TypeNameHandling.None, traceWriter: null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetRowCount_cc3f89d840ee4a43b2e66c35296334a6")]

@@ -11,7 +11,7 @@ namespace Ragtime.Private {
             var args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.BusinessAnalisys.DocAction, Ragtime.BusinessAnalisys.DocAction.Parameters>>("args");
             var permitted = Ragtime.BusinessAnalisys.DocAction.ApplyParameters( Ragtime.BusinessAnalisys.DocAction.PermittedRecords( true ), args.Parameters );
             handler.Run( args, permitted );
-            call.SetResult( handler.Result, new Serialization.SerializerSettings( ) { WithID = true } );
+            call.SetResult( handler.Result, new Serialization.SerializerSettings(depth: Serialization.SerializationDepth.Object) );
         }
         [Ragtime.DataService.MethodAttribute("GetFilterValues_fae86d91e82c4ee7acddf78c006f02cb")]
         public static void GetFilterValues(Ragtime.DataService.Call call) {
@@ -51,7 +51,7 @@ namespace Ragtime.Private {
             var args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.BusinessAnalisys.DocAction, Ragtime.BusinessAnalisys.DocAction.Parameters>>("args");
             var permitted = Ragtime.BusinessAnalisys.DocAction.ApplyParameters( Ragtime.BusinessAnalisys.DocAction.PermittedRecords( true ), args.Parameters );
             handler.Run( args, permitted );
-            call.SetResult( handler.Result, new Serialization.SerializerSettings( ) { WithID = true} );
+            call.SetResult( handler.Result, new Serialization.SerializerSettings(depth: Serialization.SerializationDepth.Object) );
         }
         [Ragtime.DataService.MethodAttribute("GetRowCount_fae86d91e82c4ee7acddf78c006f02cb")]
         public static void GetRowCount(Ragtime.DataService.Call call) {

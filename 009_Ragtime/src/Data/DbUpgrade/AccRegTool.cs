@@ -140,7 +140,7 @@ namespace Ragtime.Data.DbUpgrade
         /// </summary>
         public void AlterDimensions()
         {
-            DD.AlterPrimaryKey(typeof(R), Metadata.MainKey.GetFields(), () => CreateR(), recreateTable: false);
+            DD.AlterPrimaryKey(typeof(R), Metadata.MainKey.GetFields(), () => CreateR(), hasIdentityColumns: false);
 
             DD.DropTable(TDbName);
             CreateT();

@@ -15,9 +15,9 @@ namespace Ragtime.Data.DbUpgrade
         /// An instance field, unlike the static cache used in the register tools with two type
         /// parameters.
         /// </summary>
-        private InfoReg _Metadata;
+        private Metadata.InfoReg _Metadata;
 
-        public InfoReg Metadata => Cached(ref _Metadata, () => GetMetadata<InfoReg>(typeof(R)));
+        public Metadata.InfoReg Metadata => Cached(ref _Metadata, () => GetMetadata<Metadata.InfoReg>(typeof(R)));
 
         /// <summary>
         /// Skips not-stored or intrinsic registers. Its single table is keyed by Key, and each
@@ -74,7 +74,7 @@ namespace Ragtime.Data.DbUpgrade
         /// <summary>
         /// Passes Create as the callback that rebuilds the table when the key changes.
         /// </summary>
-        public void AlterKey() => DD.AlterPrimaryKey(typeof(R), Metadata.Key.GetFields(), Create, recreateTable: false);
+        public void AlterKey() => DD.AlterPrimaryKey(typeof(R), Metadata.Key.GetFields(), Create, hasIdentityColumns: false);
 
     } // InfoRegTool
 

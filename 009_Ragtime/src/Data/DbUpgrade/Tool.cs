@@ -23,7 +23,7 @@ namespace Ragtime.Data.DbUpgrade
         /// Returns null when the object has no entity type name. A name that is set but not found
         /// in the assembly throws, because throwOnError is true.
         /// </summary>
-        public static ITool Create(Assembly assembly, MetadataObject @object)
+        public static ITool Create(Assembly assembly, Ragtime.Unit.MetadataObject @object)
         {
             if (@object.EntityTypeName != null)
                 return Create(assembly.GetType(@object.EntityTypeName, true), @object.MetadataTypeName);
@@ -98,7 +98,7 @@ namespace Ragtime.Data.DbUpgrade
 
             // Null here means the kind has no schema to manage; callers must allow for that.
             if (openedT != null)
-                return Activator.CreateInstance(openedT.MakeGenericType(parms.ToArray())) as ITool;
+                return System.Activator.CreateInstance(openedT.MakeGenericType(parms.ToArray())) as ITool;
             else
                 return null;
         }
@@ -113,7 +113,7 @@ namespace Ragtime.Data.DbUpgrade
             OperationError.ThrowIf(tablePartType == null, "4A942D5D50B4", () => $"Неверное имя табличной части: {metadataObjectEntityType.FullName}.{tablePartName}");
 
             var type = typeof(TablePartTool<>).MakeGenericType(new[] { tablePartType });
-            return Activator.CreateInstance(type) as ITool;
+            return System.Activator.CreateInstance(type) as ITool;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using LinqToDB;
-using Ragtime.Exceptions;
 using Ragtime.Metadata;
 
 namespace Ragtime.Data.DbUpgrade

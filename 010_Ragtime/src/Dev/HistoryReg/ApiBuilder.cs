@@ -248,7 +248,7 @@ namespace Ragtime.Dev.HistoryReg
                 .PermittedRecords()
                 .Where(call.TryGetParam<Ragtime.Data.DynamicFilter<{@_.Metadata.FullName}>>(""filter""))
                 .ToArray();
-              call.SetResult(result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Minimum));
+              call.SetResult(result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
             }}
           ");
     }

@@ -268,7 +268,7 @@ namespace Ragtime.Dev.InfoReg {
               .PermittedRecords()
               .Where(call.TryGetParam<Ragtime.Data.DynamicFilter<{entity.FullName}>>(""filter""))
               .ToArray();
-            call.SetResult(result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Minimum));
+            call.SetResult(result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
           }}
         ");
     }

@@ -77,7 +77,7 @@ namespace Ragtime.Dev.Linkable {
         // Presentations are not served while the database is in service mode.
         WriteLine($"public override bool Ready => !Database.InServiceMode;");
         WriteLine($"public readonly static global::Ragtime.Presentation.IProvider Provider = new PresentationProvider();");
-        using(WriteBlock($"protected override IEnumerable<(Key Value, string Presentation)> GetPresentations(ISet<Key> values, Guid typeId)", " {", "}")) {
+        using(WriteBlock($"protected override IEnumerable<(Key, string)> GetPresentations(ISet<Key> values, Guid typeId)", " {", "}")) {
           // One key field allows a single Contains query; composite keys fall back to one query
           // per key.
           if(Entity.Key.GetFieldNames().Count == 1) SingleKeyPresentations(); else CompositeKeyPresentations();

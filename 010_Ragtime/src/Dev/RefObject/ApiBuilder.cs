@@ -569,7 +569,7 @@ namespace Ragtime.Dev.RefObject {
               .PermittedRecords()
               .Where(call.TryGetParam<Ragtime.Data.DynamicFilter<{entity.FullName}>>(""filter""))
               .ToArray();
-            call.SetResult(result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Minimum));
+            call.SetResult(result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
           }}
         ");
       }

@@ -74,8 +74,8 @@ namespace Ragtime.Dev.TableViewer {
         WriteLine($"var args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<global::{Entity.FullName}, {ParametersClassName}>>(\"args\");");
         DoGetRecords();
         WriteLine($"handler.Run(args, records);");
-        // Minimum serialization depth keeps the page result from pulling in nested references.
-        WriteLine($"call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Minimum));");
+        // Object serialization depth keeps the page result from pulling in table parts and traits.
+        WriteLine($"call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));");
       }
     }
 
@@ -194,7 +194,7 @@ namespace Ragtime.Dev.TableViewer {
         WriteLine($"var args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<global::{Entity.FullName}, {ParametersClassName}>>(\"args\");");
         DoGetRecords();
         WriteLine($"handler.Run(args, records);");
-        WriteLine($"call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Minimum));");
+        WriteLine($"call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));");
       }
     }
 

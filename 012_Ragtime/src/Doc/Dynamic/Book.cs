@@ -23,7 +23,7 @@ namespace Ragtime.Doc.Dynamic
 	[Ragtime.Metadata.Metadata("H4sIAAAAAAAACn1RXUrDQBi8yvK9J02LaRtIUtBWCIhKf57LZvOlrCbZsNmI9c1r+OAZCioURHuF9SRewTSmWhR9nRlmhpn35407uE4TcoWy4CLzoG1aQDBjIuLZwoNSxUYfBr47xvgsvECmSBB5gFa/2+7FkeE4Vsc4sMLQoF3LMSLWQadr2z2nh0BOaYpFThl6MKYLxVM0h4KZw2VGU84+eQ8OhbgE350oIekCG7DRzyv9vBaQlu/OODmiuap76jv9otf6Qa9gB54npaTJHrUGErCtOKYkpka48znmmERNUBABmXFz3/dVPwKZLvOKLZSsZgDSlDMn/KZC7WqicZlgYQbxKM3V0oORlEL+Mh9iwSSvnX+k3OuNXr/d6lVd9en/vI5tfwdOhTgR22umsswYVdXOf3Zpfb3mfwBJsNdt6gEAAA==", true)]
 	public partial class Book : Ragtime.RefObject.IRefObject, Ragtime.RefObject.IReferencable, Ragtime.Security.IAny, Ragtime.RefObject.IHasFulltextLookup, Ragtime.ImportExport.IExportable, Ragtime.ImportExport.IImportable
 	{
-		private static readonly IMemoryCache _Cache = new MemoryCache(new MemoryCacheOptions());
+		private static readonly IMemoryCache _Cache = new Microsoft.Extensions.Caching.Memory.MemoryCache(new MemoryCacheOptions());
 		public static string GetBookId(Guid bookRef)
 		{
 			return _Cache.GetOrCreate(
@@ -326,7 +326,7 @@ namespace Ragtime.Doc.Dynamic
 			public static void Querye08617fd990240bba609dc2e9655797e(Ragtime.DataService.Call call)
 			{
 				Book[] result = PermittedRecords().Where(call.TryGetParam<DynamicFilter<Book>>("filter")).ToArray();
-				call.SetResult(result, new Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Recursive, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
+				call.SetResult(result, new Serialization.SerializerSettings(false, true, Serialization.SerializationDepth.Object, false, false, true, false, Newtonsoft.Json.TypeNameHandling.None, null, Newtonsoft.Json.NullValueHandling.Include, null));
 			}
 		}
 		public void MakeNew()

@@ -4,14 +4,9 @@ using System;
 using LinqToDB;
 using LinqToDB.Data;
 using Ragtime;
-using Ragtime.Api;
 using Ragtime.Data;
-using Ragtime.Hquery;
-using Ragtime.Hquery.Parse;
 using Ragtime.Metadata;
-using Ragtime.Model;
 using Ragtime.Search;
-using Ragtime.Validation;
 #pragma warning disable 1591
 // ReSharper disable once CheckNamespace
 namespace Ragtime.Doc.Dynamic

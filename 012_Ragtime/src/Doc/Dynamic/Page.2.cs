@@ -4,15 +4,10 @@ using System;
 using LinqToDB;
 using LinqToDB.Data;
 using Ragtime;
-using Ragtime.Api;
 using Ragtime.Data;
-using Ragtime.Hquery;
-using Ragtime.Hquery.Parse;
 using Ragtime.Metadata;
-using Ragtime.Model;
 using Ragtime.Search;
-using Ragtime.Validation;
-using IndexPage = System.ValueTuple<System.Guid, System.Guid, string, string, string, string, string, bool, bool, System.DateTime, string, string>;
+using IndexPage = System.ValueTuple<System.Guid, System.Guid, string, string, string, string, string, System.ValueTuple<bool, bool, System.DateTime, string, string>>;
 #pragma warning disable 1591
 #pragma warning disable 660
 #pragma warning disable 661

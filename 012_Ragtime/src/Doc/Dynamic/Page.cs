@@ -34,7 +34,7 @@ using Metadata = Ragtime.Metadata;
 [Metadata.MetadataLocation(@"Ragtime.Doc.Dynamic", @"Ragtime.Doc.Dynamic.Page", @"Ragtime.Doc.Dynamic.Page", @"C:\Work\Ragtime\Ragtime.PG\Main\Doc\Ragtime.Doc.Dynamic\Src\Page.metadata")]
 [Metadata.MetadataItem(typeof(Page), "b0400f35-e6a1-4a5b-8733-bc7b493c8668", "")]
 [Table(@"Ragtime_Doc_Page", IsColumnAttributeRequired = true)]
-public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHasHistory, IHasStateModel, IHasFulltextLookup, Ragtime.ImportExport.IExportable, Ragtime.ImportExport.IImportable
+public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IHasEditions, IHasHistory, IHasStateModel, IHasFulltextLookup, Ragtime.ImportExport.IExportable, Ragtime.ImportExport.IImportable
 {
 	#region Events
 	public static Event<EntityEventHandler<Page>> BeforeMakeNew = new();
@@ -70,8 +70,8 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 	#endregion
 
 	#region Guards
-	public static Security.UnsecuredGuard Guard => new Security.UnsecuredGuard();
-	Security.IGuard IRefObject.Guard => Guard;
+	public static global::Ragtime.Security.UnsecuredGuard Guard => new global::Ragtime.Security.UnsecuredGuard();
+	global::Ragtime.Security.IGuard IRefObject.Guard => Guard;
 	#endregion
 
 	#region Editions
@@ -132,7 +132,7 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 			if (e.Edition == 0)
 			{
 				e.Edition = 1;
-				e.CreateEditionUserRef = Security.User.Current.Ref;
+				e.CreateEditionUserRef = global::Ragtime.Security.User.Current.Ref;
 				e.CreateEditionDate = DateUtils.ClientNow;
 			}
 			e.HasDraft = e.DraftRef.IsNotNullOrEmpty();
@@ -795,9 +795,9 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 		return pages;
 	}
 
-	private static IMemoryCache _Cache = new MemoryCache(new MemoryCacheOptions());
+	private static IMemoryCache _Cache = new Microsoft.Extensions.Caching.Memory.MemoryCache(new MemoryCacheOptions());
 
-	private static void ClearCache() => _Cache = new MemoryCache(new MemoryCacheOptions());
+	private static void ClearCache() => _Cache = new Microsoft.Extensions.Caching.Memory.MemoryCache(new MemoryCacheOptions());
 	#endregion
 
 	#region Metadata
@@ -1024,18 +1024,18 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 	public static Field CreateEditionUserRefMetadata => Metadata.Fields.Get("CreateEditionUserRef"); 
 
 	[Association(ThisKey = "CreateEditionUserRef", OtherKey = "Ref", CanBeNull = true)]
-	public Security.User? CreateEditionUser
+	public global::Ragtime.Security.User? CreateEditionUser
 	{
 		get
 		{
-			return CodeHelper.GetCached<Security.User?>(CreateEditionUserRef, ref _CreateEditionUser);
+			return CodeHelper.GetCached<global::Ragtime.Security.User?>(CreateEditionUserRef, ref _CreateEditionUser);
 		}
 		set
 		{
 			CodeHelper.SetCached(ref _CreateEditionUser, value, a => CreateEditionUserRef = a);
 		}
 	}
-	private Security.User? _CreateEditionUser;
+	private global::Ragtime.Security.User? _CreateEditionUser;
 
 	public string? CreateEditionUserPresentation => Ragtime.Presentation.Service.Get(Guid.Parse("59326d0b-1eb1-4c24-944c-cd24c2206de4"), CreateEditionUserRef, null);
 	public bool IsOldEdition
@@ -1127,18 +1127,18 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 	public static Field CreateUserRefMetadata => Metadata.Fields.Get("CreateUserRef"); 
 
 	[Association(ThisKey = "CreateUserRef", OtherKey = "Ref", CanBeNull = true)]
-	public Security.User? CreateUser
+	public global::Ragtime.Security.User? CreateUser
 	{
 		get
 		{
-			return CodeHelper.GetCached<Security.User?>(CreateUserRef, ref _CreateUser);
+			return CodeHelper.GetCached<global::Ragtime.Security.User?>(CreateUserRef, ref _CreateUser);
 		}
 		set
 		{
 			CodeHelper.SetCached(ref _CreateUser, value, a => CreateUserRef = a);
 		}
 	}
-	private Security.User? _CreateUser;
+	private global::Ragtime.Security.User? _CreateUser;
 
 	public string? CreateUserPresentation => Ragtime.Presentation.Service.Get(Guid.Parse("59326d0b-1eb1-4c24-944c-cd24c2206de4"), CreateUserRef, null);
 	[Column("CreateDate", CanBeNull = false, DataType = DataType.DateTimeOffset)]
@@ -1176,18 +1176,18 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 	public static Field ModifyUserRefMetadata => Metadata.Fields.Get("ModifyUserRef"); 
 
 	[Association(ThisKey = "ModifyUserRef", OtherKey = "Ref", CanBeNull = true)]
-	public Security.User? ModifyUser
+	public global::Ragtime.Security.User? ModifyUser
 	{
 		get
 		{
-			return CodeHelper.GetCached<Security.User?>(ModifyUserRef, ref _ModifyUser);
+			return CodeHelper.GetCached<global::Ragtime.Security.User?>(ModifyUserRef, ref _ModifyUser);
 		}
 		set
 		{
 			CodeHelper.SetCached(ref _ModifyUser, value, a => ModifyUserRef = a);
 		}
 	}
-	private Security.User? _ModifyUser;
+	private global::Ragtime.Security.User? _ModifyUser;
 
 	public string? ModifyUserPresentation => Ragtime.Presentation.Service.Get(Guid.Parse("59326d0b-1eb1-4c24-944c-cd24c2206de4"), ModifyUserRef, null);
 	[Column("ModifyDate", CanBeNull = false, DataType = DataType.DateTimeOffset)]
@@ -1995,10 +1995,10 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 		{
 			if (e.Ref.IsNullOrEmpty())
 			{
-				e.CreateUserRef = Security.User.Current.Ref;
+				e.CreateUserRef = global::Ragtime.Security.User.Current.Ref;
 				e.CreateDate = DateUtils.ClientNow;
 			}
-			e.ModifyUserRef = Security.User.Current.Ref;
+			e.ModifyUserRef = global::Ragtime.Security.User.Current.Ref;
 			e.ModifyDate = DateUtils.ClientNow;
 		};
 	}
@@ -2143,7 +2143,7 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 			Transition = transition;
 			Owner = owner;
 			Moment = DataService.Context.GetMoment();
-			UserRef = Security.User.Current.Ref;
+			UserRef = global::Ragtime.Security.User.Current.Ref;
 		}
 
 		public Motions(Page instance, DateTimeOffset moment, Guid userRef, StateModel.TransitionInstance transition, IEnumerable<Motions> written)
@@ -2337,7 +2337,7 @@ public class Page : IRefObject, IReferencable, Security.IAny, IHasEditions, IHas
 			{
 			}
 			_State = (PageState)toState.Value;
-			AddLog(Ragtime.StateModel.Log.SuccessTransition(transitionInstance.TransitionRef, transition, bulitIn, Security.User.Current.Ref, comment));
+			AddLog(Ragtime.StateModel.Log.SuccessTransition(transitionInstance.TransitionRef, transition, bulitIn, global::Ragtime.Security.User.Current.Ref, comment));
 			Write();
 			if (bulitIn != null)
 			{

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Lucene.Net.Index;
 using Microsoft.Extensions.Options;
-using Ragtime.Api;
 using Ragtime.Data;
 using Ragtime.Doc;
-using Ragtime.Doc.Dynamic.Ext;
-using Ragtime.Validation;
 
 namespace Ragtime.Doc.Dynamic
 {
