@@ -31,7 +31,6 @@ using Errors = Ragtime.Data.Errors;
 using Arguments = Ragtime.Data.Arguments;
 using Document = System.Xml.Linq.XDocument;
 using Converter = System.ComponentModel.TypeConverter;
-using TraitProperties = Ragtime.Dev.TraitProperties;
 using TraitErrorHandler = Ragtime.Dev.TraitErrorHandler;
 using ParameterIdentity = Ragtime.Dev.ParameterIdentity;
 using ClassIdentity = Ragtime.Dev.ClassIdentity;

@@ -64,7 +64,7 @@ namespace Ragtime.TableViewer
             {
                 // Composite keys are compared as the same ";"-joined string that GetOrCreate
                 // builds, so both must list the fields in the same order and format.
-                String names = Ragtime.Dev.Utils.Join(metadata.Key.GetFields().Select((Field field) => $@"@_.{field.Name}.ToString()"), "+\";\"+");
+                String names = Ragtime.Utils.Join(metadata.Key.GetFields().Select((Field field) => $@"@_.{field.Name}.ToString()"), "+\";\"+");
                 var predicate = new DynamicPredicate();
                 predicate.Append($@"{predicate.AddParameter(typeof(String[]), nodeIds)}.Contains({names})");
                 return predicate.Expression<RecordType>();
@@ -79,7 +79,7 @@ namespace Ragtime.TableViewer
                 var item = new CacheItem();
                 var metadata = Metadata.Cataloque.GetTableLike(typeof(RecordType));
                     // For example, key fields A=5 and B=7 give the id "5;7".
-                    String names = Ragtime.Dev.Utils.Join(metadata.Key.GetFields().Select((Field field) => $@"_.{field.Name}.ToString()"), "+\";\"+");
+                    String names = Ragtime.Utils.Join(metadata.Key.GetFields().Select((Field field) => $@"_.{field.Name}.ToString()"), "+\";\"+");
 
                 var selector = new DynamicSelector<RecordType, String>(names);
 

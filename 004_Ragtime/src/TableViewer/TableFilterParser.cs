@@ -171,7 +171,7 @@ namespace Ragtime.TableViewer
                     else
                     {
                         list.Add(x);
-                        var z = Ragtime.Dev.Utils.Default(x.GetType());
+                        var z = Ragtime.Utils.Default(x.GetType());
                         if (z != null && z.Equals(x)) hasNull = true;
                     }
                 }
@@ -269,7 +269,7 @@ namespace Ragtime.TableViewer
         /// </summary>
         public static Object ToDate(JToken value, System.Type type)
         {
-            var parts = ((String)value).Split('-', ' ', ':').Select((String a) => Ragtime.Dev.Utils.AsInt(a, 0)).ToArray();
+            var parts = ((String)value).Split('-', ' ', ':').Select((String a) => Ragtime.Utils.AsInt(a, 0)).ToArray();
 
             var year = 0;
             var month = 1;

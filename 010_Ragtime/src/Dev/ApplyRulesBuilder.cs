@@ -66,7 +66,7 @@ namespace Ragtime.Dev
         if (f.Rules.Trim && type.IsString)
           WriteLine($"if({targetField} != null) {targetField} = {targetField}.trim();");
 
-        if (f.Rules.Granularity != DateGranularity.None && type.IsDateTime)
+        if (f.Rules.Granularity != DateGranularity.Max && type.IsDateTime)
           WriteLine($"if({targetField}.IsNotNull()) {targetField} = {targetField}.Truncate(Ragtime.DateGranularity.{f.Rules.Granularity});");
 
         // The limit comes from the column declaration; a null or Int32.MaxValue length means

@@ -275,9 +275,9 @@ namespace Ragtime.Dev
     (
       string target,
       IEnumerable<Field> fields,
-      string ruleSet,
-      string location,
-      bool size ) => new ValidateBuilder(this) { Target = target, Fields = fields, RuleSet = ruleSet, Location = location, ValidateSize = size };
+      string ruleSet = null,
+      string location = null,
+      bool size = true ) => new ValidateBuilder(this) { Target = target, Fields = fields, RuleSet = ruleSet, Location = location, ValidateSize = size };
 
     // ----------------------------------------------------------------------
     public Template PreStore ( string target, IEnumerable<Field> fields,  string location) => new PreStoreBuilder(this) { Target = target, Fields = fields, Location = location };

@@ -28,8 +28,8 @@ namespace Ragtime.Dev
       // The dev object type is found by convention from the metadata type name; Type.GetType with
       // throwOnError true throws if no such type exists.
       var typeName = "Ragtime.Dev." + stub.MetadataTypeName + ".DevObject";
-      var type = Type.GetType(typeName, true);
-      var result = Activator.CreateInstance(type) as DevObject;
+      var type = System.Type.GetType(typeName, true);
+      var result = System.Activator.CreateInstance(type) as DevObject;
       result.Project = project;
       result.MetadataLoader = new MetadataLoader(project);
       // Without a built assembly the entity type stays null and metadata comes from the stub or
@@ -50,7 +50,7 @@ namespace Ragtime.Dev
     public IProject Project { get; private set; }
     public IMetadataObject Metadata { get; private set; }
     public MetadataLoader MetadataLoader { get; private set; }
-    public Type EntityType { get; private set; }
+    public System.Type EntityType { get; private set; }
     public Root CodeInfo { get; private set; }
 
     DataContainer IDevObject.GetCodeInfo()
@@ -120,7 +120,7 @@ namespace Ragtime.Dev
     {
       var result = new Manifest {
         MetadataObjects = new[] {
-        new MetadataObject() {
+        new Ragtime.Unit.MetadataObject() {
           Id = Metadata.Id,
           FullName = Metadata.FullName,
           EntityTypeName = Metadata.EntityTypeName,
@@ -137,7 +137,7 @@ namespace Ragtime.Dev
     /// Генерация кода ТС для клиента.
     /// </summary>
     public abstract string GenerateCli();
-    public virtual (string Backend, IEnumerable<string> Files) GenerateDbTool(string tranId) => (default, default);
+    public virtual (string db, IEnumerable<string> json) GenerateDbTool(string tranId) => (default, default);
     public void DoCodeAnalisys()
     {
       var builder = new CodeInfoBuilder(this);
@@ -177,7 +177,7 @@ namespace Ragtime.Dev
     private Dictionary<Guid, Dictionary<Guid, int>> _FieldMasks = new Dictionary<Guid, Dictionary<Guid, int>>();
     public bool GetTotals(FieldBase _field)
     {
-      if(_field is Field field)
+      if(_field is Ragtime.Metadata.Field field)
       {
         // An explicit boolean setting wins; otherwise only floating-point fields are totalled.
         if(field.Totals is bool)
@@ -188,7 +188,7 @@ namespace Ragtime.Dev
     }
     public bool GetGrouping(FieldBase _field)
     {
-      if(_field is Field field)
+      if(_field is Ragtime.Metadata.Field field)
       {
         // Arrays and dates whose granularity is Max never group, whatever the explicit setting
         // says.
@@ -205,7 +205,7 @@ namespace Ragtime.Dev
     }
     public bool GetPivoting(FieldBase _field)
     {
-      if(_field is Field field)
+      if(_field is Ragtime.Metadata.Field field)
       {
         if(Utils.IsNotNullOrEmpty(field.Pivoting))
           return (bool)field.Pivoting;
@@ -214,7 +214,7 @@ namespace Ragtime.Dev
       }
       return false;
     }
-    public IReadOnlyList<AggFunction> GetAggFunctions(FieldBase field) => (field as Field)?.GetAggFunctions() ?? new AggFunction[0];
+    public IReadOnlyList<AggFunction> GetAggFunctions(FieldBase field) => (field as Ragtime.Metadata.Field)?.GetAggFunctions() ?? new AggFunction[0];
   }
 
   public abstract class DevObject<M>: DevObject where M: class, IMetadataObject

@@ -174,7 +174,7 @@ public static class Helper
         return builder;
     }
 
-    public static Ragtime.Dev.TablePart.CsBuilder<T> NewTablePartBuilder<T>(this CsBuilder<T> owner, Ragtime.Metadata.TablePart entity, Security security)
+    public static Ragtime.Dev.TablePart.CsBuilder<T> NewTablePartBuilder<T>(this CsBuilder<T> owner, Ragtime.Metadata.TablePart entity, Ragtime.Metadata.Security security)
         where T : DevObject
     {
         return new Ragtime.Dev.TablePart.CsBuilder<T>(owner, entity, security);

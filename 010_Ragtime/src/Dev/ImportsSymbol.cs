@@ -1,8 +1,4 @@
-using Ragtime.Templating;
-using Ragtime.Templating.Аpi;
 using System.Linq.Expressions;
-using Ragtime.Dev.Templating.Symbols;
-using Ragtime.Templating.Model;
 
 namespace Ragtime.Dev
 {

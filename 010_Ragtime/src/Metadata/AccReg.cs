@@ -11,7 +11,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Linq.Expressions;
 using System.Collections.Immutable;
-using static Ragtime.Dev.Utils;
+using static Ragtime.Utils;
 using static Ragtime.Utils;
 
 namespace Ragtime.Metadata

@@ -93,7 +93,7 @@ namespace Ragtime.Metadata
 				get
 				{
 					if(GetOwner() is IMetadataObjectBuilder owner) return owner.FullName + "." + Name.Value;
-					else return (Namespace.Value + (Dev.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "")) + "." + Name.Value;
+					else return (Namespace.Value + (Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "")) + "." + Name.Value;
 				}
 			}
 

@@ -78,7 +78,7 @@ namespace Ragtime.Metadata
 		MetadataHeader IMetadataObject.GetHeader() => MetadataHeader.Create(this);
 
 		public bool Draft { get => MetadataObject.IsDraft(this); }
-		public bool HasClass { get => Dev.Utils.IsNotNullOrEmpty(Class); }
+		public bool HasClass { get => Ragtime.Utils.IsNotNullOrEmpty(Class); }
 
 		// ITableLike
 		string ITableLike.Extends { get => null; }

@@ -105,7 +105,7 @@ namespace Ragtime.Metadata
 		MetadataHeader IMetadataObject.GetHeader() => MetadataHeader.Create(this);
 
 		public Boolean Draft => MetadataObject.IsDraft(this);
-		public Boolean HasClass => Ragtime.Dev.Utils.IsNotNullOrEmpty(Class);
+		public Boolean HasClass => Ragtime.Utils.IsNotNullOrEmpty(Class);
 
 		#endregion
 
@@ -814,7 +814,7 @@ namespace Ragtime.Metadata
 					IMetadataObjectBuilder Owner = GetOwner() as IMetadataObjectBuilder;
 
 					if (Owner == null)
-						return Namespace.Value + (Ragtime.Dev.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value;
+						return Namespace.Value + (Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value;
 					else
 						return Owner.FullName + "." + Name.Value;
 				}

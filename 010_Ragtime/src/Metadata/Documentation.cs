@@ -25,8 +25,8 @@ public class Documentation
 	/// </summary>
 	public bool Assigned
 	{ get { return 
-		Ragtime.Dev.Utils.IsNotNullOrEmpty(Summary) ||
-		Ragtime.Dev.Utils.IsNotNullOrEmpty(Remarks); } }
+		Ragtime.Utils.IsNotNullOrEmpty(Summary) ||
+		Ragtime.Utils.IsNotNullOrEmpty(Remarks); } }
 
 
 	/// <summary>

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Linq;
 
-using static Ragtime.Dev.Utils;
+using static Ragtime.Utils;
 
 
 namespace Ragtime.Metadata

@@ -252,7 +252,7 @@ namespace Ragtime.Metadata
 					// Matches Enum.FullName but uses the raw builder values.
 					if (op == null)
 						return Namespace.Value
-							+ (Dev.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "")
+							+ (Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "")
 							+ "."
 							+ Name.Value
 						;

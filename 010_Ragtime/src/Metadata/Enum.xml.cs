@@ -149,7 +149,7 @@ namespace Ragtime.Metadata
 
 		public bool HasClass
 		{
-			get => Dev.Utils.IsNotNullOrEmpty(Class);
+			get => Ragtime.Utils.IsNotNullOrEmpty(Class);
 		}
 		#endregion
 

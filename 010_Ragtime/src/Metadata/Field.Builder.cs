@@ -18,7 +18,7 @@ namespace Ragtime.Metadata
         {
             public bool IsStored => Storage.Stored.Value;
 
-            public bool IsCalculated => Dev.Utils.IsNotNullOrEmpty(Expression.Value);
+            public bool IsCalculated => Ragtime.Utils.IsNotNullOrEmpty(Expression.Value);
 
             public bool IsAuxiliary => !IsStored && !IsCalculated;
 
@@ -537,7 +537,7 @@ namespace Ragtime.Metadata
                 }
                 // A bare member name becomes a lambda. Example: "Total" becomes "_ => _.Total".
                 // Text that already contains "=>" is left as it is.
-                Expression.Translate = (_, value) => !Dev.Utils.IsNullOrEmpty(value) && !value.Contains("=>") ? $"_ => _.{value}" : value;
+                Expression.Translate = (_, value) => !Ragtime.Utils.IsNullOrEmpty(value) && !value.Contains("=>") ? $"_ => _.{value}" : value;
                 // These defaults are computed lazily. A field with an expression is not stored by
                 // default, and a calculated unstored field with no type gets the type object.
                 Storage.Stored.GetDefaultValue = _ => !Expression.HasValue;

@@ -32,9 +32,9 @@ namespace Ragtime.Metadata
         /// stored, and then it is not virtual.
         /// </summary>
         public bool IsStored => Storage.Stored;
-        [DataMember] public override bool IsCalculated => Dev.Utils.IsNotNullOrEmpty(Expression);
+        [DataMember] public override bool IsCalculated => Ragtime.Utils.IsNotNullOrEmpty(Expression);
         public bool IsVirtual => IsCalculated && !IsStored;
-        public bool IsPureVirtual => IsVirtual && Dev.Utils.IsNotNullOrEmpty(VirtualPath);
+        public bool IsPureVirtual => IsVirtual && Ragtime.Utils.IsNotNullOrEmpty(VirtualPath);
         /// <summary>
         /// Neither stored nor calculated. The builder moves such fields out of default list and
         /// form views.
@@ -51,7 +51,7 @@ namespace Ragtime.Metadata
         {
             var rv = new HashSet<AggFunction>();
             if(AggFunctions != null)
-                foreach(var f in AggFunctions.Split(',').Select(b => b.Trim()).Where(b => !Dev.Utils.IsNullOrEmpty(b)))
+                foreach(var f in AggFunctions.Split(',').Select(b => b.Trim()).Where(b => !Ragtime.Utils.IsNullOrEmpty(b)))
                 {
                     if(!Enum.TryParse<AggFunction>(f, true, out var d))
                         throw new OperationError("4A5074560738", $"Bad AggFunction: {f}");

@@ -58,7 +58,7 @@ public class HistoryReg : Item
 	/// <summary>
 	/// The register counts as secured only when security is not disabled and a Guard is assigned.
 	/// </summary>
-	public bool Secured => !Security.Disabled && Ragtime.Dev.Utils.IsNotNullOrEmpty(Security.Guard);
+	public bool Secured => !Security.Disabled && Ragtime.Utils.IsNotNullOrEmpty(Security.Guard);
 
 	/// <summary>
 	/// Имена полей основного ключа для индексов в БД

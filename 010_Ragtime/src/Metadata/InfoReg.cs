@@ -67,7 +67,7 @@ namespace Ragtime.Metadata
 		public bool Draft => MetadataObject.IsDraft(this);
 
 
-		public bool HasClass { get => Dev.Utils.IsNotNullOrEmpty(Class); }
+		public bool HasClass { get => Ragtime.Utils.IsNotNullOrEmpty(Class); }
 
 
 		/// <summary>
@@ -98,7 +98,7 @@ namespace Ragtime.Metadata
 		/// <summary>
 		/// Secured needs both security enabled and a non-empty guard.
 		/// </summary>
-		public bool Secured { get => !Security.Disabled && Dev.Utils.IsNotNullOrEmpty(Security.Guard); }
+		public bool Secured { get => !Security.Disabled && Ragtime.Utils.IsNotNullOrEmpty(Security.Guard); }
 
 
 		/// <summary>
@@ -671,7 +671,7 @@ namespace Ragtime.Metadata
 				get
 				{
 					return GetOwner() is IMetadataObjectBuilder o ? o.FullName + "." + Name.Value
-						: Namespace.Value + (Dev.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value;
+						: Namespace.Value + (Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value;
 				}
 			}
 			IMetadataUiBuilder IMetadataObjectBuilder.Ui { get => Ui; }

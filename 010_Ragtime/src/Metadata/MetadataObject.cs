@@ -12,7 +12,7 @@ namespace Ragtime.Metadata
         {
             // An object counts as a draft while its Id or Namespace is empty or the namespace
             // still holds the literal "NamespaceRequired".
-            return Ragtime.Dev.Utils.IsNullOrEmpty(o.Id) || Ragtime.Dev.Utils.IsNullOrEmpty(o.Namespace) || o.Namespace == "NamespaceRequired";
+            return Ragtime.Utils.IsNullOrEmpty(o.Id) || Ragtime.Utils.IsNullOrEmpty(o.Namespace) || o.Namespace == "NamespaceRequired";
         }
         public static IMetadataObject FromCompressed(string value, bool throwException = true)
         {

@@ -498,7 +498,7 @@ namespace Ragtime.Metadata{
 
         public bool Draft{get{return MetadataObject.IsDraft(this);}}
         
-        public bool HasClass{get{return Ragtime.Dev.Utils.IsNotNullOrEmpty(Class);}}
+        public bool HasClass{get{return Ragtime.Utils.IsNotNullOrEmpty(Class);}}
 
         /// <summary>
         /// EntityType throws until IHasType.SetType has assigned a type.

@@ -149,7 +149,7 @@ namespace Ragtime.Metadata
 
 		public bool Draft => MetadataObject.IsDraft(this);
 
-		public bool HasClass => Dev.Utils.IsNotNullOrEmpty(this.Class);
+		public bool HasClass => Ragtime.Utils.IsNotNullOrEmpty(this.Class);
 
 
 	    private Type ΞEntityType;
@@ -667,7 +667,7 @@ namespace Ragtime.Metadata
             /// </summary>
             string IMetadataObjectBuilder.FullName => GetOwner() is IMetadataObjectBuilder owner
 	            ? owner.FullName + "." + this.Name.Value
-	            : this.Namespace.Value + (Dev.Utils.IsNotNullOrEmpty(this.Class.Value) ? "." + this.Class.Value : "") + "." + this.Name.Value
+	            : this.Namespace.Value + (Ragtime.Utils.IsNotNullOrEmpty(this.Class.Value) ? "." + this.Class.Value : "") + "." + this.Name.Value
 	            ;
 
 	        IMetadataUiBuilder IMetadataObjectBuilder.Ui => this.Ui;

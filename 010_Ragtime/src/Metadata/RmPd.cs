@@ -102,7 +102,7 @@ namespace Ragtime.Metadata
 
 		public bool Draft => MetadataObject.IsDraft(this);
 
-		public bool HasClass => Dev.Utils.IsNotNullOrEmpty(Class);
+		public bool HasClass => Ragtime.Utils.IsNotNullOrEmpty(Class);
 
 		public System.Type EntityType
 		{
@@ -493,7 +493,7 @@ namespace Ragtime.Metadata
 				{
 					var owner = this.GetOwner() as IMetadataObjectBuilder;
 					return owner == null ?
-						Namespace.Value + (Dev.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value :
+						Namespace.Value + (Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value :
 						owner.FullName + "." + Name.Value;
 				}
 			}

@@ -103,7 +103,7 @@ namespace Ragtime.Metadata
         public bool Draft => MetadataObject.IsDraft(this);
         
         /// <summary>Свойство Class установлено</summary>
-        public bool HasClass => Ragtime.Dev.Utils.IsNotNullOrEmpty(Class);
+        public bool HasClass => Ragtime.Utils.IsNotNullOrEmpty(Class);
 		
         string ITableLike.Extends => null;
         ITableLike ITableLike.Base => null;
@@ -654,7 +654,7 @@ namespace Ragtime.Metadata
                     var owner = GetOwner() as IMetadataObjectBuilder;
                     
                     if (owner == null)
-                        return Namespace.Value + (Ragtime.Dev.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value;
+                        return Namespace.Value + (Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "") + "." + Name.Value;
                     else
                         return owner.FullName + "." + Name.Value;
                 }

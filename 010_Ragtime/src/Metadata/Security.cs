@@ -21,7 +21,7 @@ namespace Ragtime.Metadata
         /// Only a non-empty Guard counts as assigned; Disabled plays no part, so a disabled entry
         /// with a Guard still reads as assigned.
         /// </summary>
-        public bool Assigned => Dev.Utils.IsNotNullOrEmpty(Guard);
+        public bool Assigned => Ragtime.Utils.IsNotNullOrEmpty(Guard);
 
         [DataMember]
         public string Guard { get; protected set; }

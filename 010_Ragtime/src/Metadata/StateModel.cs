@@ -147,7 +147,7 @@ namespace Ragtime.Metadata
 
 			// Target states of transitions with sign gathering keep their own edition flags
 			// instead of inheriting them from the base state.
-			var targets = sb.Transitions.ExplicitValues.Where(b => Ragtime.Dev.Utils.IsNotNullOrEmpty(b.SignGathering.Value)).Select(b => b.To.Value).ToHashSet();
+			var targets = sb.Transitions.ExplicitValues.Where(b => Ragtime.Utils.IsNotNullOrEmpty(b.SignGathering.Value)).Select(b => b.To.Value).ToHashSet();
 
 			foreach(var ss in extension.States.Where(b => b.IsUser))
 			{
@@ -192,10 +192,10 @@ namespace Ragtime.Metadata
 
 				// A forward or backward transition is taken only when it names a transition
 				// explicitly present in the merged model.
-				if (Ragtime.Dev.Utils.IsNotNullOrEmpty(extState.Ui.Forward) && sb.Transitions.TryGetExplicit(extState.Ui.Forward) != null)
+				if (Ragtime.Utils.IsNotNullOrEmpty(extState.Ui.Forward) && sb.Transitions.TryGetExplicit(extState.Ui.Forward) != null)
 					thisState.Ui.Forward.Value = extState.Ui.Forward;
 
-				if (Ragtime.Dev.Utils.IsNotNullOrEmpty(extState.Ui.Backward) && sb.Transitions.TryGetExplicit(extState.Ui.Backward) != null)
+				if (Ragtime.Utils.IsNotNullOrEmpty(extState.Ui.Backward) && sb.Transitions.TryGetExplicit(extState.Ui.Backward) != null)
 					thisState.Ui.Backward.Value = extState.Ui.Backward;
 
 			}

@@ -330,7 +330,7 @@ namespace Ragtime.Metadata
 			// The snapshot from ToArray keeps the loop from reading the collection while it is
 			// being extended. Each transition with a BackName produces a copy under that name
 			// whose Ui values come from BackUi.
-			foreach (var b in Transitions.ExplicitValues.Where(b => Ragtime.Dev.Utils.IsNotNullOrEmpty(b.BackName.Value)).ToArray())
+			foreach (var b in Transitions.ExplicitValues.Where(b => Ragtime.Utils.IsNotNullOrEmpty(b.BackName.Value)).ToArray())
 			{
 				// The copy keeps From and To as they were in the source transition; only the name
 				// and the Ui change.

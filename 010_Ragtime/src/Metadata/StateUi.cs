@@ -25,12 +25,12 @@ namespace Ragtime.Metadata
         /// The transition is resolved by name in the owning StateModel on first access and then
         /// cached. An empty Forward gives null; this needs a StateModel among the owners.
         /// </summary>
-        public Transition ForwardTransition => Utils.Cached(ref _ForwardTransition, () => Dev.Utils.IsNotNullOrEmpty(Forward) ? this.GetOwner<StateModel>().Transitions.Get(Forward) : null);
+        public Transition ForwardTransition => Utils.Cached(ref _ForwardTransition, () => Ragtime.Utils.IsNotNullOrEmpty(Forward) ? this.GetOwner<StateModel>().Transitions.Get(Forward) : null);
 
         /// <summary>
         /// Same lazy lookup as ForwardTransition, but for Backward.
         /// </summary>
-        public Transition BackwardTransition => Utils.Cached(ref _BackwardTransition, () => Dev.Utils.IsNotNullOrEmpty(Backward) ? this.GetOwner<StateModel>().Transitions.Get(Backward) : null);
+        public Transition BackwardTransition => Utils.Cached(ref _BackwardTransition, () => Ragtime.Utils.IsNotNullOrEmpty(Backward) ? this.GetOwner<StateModel>().Transitions.Get(Backward) : null);
 
         protected PropertyInfo ΞInfo = new PropertyInfo();
 
@@ -210,7 +210,7 @@ namespace Ragtime.Metadata
                 var model = this.GetOwner<StateModel.Builder>();
 
                 var f = Forward.Value;
-                if (Dev.Utils.IsNotNullOrEmpty(f))
+                if (Ragtime.Utils.IsNotNullOrEmpty(f))
                 {
                     // Only explicitly declared transitions are searched.
                     var t = model.Transitions.TryGetExplicit(f);
@@ -221,7 +221,7 @@ namespace Ragtime.Metadata
                 }
 
                 var b = Backward.Value;
-                if (Dev.Utils.IsNotNullOrEmpty(b))
+                if (Ragtime.Utils.IsNotNullOrEmpty(b))
                 {
                     // The backward transition must also start at this state, not end at it.
                     var t = model.Transitions.TryGetExplicit(b);

@@ -242,7 +242,7 @@ namespace Ragtime.Metadata
 			{
 				// A second attempt at the derived id, made on the built object, for when no
 				// builder owner supplied one during setup.
-				if (Ragtime.Dev.Utils.IsNullOrEmpty(value.Id))
+				if (Ragtime.Utils.IsNullOrEmpty(value.Id))
 				{
 					var v = value.GetOwner<IMetadataObject>();
 					if (v != null)

@@ -85,7 +85,7 @@ namespace Ragtime.Dev.AccReg {
             if(mutation.Owner is Ragtime.RefObject.IHasEditions) 
               OperationError.ThrowIf((mutation.Owner as Ragtime.RefObject.IHasEditions).IsOldEdition, ""6DA2976166DE.{_.Metadata.Name}"", ""mutation.Owner.IsOldEdition"");
             foreach(var r in mutation.Records) {{
-              {Validate("r", _.Metadata.Fields, forTable: true)}
+              {Validate("r", _.Metadata.Fields)}
             }}
           }}
           DoValidate(mutation);

@@ -3,7 +3,6 @@ namespace Ragtime.Dev.AccReg {
   using System.Linq;
   using System.Collections.Generic;
   using Ragtime;
-  using Ragtime.Linq;
   using Ragtime.Metadata;
 
   public class DevObject: Ragtime.Dev.DevObject<Ragtime.Metadata.AccReg> {

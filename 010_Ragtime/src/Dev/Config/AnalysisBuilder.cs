@@ -10,7 +10,7 @@ namespace Ragtime.Dev.Config {
     public override void Run() {
       using (MainNamespace())
       using (MainClass()) {
-        NewTableLikeAnalysisBuilder(this, _.Metadata).Run();
+        Helper.NewTableLikeAnalysisBuilder(this, _.Metadata).Run();
       }
     }
 

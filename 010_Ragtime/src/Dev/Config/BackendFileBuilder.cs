@@ -17,7 +17,7 @@ namespace Ragtime.Dev.Config {
 
       using(MainNamespace())
       using(MainClass()) {
-        NewTableLikeBuilder(this, _.Metadata, b => {
+        Helper.NewTableLikeBuilder(this, _.Metadata, b => {
           // Configs are not stored as tables, so table methods are switched off and IConfig is
           // implemented.
           b.EmitTableMethods = null;
@@ -32,7 +32,7 @@ namespace Ragtime.Dev.Config {
           };
         }).Run();
 
-        NewRuleSetBuilder(this, this._.Metadata, b => b.Methods = () => GetRuleSet(b)).Run();
+        Helper.NewRuleSetBuilder(this, this._.Metadata, b => b.Methods = () => GetRuleSet(b)).Run();
       }
     }
 

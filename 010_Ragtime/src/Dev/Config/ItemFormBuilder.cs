@@ -1,5 +1,5 @@
 namespace Ragtime.Dev.Config {
-  using Lib.Ragtime.Config;
+  using static Lib.Ragtime.Config;
 
   class ItemFormBuilder: TsBuilder<DevObject> {
 

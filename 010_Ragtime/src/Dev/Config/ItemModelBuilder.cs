@@ -1,6 +1,6 @@
 namespace Ragtime.Dev.Config {
   using Metadata;
-  using Lib.Ragtime.Config;
+  using static Lib.Ragtime.Config;
 
   class ItemModelBuilder: Ragtime.Dev.ViewModel.ItemModelBuilder<DevObject> {
 

@@ -2,7 +2,7 @@ namespace Ragtime.Dev.Config {
   using System;
   using Metadata;
   using static System.FormattableString;
-  using Lib.Ragtime.Config;
+  using static Lib.Ragtime.Config;
 
   class WebFileBuilder: WebBuilder<DevObject> {
 

@@ -3,7 +3,7 @@ using L = Ragtime.Dev.Lib;
 using static Ragtime.Utils;
 using static Ragtime.Dev.Helper;
 using Req = System.Runtime.CompilerServices.FormattableStringFactory;
-using Utils = Ragtime.Dev.Utils;
+using Utils = Ragtime.Utils;
 
 namespace Ragtime.Dev.CrossFilterDashboard {
   class BackendFileBuilder : BackendBuilder<DevObject> {
@@ -58,12 +58,12 @@ namespace Ragtime.Dev.CrossFilterDashboard {
     }
 
     void Parameters() {
-      var builder = NewParametersBuilder(this, _.Metadata.Parameters);
+      var builder = Helper.NewParametersBuilder(this, _.Metadata.Parameters);
       // Parameters on the server side request tracing; the web builder leaves this unset.
       builder.TraceRequested = true;
       builder.Run();
     }
 
-    void Record() => NewTableLikeBuilder(this, _.Metadata.Record).Run();
+    void Record() => Helper.NewTableLikeBuilder(this, _.Metadata.Record).Run();
   }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Ragtime.Dev.TableViewer;
-using Ragtime.Dev.Lib;
 using static Ragtime.Dev.Helper;
 using static Ragtime.Utils;
 using Lib = Ragtime.Dev.Lib;
@@ -20,10 +19,10 @@ namespace Ragtime.Dev.CrossFilterDashboard {
       Icon(_.Metadata.Ui);
 
       GetMetadata();
-      NewParametersBuilder(this, _.Metadata.Parameters).Run();
+      Helper.NewParametersBuilder(this, _.Metadata.Parameters).Run();
       // The record only describes the rows, so its viewer, list form and lookup form are cleared
       // and the dashboard form shows it instead.
-      NewTableLikeBuilder(this, _.Metadata.Record, b => {
+      Helper.NewTableLikeBuilder(this, _.Metadata.Record, b => {
         b.TableViewer = null;
         b.ListForm = null;
         b.LookupForm = null;

@@ -24,7 +24,7 @@ namespace Ragtime.Dev.DataClass {
     public override string GenerateCli() => new CliFileBuilder(this).Text;
 
     public override (string, IEnumerable<string>) GenerateDbTool(string tranId) {
-      var b = NewDbToolBuilder(this, Metadata, tranId);
+      var b = Helper.NewDbToolBuilder(this, Metadata, tranId);
       return (b.Text, b.Dependencies);
     }
 
@@ -63,14 +63,14 @@ namespace Ragtime.Dev.DataClass {
 
       // The client works on local data: the table viewer and lookup form are told not to fetch
       // rows from the server.
-      NewTableLikeBuilder(this, (ITableLike) _.Metadata, builder => {
-        builder.TableViewer = entity => NewTableViewerBuilder(this, b => {
+      Helper.NewTableLikeBuilder(this, (ITableLike) _.Metadata, builder => {
+        builder.TableViewer = entity => Helper.NewTableViewerBuilder(this, b => {
           b.Entity = entity;
           b.Data.ServerSide = false;
         });
 
         builder.LookupForm = entity => {
-          var b = NewLookupFormBuilder(this, entity);
+          var b = Helper.NewLookupFormBuilder(this, entity);
           b.UseServerData = false;
           return b;
         };
@@ -89,8 +89,8 @@ namespace Ragtime.Dev.CrossFilterDashboard {
         MetadataAttributes(_.Metadata);
 
         using(WriteBlock($"public partial class {_.Metadata.Name}", " {", "}")) {
-          NewParametersAnalysisBuilder(this, this._.Metadata.Parameters).Run();
-          NewTableLikeAnalysisBuilder(this, _.Metadata.Record).Run();
+          Helper.NewParametersAnalysisBuilder(this, this._.Metadata.Parameters).Run();
+          Helper.NewTableLikeAnalysisBuilder(this, _.Metadata.Record).Run();
         }
       }
     }

@@ -1,5 +1,4 @@
 using T = Ragtime.Metadata;
-using M = Ragtime.Dev.EnumFieldCli;
 
 namespace Ragtime.Dev.DataPort
 {

@@ -9,7 +9,7 @@ namespace Ragtime.Dev.DataPort
     public class DevObject: Ragtime.Dev.DevObject<Ragtime.Metadata.DataPort>
     {
         public override string PrepareCodeAnalisys() => new AnalysisBuilder(this).Text;
-        public override System.Collections.Generic.IEnumerable<(string Name, System.Guid Id, object Item)> GetTables() =>
+        public override System.Collections.Generic.IEnumerable<(string, System.Guid, object)> GetTables() =>
             AnalysisBuilder.GetTables(this.Metadata);
 
         protected override string GenerateBackend() => new BackendFileBuilder(this).Text;

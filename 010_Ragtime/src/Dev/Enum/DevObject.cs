@@ -10,6 +10,6 @@ namespace Ragtime.Dev.Enum {
     protected override string GenerateBackend() => new BackendFileBuilder(this).Text;
     protected override string GenerateWeb() => new WebFileBuilder(this).Text;
     public override string GenerateCli() => new CliFileBuilder(this).Text;
-    public override (string text, IEnumerable<string> addBacks) GenerateDbTool(string tranId) => (new DbToolBuilder(this, tranId).Text, null);
+    public override (string, IEnumerable<string>) GenerateDbTool(string tranId) => (new DbToolBuilder(this, tranId).Text, null);
   }
 }

@@ -2,10 +2,8 @@ namespace Ragtime.Dev.HistoryReg
 {
   using System.Linq;
 
-  using Ragtime.Dev.Grammar;
   using Ragtime.Metadata;
 
-  using static Ragtime.Dev.Static;
   using static Ragtime.Utils;
 
   internal class ApiBuilder: BackendBuilder<DevObject>
@@ -77,12 +75,12 @@ namespace Ragtime.Dev.HistoryReg
 
     void Get()
     {
-      var paramsDecl = Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Type} {b.Name}"), ", ");
-      var paramsList = Join(@_.Metadata.Dimensions.GetFieldNames(), ", ");
+      var paramsDecl = Utils.Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Type} {b.Name}"), ", ");
+      var paramsList = Utils.Join(@_.Metadata.Dimensions.GetFieldNames(), ", ");
       // With dimensions Item and Store this yields "(_.Item == Item) && (_.Store == Store)"; with
       // no dimensions the generated Where has an empty body.
-      var eq = Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"(_.{b} == {b})"), " && ");
-      var fmt = Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Name}={{{b.Name}}}"), "; ");
+      var eq = Utils.Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"(_.{b} == {b})"), " && ");
+      var fmt = Utils.Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Name}={{{b.Name}}}"), "; ");
 
       BlankLine();
       WriteLine($@"
@@ -103,10 +101,10 @@ namespace Ragtime.Dev.HistoryReg
 
     void LastGet()
     {
-      var paramsDecl = Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Type} {b.Name}"), ", ");
-      var paramsList = Join(@_.Metadata.Dimensions.GetFieldNames(), ", ");
-      var eq = Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"(_.{b} == {b})"), " && ");
-      var fmt = Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Name}={{{b.Name}}}"), "; ");
+      var paramsDecl = Utils.Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Type} {b.Name}"), ", ");
+      var paramsList = Utils.Join(@_.Metadata.Dimensions.GetFieldNames(), ", ");
+      var eq = Utils.Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"(_.{b} == {b})"), " && ");
+      var fmt = Utils.Join(@_.Metadata.Dimensions.GetFields().Select(b => $"{b.Name}={{{b.Name}}}"), "; ");
 
       BlankLine();
       WriteLine($@"

@@ -4,9 +4,7 @@ namespace Ragtime.Dev.HistoryReg
   using System.Linq;
   using System.Text;
 
-  using Ragtime.Dev.Grammar;
 
-  using static Ragtime.Dev.Static;
   using static Ragtime.Utils;
 
   internal class AssistentBuilder: BackendBuilder<DevObject>
@@ -31,7 +29,7 @@ namespace Ragtime.Dev.HistoryReg
               (from l in Last.Table() join k in keys on {Rec("l")} equals {Rec("k")} select l).Delete();
               var periods = global::Ragtime.Data.Database.CreateTempTable<Last>();
               var motion = from r in Table() join k in keys on {Rec("r")} equals {Rec("k")} select r;
-              (from m in motion group m by {Rec("m")} into g select new Last {{ {Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"{b} = g.Key.{b}"), ", ")}, Period = g.Max(_ => _.Period) }}).Insert(periods, r => r);;
+              (from m in motion group m by {Rec("m")} into g select new Last {{ {Utils.Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"{b} = g.Key.{b}"), ", ")}, Period = g.Max(_ => _.Period) }}).Insert(periods, r => r);;
               (from r in Table() join p in periods on {Rec("r", null, true)} equals {Rec("p", null, true)} select {Rec("r", "Last", true, true)}).Insert(Last.Table(), r=>r);
               global::Ragtime.Data.Database.DropTempTable(keys);
               global::Ragtime.Data.Database.DropTempTable(periods);
@@ -41,7 +39,7 @@ namespace Ragtime.Dev.HistoryReg
             public void UpdateLastValues() {{
               global::Ragtime.Data.Database.Execute(""TRUNCATE TABLE [{@_.Metadata.Last.Storage.Name}]"");
               var periods = global::Ragtime.Data.Database.CreateTempTable<Last>();
-              (from m in Table() group m by {Rec("m")} into g select new Last {{ {Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"{b} = g.Key.{b}"), ", ")}, Period = g.Max(_ => _.Period) }}).Insert(periods, r => r);;
+              (from m in Table() group m by {Rec("m")} into g select new Last {{ {Utils.Join(@_.Metadata.Dimensions.GetFieldNames().Select(b => $"{b} = g.Key.{b}"), ", ")}, Period = g.Max(_ => _.Period) }}).Insert(periods, r => r);;
               (from r in Table() join p in periods on {Rec("r", null, true)} equals {Rec("p", null, true)} select {Rec("r", "Last", true, true)}).Insert(Last.Table(), r=>r);
               global::Ragtime.Data.Database.DropTempTable(periods);
             }}
@@ -64,7 +62,7 @@ namespace Ragtime.Dev.HistoryReg
       result.Append("{");
       var fields = new List<string>();
 
-      var source1 = @_.Metadata.Dimensions.GetFieldNames();
+      IEnumerable<string> source1 = @_.Metadata.Dimensions.GetFieldNames();
       if(period) source1 = source1.Append("Period");
       if(measures) source1 = source1.Concat(@_.Metadata.Measures.GetFieldNames());
 
@@ -73,7 +71,7 @@ namespace Ragtime.Dev.HistoryReg
           fields.Add($"{field}");
         else
           fields.Add($"{field} = {source}.{field}");
-      result.Append(Join(fields, ", "));
+      result.Append(Utils.Join(fields, ", "));
       result.Append("}");
       return result.ToString();
     }

@@ -6,12 +6,10 @@ namespace Ragtime.Dev.HistoryReg
   using Ragtime.Dev.TableLike;
   using Ragtime.Dev.TableViewer;
   using Ragtime.Metadata;
-  using Ragtime.Metadata.Grammar;
 
-  using static Ragtime.Dev.Static;
   using static Ragtime.Utils;
 
-  internal class BackendFileBuilder: BackendBuilder<DevObject>
+  internal class BackendFileBuilder: Dev.BackendBuilder<DevObject>
   {
     public BackendFileBuilder(DevObject devObject): base(devObject, null)
     {

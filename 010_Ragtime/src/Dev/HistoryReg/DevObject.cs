@@ -3,10 +3,8 @@ namespace Ragtime.Dev.HistoryReg
   using System.Collections.Generic;
   using System.Linq;
 
-  using Ragtime.Dev.Data;
   using Ragtime.Dev.TableLike;
   using Ragtime.Dev.TableViewer;
-  using Ragtime.Linq;
   using Ragtime.Metadata;
 
   using static Ragtime.Utils;
@@ -17,7 +15,7 @@ namespace Ragtime.Dev.HistoryReg
 
     public override string PrepareCodeAnalisys() => new AnalysisBuilder(this).Text;
 
-    public override System.Collections.Generic.IEnumerable<(string full_name, System.Guid id, object devobj)> GetTables() => AnalysisBuilder.GetTables(Metadata);
+    public override System.Collections.Generic.IEnumerable<(string, System.Guid, object)> GetTables() => AnalysisBuilder.GetTables(Metadata);
 
     protected override string GenerateBackend() => new BackendFileBuilder(this).Text;
 

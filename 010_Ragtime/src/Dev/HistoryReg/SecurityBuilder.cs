@@ -1,9 +1,7 @@
 namespace Ragtime.Dev.HistoryReg
 {
-  using Ragtime.Dev.Grammar;
   using Ragtime.Metadata;
 
-  using static Ragtime.Dev.Static;
 
   internal class SecurityBuilder: BackendBuilder<DevObject>
   {

@@ -74,7 +74,7 @@ namespace Ragtime.Dev.InfoReg {
     /// </summary>
     Metadata.Field[] FilterFields => Utils.Cached(ref _FilterFields, () =>
       @_.Metadata.KeyFields
-        .Select(field => field.Name).Concat(
+        .Select(@field => @field.Name).Concat(
           @_.Metadata.Indexes.SelectMany(_ => _.GetFieldNames())
         )
         .Distinct()
@@ -89,12 +89,12 @@ namespace Ragtime.Dev.InfoReg {
     public string FilterFieldsAsParameters {
       get {
         var args = new List<string>();
-        foreach(var field in FilterFields) {
-          var type = field.Type;
-          if(!field.ValueType.IsNullable) type += "?";
+        foreach(var @field in FilterFields) {
+          var type = @field.Type;
+          if(!@field.ValueType.IsNullable) type += "?";
           // Every filter parameter defaults to null, so calling Delete() with no arguments removes
           // all active records.
-          args.Add(type + " @" + Utils.ToLowerCamelCase(field.Name) + " = null");
+          args.Add(type + " @" + Utils.ToLowerCamelCase(@field.Name) + " = null");
         }
         return Utils.Join(args, ", ");
       }

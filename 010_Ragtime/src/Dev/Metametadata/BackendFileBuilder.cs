@@ -62,7 +62,7 @@ namespace Ragtime.Dev.Metametadata
             }
         }
 
-        void Property(PropertyInfo property)
+        void Property(System.Reflection.PropertyInfo property)
         {
             WriteLine($@"public {GetTypeName(property.PropertyType)} {property.Name} {{ get; set; }}");
         }

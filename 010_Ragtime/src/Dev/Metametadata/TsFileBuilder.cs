@@ -59,7 +59,7 @@ namespace Ragtime.Dev.Metametadata
             }
         }
 
-        void Property(PropertyInfo property)
+        void Property(System.Reflection.PropertyInfo property)
         {
             // Every property is optional in the interface.
             WriteLine($@"{property.Name}?: {GetTypeName(Ragtime.TypeInfo.Create(property.PropertyType))};");

@@ -47,7 +47,7 @@ namespace Ragtime.Dev.RefObject {
         using (WriteBlock($@"public partial class {_.Metadata.Name}")) {
           using (WriteBlock($@"public class ΞMotionsΞ")) {
             WriteLines(_.Metadata.Motions,
-              m => $@"public {m.Type} Ξ{Ragtime.Utils.MurmurString(Ragtime.Utils.AsUtf8(m.Type))};", BlankLines: 0, SuppressNulls: true);
+              m => $@"public {m.Type} Ξ{Ragtime.Utils.MurmurString(Ragtime.Utils.AsUtf8(m.Type))};", blankLines: 0);
           }
         }
       }

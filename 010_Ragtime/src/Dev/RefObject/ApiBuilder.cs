@@ -259,14 +259,14 @@ namespace Ragtime.Dev.RefObject {
           if (_.Metadata.Hierarchy.In(Metadata.HierarchyType.Hybrid, Metadata.HierarchyType.ItemsAndFolders) && !_.Metadata.Folder.IsEmpty) {
             WriteLine(@$"
               if(IsFolder) {{
-                {Validate("this", _.Metadata.Folder.GetFields(), "ruleSet", "{location}", insideRow: false)}
+                {Validate("this", _.Metadata.Folder.GetFields(), "ruleSet", "{location}")}
               }}
               else {{
-                {Validate("this", _.Metadata.Fields, "ruleSet", "{location}", insideRow: false)}
+                {Validate("this", _.Metadata.Fields, "ruleSet", "{location}")}
               }}
             ");
           } else
-            WriteLine($@"{Validate("this", _.Metadata.Fields, "ruleSet", "{location}", insideRow: false)}");
+            WriteLine($@"{Validate("this", _.Metadata.Fields, "ruleSet", "{location}")}");
           foreach (var tablePart in _.Metadata.TableParts) {
             WriteLine($"{tablePart.Name}.Validate(Ξ{tablePart.NamePlural}, ruleSet.{tablePart.Name}.Columns);");
           }
@@ -506,7 +506,7 @@ namespace Ragtime.Dev.RefObject {
           }
         }
         using (WriteBlock($"public void LoadTableParts()")) {
-          WriteLines(_.Metadata.TableParts, tablePart => $"Load{tablePart.NamePlural}();", eol: true);
+          WriteLines(_.Metadata.TableParts, tablePart => $"Load{tablePart.NamePlural}();", finalNl: true);
         }
         // A Ref change relinks lines without finalizing. After deserialization the link is
         // finalized; see the handler registered in initialization.

@@ -1,5 +1,4 @@
 using Ragtime.Metadata;
-using Ragtime.Dev.CSharp;
 
 namespace Ragtime.Dev.RefObject {
   class AttachmentBuilder: BackendBuilder<DevObject> {

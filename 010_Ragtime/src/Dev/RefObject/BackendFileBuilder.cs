@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
 using Ragtime.Metadata;
-using Ragtime.Dev.CSharp;
 using Ragtime.Dev.RuleSet;
 using Ragtime.Dev.TableViewer;
-using Ragtime.Dev.TableLike.Exprort;
 
 namespace Ragtime.Dev.RefObject {
   class BackendFileBuilder: BackendBuilder<DevObject> {

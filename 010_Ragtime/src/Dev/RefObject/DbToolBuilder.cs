@@ -1,5 +1,4 @@
 using Ragtime.Metadata;
-using Ragtime.Dev.CSharp;
 using Ragtime.Dev.RuleSet;
 using Ragtime.Dev.TableViewer;
 

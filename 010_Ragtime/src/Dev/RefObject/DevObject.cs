@@ -17,7 +17,7 @@ namespace Ragtime.Dev.RefObject {
 		/// Yields only methods carrying the numerator attribute; a non-public or static one stops
 		/// generation with an error rather than being skipped.
 		/// </summary>
-		public override IEnumerable<(IMethodSymbol Method, string Kind)> GetMethods() {
+		public override IEnumerable<(IMethodSymbol, string)> GetMethods() {
 			var @class = Project.Compilation.GetTypeByMetadataName(Metadata.EntityTypeName);
 			foreach (var member in @class.GetMembers()) {
 				if (member.Kind == SymbolKind.Method) {
@@ -55,7 +55,7 @@ namespace Ragtime.Dev.RefObject {
 		protected override string GenerateBackend() => new BackendFileBuilder(this).Text;
 		protected override string GenerateWeb() => new WebFileBuilder(this).Text;
 		public override string GenerateCli() => new CliFileBuilder(this).Text;
-		public override (string Text, IEnumerable<string> Dependencies) GenerateDbTool(string tranId) {
+		public override (string, IEnumerable<string>) GenerateDbTool(string tranId) {
 			var result = new DbToolBuilder(this, tranId);
 			return (result.Text, result.Dependencies);
 		}

@@ -1,6 +1,5 @@
 using System;
 using Ragtime.Metadata;
-using Ragtime.Dev.CSharp;
 
 namespace Ragtime.Dev.RefObject {
   class EditionsBuilder: BackendBuilder<DevObject> {

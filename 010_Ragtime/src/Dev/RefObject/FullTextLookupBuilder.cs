@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Ragtime.Metadata;
-using Ragtime.Dev.CSharp;
 
 namespace Ragtime.Dev.RefObject {
   class FullTextLookupBuilder: BackendBuilder<DevObject> {
@@ -32,7 +31,7 @@ namespace Ragtime.Dev.RefObject {
       using (WriteBlock($"public void GenerateLookupText()")) {
         WriteLine(@$"var builder = new Ragtime.RefObject.FullTextBuilder();");
         
-        foreach(var field in fields.Where(b=> b.FulltextLookup != FieldFulltextLookup.No)) {
+        foreach(var field in fields.Where(b=> b.FulltextLookup != FieldFulltextLookup.@false)) {
           // References, active links and enums are indexed by their presentation under the target
           // metadata id. Other fields are indexed by their string form, with an exactness flag.
           if(field.IsReference)

@@ -8,21 +8,10 @@ using Ragtime;
 using Ragtime.Dev;
 using Ragtime.Metadata;
 using Ragtime.RefObject;
-using Ragtime.RefObject.Code;
-using Ragtime.Store;
-using Ragtime.Metadata.Code;
 using LinqToDB;
 using F = Ragtime.Metadata.Field;
-using MF = Ragtime.Metadata.MutableField;
-using D = Ragtime.Metadata.Detail;
-using MD = Ragtime.Metadata.MutableDetail;
-using R = Ragtime.Metadata.Reference;
-using MR = Ragtime.Metadata.MutableReference;
-using CollectionCodeHelper = Ragtime.RefObject.Collection.CodeHelper;
-using DetailCodeHelper = Ragtime.RefObject.Detail.CodeHelper;
 using EditionCodeHelper = Ragtime.RefObject.Edition.CodeHelper;
 using Ragtime.Dev.RefObject;
-using Ragtime.Globals;
 
 namespace Ragtime.Dev.RefObject {
 	/// <summary>

@@ -11,7 +11,7 @@ namespace Ragtime.Dev.Report
   using Ragtime.Metadata;
   using Ragtime.Unit;
 
-  internal class AnalysisBuilder: BackendBuilder<DevObject>
+  internal class AnalysisBuilder: Dev.BackendBuilder<DevObject>
   {
     #region Overrides
     // ****

@@ -22,7 +22,7 @@ namespace Ragtime.Dev.Report
     }
 
     // ****
-    public override IEnumerable<(string alias, Guid typeId, object metadata)> GetTables()
+    public override IEnumerable<(string, Guid, object)> GetTables()
     {
       return AnalysisBuilder.GetTable(Metadata, this);
     }
@@ -34,7 +34,7 @@ namespace Ragtime.Dev.Report
     public override string GenerateCli() => (new CliFileBuilder(this)).Text;
 
     // ****
-    public override IEnumerable<(string alias, INamedTypeSymbol type)> GetAliases()
+    public override IEnumerable<(string, INamedTypeSymbol)> GetAliases()
     {
       var entity = Project.Compilation.GetTypeByMetadataName(Metadata.EntityTypeName);
       foreach(var ds in Metadata.DataSources)
@@ -73,7 +73,7 @@ namespace Ragtime.Dev.Report
       var p = TemplateFilePath;
       // A resource reference is added only when the template exists; otherwise the manifest still
       // lists the report with its template path.
-      if(File.Exists(p))
+      if(System.IO.File.Exists(p))
         m.ResourceRefs = new[] {
           new ResourceRef {
             ClassName  = Metadata.FullName,

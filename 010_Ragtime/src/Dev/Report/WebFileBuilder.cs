@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 
 namespace Ragtime.Dev.Report
 {
-  using Lib = Ragtime.Unit.Lib;
 
   internal class WebFileBuilder: WebBuilder<DevObject>
   {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Ragtime.Dev.TableLike;
 using Ragtime.Metadata;
-using Ragtime.Plugin.MsSql._2000;
 using static System.FormattableString;
 using static Ragtime.Utils;
 
@@ -41,7 +40,7 @@ namespace Ragtime.Dev.RmPd {
         /// Table names use "+" as for a nested type, the root class inside the document class.
         /// </summary>
         public static IEnumerable<ValueTuple<string, Guid, object>> GetTable(global::Ragtime.Metadata.RmPd metadata) {
-            return CodeAnalyzer.GetTables(metadata.FullName + "+" + metadata.Root.Name, metadata.Root.Id, metadata.Root);
+            return TableLike.CodeAnalyzer.GetTables(metadata.FullName + "+" + metadata.Root.Name, metadata.Root.Id, metadata.Root);
         }
 
         #endregion

@@ -1,17 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ragtime.Dev.Analysis;
-using Ragtime.Dev.Asp.Response;
-using Ragtime.Dev.Asp.ViewerSupport;
-using Ragtime.Dev.ForeignKeys;
 using Ragtime.Dev.Linkable;
-using Ragtime.Dev.PrimaryKeys;
 using Ragtime.Dev.TableLike;
 using Ragtime.Dev.TableViewer;
 using Ragtime.Metadata;
-using Ragtime.Metadata.Api.Requests.NsiMetadata;
-using Ragtime.Plugin.MsSql._2000;
 using static System.FormattableString;
 using static Ragtime.Utils;
 
@@ -155,8 +148,8 @@ namespace Ragtime.Dev.RmPd {
         /// </summary>
         void Records(ITableLike entity) {
             var level = GetLevel(entity);
-            var inactiveFilter = Join(Enumerable.Repeat("Parent.", level), "") + "IsNullified == 0";
-            var autoFilter = Join(Enumerable.Repeat("Parent.", level), "") + "IsLastVersion == 1";
+            var inactiveFilter = Utils.Join(Enumerable.Repeat("Parent.", level), "") + "IsNullified == 0";
+            var autoFilter = Utils.Join(Enumerable.Repeat("Parent.", level), "") + "IsLastVersion == 1";
             BlankLine();
             WriteLine($@"
         /// <summary>Записи</summary>

@@ -1,4 +1,3 @@
-using Ragtime.Dev.Cli;
 using static Ragtime.Utils;
 
 namespace Ragtime.Dev.RmPd {

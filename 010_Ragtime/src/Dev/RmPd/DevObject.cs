@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ragtime.Dev.Analysis;
 using Ragtime.Metadata;
 
 namespace Ragtime.Dev.RmPd {

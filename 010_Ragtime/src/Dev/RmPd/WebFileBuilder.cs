@@ -1,8 +1,6 @@
-using Ragtime.Dev.Asp.DataCollection;
 using Ragtime.Dev.TableLike;
 using Ragtime.Dev.TableViewer;
 using Ragtime.Metadata;
-using Ragtime.Plugin.MsSql._2000;
 
 namespace Ragtime.Dev.RmPd {
     /// <summary>

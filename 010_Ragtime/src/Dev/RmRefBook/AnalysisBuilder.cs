@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Ragtime.Dev.TableLike;
 using Ragtime.Metadata;
-using Ragtime.Plugin.MsSql._2000;
 using static System.FormattableString;
 using static Ragtime.Utils;
 

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ragtime.Dev.Analysis;
-using Ragtime.Dev.ForeignKeys;
 using Ragtime.Dev.Linkable;
-using Ragtime.Dev.PrimaryKeys;
 using Ragtime.Dev.TableLike;
 using Ragtime.Dev.TableViewer;
 using Ragtime.Metadata;
-using Ragtime.Metadata.Api.Requests.NsiMetadata;
-using Ragtime.Plugin.MsSql._2000;
 using static System.FormattableString;
 using static Ragtime.Utils;
 

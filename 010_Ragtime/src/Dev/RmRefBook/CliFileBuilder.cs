@@ -1,4 +1,3 @@
-using Ragtime.Dev.Cli;
 using Ragtime.Dev.TableLike;
 using Ragtime.Metadata;
 using static Ragtime.Utils;

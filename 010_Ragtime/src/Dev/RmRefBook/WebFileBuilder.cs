@@ -1,10 +1,8 @@
 using System;
 using Ragtime.Dev.Forms;
-using Ragtime.Dev.QueryFilter.Select;
 using Ragtime.Dev.TableLike;
 using Ragtime.Dev.TableViewer;
 using Ragtime.Metadata;
-using Ragtime.Plugin.MsSql._2000;
 
 using static System.FormattableString;
 using static Ragtime.Utils;

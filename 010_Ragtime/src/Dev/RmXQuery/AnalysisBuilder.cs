@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Ragtime.Dev.TableLike;
-using Ragtime.Rdmbs;
-using Ragtime.Dev.Filestorage;
 using Ragtime.Metadata;
 using static System.Environment;
 

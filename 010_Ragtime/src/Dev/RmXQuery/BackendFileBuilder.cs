@@ -1,6 +1,5 @@
 using System;
 using Ragtime.Dev.TableLike;
-using Ragtime.Dev.Filestorage;
 using static System.Environment;
 
 namespace Ragtime.Dev.RmXQuery

@@ -1,5 +1,4 @@
 using Ragtime.Dev.TableLike;
-using Ragtime.Dev.Filestorage;
 using static System.Environment;
 
 namespace Ragtime.Dev.RmXQuery

@@ -1,4 +1,3 @@
-using Ragtime.Dev.Filestorage;
 using static System.Environment;
 
 namespace Ragtime.Dev.RmXQuery
@@ -9,7 +8,7 @@ namespace Ragtime.Dev.RmXQuery
         /// The analysis text and the table list both come from the same TableLike metadata tree.
         /// </summary>
         public override string PrepareCodeAnalisys() => new AnalysisBuilder(this).Text;
-        public override System.Collections.Generic.IEnumerable<(string typeName, System.Guid id, object entity)> GetTables() => AnalysisBuilder.GetTable(Metadata);
+        public override System.Collections.Generic.IEnumerable<(string, System.Guid, object)> GetTables() => AnalysisBuilder.GetTable(Metadata);
 
         protected override string GenerateBackend() => new BackendFileBuilder(this).Text;
 

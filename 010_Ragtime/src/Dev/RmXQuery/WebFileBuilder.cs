@@ -3,7 +3,6 @@ using Ragtime.Dev.Forms;
 using Ragtime.Dev.TableLike;
 using Ragtime.Dev.TableViewer;
 using Ragtime.Metadata;
-using Ragtime.Plugin.MsSql._2000;
 using static System.FormattableString;
 using static Ragtime.Utils;
 

@@ -8,7 +8,7 @@ namespace Ragtime.Dev.TableLike
     /// Writes simplified class outlines for code analysis, with one nested class for each child
     /// table.
     /// </summary>
-    public class AnalysisBuilder<T>: BackendBuilder<T> where T : DevObject
+    public class AnalysisBuilder<T>: Dev.BackendBuilder<T> where T : DevObject
     {
         readonly ITableLike _Entity;
 

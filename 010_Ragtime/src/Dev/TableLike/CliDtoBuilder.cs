@@ -10,7 +10,7 @@ namespace Ragtime.Dev.TableLike
     /// Writes the client data class and its COM interface and coclass for one table-like entity,
     /// and recurses into its child tables. Set Entity before calling RunCs or RunCom.
     /// </summary>
-    public class CliDtoBuilder<DevObject> : CliBuilder<DevObject> where DevObject : Dev.DevObject
+    public class CliDtoBuilder<DevObject> : Dev.CliBuilder<DevObject> where DevObject : Dev.DevObject
     {
         private ITableLike _Entity;
         public ITableLike Entity
@@ -20,7 +20,7 @@ namespace Ragtime.Dev.TableLike
             {
                 _Entity = value;
                 Fields = value.Fields;
-                TableParts = value.Children.OfType<TablePart>();
+                TableParts = value.Children.OfType<Ragtime.Metadata.TablePart>();
             }
         }
 
@@ -60,9 +60,9 @@ namespace Ragtime.Dev.TableLike
             set => _Fields = value.Where(_=>!_.Internal).ToArray();
         }
 
-        public IEnumerable<TablePart> TableParts { get; set; }
+        public IEnumerable<Ragtime.Metadata.TablePart> TableParts { get; set; }
 
-        public CliDtoBuilder(CliBuilder<DevObject> owner) : base(owner) {}
+        public CliDtoBuilder(Dev.CliBuilder<DevObject> owner) : base(owner) {}
 
         public void RunCs()
         {
@@ -125,7 +125,7 @@ namespace Ragtime.Dev.TableLike
                     $"{comType} {ComInterfaceFullName}.{field.Name} {{ get => {Cs2Com(field.Name, field.ValueType, false)}; set => {field.Name} = {Com2Cs("value", field.ValueType, false)}; }}");
         }
 
-        private void CsField(TablePart tablePart)
+        private void CsField(Ragtime.Metadata.TablePart tablePart)
         {
             BlankLine(1);
             XmlDoc(tablePart.Doc);
@@ -151,7 +151,7 @@ namespace Ragtime.Dev.TableLike
             }
         }
 
-        private void ComInterfaceField(TablePart tablePart)
+        private void ComInterfaceField(Ragtime.Metadata.TablePart tablePart)
         {
             BlankLine(1);
             XmlDoc(tablePart.Doc);

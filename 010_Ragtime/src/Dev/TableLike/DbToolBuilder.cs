@@ -93,7 +93,7 @@ namespace Ragtime.Dev.TableLike
       string mtn;
       // Items that are neither metadata objects nor table parts get no DbTool class.
       if (entity is IMetadataObject) mtn = ((IMetadataObject)entity).MetadataTypeName;
-      else if (entity is TablePart) mtn = "TablePart";
+      else if (entity is Ragtime.Metadata.TablePart) mtn = "TablePart";
       else return;
 
       BlankLine();

@@ -6,8 +6,8 @@ using Ragtime.Metadata;
 namespace Ragtime.Dev.TablePart {
   public class CsBuilder<T>: BackendBuilder<T> where T: DevObject {
     public readonly Ragtime.Metadata.TablePart Entity;
-    public readonly Security           Security;
-    public CsBuilder(Ragtime.Dev.CsBuilder<T> owner, Ragtime.Metadata.TablePart entity, Security security): base(owner) {
+    public readonly Ragtime.Metadata.Security           Security;
+    public CsBuilder(Ragtime.Dev.CsBuilder<T> owner, Ragtime.Metadata.TablePart entity, Ragtime.Metadata.Security security): base(owner) {
       Entity               = entity;
       Security             = security;
     }
@@ -125,7 +125,7 @@ namespace Ragtime.Dev.TablePart {
               global::Ragtime.Presentation.Service.RegisterProvider(typeId, Ragtime.RefObject.Presentation.Provider);
               {@_.Metadata.FullName}.BeforeStore  += e => Ragtime.RefObject.Record.ForgetLater(typeId, e.Ref, e.{Entity.NamePlural});
               {@_.Metadata.FullName}.AfterStore   += e => Ragtime.RefObject.Record.Update(typeId, e.Ref, e.{Entity.NamePlural});
-              {IF(!(@_.Metadata is Trait), () => $"{@_.Metadata.FullName}.BeforeDelete += (@ref, getOld) => Ragtime.RefObject.Record.Update(typeId, getOld().{Entity.NamePlural}.Select(_ => _.Ref), null);", () => $"{@_.Metadata.FullName}.BeforeDelete += (@ref, getOwner, getOld) => Ragtime.RefObject.Record.Update(typeId, getOld().{Entity.NamePlural}.Select(_ => _.Ref), null);")}
+              {IF(!(@_.Metadata is Ragtime.Metadata.Trait), () => $"{@_.Metadata.FullName}.BeforeDelete += (@ref, getOld) => Ragtime.RefObject.Record.Update(typeId, getOld().{Entity.NamePlural}.Select(_ => _.Ref), null);", () => $"{@_.Metadata.FullName}.BeforeDelete += (@ref, getOwner, getOld) => Ragtime.RefObject.Record.Update(typeId, getOld().{Entity.NamePlural}.Select(_ => _.Ref), null);")}
             }}
           ");
         }
@@ -219,7 +219,7 @@ namespace Ragtime.Dev.TablePart {
             GetIsEmpty(ref result);
             if(result == null) {{
               result = true
-              {LINES(@FieldsForEmptyCheck(), f => f.ValueType.IsSystemObject ? $"&& {f.Name} == null" : $"&& {f.Name}.IsNullOrEmpty()")}
+              {LINES(@FieldsForEmptyCheck(), f => f.ValueType.IsSystemObject ? (FormattableString)$"&& {f.Name} == null" : $"&& {f.Name}.IsNullOrEmpty()")}
               ;
             }}
             return result.Value;

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Ragtime.Metadata;
 using static Ragtime.Utils;
-using Lib.Ragtime;
 
 namespace Ragtime.Dev.TableViewer {
   /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Ragtime.Metadata;
-using static Lib.Ragtime.Ui;
+using static Ragtime.Dev.Lib.Ragtime.Ui;
 
 namespace Ragtime.Dev.TableViewer {
   public class TsBuilder<T>: Ragtime.Dev.TsBuilder<T> where T: DevObject {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using Field = Ragtime.Dev.Templating.Line.Field;
 
 namespace Ragtime.Dev.Templating
 {
@@ -19,6 +20,8 @@ namespace Ragtime.Dev.Templating
 
         public Template(Language language)
         {_Data = new Data(); _Data.Language = language;}
+
+        public Template(Template owner) : this(owner, null) { }
 
         public Template(Template owner, Action<Template> run)
         { _Data = owner._Data; _Run = run; }
@@ -94,6 +97,22 @@ namespace Ragtime.Dev.Templating
             Write(value);
             WriteNl();
         }
+
+        /// <summary>
+        /// Plain text (no placeholders) is written like a template without fields; interpolated
+        /// strings still take the FormattableString overloads.
+        /// </summary>
+        [OverloadResolutionPriority(-1)]
+        public void Write(string value) => Write(AsTemplate(value));
+
+        [OverloadResolutionPriority(-1)]
+        public void WriteLine(string value) => WriteLine(AsTemplate(value));
+
+        [OverloadResolutionPriority(-1)]
+        public Scope WriteBlock(string head, string open = " {", string close = "}") => WriteBlock(AsTemplate(head), open, close);
+
+        private static FormattableString AsTemplate(string value)
+            => value == null ? null : FormattableStringFactory.Create(value.Replace("{", "{{").Replace("}", "}}"));
 
         public void WriteLines<T>(IEnumerable<T> items, Func<T, FormattableString> template, string separator = null, int blankLines = 0, bool finalNl = true)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Ragtime.Metadata;
-using Lib.Ragtime;
 
 namespace Ragtime.Dev.Trait {
   /// <summary>

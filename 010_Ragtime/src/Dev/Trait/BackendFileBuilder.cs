@@ -38,7 +38,7 @@ namespace Ragtime.Dev.Trait {
             var entity = _entity as {_.Metadata.Name}; 
             var result = new RuleSet();
             if(entity != null) {{
-              {LINES(_.Metadata.Fields.Where(field => builder.HasRuleSet(field)), f => $"result.{f.ColName} = {f.ValueType.GetFullName()}.GetRuleSet(entity.{f.ColName});")}
+              {LINES(_.Metadata.Fields.Where(field => builder.HasRuleSet(field)), f => $"result.{f.ColName} = {f.ValueType.FullName}.GetRuleSet(entity.{f.ColName});")}
               entity.DoGetRuleSet(result);
             }}
             if(entity?.Owner?.Killed == true) result.ReadOnly();

@@ -1,5 +1,4 @@
 using Ragtime.Metadata;
-using Lib.Ragtime;
 
 namespace Ragtime.Dev.Trait {
   /// <summary>

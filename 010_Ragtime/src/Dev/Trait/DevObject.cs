@@ -21,7 +21,7 @@ namespace Ragtime.Dev.Trait {
 
     public override string GenerateCli() => new CliFileBuilder(this).Text;
 
-    public override (string text, IEnumerable<string> dependencies) GenerateDbTool(string tranId) {
+    public override (string, IEnumerable<string>) GenerateDbTool(string tranId) {
       var builder = new DbToolBuilder(this, tranId);
       return (builder.Text, builder.Dependencies);
     }

@@ -1,7 +1,6 @@
 using System.Linq;
 
 using Ragtime.Metadata;
-using Lib.Ragtime;
 
 namespace Ragtime.Dev.Trait {
   /// <summary>

@@ -16,7 +16,7 @@ namespace Ragtime.Dev.ViewModel
             set
             {
                 Fields = value.Fields;
-                TableParts = value.Children.OfType<TablePart>();
+                TableParts = value.Children.OfType<Ragtime.Metadata.TablePart>();
                 if (value.Base != null)
                     Base = Symbol(new ImportSymbol(value.Base.FullName, "Dto"));
             }
@@ -37,7 +37,7 @@ namespace Ragtime.Dev.ViewModel
         /// <summary>
         /// Табличные части.
         /// </summary>
-        public IEnumerable<TablePart> TableParts { get; set; }
+        public IEnumerable<Ragtime.Metadata.TablePart> TableParts { get; set; }
 
         public override void Run()
         {
@@ -51,7 +51,7 @@ namespace Ragtime.Dev.ViewModel
                     foreach (var field in Fields)
                         Field(field);
                 if (TableParts != null)
-                    foreach (TablePart tablePart in TableParts)
+                    foreach (Ragtime.Metadata.TablePart tablePart in TableParts)
                         Field(tablePart);
             }
         }
@@ -77,7 +77,7 @@ namespace Ragtime.Dev.ViewModel
             }
         }
 
-        void Field(TablePart tablePart)
+        void Field(Ragtime.Metadata.TablePart tablePart)
         {
             if (!tablePart.Internal)
             {

@@ -1,7 +1,6 @@
 using Ragtime.Metadata;
 using System.Collections.Generic;
 using System.Linq;
-using static Ragtime.Lib;
 using static Ragtime.Utils;
 
 namespace Ragtime.Dev.ViewModel
@@ -12,7 +11,7 @@ namespace Ragtime.Dev.ViewModel
     private ITableLike _Entity;
     private FieldBase[] _Fields = new FieldBase[] { };
     private FieldGroup[] _FieldGroups = new FieldGroup[] { };
-    private TablePart[] _TableParts = new TablePart[] { };
+    private Ragtime.Metadata.TablePart[] _TableParts = new Ragtime.Metadata.TablePart[] { };
     public string Base;
     public bool UseCalculation;
     public System.Action Body, GetDtoBody, SetDtoBody;
@@ -32,7 +31,7 @@ namespace Ragtime.Dev.ViewModel
         _Entity = value;
         Fields = value.Fields;
         FieldGroups = value.FieldGroups;
-        TableParts = value.Children.OfType<TablePart>();
+        TableParts = value.Children.OfType<Ragtime.Metadata.TablePart>();
         if (value.Base != null)
           Base = Symbol(new ImportSymbol(value.Base.FullName, "ItemModel"));
       }
@@ -50,7 +49,7 @@ namespace Ragtime.Dev.ViewModel
       set => _FieldGroups = value.ToArray();
     }
 
-    public IEnumerable<TablePart> TableParts
+    public IEnumerable<Ragtime.Metadata.TablePart> TableParts
     {
       set => _TableParts = value.Where(b => !b.Internal).ToArray();
     }
@@ -72,7 +71,7 @@ namespace Ragtime.Dev.ViewModel
         Iterator();
         GetDto();
         SetDto();
-        new Dev.ViewModel.Helper.NewUiMethodsTsBuilder<T>(this, Entity, false, true).Run();
+        Dev.Helper.NewUiMethodsTsBuilder<T>(this, Entity, false, true).Run();
         Body?.Invoke();
       }
 
@@ -217,7 +216,7 @@ namespace Ragtime.Dev.ViewModel
 
     private void FieldGroup(FieldGroup fieldGroup)
     {
-      string Children = Join(fieldGroup.Fields.Select(b => b.Name).Concat(fieldGroup.FieldGroups.Select(b => b.Name)).Select(b => $"'{b}'"), ",");
+      string Children = Utils.Join(fieldGroup.Fields.Select(b => b.Name).Concat(fieldGroup.FieldGroups.Select(b => b.Name)).Select(b => $"'{b}'"), ",");
       BlankLine();
       using (WriteBlock($"readonly {fieldGroup.Name} = new {Lib.Ragtime.ViewModel.FieldGroupModel}(", "{", "});"))
         WriteLine($@"
@@ -557,6 +556,9 @@ namespace Ragtime.Dev.ViewModel
       ");
     }
 
+    /// <summary>The built-in state field of a document (an enum of its states).</summary>
+    private bool IsState(FieldBase field) => field.Name == Ragtime.Metadata.StateModel.STATE && field.ValueType.IsEnum;
+
     private void StateField(FieldBase field)
     {
       EnumField(field);
@@ -700,7 +702,7 @@ namespace Ragtime.Dev.ViewModel
       ");
     }
 
-    private void TablePartField(TablePart tablePart)
+    private void TablePartField(Ragtime.Metadata.TablePart tablePart)
     {
       BlankLine();
       JsDoc(tablePart.Doc);
@@ -755,7 +757,7 @@ namespace Ragtime.Dev.ViewModel
       var chartDataType = ChartDataType.excluded;
       if (field != null)
       {
-        if (field.ChartDataType != ChartDataType.default_) chartDataType = field.ChartDataType;
+        if (field.ChartDataType != ChartDataType.Auto) chartDataType = field.ChartDataType;
         else if (field.IsReference) chartDataType = ChartDataType.category;
         else if (field.ValueType.IsEnum) chartDataType = ChartDataType.category;
         else if (field.ValueType.IsString) chartDataType = ChartDataType.category;

@@ -1,14 +1,12 @@
-namespace Ragtime.Dev.HistoryReg
+namespace Ragtime.Dev.InfoReg
 {
   using Ragtime.Dev.Forms;
   using Ragtime.Dev.TableLike;
   using Ragtime.Dev.TableViewer;
   using Ragtime.Metadata;
-  using Ragtime.Metadata.Grammar;
   using static Ragtime.Utils;
-  using static Ragtime.Dev.Web;
 
-  internal class WebFileBuilder: WebBuilder<DevObject>
+  internal class WebFileBuilder: Dev.WebBuilder<DevObject>
   {
     public WebFileBuilder(DevObject devObject): base(devObject)
     {
