@@ -18,7 +18,7 @@ namespace Ragtime
 {
     [GeneratedCode("Ragtime", "0")]
     [MetadataLocation("Ragtime", "Ragtime.AppCommandSecurityReport", "Ragtime.AppCommandSecurityReport", @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime\Src\Application\AppCommand\SecurityReport.metadata")]
-    [Metadata("H4sIAAAAAAAACrWUUU7bQBCGr7La55oEWpJUso0SJ6C8VFUKB1h5N9GiOLbWTgVvBdQ+lIqqJ0DtCUxIRATEucLsSXqFzhpSaHBT8dAnj2Z2/vnn89o/b+b21kHQJ++FimU4cOj6WpkSMfBDLgc9hw6TrlWjW67dZAl7G6qEtLlDPa9Rrbe8mlWpbtatV63Nl9brWqVqVVvNRtkrNxveRoWSNywQccR84dAO6yUyEHc5h9ajyAuDgA34O+EPlUwOOyJCcerae5J4LEpyL/ANJnAFGcwh1Ucwg0wf6WP9hcA1Jm8hxdSYwCXcYDgydYwzgpUJzPQZJW3fyHRZTLrMilS4L/zE4pL1FAsoKbl2R/ih4q69LUWf35u7d9bmlOweRpiIE4UsKNmTa7+ttfkfJvRpLlcgsysOklVC8APNXpu9/iW4QGW0Vip+R15ICsUuiP6A8ikCmiLIVH/C55TARRFXmD4ZaYY8cNgZSv6UAk7Rn/MdjiHN2ZsAxvkeM32qP+Y9TRH7Sj6r7wUSyaFgIcNFEI4+ITDHcAoj/dVshGfTv+yzdE8KiG6HfY73fiXMc+yeow5SG6NFg3NkRj62n8FoBdPl5eFcn9y5w64HzclzNJcW2Rky9ejCFr6o/IwFaeHbWBT/C/LS4isrLX4i7i/1pEbEeAQAAA==", true)]
+    [Ragtime.Metadata.MetadataAttribute("H4sIAAAAAAAACrWUUU7bQBCGr7La55oEWpJUso0SJ6C8VFUKB1h5N9GiOLbWTgVvBdQ+lIqqJ0DtCUxIRATEucLsSXqFzhpSaHBT8dAnj2Z2/vnn89o/b+b21kHQJ++FimU4cOj6WpkSMfBDLgc9hw6TrlWjW67dZAl7G6qEtLlDPa9Rrbe8mlWpbtatV63Nl9brWqVqVVvNRtkrNxveRoWSNywQccR84dAO6yUyEHc5h9ajyAuDgA34O+EPlUwOOyJCcerae5J4LEpyL/ANJnAFGcwh1Ucwg0wf6WP9hcA1Jm8hxdSYwCXcYDgydYwzgpUJzPQZJW3fyHRZTLrMilS4L/zE4pL1FAsoKbl2R/ih4q69LUWf35u7d9bmlOweRpiIE4UsKNmTa7+ttfkfJvRpLlcgsysOklVC8APNXpu9/iW4QGW0Vip+R15ICsUuiP6A8ikCmiLIVH/C55TARRFXmD4ZaYY8cNgZSv6UAk7Rn/MdjiHN2ZsAxvkeM32qP+Y9TRH7Sj6r7wUSyaFgIcNFEI4+ITDHcAoj/dVshGfTv+yzdE8KiG6HfY73fiXMc+yeow5SG6NFg3NkRj62n8FoBdPl5eFcn9y5w64HzclzNJcW2Rky9ejCFr6o/IwFaeHbWBT/C/LS4isrLX4i7i/1pEbEeAQAAA==", true)]
     [MetadataItem(typeof(AppCommandSecurityReport), "ccb7aec8-675a-4e53-9867-7edb0c0dbc26", "")]
     public class AppCommandSecurityReport
     {
@@ -111,7 +111,7 @@ namespace Ragtime
         }
         
 
-        [Metadata(typeof(AppCommandSecurityReport), "Parameters", true)]
+        [Ragtime.Metadata.MetadataAttribute(typeof(AppCommandSecurityReport), "Parameters", true)]
         public class Parameters : Data.Parameters
         {
             public static Parameter.Collection Metadata { get => AppCommandSecurityReport.Metadata.Parameters; }
@@ -136,7 +136,7 @@ namespace Ragtime
         [GeneratedCode("Ragtime", "0")]
         [MetadataLocation("Ragtime", "Ragtime.AppCommandSecurityReport", "Ragtime.AppCommandSecurityReport", @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime\Src\Application\AppCommand\SecurityReport.metadata")]
         [MetadataItem(typeof(AppCommandSecurityReport), "dce49cc9-fcf8-18b0-1bf3-cd9667d0e3ce", "Record")]
-        [Metadata(typeof(AppCommandSecurityReport), "Record", false)]
+        [Ragtime.Metadata.MetadataAttribute(typeof(AppCommandSecurityReport), "Record", false)]
         [Table("Record", IsColumnAttributeRequired=true)]
         public class Record
         {

@@ -73,7 +73,7 @@ namespace Ragtime
             // Perform job of database checking (Ragtime.DbService.DbInit.Job)
             Assembly assembly = Assembly.Load("Ragtime.DbService");
             Type type = assembly.GetType("Ragtime.DbService.DbInit.Job");
-            var job = (Job<bool>) Activator.CreateInstance(type);
+            var job = (Job<bool>) System.Activator.CreateInstance(type);
             // The check job decides for itself whether it is needed. When it is not, startup
             // continues at once with a completed task.
             if (job.ShouldRun)

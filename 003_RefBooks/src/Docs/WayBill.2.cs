@@ -32,7 +32,7 @@ namespace Docs
             var records = motions.MatBalanceReg.Records = new List<Regs.MatBalanceReg>();
             foreach (var line in this.MatLines)
             {
-                records.Add(new Regs.MatBalanceReg { Period = DocDate, ItemType = Type == WayBillType.Buy ? Ragtime.AccReg.ItemType.Stock : Ragtime.AccReg.ItemType.Expense, Mat = line.Mat, Quantity = line.Quantity, Summa = line.Summa });
+                records.Add(new Regs.MatBalanceReg { Period = DocDate, ItemType = Type == WayBillType.Buy ? Ragtime.AccReg.ItemType.Receipt : Ragtime.AccReg.ItemType.Expence, Mat = line.Mat, Quantity = line.Quantity, Summa = line.Summa });
             }
         }
 

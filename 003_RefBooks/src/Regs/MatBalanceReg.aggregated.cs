@@ -216,7 +216,7 @@ namespace Regs {
                 set { ΞSummaTypeAware = value; SetHasValue(0); }
             }
             private static Expression<Func<MatBalanceReg, Decimal>> ΞSummaTypeAwareExpression() { var _ = Expression.Parameter(typeof(MatBalanceReg), "_"); return Expression.Lambda<Func<MatBalanceReg, Decimal>>(Expression.Condition(Expression.Equal(Expression.Convert(Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_ItemType")), typeof(Int32)), Expression.Constant(1, typeof(int))), Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_Summa")), Expression.Condition(Expression.Equal(Expression.Convert(Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_ItemType")), typeof(Int32)), Expression.Constant(2, typeof(int))), Expression.Negate(Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_Summa")), typeof(Decimal).GetMethod("op_UnaryNegation")), Expression.Constant(new Decimal(0), typeof(Decimal)))), _); }
-            private static Func<MatBalanceReg, Decimal> ΞSummaTypeAwareLambda { get { return a => a.ItemType == Ragtime.AccReg.ItemType.Приход ? a.Summa : a.ItemType == Ragtime.AccReg.ItemType.Расход ? -a.Summa : 0M; } }
+            private static Func<MatBalanceReg, Decimal> ΞSummaTypeAwareLambda { get { return a => a.ItemType == Ragtime.AccReg.ItemType.Receipt ? a.Summa : a.ItemType == Ragtime.AccReg.ItemType.Expence ? -a.Summa : 0M; } }
             public static Field SummaTypeAwareMetadata { get { return Metadata.Fields.Get("SummaTypeAware"); } }
             
             [ExpressionMethodAttribute("ΞQuantityTypeAwareExpression")]
@@ -226,7 +226,7 @@ namespace Regs {
                 set { ΞQuantityTypeAware = value; SetHasValue(1); }
             }
             private static Expression<Func<MatBalanceReg, Decimal>> ΞQuantityTypeAwareExpression() { var _ = Expression.Parameter(typeof(MatBalanceReg), "_"); return Expression.Lambda<Func<MatBalanceReg, Decimal>>(Expression.Condition(Expression.Equal(Expression.Convert(Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_ItemType")), typeof(Int32)), Expression.Constant(1, typeof(int))), Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_Quantity")), Expression.Condition(Expression.Equal(Expression.Convert(Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_ItemType")), typeof(Int32)), Expression.Constant(2, typeof(int))), Expression.Negate(Expression.Property(_, typeof(MatBalanceReg).GetMethod("get_Quantity")), typeof(Decimal).GetMethod("op_UnaryNegation")), Expression.Constant(new Decimal(0), typeof(Decimal)))), _); }
-            private static Func<MatBalanceReg, Decimal> ΞQuantityTypeAwareLambda { get { return a => a.ItemType == Ragtime.AccReg.ItemType.Приход ? a.Quantity : a.ItemType == Ragtime.AccReg.ItemType.Расход ? -a.Quantity : 0M; } }
+            private static Func<MatBalanceReg, Decimal> ΞQuantityTypeAwareLambda { get { return a => a.ItemType == Ragtime.AccReg.ItemType.Receipt ? a.Quantity : a.ItemType == Ragtime.AccReg.ItemType.Expence ? -a.Quantity : 0M; } }
             public static Field QuantityTypeAwareMetadata { get { return Metadata.Fields.Get("QuantityTypeAware"); } }
             
             [ColumnAttribute("MatRef", DataType=LinqToDB.DataType.Guid, CanBeNull=false)]

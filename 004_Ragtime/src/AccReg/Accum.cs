@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using LinqToDB;
-using Ragtime.Linq;
 using Ragtime.Metadata;
 using Ragtime.RefObject;
 namespace Ragtime.AccReg
@@ -40,7 +39,7 @@ namespace Ragtime.AccReg
                 }
                 SumTurnover(target, motion);
 
-                if(RegType == AccRegType.Balance)
+                if(RegType == AccRegType.BalanceAndTurnover)
                 {
                     // подготавливаем запись под остатки
                     dt = dt.AddMonths(1);
@@ -79,7 +78,7 @@ namespace Ragtime.AccReg
                 var motion = grouped[period];
                 if(!saved.ContainsKey(period))
                 {
-                    if(RegType == AccRegType.Balance)
+                    if(RegType == AccRegType.BalanceAndTurnover)
                     {
                         var prev = saved.Keys.LastOrDefault(a => a < period);
                         if(prev != default)
@@ -93,7 +92,7 @@ namespace Ragtime.AccReg
                     }
                 }
                 SumTurnover(saved[period], motion);
-                if(RegType == AccRegType.Balance)
+                if(RegType == AccRegType.BalanceAndTurnover)
                     foreach(var m in saved.Keys.Where(a => a >= period))
                     {
                         SumBalance(saved[m], motion);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Ragtime.Data;
-using Ragtime.Linq;
 using Ragtime.RefObject;
 
 namespace Ragtime.AccReg

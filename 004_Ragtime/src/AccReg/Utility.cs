@@ -8,7 +8,6 @@ using System.Reflection;
 using LinqToDB;
 using LinqToDB.Data;
 using Ragtime.RefObject;
-using Ragtime.Linq;
 using Ragtime.Metadata;
 using Ragtime.Data;
 

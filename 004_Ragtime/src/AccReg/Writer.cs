@@ -8,7 +8,6 @@ using LinqToDB;
 using LinqToDB.Data;
 using Ragtime.Data;
 using Ragtime.RefObject;
-using Ragtime.Linq;
 using Ragtime.Metadata;
 
 namespace Ragtime.AccReg

@@ -1,9 +1,7 @@
 using Ragtime.Calculation;
-using Ragtime.Core;
 using Ragtime.Data;
 using Ragtime.Metadata;
 using Ragtime.RefObject;
-using Ragtime.RefObject.Log;
 using Ragtime.Runtime;
 using Ragtime.Security;
 using System;
@@ -25,7 +23,7 @@ namespace Ragtime.Assignments
     [MetadataLocation("Ragtime", "Ragtime.Assignments.Assignment", "Ragtime.Assignments.Assignment", @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime\Src\Assignments\Assignment.metadata")]
     [MetadataItem(typeof(Assignment), "6555413e-dfc8-4321-a0ff-f5c5da407e34", "")]
     [LinqToDB.Mapping.Table("Ragtime_Assignment", IsColumnAttributeRequired = true)]
-    public class Assignment : IRefObject, IReferencable, IAny, IHasStateModel, IHasFulltextLookup, IExportable, IImportable
+    public class Assignment : IRefObject, Ragtime.RefObject.IReferencable, IAny, IHasStateModel, IHasFulltextLookup, IExportable, IImportable
     {
         #region Свойства и поля объекта
 
@@ -880,8 +878,8 @@ namespace Ragtime.Assignments
             // регистрация поставщика в сервисе, который возвращает представление по ссылке
             Ragtime.Presentation.Service.RegisterProvider(typeId, Ragtime.RefObject.Presentation.Provider);
             // запись представления
-            AfterStore.Add(e => Record.Update(e), "Presentation", "Numerator");
-            AfterDelete.Add((@ref, getOld) => Record.Update(typeId, @ref), "Presentation", "Numerator");
+            AfterStore.Add(e => Ragtime.RefObject.Record.Update(e), "Presentation", "Numerator");
+            AfterDelete.Add((@ref, getOld) => Ragtime.RefObject.Record.Update(typeId, @ref), "Presentation", "Numerator");
         }
         #endregion
         #region Получение единичного экземпляра
@@ -1002,7 +1000,7 @@ namespace Ragtime.Assignments
                 AfterStore.Delegate?.Invoke(this);
                 transaction.Commit();
             }
-            Signal.Notify(Metadata.Id, FamilyRef, Ver);
+            Ragtime.RefObject.Signal.Notify(Metadata.Id, FamilyRef, Ver);
         }
 
         public static void Store(IEnumerable<Assignment> records)
@@ -1022,7 +1020,7 @@ namespace Ragtime.Assignments
                 }
                 transaction.Commit();
             }
-            foreach (var record in records) Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
+            foreach (var record in records) Ragtime.RefObject.Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
         }
 
         private void ΞPreStore()
@@ -1176,7 +1174,7 @@ namespace Ragtime.Assignments
         }
         #endregion // Логирование
         #region Методы IRefObject
-        Guid IReferencable.TypeId { get { return this.GetMetadata().Id; } }
+        Guid Ragtime.RefObject.IReferencable.TypeId { get { return this.GetMetadata().Id; } }
 
         public IEnumerable<object> GetTablePart(string name)
         {
@@ -1413,7 +1411,7 @@ namespace Ragtime.Assignments
         [InitAttribute]
         public static void ΞStateModelInitΞ()
         {
-            Runtime.Array<AssignmentState>.Initialize();
+            Ragtime.Array<AssignmentState>.Initialize();
             // Свойство "State"
             LinqToDB.Linq.Expressions.MapMember<Assignment>(_ => _.State(), (System.Linq.Expressions.Expression<Func<Assignment, int>>)(r => (int)r._State & 255));
             // Пометка на удаление
@@ -1578,22 +1576,22 @@ namespace Ragtime.Assignments
         public static void ΞTraitsInitΞ()
         {
             var myType = typeof(Assignment);
-            if (!Trait.Exists(myType))
+            if (!Ragtime.RefObject.Trait.Exists(myType))
                 return;
             BeforeMakeNew += e => e.ΞTraits.GetAll(e, true);
-            OnMakeNew += (owner, sourceRef) => Trait.CodeHelper.MakeNew(owner, sourceRef);
-            OnComplete += owner => Trait.CodeHelper.Complete(owner);
-            OnCalculate += (owner, sources, result) => Trait.CodeHelper.Calculate(owner, sources, result);
-            OnValidate += (owner, getOld, getDiff) => Trait.CodeHelper.Validate(owner);
-            OnApplyRules += owner => Trait.CodeHelper.ApplyRules(owner);
-            BeforeStore += owner => Trait.CodeHelper.BeforeStore(owner);
-            AfterStore += owner => Trait.CodeHelper.Store(owner);
-            BeforeDelete += (ownerRef, getOld) => Trait.CodeHelper.BeforeDelete(myType, ownerRef, getOld);
-            AfterDelete += (ownerRef, getOld) => Trait.CodeHelper.Delete(myType, ownerRef, getOld);
-            BeforeKill += owner => Trait.CodeHelper.BeforeKill(owner);
-            AfterKill += owner => Trait.CodeHelper.AfterKill(owner);
-            BeforeRevive += owner => Trait.CodeHelper.BeforeRevive(owner);
-            AfterRevive += owner => Trait.CodeHelper.AfterRevive(owner);
+            OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
+            OnComplete += owner => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
+            OnCalculate += (owner, sources, result) => Ragtime.RefObject.Trait.CodeHelper.Calculate(owner, sources, result);
+            OnValidate += (owner, getOld, getDiff) => Ragtime.RefObject.Trait.CodeHelper.Validate(owner);
+            OnApplyRules += owner => Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
+            BeforeStore += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
+            AfterStore += owner => Ragtime.RefObject.Trait.CodeHelper.Store(owner);
+            BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(myType, ownerRef, getOld);
+            AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(myType, ownerRef, getOld);
+            BeforeKill += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
+            AfterKill += owner => Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
+            BeforeRevive += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
+            AfterRevive += owner => Ragtime.RefObject.Trait.CodeHelper.AfterRevive(owner);
         }
         #endregion // Traits
         #region Slaves

@@ -7,7 +7,6 @@ using LinqToDB.Mapping;
 using Newtonsoft.Json;
 using Ragtime.Data;
 using Ragtime.DataService;
-using Ragtime.Exceptions;
 using Ragtime.Jobs;
 using StackExchange.Profiling;
 using StackExchange.Profiling.Data;
@@ -433,12 +432,12 @@ namespace Ragtime.Data
                             t.Stop();
                         break;
                     case TraceInfoStep.MapperCreated:
-                        var timing = new CustomTiming(profiler, info.MapperExpression.GetDebugView(), null, true, info.StartTime.Value) { DurationMilliseconds = (decimal)info.ExecutionTime.Value.TotalMilliseconds };
+                        var timing = new CustomTiming(profiler, info.MapperExpression.GetDebugView(), null, true) { StartMilliseconds = (decimal)(info.StartTime.Value.ToUniversalTime() - profiler.Started).TotalMilliseconds, DurationMilliseconds = (decimal)info.ExecutionTime.Value.TotalMilliseconds };
                         profiler.Head.AddCustomTiming(LINQ_MAPPER, timing);
                         timing.Stop();
                         break;
                     case TraceInfoStep.Error:
-                        var error = new CustomTiming(profiler, info.Exception.Message, null, true, info.StartTime.Value);
+                        var error = new CustomTiming(profiler, info.Exception.Message, null, true) { StartMilliseconds = (decimal)(info.StartTime.Value.ToUniversalTime() - profiler.Started).TotalMilliseconds };
                         profiler.Head.AddCustomTiming(LINQ_ERROR, error);
                         error.Stop();
                         break;

@@ -141,7 +141,7 @@ namespace Ragtime.Data
 		private void ParseContains(string fieldName, JToken value, Type type)
         {
 			var listType = typeof(List<>).MakeGenericType(new[] { type });
-			var list = (System.Collections.IList)Activator.CreateInstance(listType);
+			var list = (System.Collections.IList)System.Activator.CreateInstance(listType);
 
 			JToken[] values;
 			if (value is JArray)

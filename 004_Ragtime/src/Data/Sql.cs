@@ -81,6 +81,7 @@ public static class Sql
 
 
     [LinqToDB.Sql.Expression("Convert(DATE, {0})", ServerSideOnly = true)]
+    [LinqToDB.Sql.Expression(LinqToDB.ProviderName.PostgreSQL, "CAST({0} AS DATE)", ServerSideOnly = true)]
     public static DateTime TruncateToDay(DateTime d)
     {
       return DateUtils.Truncate(d, DateGranularity.Day);
@@ -88,6 +89,7 @@ public static class Sql
 
 
     [LinqToDB.Sql.Expression("Convert(DATE, {0})", ServerSideOnly = true)]
+    [LinqToDB.Sql.Expression(LinqToDB.ProviderName.PostgreSQL, "CAST({0} AS DATE)", ServerSideOnly = true)]
     public static DateTime TruncateToDay(DateTimeOffset d)
     {
       // Uses the Date part of the offset value, so the offset is dropped before truncation.
@@ -96,6 +98,7 @@ public static class Sql
 
 
     [LinqToDB.Sql.Expression("Convert(DATE, {0})", ServerSideOnly = true)]
+    [LinqToDB.Sql.Expression(LinqToDB.ProviderName.PostgreSQL, "CAST({0} AS DATE)", ServerSideOnly = true)]
     public static DateTime TruncateToDay(object d)
     {
       if (d is DateTime)
@@ -108,7 +111,8 @@ public static class Sql
 
 
     [LinqToDB.Sql.Expression("IsNull({0}, {1})", ServerSideOnly = true)]
-    public static T IsNull<T>(T value, T defaultValue)
+    [LinqToDB.Sql.Expression(LinqToDB.ProviderName.PostgreSQL, "COALESCE({0}, {1})", ServerSideOnly = true)]
+    public static T IsNull<T>(this T value, T defaultValue)
     {
       return value == null ? defaultValue : value;
     }
@@ -122,6 +126,7 @@ public static class Sql
       TokenName = "function", 
       ChainPrecedence = 1,
       IsAggregate = true)]
+    [LinqToDB.Sql.Extension(LinqToDB.ProviderName.PostgreSQL, "STDDEV_POP({expr})", TokenName = "function", ChainPrecedence = 1, IsAggregate = true)]
 	  public static TV StdDevP<TEntity, TV>(
       this IEnumerable<TEntity>              source, 
       [LinqToDB.ExprParameter] Func<TEntity,TV> expr)

@@ -172,7 +172,7 @@ public class UseScope : IDisposable
       OperationError.ThrowIf(tableDbName == null, "59789C9C3DC4",
         () => "Временная таблица неизвестна: " + tableDbName);
         
-      new DataDefinition(Database.Provider).CreateIndex(typeof(T), tableDbName, fieldNames);
+      new DataDefinition(Database.Provider).CreateIndex(typeof(T), tableDbName, fieldNames, false);
     }
     
     

@@ -62,7 +62,7 @@ namespace Ragtime.EditLock {
                 foundValue = new Ragtime.EditLock.Lock {
                         Id = System.Guid.NewGuid(), Key = key, Status = Status.Ok, UserRef = Ragtime.Security.User.Current.Ref,
                         StartDate = System.DateTimeOffset.Now, Target = target,
-                        AppInstanceId = Ragtime.EditLock.Application.CurrentInstanceId
+                        AppInstanceId = Ragtime.Application.CurrentInstanceId
                     };
                 Add(foundValue);
                 lockValue = foundValue.Clone();
@@ -130,7 +130,7 @@ namespace Ragtime.EditLock {
         
         private Ragtime.EditLock.Lock Clone() { return ((Ragtime.EditLock.Lock)(this.MemberwiseClone())); }
         
-        public bool Outdated { get { return !Ragtime.EditLock.Application.IsAlive(this.AppInstanceId); } }
+        public bool Outdated { get { return !Ragtime.Application.IsAlive(this.AppInstanceId); } }
         
         [Ragtime.Runtime.InitAttribute()]
         private static void Initialize() {

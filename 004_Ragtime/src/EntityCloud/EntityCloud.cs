@@ -13,7 +13,7 @@ namespace Ragtime.EntityCloud
         {
             // Instance exists only to read metadata; registering another handler with the same Id
             // replaces the earlier type.
-            var m = ((IHandler)Activator.CreateInstance(typeof(T))).GetMetadata();
+            var m = ((IHandler)System.Activator.CreateInstance(typeof(T))).GetMetadata();
             _Types[m.Id] = typeof(T);
         }
 
@@ -21,7 +21,7 @@ namespace Ragtime.EntityCloud
         {
             // Fresh handler per call, bound to seedRef; an unregistered typeId throws
             // KeyNotFoundException.
-            var instance = Activator.CreateInstance(_Types[typeId]) as IHandler;
+            var instance = System.Activator.CreateInstance(_Types[typeId]) as IHandler;
             instance.Initialize(seedRef);
             return instance;
         }

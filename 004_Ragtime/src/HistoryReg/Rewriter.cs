@@ -79,7 +79,7 @@ namespace Ragtime.HistoryReg
             if (edition != 0)
                 tmp = tmp.Where(a => a.OwnerEdition == edition);
 
-            var predicate = predicates.CombineUsingOr();
+            var predicate = ExpressionUtils.CombineUsingOr(predicates);
 
             if (predicate != null)
                 tmp = tmp.AsQueryable().Where(predicate).AsEnumerable();
@@ -97,7 +97,7 @@ namespace Ragtime.HistoryReg
             if (edition != 0)
                 tmp = tmp.Where(a => a.OwnerEdition == edition);
 
-            var predicate = predicates.CombineUsingOr();
+            var predicate = ExpressionUtils.CombineUsingOr(predicates);
 
             if (predicate != null)
                 tmp = tmp.AsQueryable().Where(predicate).AsEnumerable();

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using LinqToDB;
 using Ragtime.Data;
-using Ragtime.Linq;
 using Ragtime.Presentation;
 using Ragtime.RefObject;
 using Ragtime.StateModel;
@@ -129,7 +128,7 @@ namespace Ragtime.HistoryReg
             if (edition != 0)
                 query = query.Where(_ => _.OwnerEdition == edition);
 
-            var predicate = predicates.CombineUsingOr();
+            var predicate = ExpressionUtils.CombineUsingOr(predicates);
 
             if (predicate != null)
                 query = query.Where(predicate);
@@ -145,7 +144,7 @@ namespace Ragtime.HistoryReg
             if (owner != null)
                 query = query.Where(_ => _.OwnerRef == owner.Ref && _.OwnerTypeId == owner.GetMetadata().Id); 
 
-            var predicate = predicates.CombineUsingOr();
+            var predicate = ExpressionUtils.CombineUsingOr(predicates);
 
             if (predicate != null)
                 query = query.Where(predicate);

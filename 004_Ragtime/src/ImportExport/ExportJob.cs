@@ -5,7 +5,6 @@ using System.IO;
 using Ragtime.Serialization;
 using Ragtime.Jobs;
 using System.IO.Compression;
-using Ragtime.Services;
 
 namespace Ragtime.ImportExport
 {

@@ -149,7 +149,7 @@ namespace Ragtime.ImportExport
 			var typeValue = (string)content["$type"];
 			var type = Type.GetType(typeValue);
 
-			var entity = Activator.CreateInstance(type) as IImportable;
+			var entity = System.Activator.CreateInstance(type) as IImportable;
 
 			return (entity, content);
 		}
@@ -161,7 +161,7 @@ namespace Ragtime.ImportExport
 				var settings = new SerializerSettings(false, true, SerializationDepth.Full, true, false, true, false, TypeNameHandling.Objects, null, NullValueHandling.Include, null);
 
 				var content = File.ReadAllText(GetFilePath(key));
-				var entity = Service.Deserialize<IImportable>(content, settings);
+				var entity = Ragtime.Serialization.Service.Deserialize<IImportable>(content, settings);
 
 				return entity;
 			}

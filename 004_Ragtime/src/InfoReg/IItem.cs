@@ -1,4 +1,3 @@
-using Ragtime.Common;
 using Ragtime.Metadata;
 
 namespace Ragtime.InfoReg

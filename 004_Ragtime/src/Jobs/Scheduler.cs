@@ -24,11 +24,11 @@ namespace Ragtime.Jobs
 					{
 						// Only Job<bool> subclasses with a parameterless constructor are accepted;
 						// Id must be set by that constructor or the registration is skipped.
-						var job = (Activator.CreateInstance(type) as Job<bool>);
+						var job = (System.Activator.CreateInstance(type) as Job<bool>);
 
 						OperationError.ThrowIf(job == null, "E0C15E6FF125", "Bad job class. Required: class SomeJob: Job<bool> {}");
 
-						AddOrUpdate(job.Id, () => Activator.CreateInstance(type) as Job<bool>, periodic.Interval, periodic.Delay);
+						AddOrUpdate(job.Id, () => System.Activator.CreateInstance(type) as Job<bool>, periodic.Interval, periodic.Delay);
 					}
 				}
 			}

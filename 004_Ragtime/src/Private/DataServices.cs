@@ -9,6 +9,7 @@ using Ragtime.Data;
 
 namespace Ragtime.Private
 {
+	using Doc = Ragtime.Rm.Pd.Doc;
 
 	[System.CodeDom.Compiler.GeneratedCode("Ragtime", "0")]
 	[Service("Ragtime.RefObject.Record")]

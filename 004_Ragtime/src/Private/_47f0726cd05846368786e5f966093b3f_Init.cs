@@ -3,7 +3,6 @@ using LinqToDB;
 using System;
 using Ragtime.Presentation;
 using Ragtime.Enum;
-using Ragtime.Enum.Content;
 namespace Ragtime.Private
 {
   internal static class _47f0726cd05846368786e5f966093b3f_Init

@@ -2,7 +2,6 @@ using System;
 using Ragtime;
 using Ragtime.Runtime;
 using Ragtime.Data;
-using Ragtime.Data.Access;
 using LinqToDB;
 
 namespace Ragtime.Private

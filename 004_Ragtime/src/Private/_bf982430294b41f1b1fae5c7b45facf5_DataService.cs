@@ -1,6 +1,5 @@
 #pragma warning disable
 using Newtonsoft.Json;
-using Ragtime.BaseClasses;
 using Ragtime.Data;
 using Ragtime.Enum;
 using Ragtime.DataService;

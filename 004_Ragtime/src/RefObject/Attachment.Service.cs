@@ -15,7 +15,7 @@ namespace Ragtime.RefObject
             [DataService.MethodAttribute]
             public static void Queryf8bb1fcbe30f4748a4918f38475bcd3c(DataService.Call call)
             {
-                var result = Attachment.PermittedRecords().Where(call.TryGetParam<Data.DynamicFilter<Attachment>>("filter")).ToArray();
+                var result = Attachment.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<Attachment>>("filter")).ToArray();
                 call.SetResult(result, new SerializerSettings());
             }
 

@@ -36,7 +36,7 @@ namespace Ragtime.RefObject
 	[MetadataLocation("Ragtime", "Ragtime.RefObject.Attachment", "Ragtime.RefObject.Attachment", "C:\\Work\\Ragtime\\Ragtime.PG\\Main\\Ragtime\\Src\\RefObject\\Attachments\\Attachment.metadata")]
 	[MetadataItem(typeof(Attachment), "f8bb1fcb-e30f-4748-a491-8f38475bcd3c", "")]
 	[Table("Ragtime_Attachment", IsColumnAttributeRequired = true)]
-	public partial class Attachment : IRefObject, IReferencable, Security.IAny, IHasHistory, IHasFulltextLookup, ImportExport.IExportable, ImportExport.IImportable
+	public partial class Attachment : IRefObject, IReferencable, Security.IAny, IHasHistory, IHasFulltextLookup, Ragtime.ImportExport.IExportable, Ragtime.ImportExport.IImportable
 	{
 		private Guid ΞRef;
 
@@ -332,8 +332,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "Presentation", DataType = LinqToDB.DataType.String, Length = 255, Null = true)]
-		[Column("Presentation", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "Presentation", DataType = LinqToDB.DataType.NVarChar, Length = 255, Null = true)]
+		[Column("Presentation", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Заголовок
 		/// </summary>
@@ -653,8 +653,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "LookupText", DataType = LinqToDB.DataType.String, Length = 1000, Null = true)]
-		[Column("LookupText", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "LookupText", DataType = LinqToDB.DataType.NVarChar, Length = 1000, Null = true)]
+		[Column("LookupText", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Текст полнотекстового поиска
 		/// </summary>
@@ -731,8 +731,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "OwnerPresentation", DataType = LinqToDB.DataType.String, Length = 500, Null = true)]
-		[Column("OwnerPresentation", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "OwnerPresentation", DataType = LinqToDB.DataType.NVarChar, Length = 500, Null = true)]
+		[Column("OwnerPresentation", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Документ
 		/// </summary>
@@ -890,8 +890,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "FileName", DataType = LinqToDB.DataType.String, Length = 255, Null = true)]
-		[Column("FileName", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "FileName", DataType = LinqToDB.DataType.NVarChar, Length = 255, Null = true)]
+		[Column("FileName", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Имя файла
 		/// </summary>
@@ -942,8 +942,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "MimeType", DataType = LinqToDB.DataType.String, Length = 200, Null = true)]
-		[Column("MimeType", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "MimeType", DataType = LinqToDB.DataType.NVarChar, Length = 200, Null = true)]
+		[Column("MimeType", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Тип файла
 		/// </summary>
@@ -968,8 +968,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "Description", DataType = LinqToDB.DataType.String, Length = 255, Null = true)]
-		[Column("Description", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "Description", DataType = LinqToDB.DataType.NVarChar, Length = 255, Null = true)]
+		[Column("Description", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Заголовок
 		/// </summary>
@@ -1049,8 +1049,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "Comment", DataType = LinqToDB.DataType.String, Length = 4000, Null = true)]
-		[Column("Comment", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "Comment", DataType = LinqToDB.DataType.NVarChar, Length = 4000, Null = true)]
+		[Column("Comment", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Комментарий
 		/// </summary>
@@ -1075,8 +1075,8 @@ namespace Ragtime.RefObject
 			}
 		}
 
-		[ColumnDeclaration(Name = "LongDescription", DataType = LinqToDB.DataType.String, Length = 2147483647, Null = true)]
-		[Column("LongDescription", CanBeNull = true, DataType = LinqToDB.DataType.String)]
+		[ColumnDeclaration(Name = "LongDescription", DataType = LinqToDB.DataType.NVarChar, Length = 2147483647, Null = true)]
+		[Column("LongDescription", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
 		/// <summary>
 		/// Описание
 		/// </summary>
@@ -2053,7 +2053,7 @@ namespace Ragtime.RefObject
 		}
 
 		[Metadata.Metadata(typeof(Attachment), "Parameters", true)]
-		public class Parameters : Data.Parameters
+		public class Parameters : Ragtime.Data.Parameters
 		{
 			public static Metadata.Parameter.Collection Metadata
 			{

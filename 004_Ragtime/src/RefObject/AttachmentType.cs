@@ -13,29 +13,14 @@ using Ragtime;
 using Ragtime.ViewModel;
 using Ragtime.Runtime;
 using Ragtime.Security;
-using Ragtime.Date;
 using Ragtime.Data;
 using _Metadata = Ragtime.Metadata;
 using Ragtime.Doc;
-using Ragtime.Html;
-using Ragtime.IId;
 using Ragtime.RefObject;
-using Ragtime.References;
 using Ragtime.Serialization;
-using Ragtime.Unique;
-using Ragtime.Web;
 
-using DateTimeOffset = Ragtime.Date.DateTimeOffset;
-using XComment = Ragtime.Data.XComment;
-using Errors = Ragtime.Data.Errors;
-using Arguments = Ragtime.Data.Arguments;
 using Document = System.Xml.Linq.XDocument;
 using Converter = System.ComponentModel.TypeConverter;
-using TraitErrorHandler = Ragtime.Dev.TraitErrorHandler;
-using ParameterIdentity = Ragtime.Dev.ParameterIdentity;
-using ClassIdentity = Ragtime.Dev.ClassIdentity;
-using MethodHandler = Ragtime.Dev.MethodHandler;
-using MethodContext = Ragtime.Dev.MethodContext;
 using Dev = Ragtime.Dev;
 
 namespace Ragtime.RefObject
@@ -942,9 +927,9 @@ public void Store()
 	public static void OnQueryTrait<T>(System.Func<AttachmentType, T> handler) where T : ITrait
 	{
 		Traits.SetQueryTraitHandle(
-			owner: typeof(AttachmentType), 
-			trait: typeof(T), 
-			handle: a => handler(a as AttachmentType)
+			ownerType: typeof(AttachmentType), 
+			traitType: typeof(T), 
+			value: a => handler(a as AttachmentType)
 		);
 	}
 	
@@ -1073,7 +1058,7 @@ public void Store()
 		{
 			var result = AttachmentType.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<AttachmentType>>("filter"))
                 .ToArray();
-			call.SetResult(result, new Serialization.SerializerSettings());
+			call.SetResult(result, new Serialization.SerializerSettings(withLog: false));
         }
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using Ragtime.Reflection.Expressions;
 using System.Collections.Generic;
 
 namespace Ragtime.RefObject

@@ -195,7 +195,7 @@ namespace Ragtime.RefObject
         public static EditLock.Lock ObtainLock(Guid typeId, Guid @ref, Guid ver, Guid id)
         {
             var entity = Get(typeId, @ref) as IRefObject;
-            entity.Guard.CheckPermission(entity, new Security.UpdateAction());
+            entity.Guard.CheckPermission(entity, new Ragtime.Security.UpdateAction());
 
             // Данная блокировка используется, потому что, если в сценарии EditEntity мы будем захватывать блокировку в той же
             // транзакции сохранения, что и объект, то дедлок может произойти. Одна транзакция пытается захватить ресурс сохраняемой

@@ -104,7 +104,7 @@ namespace Ragtime.RefObject
             {
                 CheckCanCreate(typeId);
 
-                if (Log.CreatedRecordMissing(obj.Log)) obj.AddLog(Log.Created());
+                if (Log.CreatedRecordMissing(obj.Log)) obj.AddLog(Log.Created(obj));
 
                 using (var transaction = Database.Current.EnterTransaction(IsolationLevel.Unspecified))
                 {

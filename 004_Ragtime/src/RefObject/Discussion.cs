@@ -8,10 +8,8 @@ using LinqToDB.Mapping;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Ragtime;
-using Ragtime.Common.Data;
 using Ragtime.Data;
 using Ragtime.Metadata;
-using Ragtime.Notification;
 using Ragtime.RefObject;
 using Ragtime.Runtime;
 using Ragtime.Security;
@@ -158,6 +156,7 @@ namespace Ragtime.RefObject
 				SetHasValue(1,true);
 			}
 		}
+		private System.Collections.Generic.List<IRefObject> ΞSlaves;
 		private void DoLoadSlaves( ref System.Collections.Generic.List<IRefObject> value )
 		{
 			value=Ragtime.RefObject.Slaves.CodeHelper.GetSlaves( Metadata.Id , Ref ).ToList();
@@ -570,7 +569,7 @@ namespace Ragtime.RefObject
 		//-----------------------------------------------------------
 		public static IQueryable<Discussion> Records( bool withKilled , bool withHidden )
 		{
-			var q=Table(true);
+			IQueryable<Discussion> q=Table(true);
 			if( !withKilled ) q=q.Where( _ => !_.Killed );
 			if( !withHidden ) q=q.Where( _ => !_.Hidden );
 			return q;
@@ -936,19 +935,19 @@ namespace Ragtime.RefObject
 		#region Exchange
 
 		#region IExportable
-		Metadata.IMetadataObject ImportExport.IExportable.Metadata { get { return Metadata; } }
-		string ImportExport.IExportable.GetKey() => $@"{Metadata.FullName}[{Ref}]";
-		string ImportExport.IExportable.Title { get => Metadata.Ui.Caption + " - " + Presentation; }
-		void ImportExport.IExportable.Validate() => ImportExport.CodeHelper.ExportValidate(this);
-		IEnumerable<Ragtime.ImportExport.IExportable> ImportExport.IExportable.GetSlaves() => Slaves.Cast<ImportExport.IExportable>();
+		Metadata.IMetadataObject Ragtime.ImportExport.IExportable.Metadata { get { return Metadata; } }
+		string Ragtime.ImportExport.IExportable.GetKey() => $@"{Metadata.FullName}[{Ref}]";
+		string Ragtime.ImportExport.IExportable.Title { get => Metadata.Ui.Caption + " - " + Presentation; }
+		void Ragtime.ImportExport.IExportable.Validate() => ImportExport.CodeHelper.ExportValidate(this);
+		IEnumerable<Ragtime.ImportExport.IExportable> Ragtime.ImportExport.IExportable.GetSlaves() => Slaves.Cast<Ragtime.ImportExport.IExportable>();
 		#endregion IExportable
 
 		#region IImportable
-		string ImportExport.IImportable.GetKey() => $@"{Metadata.FullName}[{Ref}]";
-		string ImportExport.IImportable.Title { get => Metadata.Ui.Caption + " - " + Presentation; }
-		bool ImportExport.IImportable.Prepare( JObject data ) => ImportExport.CodeHelper.ImportPrepare( this , data );
-		void ImportExport.IImportable.Write() => Write();
-		void ImportExport.IImportable.Delete( JObject data ) => ImportExport.CodeHelper.ImportDelete( this , data );
+		string Ragtime.ImportExport.IImportable.GetKey() => $@"{Metadata.FullName}[{Ref}]";
+		string Ragtime.ImportExport.IImportable.Title { get => Metadata.Ui.Caption + " - " + Presentation; }
+		bool Ragtime.ImportExport.IImportable.Prepare( JObject data ) => ImportExport.CodeHelper.ImportPrepare( this , data );
+		void Ragtime.ImportExport.IImportable.Write() => Write();
+		void Ragtime.ImportExport.IImportable.Delete( JObject data ) => ImportExport.CodeHelper.ImportDelete( this , data );
 		#endregion IImportable
 
 		#endregion Exchange

@@ -393,7 +393,7 @@ namespace Ragtime.RefObject
         {
             public static Object TryGetAt(Guid typeId, Type type, Guid @ref, DateTimeOffset date)
             {
-                var entity = Data.Get(typeId, @ref, allowNull: false);
+                var entity = Data.Get(typeId, @ref);
 
                 var hasEditions = entity as IHasEditions;
 
@@ -506,7 +506,7 @@ namespace Ragtime.RefObject
                 var edition = new Edition
                 {
                     OwnerTypeId = entity.GetMetadata().Id,
-                    OwnerRef = entity.Ref,
+                    OwnerRef = ((IReferencable)entity).Ref,
                     OwnerExternalRef = entityAsExternalRef?.ExternalRef,
                     N = entity.Edition,
                     StateName = entity.GetStateModel().GetState(entity._State).Ui.Caption,
@@ -523,8 +523,8 @@ namespace Ragtime.RefObject
                 entity.HasDraft = true;
                 entity.Store();
 
-                entity.FamilyRef = entity.Ref;
-                entity.Ref = draftRef;
+                entity.FamilyRef = ((IReferencable)entity).Ref;
+                ((IReferencable)entity).Ref = draftRef;
                 entity.DraftRef = Guid.Empty;
                 entity.HasDraft = false;
                 entity.Hidden = true;
@@ -565,7 +565,7 @@ namespace Ragtime.RefObject
                 entity._Delete();
 
                 entity.Hidden = false;
-                entity.Ref = entity.FamilyRef;
+                ((IReferencable)entity).Ref = entity.FamilyRef;
                 entity.DraftRef = Guid.Empty;
                 entity.HasDraft = false;
 
@@ -603,7 +603,7 @@ namespace Ragtime.RefObject
                     var draftRef = Guid.NewGuid();
 
                     entity.Hidden = true;
-                    entity.Ref = draftRef;
+                    ((IReferencable)entity).Ref = draftRef;
                     entity.DraftRef = Guid.Empty;
                     entity.HasDraft = false;
 

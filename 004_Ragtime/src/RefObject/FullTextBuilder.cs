@@ -26,7 +26,7 @@ namespace Ragtime.RefObject
         /// value is also added as one word. For example, "Ab-12 cd" gives "ab", "12" and "cd", plus
         /// "ab-12 cd" when exact.
         /// </summary>
-        public FullTextBuilder Add(string value, bool exact)
+        public FullTextBuilder Add(string value, bool exact = false)
         {
             if (value == null)
                 return this;

@@ -1,5 +1,4 @@
 using System;
-using Ragtime.Scripting;
 
 namespace Ragtime.RefObject
 {
@@ -12,6 +11,6 @@ namespace Ragtime.RefObject
 		DateTimeOffset CreateDate { get; set; }
 		Guid ModifyUserRef { get; set; }
 		DateTimeOffset ModifyDate { get; set; }
-		Log[] GetLog(string op = null);
+		Ragtime.Log[] GetLog(string op = null);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using Ragtime.Metadata;
-using Ragtime.Scripting;
 using Ragtime.Security;
 using Ragtime.ViewModel;
 using LinqToDB.Mapping;
@@ -30,8 +29,8 @@ namespace Ragtime.RefObject
 		System.Collections.Generic.IEnumerable<object> GetTablePart(String name);
 		void Present();
 		void MakeNew();
-		System.Collections.Generic.List<Log> Log { get; set; }
-		void AddLog(Log logRecord);
+		System.Collections.Generic.List<Ragtime.Log> Log { get; set; }
+		void AddLog(Ragtime.Log logRecord);
 		void RemoveEmptyLinesFromTableParts();
 		/// <summary>
 		/// Returned by ref, so changes through it reach the object's own Traits rather than a copy,

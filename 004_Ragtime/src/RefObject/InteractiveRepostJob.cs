@@ -23,7 +23,7 @@ namespace Ragtime.RefObject
         public override bool Body()
         {
             RefObject md = Cataloque.GetItem<RefObject>(this.TypeId);
-            if(md.StateModel.Type == StateModelType.NotUsed)
+            if(!typeof(Ragtime.StateModel.IHasStateModel).IsAssignableFrom(Cataloque.GetType(this.TypeId)))
             {
                 RepostJob.Schedule(this.TypeId, this.Refs, true);
                 this.AddLog("Указанные документы запланированы для перепроведения. Они будут перепроведены при следующем обслуживании базы данных.", ErrorSeverity.Info);

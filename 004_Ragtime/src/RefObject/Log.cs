@@ -1,4 +1,3 @@
-using Ragtime.Abstractions;
 using Ragtime.Data;
 using Ragtime.Metadata;
 using System;

@@ -164,7 +164,7 @@ namespace Ragtime.RefObject {
         });
       // Each call creates a new context around refObject. The format and dimension delegates
       // capture it, replacing any earlier WithFormat or WithDimensions.
-      var context = Activator.CreateInstance(contextType, refObject) as INumeratorContext;
+      var context = System.Activator.CreateInstance(contextType, refObject) as INumeratorContext;
       WithFormat(number => context.Format(number));
       WithDimensions(() => context.Dimensions());
       return this;

@@ -18,7 +18,6 @@ using Ragtime.Security;
 using Ragtime.Serialization;
 using Ragtime.ViewModel;
 using Ragtime.TableViewer;
-using Ragtime.Annotations;
 using Ragtime.ImportExport;
 using LinqToDB;
 using LinqToDB.Mapping;
@@ -272,7 +271,7 @@ namespace Ragtime.RefObject
 
 		public static IQueryable<NumeratorData> Records(bool withKilled, bool withHidden)
         { 
-			var result = Table(true);
+			IQueryable<NumeratorData> result = Table(true);
 			if (!withKilled) result = result.Where(_ => !_.Killed);
 			if (!withHidden) result = result.Where(_ => !_.Hidden);
 			return result;

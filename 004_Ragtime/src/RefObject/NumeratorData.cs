@@ -13,7 +13,6 @@ using Ragtime.Security;
 using Ragtime.Serialization;
 using Ragtime.ViewModel;
 using Ragtime.TableViewer;
-using Ragtime.Annotations;
 using Ragtime.ImportExport;
 using LinqToDB;
 using LinqToDB.Mapping;

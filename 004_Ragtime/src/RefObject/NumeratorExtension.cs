@@ -8,8 +8,7 @@ namespace Ragtime.RefObject
 {
 
 	using Client;
-	using Math;
-	using Data;
+	using Ragtime.Data;
 	using Runtime;
 	using DataService;
 	using Metadata;
@@ -21,7 +20,7 @@ namespace Ragtime.RefObject
 	[MetadataLocationAttribute(@"Ragtime", @"Ragtime.RefObject.NumeratorExtension", @"Ragtime.RefObject.NumeratorExtension", @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime\Src\RefObject\Numerator\NumeratorExtension.metadata")]
 	[MetadataItemAttribute(typeof(NumeratorExtension), @"3c552215-03bf-489a-bf11-777d4f9e81f7", "")]
 	[LinqToDB.Mapping.TableAttribute(Name = @"Ragtime_NumeratorExtension", IsColumnAttributeRequired = true)]
-	public class NumeratorExtension: InfoReg.IItem
+	public class NumeratorExtension: Ragtime.InfoReg.IItem
 			, IAny
 	{
 
@@ -72,7 +71,7 @@ namespace Ragtime.RefObject
 		[Ragtime.Client.Ui]
 		public static void Remove(Guid numeratorId)
 		{
-			new NumeratorGuard().CheckPermission(new Security.UpdateAction());
+			new NumeratorGuard().CheckPermission(new Ragtime.Security.UpdateAction());
 			var ne = Records().Where(_ => _.NumeratorId == numeratorId).FirstOrDefault();
 			if (ne != null)
 				ne.Delete();
@@ -81,7 +80,7 @@ namespace Ragtime.RefObject
 		[Ragtime.Client.Ui]
 		public static NumeratorExtension GetNumeratorExtension(Guid numeratorId)
 		{
-			new NumeratorGuard().CheckPermission(new Security.ViewAction());
+			new NumeratorGuard().CheckPermission(new Ragtime.Security.ViewAction());
 			var res =  Records().Where(_ => _.NumeratorId == numeratorId).FirstOrDefault();
 			if (res == null)
 				res = new NumeratorExtension();
@@ -91,7 +90,7 @@ namespace Ragtime.RefObject
 		[Ragtime.Client.Ui]
 		public static void SetNumeratorExtension(NumeratorExtension value)
 		{
-			new NumeratorGuard().CheckPermission(new Security.UpdateAction());
+			new NumeratorGuard().CheckPermission(new Ragtime.Security.UpdateAction());
 			value.Write();
 		}
 
@@ -487,10 +486,10 @@ namespace Ragtime.RefObject
 			AfterDelete += DoAfterDelete;
 		}
 
-		public static Event<InfoReg.WriteEventHandler<NumeratorExtension>> BeforeWrite = new Event<InfoReg.WriteEventHandler<NumeratorExtension>>();
-		public static Event<InfoReg.WriteEventHandler<NumeratorExtension>> AfterWrite = new Event<InfoReg.WriteEventHandler<NumeratorExtension>>();
-		public static Event<InfoReg.DeleteEventHandler<Filter>> BeforeDelete = new Event<InfoReg.DeleteEventHandler<Filter>>();
-		public static Event<InfoReg.DeleteEventHandler<Filter>> AfterDelete = new Event<InfoReg.DeleteEventHandler<Filter>>();
+		public static Event<Ragtime.InfoReg.WriteEventHandler<NumeratorExtension>> BeforeWrite = new Event<Ragtime.InfoReg.WriteEventHandler<NumeratorExtension>>();
+		public static Event<Ragtime.InfoReg.WriteEventHandler<NumeratorExtension>> AfterWrite = new Event<Ragtime.InfoReg.WriteEventHandler<NumeratorExtension>>();
+		public static Event<Ragtime.InfoReg.DeleteEventHandler<Filter>> BeforeDelete = new Event<Ragtime.InfoReg.DeleteEventHandler<Filter>>();
+		public static Event<Ragtime.InfoReg.DeleteEventHandler<Filter>> AfterDelete = new Event<Ragtime.InfoReg.DeleteEventHandler<Filter>>();
 		#endregion
 
 
@@ -514,7 +513,7 @@ namespace Ragtime.RefObject
 			[Method]
 			public static void Query(Call call)
 			{
-				new NumeratorGuard().CheckPermission(new Security.ViewAction());
+				new NumeratorGuard().CheckPermission(new Ragtime.Security.ViewAction());
 				var result = NumeratorExtension.PermittedRecords()
 					.Where(call.TryGetParam<DynamicFilter<NumeratorExtension>>("filter"))
 					.ToArray();

@@ -6,10 +6,8 @@ using LinqToDB.Mapping;
 using Ragtime;
 using Ragtime.Security;
 using Ragtime.Client;
-using Ragtime.Server;
 using Ragtime.Data;
 using Ragtime.Metadata;
-using Ragtime.Scripts;
 using Ragtime.ViewModel;
 using System.CodeDom.Compiler;
 

@@ -1,7 +1,5 @@
 using Ragtime.Data;
-using Ragtime.Linq;
 using Ragtime.Metadata;
-using Ragtime.Observable.Aware;
 using Ragtime.Runtime;
 using Ragtime.Serialization;
 
@@ -148,7 +146,7 @@ namespace Ragtime.RefObject
             if (value == null && create)
             {
                 // Requires a public parameterless constructor on traitType.
-                value = (ITrait)Activator.CreateInstance(traitType);
+                value = (ITrait)System.Activator.CreateInstance(traitType);
                 // В любом случае самый последний присваиваемый обязан удалить  в списке удалённых
                 Unremove(traitType);
             }
@@ -519,7 +517,7 @@ namespace Ragtime.RefObject
         /// Выполнить инициализацию класса
         /// </summary>
         /// <param name="unit">Сборка</param>
-        public static void Initialize(Unit unit)
+        public static void Initialize(Ragtime.Runtime.Unit unit)
         {
             // Safe to call once per unit; a second call for the same unit appends its trait types
             // again, producing duplicates.
@@ -534,7 +532,7 @@ namespace Ragtime.RefObject
                 // Регистрация найденного свойства в соответствии с типом на которого распространяется
                 _ByOwnerType.AddOrUpdate(attr.OwnerType,
                     new Type[] { type },
-                    (ownerType, old) => old.Concat(type).ToArray());
+                    (ownerType, old) => old.Append(type).ToArray());
             }
         }
 

@@ -6,9 +6,8 @@ using System.Runtime.CompilerServices;
 using StackExchange.Profiling;
 using LinqToDB;
 using Ragtime.Metadata;
-using Ragtime.Util.Systematics;
-using Ragtime.StateModel.Log;
 using Ragtime.Data;
+using static Ragtime.StateModel.Log;
 
 namespace Ragtime.RefObject
 {
@@ -83,7 +82,7 @@ namespace Ragtime.RefObject
             // transition names during replay.
             _StateModel = Ragtime.StateModel.Metadata.Extend(_TypeId, def.StateModel);
         }
-        private int ExtractEditionNumber(Log item)
+        private int ExtractEditionNumber(Ragtime.Log item)
         {
             switch(item.Op)
             {
@@ -108,7 +107,7 @@ namespace Ragtime.RefObject
             try
             {
                 Queue<T> editions;
-                Log[] log;
+                Ragtime.Log[] log;
                 using(MiniProfiler.Current.Step("Составление списка переходов"))
                 {
                     instance = (T)Data.TryGet(_TypeId, _Ref);
@@ -186,12 +185,12 @@ namespace Ragtime.RefObject
                 throw new ApplicationError($"Не удалось перепровести документ. Ref={instance?.Ref}, Presentation={instance?.Presentation}. Причина: {err.Message}");
             }
         }
-        private Log[] RefineLog(Log[] log)
+        private Ragtime.Log[] RefineLog(Ragtime.Log[] log)
         {
-            Stack<Tuple<List<Log>, int>> itemsByEdition = new Stack<Tuple<List<Log>, int>>();
+            Stack<Tuple<List<Ragtime.Log>, int>> itemsByEdition = new Stack<Tuple<List<Ragtime.Log>, int>>();
             // The base entry stands for the first edition and is numbered 1, so a deletion of
             // edition 1 pops it. Transitions logged before any new-edition entry go here.
-            itemsByEdition.Push(Tuple.Create(new List<Log>(), 1));
+            itemsByEdition.Push(Tuple.Create(new List<Ragtime.Log>(), 1));
             foreach (var item in log)
             {
                 switch (item.Op)
@@ -200,7 +199,7 @@ namespace Ragtime.RefObject
                         itemsByEdition.Peek().Item1.Add(item);
                         break;
                     case "Документ: Новая редакция":
-                        itemsByEdition.Push(Tuple.Create(new List<Log>(), ExtractEditionNumber(item)));
+                        itemsByEdition.Push(Tuple.Create(new List<Ragtime.Log>(), ExtractEditionNumber(item)));
                         // The new-edition entry stays in the list so that Run can later switch to
                         // the matching edition at this point.
                         itemsByEdition.Peek().Item1.Add(item);
@@ -226,9 +225,9 @@ namespace Ragtime.RefObject
             // transition is only cancelled by its reverse within the same edition.
             return itemsByEdition.Reverse().SelectMany(a => RefineLogInsideSingleEdition(a.Item1)).ToArray();
         }
-        private IEnumerable<Log> RefineLogInsideSingleEdition(IEnumerable<Log> log)
+        private IEnumerable<Ragtime.Log> RefineLogInsideSingleEdition(IEnumerable<Ragtime.Log> log)
         {
-            Stack<Log> refinedLog = new Stack<Log>();
+            Stack<Ragtime.Log> refinedLog = new Stack<Ragtime.Log>();
             foreach (var item in log)
             {
                 var tranInfo = item.GetData<TransitionData>();

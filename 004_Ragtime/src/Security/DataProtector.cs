@@ -45,11 +45,11 @@ namespace Ragtime.Security
                         // unprotected here.
                         configuration.SetApplicationName(HostConfig.Get().Id);
                         // Key encryption at rest is set up only on Windows; on any other OS the
-                        // first use of Protector throws.
+                        // keys stay unencrypted in the private directory, readable by its owner only.
                         if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                             configuration.ProtectKeysWithDpapi();
                         else
-                            throw new NotImplementedException("How to protect keys?");
+                            Directory.CreateDirectory(privateDirectory, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
                     });
                     _Protector = provider.CreateProtector(Application.Id);
                 }

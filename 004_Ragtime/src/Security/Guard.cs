@@ -152,7 +152,7 @@ namespace Ragtime.Security
                 }
             }
             if (values.Count != 0)
-                Database.BulkInsertOrReplace(values);
+                Database.Merge(values);
         }
 
         bool GetPermission(Principal principal, GuardedEntity entity, IAction action)

@@ -8,7 +8,7 @@ namespace Ragtime.Security
 {
     public class Guards
     {
-        public static void Initialize(Unit unit)
+        public static void Initialize(Ragtime.Runtime.Unit unit)
         {
             // Registers every concrete, non-generic type in the unit that derives from Guard<>;
             // the set drops duplicates.
@@ -22,7 +22,7 @@ namespace Ragtime.Security
         /// Makes a fresh instance of every registered guard on each enumeration, so each needs a
         /// public parameterless constructor.
         /// </summary>
-        internal static IEnumerable<_IGuard> All => _Guards.Select(a => (_IGuard)Activator.CreateInstance(a));
+        internal static IEnumerable<_IGuard> All => _Guards.Select(a => (_IGuard)System.Activator.CreateInstance(a));
 
         /// <summary>
         /// Returns null when the catalogue type has no static Guard property.

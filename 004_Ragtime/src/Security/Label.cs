@@ -14,8 +14,6 @@ using Ragtime.Metadata;
 using Ragtime.Serialization;
 using Ragtime.Runtime;
 using Ragtime.ViewModel;
-using Ragtime.Publishing;
-using Ragtime.Sorting;
 using Ragtime.DataService;
 using Ragtime.Dev;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using static Ragtime.GlobalApp;
 
 namespace Ragtime.Security
 {

@@ -7,7 +7,6 @@ using Ragtime.Data;
 using Ragtime.DataService;
 using Ragtime.RefObject;
 using Ragtime.Runtime;
-using Ragtime.Conditions;
 using Ragtime.ImportExport;
 using Ragtime.TableViewer;
 using Ragtime.Calculation;
@@ -29,7 +28,7 @@ namespace Ragtime.Security
   [MetadataAttribute("H4sIAAAAAAAACo1U224TMRD9FcvPzebSXKUkVUnTEglBlaXPldn1Roa9RF4vSnhqqRAPgPIILwg+oYoaCG0uv+D9En6BsTcbmqaivKzs45kzM2dm9vfNsr438Fz0mvKQBX4D540cRtS3Apv5vQaOhJOp4r1mvUudZy9eUkugjt3AhWq5cvBov5ipFXbbmWJpt5rZL1XymVqpUK6Ui/lqq1bG6CnxaNgnFm3gLukJ5lHDpFbEmRgmj4AHLsXN+kFgNeV3uZA38cd6Vt3qpgg46dHULvE/Tf1PtSPKgt0KQUcR4fZ2JDi4jn7T5icMtUhf6FrTiDiFjt2IEzd9kFOMOpYydAhySCYKQSRNcsioa68yO+Y0pL4gyh+j58M+YKHgoB5GqxoMk70BtFAqYQS1Af+3+ExO5FV8Hr+Vl3IMsSZyLqdyskWvvv9N+0XO4hFG3cilodFx2l5fDBu4zXnAt4gPI9d9mDyfKxTXSWtR5vCdIMhVh7qbbSBo+G/GYi6XSxk/Q/EzOQERrpXYd8haQX9oBhG31jkeRczWvoYZeR7hUBzMJQIxdbt2UHyOgGoBhAsN/gJEAXIppxoYQ8S5vETySh/gqKpQjF0KhK/CREVoB2SF5E9t8T7tDpJjJJeaSJn8iC906oDrKzT0At0TDjzlDCQDX6A9k+P4A9whs0X8Dq7KZBVAznYQoMlYwGSmao/1vIDiqlY1MPN4pDIEyxEMPrMN3WsDoxNmPGa2TWFqBY/oLfVFwCnsh0PcMNmc21qbgnBhWpzSB4bYIwMd5O8SfdUKrdKFykDzT/I6qWsjnycsFPesDwuSH0ISlflgs8GvdmWq+zkFWaBozdHxbTrY2BHNCv1LbmCSXf+zmn8A0EDV1ugEAAA=", true)]
   [MetadataItemAttribute(typeof(Role), "2867dba4-923e-4538-a571-952676418c96", "")]
   [Table(Name = "Ragtime_Security_Role", IsColumnAttributeRequired = true)]
-  public partial class Role : IRefObject, IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
+  public partial class Role : IRefObject, Ragtime.RefObject.IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
   {
     //===================================================
     //                   Начало записи
@@ -43,7 +42,7 @@ namespace Ragtime.Security
     private Guid ΞFamilyRef;
     private string ΞPresentation;
     private Boolean ΞHidden;
-    private List<Log> ΞLog;
+    private List<Ragtime.Log> ΞLog;
     private List<IRefObject> ΞSlaves;
     private Guid ΞVer;
     private Boolean ΞKilled;
@@ -222,7 +221,7 @@ namespace Ragtime.Security
     /// Лог
     /// </summary>
     
-    public List<Log> Log
+    public List<Ragtime.Log> Log
     {
       get
       {
@@ -720,17 +719,17 @@ namespace Ragtime.Security
       OnMakeNew.Add(
         (Role e, Guid sourceRef) => e.Presentation = null,
         "Presentation",
-        _fieldsAffected: "Numerator");
+        "Numerator");
       OnComplete.Add(e => e.GeneratePresentation(),
         "Presentation",
-        _fieldsAffected: "Numerator");
+        "Numerator");
       Ragtime.Presentation.Service.RegisterProvider(typeId, Ragtime.RefObject.Presentation.Provider);
-      AfterStore.Add(e => Record.Update(e),
+      AfterStore.Add(e => Ragtime.RefObject.Record.Update(e),
         "Presentation",
-        _fieldsAffected: "Numerator");
-      AfterDelete.Add((@ref, getOld) => Record.Update(typeId, @ref),
+        "Numerator");
+      AfterDelete.Add((@ref, getOld) => Ragtime.RefObject.Record.Update(typeId, @ref),
         "Presentation",
-        _fieldsAffected: "Numerator");
+        "Numerator");
     }
     #endregion
 
@@ -948,7 +947,7 @@ namespace Ragtime.Security
         DoAfterStore();
         _transaction.Commit();
       }
-      Signal.Notify(Metadata.Id, FamilyRef, Ver);
+      Ragtime.RefObject.Signal.Notify(Metadata.Id, FamilyRef, Ver);
     }
 
     private void DoAfterStore()
@@ -981,7 +980,7 @@ namespace Ragtime.Security
         _transaction.Commit();
       }
       foreach (var r in records)
-        Signal.Notify(Metadata.Id, r.FamilyRef, r.Ver);
+        Ragtime.RefObject.Signal.Notify(Metadata.Id, r.FamilyRef, r.Ver);
     }
 
     private void ΞPreStore()
@@ -1075,11 +1074,11 @@ namespace Ragtime.Security
     /// </summary>
     public void WriteLog () => Ragtime.RefObject.Log.CodeHelper.WriteLog(this);
     public static void WriteLog (IEnumerable<Role> records) => Ragtime.RefObject.Log.CodeHelper.WriteLog(records, Metadata);
-    public void AddLog(Log logRecord) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, logRecord);
-    public Log AddLog(Action<Log> init) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, init);
-    public Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
+    public void AddLog(Ragtime.Log logRecord) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, logRecord);
+    public Ragtime.Log AddLog(Action<Ragtime.Log> init) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, init);
+    public Ragtime.Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
 
-    Guid IReferencable.TypeId => GetMetadata().Id;
+    Guid Ragtime.RefObject.IReferencable.TypeId => GetMetadata().Id;
     /// <summary>
     /// Получить контроллер табличной части для редактирования
     /// </summary>
@@ -1198,13 +1197,13 @@ namespace Ragtime.Security
       OnMakeNew.Add(
         (Role e, Guid sourceRef) => e.LookupText = null,
         "FullText",
-        _fieldsAffected: "Presentation");
+        "Presentation");
       OnComplete.Add(e =>
       {
         e.GenerateLookupText();
         },
         "FullText",
-        _fieldsAffected: "Presentation");
+        "Presentation");
     }
     /// <summary>
     /// Создать полнотекстовый поиск для этой записи
@@ -1231,21 +1230,21 @@ namespace Ragtime.Security
     public static void ΞTraitsInitΞ()
     {
       var type = typeof(Role);
-      if (!Trait.Exists(type)) return;
+      if (!Ragtime.RefObject.Trait.Exists(type)) return;
       BeforeMakeNew += e => e.ΞTraits.GetAll(e, true);
-      OnMakeNew += (owner, sourceRef) => Trait.CodeHelper.MakeNew(owner, sourceRef);
-      OnComplete += owner => Trait.CodeHelper.Complete(owner);
-      OnCalculate += (owner, sources, result) => Trait.CodeHelper.Calculate(owner, sources, result);
-      OnValidate += (owner, getOld, getDiff) => Trait.CodeHelper.Validate(owner);
-      OnApplyRules += owner => Trait.CodeHelper.ApplyRules(owner);
-      BeforeStore += owner => Trait.CodeHelper.BeforeStore(owner);
-      AfterStore += owner => Trait.CodeHelper.Store(owner);
-      BeforeDelete += (ownerRef, getOld) => Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
-      AfterDelete += (ownerRef, getOld) => Trait.CodeHelper.Delete(type, ownerRef, getOld);
-      BeforeKill += owner => Trait.CodeHelper.BeforeKill(owner);
-      AfterKill += owner => Trait.CodeHelper.AfterKill(owner);
-      BeforeRevive += owner => Trait.CodeHelper.BeforeRevive(owner);
-      AfterRevive += owner => Trait.CodeHelper.AfterRevive(owner);
+      OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
+      OnComplete += owner => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
+      OnCalculate += (owner, sources, result) => Ragtime.RefObject.Trait.CodeHelper.Calculate(owner, sources, result);
+      OnValidate += (owner, getOld, getDiff) => Ragtime.RefObject.Trait.CodeHelper.Validate(owner);
+      OnApplyRules += owner => Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
+      BeforeStore += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
+      AfterStore += owner => Ragtime.RefObject.Trait.CodeHelper.Store(owner);
+      BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
+      AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(type, ownerRef, getOld);
+      BeforeKill += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
+      AfterKill += owner => Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
+      BeforeRevive += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
+      AfterRevive += owner => Ragtime.RefObject.Trait.CodeHelper.AfterRevive(owner);
     }
     #endregion
 
@@ -1387,7 +1386,13 @@ namespace Ragtime.Security
   #endregion
   partial class Role
   {
-    private bool HasRole(ac<Guid, Guid[]> entry) => entry.RoleRefs.Contains(Ref);
+    private bool HasRole(User entry) => RefExtensions.ToValues(entry.RoleRefs).Contains(Ref);
+
+    /// <summary>
+    /// Refs of the users, killed ones included, that hold this role. Role refs are stored as text,
+    /// so the users are filtered after loading.
+    /// </summary>
+    public Guid[] GetUserRefs() => User.Records(true).ToArray().Where(HasRole).Select(a => a.Ref).ToArray();
   }
 
 }

@@ -13,7 +13,6 @@ using LinqToDB;
 using LinqToDB.Mapping;
 using LinqToDB.Data;
 using LinqToDB.Expressions;
-using EnumAs;
 
 using Ragtime;
 using Ragtime.Metadata;
@@ -22,9 +21,7 @@ using Ragtime.Data;
 using Ragtime.Runtime;
 using Ragtime.ViewModel;
 using Ragtime.DataService;
-using Ragtime.Registry;
 using Ragtime.InfoReg;
-using Ragtime.Catalog;
 using Ragtime.TableViewer;
 using A = Ragtime.Security;
 /*** End of MetaSharp block ***/

@@ -21,7 +21,7 @@ namespace Ragtime.Signal
         /// Stored only for clients that have already called Sync and are subscribed to key; other
         /// clients never receive this signal.
         /// </summary>
-        public static void Enqueue(string key, object signalData)
+        public static void Enqueue(string key, object signalData = null)
         {
             // Iterates a snapshot of ids. A client may be removed meanwhile, hence TryGetValue.
             foreach (var clientId in _Data.Keys.ToArray())

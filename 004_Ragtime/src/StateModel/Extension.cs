@@ -11,7 +11,6 @@ using LinqToDB.Mapping;
 using Ragtime;
 using Ragtime.Client;
 using Ragtime.Data;
-using Ragtime.Dto;
 using Ragtime.Metadata;
 using Ragtime.Security;
 using Ragtime.ViewModel;
@@ -41,10 +40,10 @@ namespace Ragtime.StateModel
 				builder=new Ragtime.Metadata.StateModel.Parser().Parse(XElement.Parse(extension.Data));
 			}
 			else
-				builder=new Ragtime.Metadata.StateModel.Builder();
+				builder=new Ragtime.Metadata.StateModel.Builder(null);
 
 			builder.Doc.Remarks.Value=extension?.Comment;
-			return builder.Build(refObject);
+			return builder.Build(refObject, null, 0);
 		}
 
 		[Ui]
@@ -154,7 +153,7 @@ namespace Ragtime.StateModel
 				}
 			}
 
-			var builder=new Ragtime.Metadata.StateModel.Builder();
+			var builder=new Ragtime.Metadata.StateModel.Builder(null);
 
 			foreach(var a in srcStates.Values)
 			{
@@ -192,7 +191,7 @@ namespace Ragtime.StateModel
 				builder.Transitions.Add(transition);
 			}
 
-			var newStateModel=builder.Build(refObject);
+			var newStateModel=builder.Build(refObject, null, 0);
 			
 			using(var writer=new StringWriter())
 			{

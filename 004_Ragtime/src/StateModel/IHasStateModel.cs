@@ -6,12 +6,12 @@ namespace Ragtime.StateModel
 	{
 		Guid Ref { get; }
 		int _State { get; set; }
-		Metadata.StateModel GetStateModel();
+		Ragtime.Metadata.StateModel GetStateModel();
 
 		/// <summary>
 		/// Permission checks are off by default; pass checkPermissions true to enforce them.
 		/// </summary>
-		void ExecuteTransition(string name, string comment = null, bool checkPermissions = false, Func<Metadata.Transition, bool> checkTransition = null);
+		void ExecuteTransition(string name, string comment = null, bool checkPermissions = false, Func<Ragtime.Metadata.Transition, bool> checkTransition = null);
 		void ProcessFailedTransition(TransitionFailedException error);
   }
 

@@ -1,7 +1,6 @@
 using LinqToDB.Mapping;
 using Ragtime.Data;
 using System;
-using static Ragtime.Data.Queries;
 
 namespace Ragtime.Test
 {

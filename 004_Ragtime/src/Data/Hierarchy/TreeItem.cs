@@ -2,7 +2,6 @@ using System;
 using LinqToDB;
 using System.Linq.Expressions;
 using Ragtime.Metadata;
-using Ragtime.Scripting;
 
 namespace Ragtime.Data.Hierarchy
 {

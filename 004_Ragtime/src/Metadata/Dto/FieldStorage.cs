@@ -23,7 +23,7 @@ namespace Ragtime.Metadata.Dto
                 /// <summary>
                 /// Тип данных
                 /// </summary>
-                public DataType Type { get; set; }
+                public LinqToDB.DataType Type { get; set; }
 
                 /// <summary>
                 /// Параметр 1

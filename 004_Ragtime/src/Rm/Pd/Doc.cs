@@ -14,7 +14,7 @@ namespace Ragtime.Rm.Pd
     /// Документ
     /// </summary>
     [GeneratedCode("Ragtime", "0")]
-    [Metadata("H4sIAAAAAAAACoWS30rDMBTGXyXkvl3dH+ig6djaDYoyZp3gndQ224JtM9pU3J3gC3jnvU8w9GY45l4hexJfwbTN5iyiF4Hky8nvnO8jn+ut0bmPQnCHk5TQGMETVYMAxz4NSDxFMGMTRYcd03Cjq/MMJwvgBAg2e3XbsvS+0ugO+kpTtyyla7V1xWppWqut6b12qwnB0ItwOvd8jKDrTRmJsOpG6igobxC0qQ9N44LRxJtiqY2C61wGNdM4xQswIDgMUgSdoJDcqBBkbS6OF3OxIzGDQIJUeWlDcElUy5uzwld+tvHEy0KGIEsy/AtQFu+pKUtEBhA4qY1TPyGSVD4+ZvNnvuRv/IOvxXoV6/3/XnmLPw3Y1C9qKj74C1/xbZVvGmckvh3TI/ge/SN6VVLFAxGvw3AExjMiAj6MM/MEU8ZdK6FiI2evmhhmYUgmBB983FAafhspNSdmjXrFxBPf8M3uUQS22j0UoS35puy5/2jmF5D63OqcAgAA", true)]
+    [global::Ragtime.Metadata.MetadataAttribute("H4sIAAAAAAAACoWS30rDMBTGXyXkvl3dH+ig6djaDYoyZp3gndQ224JtM9pU3J3gC3jnvU8w9GY45l4hexJfwbTN5iyiF4Hky8nvnO8jn+ut0bmPQnCHk5TQGMETVYMAxz4NSDxFMGMTRYcd03Cjq/MMJwvgBAg2e3XbsvS+0ugO+kpTtyyla7V1xWppWqut6b12qwnB0ItwOvd8jKDrTRmJsOpG6igobxC0qQ9N44LRxJtiqY2C61wGNdM4xQswIDgMUgSdoJDcqBBkbS6OF3OxIzGDQIJUeWlDcElUy5uzwld+tvHEy0KGIEsy/AtQFu+pKUtEBhA4qY1TPyGSVD4+ZvNnvuRv/IOvxXoV6/3/XnmLPw3Y1C9qKj74C1/xbZVvGmckvh3TI/ge/SN6VVLFAxGvw3AExjMiAj6MM/MEU8ZdK6FiI2evmhhmYUgmBB983FAafhspNSdmjXrFxBPf8M3uUQS22j0UoS35puy5/2jmF5D63OqcAgAA", true)]
     [MetadataLocationAttribute("Ragtime", "Ragtime.Rm.Pd.Doc", "Ragtime.Rm.Pd.Doc", "C:\\Work\\Ragtime\\Ragtime.PG\\Main\\Ragtime\\Src\\Rm\\Pd\\Doc.metadata")]
     [MetadataItemAttribute(typeof(Doc), "4b2dcc8e-3afe-48cc-ac98-c5005908b954", "")]
     [Table(Name = "Pd_Doc", IsColumnAttributeRequired = true)]

@@ -14,7 +14,7 @@ namespace Ragtime.Rm.Pd
     /// Вид документа
     /// </summary>
     [GeneratedCode("Ragtime", "0")]
-    [Metadata("H4sIAAAAAAAACm2QTUrEMBTHrxLevp3qtJ0Rmg5lYqEIolXBnZQ2lsCkLWkq9hQu9RiiO0fGK8STeAXTmi5GXbxA/h8/eO9r+xGs7vkG3VHRsrrCcGA7gGiV1wWrSgydvLWWsAqDlF+fd1T0KCkwHEUeib3It2LncG6564VvRYuIWO6SHC983/FcZw7oNOO0bbKcYkizUjJO7ZTbZ8WPg4HU+WXfUAiDC1mLrKRGb4qbyUKzMDihPYoZ3RQthkSXtZTyUTD5QRzSGFglARmYbUwC6IrZ66yR437D/w9heCdGK4XefL+kntT758M/RZP43U1aQttcMFOXotP4PeCjelavaqe2el70vI3w2XTl8Bs34g7RmQEAAA==", true)]
+    [global::Ragtime.Metadata.MetadataAttribute("H4sIAAAAAAAACm2QTUrEMBTHrxLevp3qtJ0Rmg5lYqEIolXBnZQ2lsCkLWkq9hQu9RiiO0fGK8STeAXTmi5GXbxA/h8/eO9r+xGs7vkG3VHRsrrCcGA7gGiV1wWrSgydvLWWsAqDlF+fd1T0KCkwHEUeib3It2LncG6564VvRYuIWO6SHC983/FcZw7oNOO0bbKcYkizUjJO7ZTbZ8WPg4HU+WXfUAiDC1mLrKRGb4qbyUKzMDihPYoZ3RQthkSXtZTyUTD5QRzSGFglARmYbUwC6IrZ66yR437D/w9heCdGK4XefL+kntT758M/RZP43U1aQttcMFOXotP4PeCjelavaqe2el70vI3w2XTl8Bs34g7RmQEAAA==", true)]
     [MetadataLocationAttribute("Ragtime", "Ragtime.Rm.Pd.DocType", "Ragtime.Rm.Pd.DocType", "C:\\Work\\Ragtime\\Ragtime.PG\\Main\\Ragtime\\Src\\Rm\\Pd\\DocType.metadata")]
     [MetadataItemAttribute(typeof(DocType), "9a5df5a6-f023-4c76-a7ad-48de76605403", "")]
     [Table(Name = "pd_DocType", IsColumnAttributeRequired = true)]

@@ -13,8 +13,6 @@ using Ragtime.Runtime;
 using Ragtime.ViewModel;
 using Ragtime.DataService;
 using Ragtime.TableViewer;
-using Ragtime.Catalog;
-using Ragtime.Office;
 using Ragtime.Reports;
 using FastReport;
 using FastReport.Data;
@@ -22,7 +20,6 @@ using LinqToDB;
 using LinqToDB.Mapping;
 using LinqToDB.Data;
 using LinqToDB.Expressions;
-using EnumAs;
 using A = Ragtime.Reports.FastReport;
 /*** End of MetaSharp block ***/
 
