@@ -8,9 +8,7 @@ using Ragtime.ViewModel;
 using LinqToDB;
 using LinqToDB.Mapping;
 using Ragtime.Data;
-using Ragtime.Defs;
 using Ragtime.Doc;
-using Ragtime.Scripting;
 using Ragtime.Metadata;
 
 namespace Ragtime.Config

@@ -29,7 +29,7 @@ namespace Ragtime.Config
     public class Storage : IGuardedConfig, Ragtime.InfoReg.IItem, IAny
     {
         private const int CACHE_MINUTES = 15;
-        private static readonly MemoryCache _Cache = new MemoryCache(new MemoryCacheOptions());
+        private static readonly Microsoft.Extensions.Caching.Memory.MemoryCache _Cache = new Microsoft.Extensions.Caching.Memory.MemoryCache(new MemoryCacheOptions());
 
         public static T Get<T>() where T : IConfig, new()
         {
@@ -38,7 +38,7 @@ namespace Ragtime.Config
 
         public static T GetUser<T>(Guid userRef) where T : IConfig, new()
         {
-            var item = Cataloque.GetItem<Ragtime.Metadata.Config>(typeof(T), throwIfNotFound: true);
+            var item = Cataloque.GetItem<Ragtime.Metadata.Config>(typeof(T), throwException: true);
             if (item.CanBeUser == false)
                 return (T)Ragtime.Config.Storage.Read(item.Id, Guid.Empty, create: true);
             return (T)Ragtime.Config.Storage.GetUser(typeId: item.Id, userRef: userRef);
@@ -68,7 +68,7 @@ namespace Ragtime.Config
 
         public static object Read(Guid typeId, Guid userRef, bool create = true)
         {
-            var type = Cataloque.GetType(typeId, throwIfNotFound: true);
+            var type = Cataloque.GetType(typeId, throwException: true);
             var data = _Cache.GetOrCreate(key: GetRawKey(typeId: typeId, userRef: userRef), e =>
             {
                 var text = Ragtime.Config.Storage.TryGet(typeId, userRef)?.Data;
@@ -78,7 +78,7 @@ namespace Ragtime.Config
                 return value;
             });
             if (data == null && create)
-                data = Activator.CreateInstance(type);
+                data = System.Activator.CreateInstance(type);
             return data;
         }
 
@@ -123,7 +123,7 @@ namespace Ragtime.Config
         private static object Write(Guid typeId, Scope scope, string value)
         {
             Ragtime.Config.Storage.CheckPermission(typeId, scope, new UpdateAction(), throwException: true);
-            var type = Cataloque.GetType(typeId, throwIfNotFound: true);
+            var type = Cataloque.GetType(typeId, throwException: true);
             var item = Ragtime.Serialization.Service.Deserialize(type, value) as IConfig;
             item.Complete();
             item.Validate();
@@ -152,7 +152,7 @@ namespace Ragtime.Config
         [Ui]
         private static object GetRuleSet(Guid typeId, Scope scope, string value)
         {
-            var type = Cataloque.GetType(typeId, throwIfNotFound: true);
+            var type = Cataloque.GetType(typeId, throwException: true);
             var item = Ragtime.Serialization.Service.Deserialize(type, value) as IConfig;
             var ruleSet = item.GetRuleSet();
             if (!Ragtime.Config.Storage.CheckPermission(typeId, scope, new UpdateAction(), throwException: false))
@@ -209,7 +209,7 @@ namespace Ragtime.Config
         public static Event<Ragtime.InfoReg.DeleteEventHandler<Ragtime.Config.Storage.Filter>> BeforeDelete = new Event<Ragtime.InfoReg.DeleteEventHandler<Ragtime.Config.Storage.Filter>>();
         public static Event<Ragtime.InfoReg.DeleteEventHandler<Ragtime.Config.Storage.Filter>> AfterDelete = new Event<Ragtime.InfoReg.DeleteEventHandler<Ragtime.Config.Storage.Filter>>();
 
-        public static Ragtime.Metadata.InfoReg Metadata => Cataloque.GetItem<Ragtime.Metadata.InfoReg>(typeof(Ragtime.Config.Storage), throwIfNotFound: true);
+        public static Ragtime.Metadata.InfoReg Metadata => Cataloque.GetItem<Ragtime.Metadata.InfoReg>(typeof(Ragtime.Config.Storage), throwException: true);
         public Ragtime.Metadata.InfoReg GetMetadata() => Metadata;
 
         #region Data
@@ -280,7 +280,7 @@ namespace Ragtime.Config
         }
         public static Ragtime.Metadata.Field ModifyUserRefMetadata => Metadata.Fields.Get(nameof(ModifyUserRef));
 
-        [Association(ThisKey = "ModifyUserRef", OtherKey = "Ref", CanBeNull = true, IsBackReference = false)]
+        [Association(ThisKey = "ModifyUserRef", OtherKey = "Ref", CanBeNull = true)]
         public Ragtime.Security.User ModifyUser
         {
             get { return CodeHelper.GetCached(ModifyUserRef, ref ΞModifyUser); }
@@ -661,7 +661,7 @@ namespace Ragtime.Config
     [GeneratedCode("Ragtime", "0")]
     public static class ScopeMetadata
     {
-        public static Ragtime.Metadata.Enum Get() => Cataloque.GetItem<Ragtime.Metadata.Enum>(enumId: new Guid("18cf83ac-2efd-48d6-8227-8e21d193d89f"), throwIfNotFound: true);
+        public static Ragtime.Metadata.Enum Get() => Cataloque.GetItem<Ragtime.Metadata.Enum>(id: new Guid("18cf83ac-2efd-48d6-8227-8e21d193d89f"), throwException: true);
         public static Ragtime.Metadata.EnumMember GetMember(int value) => Get().Members.Get(value);
         public static Ragtime.Metadata.EnumMember GetMember(Ragtime.Config.Scope value) => Get().Members.Get((int)value);
     }

@@ -20,16 +20,17 @@ using System.Collections.Specialized;
 using Ragtime.DataService;
 using Ragtime.Serialization;
 using System.Data;
+using Trait = Ragtime.RefObject.Trait;
 
 namespace Ragtime.Dashboard
 {
-	public partial class Dashboard : IRefObject, IReferencable, IAny, IHasFulltextLookup, Ragtime.ImportExport.IExportable, Ragtime.ImportExport.IImportable
+	public partial class Dashboard : IRefObject, Ragtime.RefObject.IReferencable, IAny, IHasFulltextLookup, Ragtime.ImportExport.IExportable, Ragtime.ImportExport.IImportable
 	{
 		private Guid ΞRef;
 		private Guid ΞFamilyRef;
 		private String ΞPresentation;
 		private Boolean ΞHidden;
-		private List<Ragtime.RefObject.Log.Log> ΞLog;
+		private List<Ragtime.Log> ΞLog;
 		private List<IRefObject> ΞSlaves;
 		private Guid ΞVer;
 		private Boolean ΞKilled;
@@ -154,7 +155,7 @@ namespace Ragtime.Dashboard
 		/// <summary>
 		/// Изменения
 		/// <summary>
-		public List<Ragtime.RefObject.Log.Log> Log
+		public List<Ragtime.Log> Log
 		{
 			get
 			{
@@ -655,7 +656,7 @@ namespace Ragtime.Dashboard
 				transaction.Commit();
 			}
 			// Runs after this method's own transaction commits, outside it.
-			Signal.Notify(Metadata.Id, FamilyRef, Ver);
+			Ragtime.RefObject.Signal.Notify(Metadata.Id, FamilyRef, Ver);
 		}
 
 		/// <summary>
@@ -679,7 +680,7 @@ namespace Ragtime.Dashboard
 				transaction.Commit();
 			}
 			foreach (var record in records)
-				Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
+				Ragtime.RefObject.Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
 		}
 
 		private void ΞPreStore()
@@ -766,14 +767,14 @@ namespace Ragtime.Dashboard
 
 		public static void WriteLog(IEnumerable<Dashboard> records) => Ragtime.RefObject.Log.CodeHelper.WriteLog(records, Metadata);
 
-		public void AddLog(Ragtime.RefObject.Log.Log logRecord) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, logRecord);
+		public void AddLog(Ragtime.Log logRecord) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, logRecord);
 
-		public Ragtime.RefObject.Log.Log AddLog(Action<Ragtime.RefObject.Log.Log> init) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, init);
+		public Ragtime.Log AddLog(Action<Ragtime.Log> init) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, init);
 
-		public Ragtime.RefObject.Log.Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
+		public Ragtime.Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
 		#endregion Log
 
-		Guid IReferencable.TypeId => GetMetadata().Id;
+		Guid Ragtime.RefObject.IReferencable.TypeId => GetMetadata().Id;
 
 		#region TableParts
 		public IEnumerable<object> GetTablePart(string name)

@@ -6,7 +6,7 @@ using Ragtime.Data;
 #pragma warning disable 618
 namespace Ragtime.Dashboard
 {
-	public partial class Dashboard : IRefObject
+	public partial class Dashboard : Ragtime.RefObject.IRefObject
 	{
 		public static Ragtime.Metadata.RefObject Metadata {
 		    get 

@@ -44,7 +44,8 @@ namespace Ragtime.Debug
 			var session = new Session();
 
 			session.Id = sessionId;
-			session.Profiler = MiniProfiler.StartNew(name ?? "Сессия", started);
+			session.Profiler = MiniProfiler.StartNew(name ?? "Сессия");
+			session.Profiler.Started = started;
 			session.Profiler.Id = sessionId;
 			session.Profiler.User = User.Current.Name;
 
@@ -65,7 +66,7 @@ namespace Ragtime.Debug
 		{
 			var session = new Session();
 			session.Id = Sys.Guid.NewGuid();
-			session.Profiler = MiniProfiler.StartNew("Сессия", null);
+			session.Profiler = MiniProfiler.StartNew("Сессия");
 			session.Profiler.Id = session.Id;
 			session.Profiler.User = User.Current.Name;
 			session.Implicit = true;
@@ -171,7 +172,7 @@ namespace Ragtime.Debug
 
 			// Добавим информацию в отчет
 			if(report.Length > 0)
-				session.Profiler.CustomTiming("System performance", report.ToString(), null, true).Dispose();
+				session.Profiler.CustomTiming("System performance", report.ToString(), null, true).Stop();
 		}
 
 		///<summary>Остановить сессию профилирования</summary>
@@ -208,7 +209,7 @@ namespace Ragtime.Debug
 					// Для неявной сессии фильтруем короткие
 					if(session.Implicit)
 					{
-						var ms = session.Profiler.GetRoundedMilliseconds(session.Profiler.ElapsedTicks);
+						var ms = (Sys.DateTime.UtcNow - session.Profiler.Started).TotalMilliseconds;
 						// An implicit session shorter than LongSeconds is discarded rather than
 						// stored, so only slow requests are kept. For example, LongSeconds = 5
 						// drops any request under 5000 ms.
@@ -239,7 +240,7 @@ namespace Ragtime.Debug
 
 			// The step hangs under the current head and uses the client's start time. The client
 			// id lets a later stop find it.
-			var step = new Timing(session.Profiler, session.Profiler.Head, name ?? "шаг", null, false, started) { Id = id };
+			var step = new Timing(session.Profiler, session.Profiler.Head, name ?? "шаг", null, false) { Id = id };
 			session.Timings[id] = step;
 		}
 
@@ -251,7 +252,7 @@ namespace Ragtime.Debug
 			if(!_Sessions.TryGetValue(sessionId, out session))
 				return;
 
-			var timing = new CustomTiming(session.Profiler, command, null, false, started) { Id = id };
+			var timing = new CustomTiming(session.Profiler, command, null, false) { Id = id };
 			session.Profiler.Head.AddCustomTiming(name, timing);
 			session.Timings[id] = timing;
 		}
@@ -295,7 +296,7 @@ namespace Ragtime.Debug
 					// Установка текущего хранилища для запросов к БД в рамках текущего обращения
 					if(_Sessions.TryGetValue(clientSession.Id, out session))
 						if(session.Profiler != null)
-							MiniProfiler.Current = session.Profiler;
+							ProfilerProvider.SetCurrent(session.Profiler);
 
 					if(clientSession.Items != null)
 					{
@@ -372,9 +373,9 @@ namespace Ragtime.Debug
 
 			// Existing profiler tables, with any stored sessions, are dropped before being
 			// recreated.
-			datadef.DropTable(storage.MiniProfilerClientTimingsTable.ToLower());
-			datadef.DropTable(storage.MiniProfilerTimingsTable.ToLower());
-			datadef.DropTable(storage.MiniProfilersTable.ToLower());
+			datadef.DropTable(storage.MiniProfilerClientTimingsTable);
+			datadef.DropTable(storage.MiniProfilerTimingsTable);
+			datadef.DropTable(storage.MiniProfilersTable);
 
 			foreach(var script in storage.TableCreationScripts)
 				Database.Execute(script);

@@ -40,9 +40,9 @@ namespace Ragtime.Debug
         [Client.Ui]
         private static void Clear()
         {
-            Data.Database.Execute("TRUNCATE TABLE [MiniProfilerClientTimings]");
-            Data.Database.Execute("TRUNCATE TABLE [MiniProfilerTimings]");
-            Data.Database.Execute("TRUNCATE TABLE [MiniProfilers]");
+            Data.Database.Execute("TRUNCATE TABLE " + Data.Database.Current.Provider.Ident("MiniProfilerClientTimings"));
+            Data.Database.Execute("TRUNCATE TABLE " + Data.Database.Current.Provider.Ident("MiniProfilerTimings"));
+            Data.Database.Execute("TRUNCATE TABLE " + Data.Database.Current.Provider.Ident("MiniProfilers"));
         }
 
         [Client.Ui]
@@ -80,7 +80,7 @@ namespace Ragtime.Debug
                 var entryRecordsByCallId = new Dictionary<long, Trace.Record>();
                 foreach (var record in records)
                 {
-                    if (record.Type == Trace.RecordType.MethodEntry) entryRecordsByCallId[record.CallId] = record;
+                    if (record.Type == Trace.RecordType.Entry) entryRecordsByCallId[record.CallId] = record;
 
                     col = 1;
                     ws.Cells[row, col++].Value = (long)(record.Time - startTime).TotalMilliseconds;

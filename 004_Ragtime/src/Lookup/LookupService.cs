@@ -54,7 +54,7 @@ namespace Ragtime.Lookup
             fields.Add("Presentation = _.Presentation");
             
             if(metadata.Hierarchical) fields.Add("ParentRef = _.ParentRef");
-            if(metadata.Hierarchy == Ragtime.Metadata.HierarchyType.GroupsAndItems) fields.Add("IsFolder = _.IsFolder");
+            if(metadata.Hierarchy == Ragtime.Metadata.HierarchyType.ItemsAndFolders) fields.Add("IsFolder = _.IsFolder");
             if(metadata.UseFulltextLookup) fields.Add("LookupText = _.LookupText"); else fields.Add("LookupText = _.Presentation");
 
             var func = new DynamicFunction("LookupService");

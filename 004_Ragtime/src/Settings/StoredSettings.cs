@@ -11,6 +11,9 @@ namespace Ragtime.Settings
     using LinqToDB.Mapping;
     using Ragtime.TableViewer;
     using Ragtime.RefObject;
+    using Data = Ragtime.Data;
+    using ImportExport = Ragtime.ImportExport;
+    using Log = Ragtime.Log;
     using Newtonsoft.Json;
     ///<summary><ru>Таблица с персональными настройками пользователя</ru></summary>
     [GeneratedCode("Ragtime", "0")]
@@ -18,7 +21,7 @@ namespace Ragtime.Settings
     [Metadata.MetadataLocation("Ragtime", "Ragtime.Settings.StoredSettings", "Ragtime.Settings.StoredSettings", "C:\\Work\\Ragtime\\Ragtime.PG\\Main\\Ragtime\\Src\\Settings\\StoredSettings.metadata")]
     [Metadata.MetadataItem(typeof(StoredSettings), "c7ad90b8-291e-46d8-b7ed-e8afc63e850f", "")]
     [Table("Ragtime_Settings_StoredSettings", IsColumnAttributeRequired = true)]
-    public class StoredSettings: IRefObject, Data.IHasHierarchy, Data.IHasHierarchy<StoredSettings>, IHasFulltextLookup, ImportExport.IExportable, ImportExport.IImportable
+    public class StoredSettings: IRefObject, Data.IHasHierarchy, Data.IHasHierarchy<StoredSettings>, IHasFulltextLookup, ImportExport.IExportable, ImportExport.IImportable, Ragtime.Security.IAny
     {
         [Metadata.MetadataAttribute(typeof(StoredSettings), "Parameters", true)]
         public class Parameters : Data.Parameters
@@ -480,7 +483,7 @@ namespace Ragtime.Settings
         }
         public static IQueryable<StoredSettings> Records(bool withKilled, bool withHidden)
         {
-            var result = Table(true);
+            IQueryable<StoredSettings> result = Table(true);
             if (!withKilled) result = result.Where(_ => !_.Killed);
             if (!withHidden) result = result.Where(_ => !_.Hidden);
             return result;

@@ -1,6 +1,5 @@
 using LinqToDB.Mapping;
 using Ragtime.Data;
-using Ragtime.Generator;
 using Ragtime.Metadata;
 using Ragtime.ViewModel;
 using System;

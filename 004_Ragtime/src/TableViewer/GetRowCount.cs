@@ -3,10 +3,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Ragtime;
 using Ragtime.Runtime;
-using Ragtime.Web;
 using Ragtime.Metadata;
-using Ragtime.Session;
-using Ragtime.Audit;
 using Ragtime.Dynamic;
 using Ragtime.Data;
 

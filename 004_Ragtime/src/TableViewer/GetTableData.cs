@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Ragtime;
 using Ragtime.Runtime;
-using Ragtime.Web;
 using Ragtime.Metadata;
-using Ragtime.Session;
-using Ragtime.Audit;
 using Ragtime.Data;
 using Ragtime.Serialization;
 using Newtonsoft.Json.Linq;
@@ -137,6 +134,7 @@ namespace Ragtime.TableViewer
         new public DynamicFilter<R> SubsetFilter
         {
             get => base.SubsetFilter as DynamicFilter<R>;
+            set => base.SubsetFilter = value;
         }
 
         public bool HasFilter => !this.TableFilter.IsEmpty || !SubsetFilter.IsEmpty || LookupText.IsNotNullOrEmpty();
@@ -179,7 +177,7 @@ namespace Ragtime.TableViewer
             var genericType = objectType.GenericTypeArguments[0];
             // Needs the parameterless constructors, which seed SubsetFilter and Parameters before
             // parsing.
-            var result = Activator.CreateInstance(objectType);
+            var result = System.Activator.CreateInstance(objectType);
             var jarg = JToken.ReadFrom(reader);
             new GetTableDataConverter.Parser(serializer, genericType, result as GetTableDataArgs).Run(jarg);
             return result;
@@ -353,7 +351,7 @@ namespace Ragtime.TableViewer
                     AggFunction af;
                     // aggFunc is matched case-insensitively. A field with an unknown or missing
                     // aggFunc is still listed in ValueFields, but it gets no Aggregates entry.
-                    if (Enum.TryParse<AggFunction>((string)item["aggFunc"], true, out af))
+                    if (System.Enum.TryParse<AggFunction>((string)item["aggFunc"], true, out af))
                     {
                         _Result.Aggregates[f] = af;
                     }

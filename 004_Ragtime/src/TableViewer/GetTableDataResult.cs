@@ -2,9 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Ragtime.Cultures;
 using Ragtime.Dev;
-using Ragtime.Localization;
 
 namespace Ragtime.TableViewer
 {

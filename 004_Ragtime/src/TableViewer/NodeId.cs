@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using Ragtime.Cultures;
 using Ragtime.Dynamic;
-using Ragtime.Log;
 using Ragtime.Metadata;
 
 namespace Ragtime.TableViewer

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Ragtime.Cultures;
 using Ragtime.Data;
 using System;
 

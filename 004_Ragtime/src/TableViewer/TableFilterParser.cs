@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Ragtime.Cultures;
 using Ragtime.Dev;
 using Ragtime.Metadata;
 using Newtonsoft.Json;
@@ -157,7 +156,7 @@ namespace Ragtime.TableViewer
         {
             var type = _Metadata.Fields.Get(fieldName).ValueType.Type;
             var listType = typeof(List<>).MakeGenericType(type);
-            var list = (IList)Activator.CreateInstance(listType);
+            var list = (IList)System.Activator.CreateInstance(listType);
             bool hasNull = false;
             var values = (JArray)model["values"];
 
@@ -193,7 +192,7 @@ namespace Ragtime.TableViewer
         {
             var type = _Metadata.Fields.Get(fieldName).ValueType.Type;
             var listType = typeof(List<>).MakeGenericType(type);
-            var list = (IList)Activator.CreateInstance(listType);
+            var list = (IList)System.Activator.CreateInstance(listType);
             bool hasNull = false;
             var values = (JArray)model["values"];
 

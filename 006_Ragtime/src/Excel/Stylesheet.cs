@@ -121,7 +121,6 @@ namespace Ragtime.Excel
 		{
 			f.FormatId = 0U;
 			var r = GetOrAdd(_Stylesheet.CellFormats, f, _ => _NextCellFormatId++);
-			f.FormatId = r;
 			return r;
 		}
 

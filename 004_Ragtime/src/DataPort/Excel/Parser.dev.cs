@@ -194,7 +194,7 @@ namespace Ragtime.DataPort.Excel
 			using(var input = Input = new Reader(stream))
 			{
 				ReadHeader();
-				while(input.PeekCommand()!=Command.End)
+				while(input.PeekCommand()!=Command.Eof)
 				{
 					var command = input.ReadCommand();
 					switch(command)
@@ -252,7 +252,7 @@ namespace Ragtime.DataPort.Excel
 					typeName = Input.ReadString();
 					break;
 				case "Format":
-					Enum.TryParse(Input.ReadString(), true, out format);
+					System.Enum.TryParse(Input.ReadString(), true, out format);
 					break;
 				default:
 					throw new Exception("Bad property: " + property);

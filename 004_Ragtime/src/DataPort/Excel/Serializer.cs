@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
-using Ragtime.Linq;
 using Ragtime.Metadata;
 
 

@@ -75,7 +75,7 @@ namespace Ragtime.Reports.FastReport {
 			}
 		}
 
-		public static void Prepare(Report report)
+		public static void Prepare(global::FastReport.Report report)
 		{
             foreach (var obj in report.AllObjects.OfType<TextObjectBase>()) {
                 // Only custom hyperlinks carry encoded function values.

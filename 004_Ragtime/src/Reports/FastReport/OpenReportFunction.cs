@@ -39,7 +39,7 @@ namespace Ragtime.Reports.FastReport
         /// Returns null when the hyperlink value does not decode, so a click on a foreign link
         /// yields no response.
         /// </summary>
-        public static ClickResponse DoClick(Instance instance, global::FastReport.ReportComponentBase component, RenderOptions renderOptions)
+        internal static ClickResponse DoClick(Instance instance, global::FastReport.ReportComponentBase component, RenderOptions renderOptions)
         {
             var hValue = HDecode<HValue>(component.Hyperlink.Value);
             if (hValue == null)
@@ -48,7 +48,7 @@ namespace Ragtime.Reports.FastReport
             // The report name must resolve in the catalogue; the true flag is passed for both
             // lookups, so an unknown name is not silently skipped.
             var itemType = Cataloque.GetType(hValue.ReportName, true);
-            var item = Cataloque.GetItem<Report>(itemType, true);
+            var item = Cataloque.GetItem<Ragtime.Metadata.Report>(itemType, true);
 
             var response = new ClickResponse
             {
@@ -62,7 +62,7 @@ namespace Ragtime.Reports.FastReport
             {
                 var parametersType = Cataloque.GetType(item.Parameters, true);
                 var json = JsonConvert.SerializeObject(hValue.Parameters);
-                response.Parameters = Service.Deserialize(parametersType, json);
+                response.Parameters = Ragtime.Serialization.Service.Deserialize(parametersType, json);
             }
 
             return response;

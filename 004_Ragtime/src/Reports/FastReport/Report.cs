@@ -22,7 +22,7 @@ namespace Ragtime.Reports.FastReport
         : IDesignedReport
         , IRuntime
     {
-        public Report(Ragtime.Metadata.Report metadata, Resource template, Parameters parameters)
+        public Report(Ragtime.Metadata.Report metadata, Ragtime.Runtime.Resource template, Parameters parameters)
         {
             _Metadata = metadata;
             _Template = template;
@@ -30,7 +30,7 @@ namespace Ragtime.Reports.FastReport
         }
 
 
-        public Resource GetTemplate() =>
+        public Ragtime.Runtime.Resource GetTemplate() =>
             _Template;
 
 
@@ -465,7 +465,7 @@ namespace Ragtime.Reports.FastReport
 
 
         private readonly Ragtime.Metadata.Report _Metadata;
-        private readonly Resource _Template;
+        private readonly Ragtime.Runtime.Resource _Template;
         private readonly Dictionary<String, IEnumerable> _Data = new Dictionary<String, IEnumerable>();
         private readonly List<Action> _Cleanup = new List<Action>();
         private Parameters _Parameters;

@@ -53,7 +53,7 @@ namespace Ragtime.Reports.FastReport
         /// Copies the decoded items into the response shape; returns null when the hyperlink value
         /// does not decode.
         /// </summary>
-        public static ClickResponse DoClick(Instance instance, global::FastReport.ReportComponentBase component, RenderOptions renderOptions)
+        internal static ClickResponse DoClick(Instance instance, global::FastReport.ReportComponentBase component, RenderOptions renderOptions)
         {
             var hValue = HDecode<HValue>(component.Hyperlink.Value);
             if (hValue == null)

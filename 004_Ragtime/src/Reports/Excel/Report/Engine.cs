@@ -6,14 +6,10 @@ using System.Linq;
 using Ragtime;
 using Ragtime.Metadata;
 using Ragtime.Data;
-using Ragtime.FilterSet;
 using Ragtime.Jobs;
-using Ragtime.Planner;
 using Ragtime.TableViewer;
-using Ragtime.Web;
 using System.Drawing;
 using Newtonsoft.Json;
-using Ragtime.Domain;
 
 using OfficeOpenXml;
 using OfficeOpenXml.Style;

@@ -4,9 +4,6 @@ using Ragtime;
 using Ragtime.Metadata;
 using Ragtime.Data;
 using Ragtime.Dev;
-using Ragtime.Domain;
-using Ragtime.FilterSet;
-using Ragtime.Planner;
 using Ragtime.TableViewer;
 
 namespace Ragtime.Reports.Excel.Report

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ragtime.Linq;
 
 namespace Ragtime.Reports.Excel.Table
 {
