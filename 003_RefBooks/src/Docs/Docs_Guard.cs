@@ -6,12 +6,6 @@ using Ragtime;
 using Ragtime.RefObject;
 using Ragtime.Security;
 using Ragtime.Metadata;
-using Ragtime.Util;
-using Ragtime.Logging;
-using Ragtime.Workflow;
-using linq2db;
-using Ragtime.Periodicity;
-using Ragtime.Db;
 
 namespace Docs
 {

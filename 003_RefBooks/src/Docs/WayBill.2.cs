@@ -10,7 +10,6 @@ using LinqToDB.Mapping;
 using System.Linq.Expressions;
 using Ragtime.StateModel;
 using Newtonsoft.Json;
-using DocsWorkflow;
 
 namespace Docs
 {
@@ -24,8 +23,8 @@ namespace Docs
         }
 
         /// <summary>
-        /// Adds one register record per goods line. Buy posts to Stock and every other type to
-        /// Expense, dated DocDate.
+        /// Adds one register record per goods line. Buy posts a Receipt and every other type an
+        /// Expence, dated DocDate.
         /// </summary>
         partial void DoMotionForExecuteTransition(IMotions motions, string comment = null)
         {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using Ragtime;
-using Ragtime.Console;
 using Ragtime.Metadata;
 using Ragtime.RefObject;
 using Ragtime.Security;
@@ -29,14 +28,13 @@ using Ex = System.Linq.Expressions.Expression;
 using Ragtime.Calculation;
 using System.Xml.XPath;
 using Newtonsoft.Json;
-using DocsWorkflow;
 
 namespace Docs
 {
-    [Metadata(typeof(WayBill), "0a5c7cc1-52c3-400a-b0e8-aed6cabfcdb0", GenerateList = true)]
+    [MetadataItem(typeof(WayBill), "0a5c7cc1-52c3-400a-b0e8-aed6cabfcdb0", "")]
     [Table("doc_WayBill", IsColumnAttributeRequired = true)]
     [CodeGen(true)]
-    public partial class WayBill : IAny, IDocsGuardKeys, IRefObject, IReferencable, IDocument, IHasEditions, IHasHistory, IHasStateModel, IExportable, IImportable
+    public partial class WayBill : IAny, IDocsGuardKeys, IRefObject, Ragtime.RefObject.IReferencable, IDocument, IHasEditions, IHasHistory, IHasStateModel, IExportable, IImportable
     {
         /// <summary>
         /// Lifecycle hooks. MakeNew raises BeforeMakeNew, then OnMakeNew. Complete raises
@@ -892,7 +890,7 @@ namespace Docs
         /// </summary>
         public static IQueryable<WayBill> Records(bool withKilled, bool withHidden)
         {
-            var result = Table(true);
+            IQueryable<WayBill> result = Table(true);
 
             if (!withKilled) result = result.Where(_ => ! _.Killed);
             if (!withHidden) result = result.Where(_ => ! _.Hidden);
@@ -1148,7 +1146,7 @@ namespace Docs
 
 				BeforeStore.Delegate?.Invoke(this);
 
-				this.InsertOrReplace();
+				Database.InsertOrReplace(this);
 				// Lines are rewritten only when the list was loaded or assigned. If MatLines was
 				// never touched, the stored lines stay as they are. When the list is present,
 				// every stored row for this Ref is deleted and the whole list is inserted again,
@@ -1156,7 +1154,7 @@ namespace Docs
 				if (δMatLines != null)
 				{
 					MatLine.Table(Ref).Delete();
-					δMatLines.BulkCopy();
+					Database.BulkCopy(δMatLines);
 				}
 
 				this.WriteLog();
@@ -1186,14 +1184,14 @@ namespace Docs
 					BeforeStore.Delegate?.Invoke(record);
 				}
 
-				records.Merge();
+				Database.Merge(records);
 				{
 					// Same rule as in the single Store, applied per record. Only records whose
 					// lines were loaded get their stored lines replaced, and the delete and insert
 					// cover all such records at once.
 					var refs = records.Where(r => r.δMatLines != null).Select(a => a.Ref).ToArray();
 					MatLine.Table().Where(_ => refs.Contains(_.OwnerRef)).Delete();
-					records.Where(r => r.δMatLines != null).SelectMany(a => a.δMatLines).BulkCopy();
+					Database.BulkCopy(records.Where(r => r.δMatLines != null).SelectMany(a => a.δMatLines));
 				}
 				
 				WriteLog(records);
@@ -1343,7 +1341,7 @@ namespace Docs
             return global::Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
         }
 
-        Guid IReferencable.TypeId => GetMetadata().Id;
+        Guid Ragtime.RefObject.IReferencable.TypeId => GetMetadata().Id;
 
         /// <summary>
         /// Возвращает одну из табличных частей документа
@@ -1863,7 +1861,7 @@ namespace Docs
             global::LinqToDB.Linq.Expressions.MapMember<WayBill>
             (
                 _ => _.State(),
-                r => (int)r._State & 0xFF
+                (System.Linq.Expressions.Expression<Func<WayBill, int>>)(r => (int)r._State & 0xFF)
             );
             BeforeKill += e =>
             {
@@ -2358,12 +2356,12 @@ namespace Docs
 
                 protected override Ragtime.Calculation.IProperties Properties => Ragtime.Utils.Cached(ref _Properties, () => new Properties(_Index));
 
-                protected override bool HasProperty(Property p) => _Index.Contains(p);
+                protected override bool HasProperty(Ragtime.Calculation.Property p) => _Index.Contains(p);
 
                 private static Property<Calculation, Int32> _NProperty
-                    = new Property<Calculation, Int32>("N", "MatLines.N", true, r => r._Value.N);
+                    = new Property<Calculation, Int32>("N", "MatLines.N", true, r => r._Value.N, null, null);
                 private static Property<Calculation, Guid> _MatRefProperty
-                    = new Property<Calculation, Guid>("MatRef", "MatLines.MatRef", true, r => r._Value.MatRef);
+                    = new Property<Calculation, Guid>("MatRef", "MatLines.MatRef", true, r => r._Value.MatRef, null, null);
                 private static Property<Calculation, RefBooks.ref_cmn_Mat> _MatProperty
                     = new Property<Calculation, RefBooks.ref_cmn_Mat>("MatRef", "MatLines.MatRef", false, r => r._Value.Mat, null, null, r => new RefBooks.ref_cmn_Mat());
                 private static Property<Calculation, Guid> _OkeiRefProperty
@@ -2371,9 +2369,9 @@ namespace Docs
                 private static Property<Calculation, RefBooks.ref_cmn_OKEI> _OkeiProperty
                     = new Property<Calculation, RefBooks.ref_cmn_OKEI>("OkeiRef", "MatLines.OkeiRef", false, r => r._Value.Okei, (r, v) => { }, r => r._Value.Okei, r => new RefBooks.ref_cmn_OKEI());
                 private static Property<Calculation, Decimal> _QuantityProperty
-                    = new Property<Calculation, Decimal>("Quantity", "MatLines.Quantity", true, r => r._Value.Quantity);
+                    = new Property<Calculation, Decimal>("Quantity", "MatLines.Quantity", true, r => r._Value.Quantity, null, null);
                 private static Property<Calculation, Decimal> _PriceProperty
-                    = new Property<Calculation, Decimal>("Price", "MatLines.Price", true, r => r._Value.Price);
+                    = new Property<Calculation, Decimal>("Price", "MatLines.Price", true, r => r._Value.Price, null, null);
                 /// <summary>
                 /// Summa has calcSum as its formula and a setter that writes the result back to the
                 /// line.
@@ -2381,7 +2379,7 @@ namespace Docs
                 private static Property<Calculation, Decimal> _SummaProperty
                     = new Property<Calculation, Decimal>("Summa", "MatLines.Summa", true, r => r._Value.Summa, (r, v) => r._Value.Summa = v, a => a.calcSum());
 
-                private static HashSet<Property> _Index = new HashSet<Property>
+                private static HashSet<Ragtime.Calculation.Property> _Index = new HashSet<Ragtime.Calculation.Property>
                 {
                     _NProperty,
                     _MatRefProperty,
@@ -2427,7 +2425,7 @@ namespace Docs
 
             public static IQueryable<MatLine> Records(bool withKilled, bool withHidden)
             {
-                var result = Table(true);
+                IQueryable<MatLine> result = Table(true);
 
                 // The killed and hidden filters go through Owner, so they join the header table.
                 // Records(ownerRef) passes true for both, so lines of a killed or hidden document
@@ -2619,65 +2617,65 @@ namespace Docs
             protected override Ragtime.Calculation.IProperties Properties => Ragtime.Utils.Cached(ref _Properties, () => new Properties(_Index));
 
             private static Property<Calculation, Guid> _RefProperty
-                = new Property<Calculation, Guid>("Ref", "Ref", true, r => r._Value.Ref);
+                = new Property<Calculation, Guid>("Ref", "Ref", true, r => r._Value.Ref, null, null);
             private static Property<Calculation, Guid> _FamilyRefProperty
-                = new Property<Calculation, Guid>("FamilyRef", "FamilyRef", true, r => r._Value.FamilyRef);
+                = new Property<Calculation, Guid>("FamilyRef", "FamilyRef", true, r => r._Value.FamilyRef, null, null);
             private static Property<Calculation, String> _PresentationProperty
-                = new Property<Calculation, String>("Presentation", "Presentation", true, r => r._Value.Presentation);
+                = new Property<Calculation, String>("Presentation", "Presentation", true, r => r._Value.Presentation, null, null);
             private static Property<Calculation, Boolean> _HiddenProperty
-                = new Property<Calculation, Boolean>("Hidden", "Hidden", true, r => r._Value.Hidden);
+                = new Property<Calculation, Boolean>("Hidden", "Hidden", true, r => r._Value.Hidden, null, null);
             private static Property<Calculation, List<Ragtime.Log>> _LogProperty
-                = new Property<Calculation, List<Ragtime.Log>>("Log", "Log", false, r => r._Value.Log);
+                = new Property<Calculation, List<Ragtime.Log>>("Log", "Log", false, r => r._Value.Log, null, null);
             private static Property<Calculation, List<IRefObject>> _SlavesProperty
-                = new Property<Calculation, List<IRefObject>>("Slaves", "Slaves", false, r => r._Value.Slaves);
+                = new Property<Calculation, List<IRefObject>>("Slaves", "Slaves", false, r => r._Value.Slaves, null, null);
             private static Property<Calculation, Guid> _VerProperty
-                = new Property<Calculation, Guid>("Ver", "Ver", true, r => r._Value.Ver);
+                = new Property<Calculation, Guid>("Ver", "Ver", true, r => r._Value.Ver, null, null);
             private static Property<Calculation, Boolean> _KilledProperty
-                = new Property<Calculation, Boolean>("Killed", "Killed", true, r => r._Value.Killed);
+                = new Property<Calculation, Boolean>("Killed", "Killed", true, r => r._Value.Killed, null, null);
             private static Property<Calculation, Discussion> _LastDiscussionMessageProperty
-                = new Property<Calculation, Discussion>("LastDiscussionMessage", "LastDiscussionMessage", false, r => r._Value.LastDiscussionMessage);
+                = new Property<Calculation, Discussion>("LastDiscussionMessage", "LastDiscussionMessage", false, r => r._Value.LastDiscussionMessage, null, null);
             private static Property<Calculation, Int32> _DiscussionMessageCountProperty
-                = new Property<Calculation, Int32>("DiscussionMessageCount", "DiscussionMessageCount", false, r => r._Value.DiscussionMessageCount);
+                = new Property<Calculation, Int32>("DiscussionMessageCount", "DiscussionMessageCount", false, r => r._Value.DiscussionMessageCount, null, null);
             private static Property<Calculation, Int32> _AttachmentsCountProperty
-                = new Property<Calculation, Int32>("AttachmentsCount", "AttachmentsCount", false, r => r._Value.AttachmentsCount);
+                = new Property<Calculation, Int32>("AttachmentsCount", "AttachmentsCount", false, r => r._Value.AttachmentsCount, null, null);
             private static Property<Calculation, Guid> _LabelThumbprintProperty
-                = new Property<Calculation, Guid>("LabelThumbprint", "LabelThumbprint", true, r => r._Value.LabelThumbprint);
+                = new Property<Calculation, Guid>("LabelThumbprint", "LabelThumbprint", true, r => r._Value.LabelThumbprint, null, null);
             private static Property<Calculation, Int32> _EditionProperty
-                = new Property<Calculation, Int32>("Edition", "Edition", true, r => r._Value.Edition);
+                = new Property<Calculation, Int32>("Edition", "Edition", true, r => r._Value.Edition, null, null);
             private static Property<Calculation, DateTimeOffset> _CreateEditionDateProperty
-                = new Property<Calculation, DateTimeOffset>("CreateEditionDate", "CreateEditionDate", true, r => r._Value.CreateEditionDate);
+                = new Property<Calculation, DateTimeOffset>("CreateEditionDate", "CreateEditionDate", true, r => r._Value.CreateEditionDate, null, null);
             private static Property<Calculation, Guid> _CreateEditionUserRefProperty
-                = new Property<Calculation, Guid>("CreateEditionUserRef", "CreateEditionUserRef", true, r => r._Value.CreateEditionUserRef);
+                = new Property<Calculation, Guid>("CreateEditionUserRef", "CreateEditionUserRef", true, r => r._Value.CreateEditionUserRef, null, null);
             private static Property<Calculation, Ragtime.Security.User> _CreateEditionUserProperty
                 = new Property<Calculation, Ragtime.Security.User>("CreateEditionUserRef", "CreateEditionUserRef", false, r => r._Value.CreateEditionUser, null, null, r => new Ragtime.Security.User());
             private static Property<Calculation, Boolean> _IsOldEditionProperty
-                = new Property<Calculation, Boolean>("IsOldEdition", "IsOldEdition", false, r => r._Value.IsOldEdition);
+                = new Property<Calculation, Boolean>("IsOldEdition", "IsOldEdition", false, r => r._Value.IsOldEdition, null, null);
             private static Property<Calculation, Guid> _DraftRefProperty
-                = new Property<Calculation, Guid>("DraftRef", "DraftRef", true, r => r._Value.DraftRef);
+                = new Property<Calculation, Guid>("DraftRef", "DraftRef", true, r => r._Value.DraftRef, null, null);
             private static Property<Calculation, Boolean> _HasDraftProperty
-                = new Property<Calculation, Boolean>("HasDraft", "HasDraft", true, r => r._Value.HasDraft);
+                = new Property<Calculation, Boolean>("HasDraft", "HasDraft", true, r => r._Value.HasDraft, null, null);
             private static Property<Calculation, WayBillState> __StateProperty
-                = new Property<Calculation, WayBillState>("_State", "_State", true, r => r._Value._State);
+                = new Property<Calculation, WayBillState>("_State", "_State", true, r => r._Value._State, null, null);
             private static Property<Calculation, Guid> _CreateUserRefProperty
-                = new Property<Calculation, Guid>("CreateUserRef", "CreateUserRef", true, r => r._Value.CreateUserRef);
+                = new Property<Calculation, Guid>("CreateUserRef", "CreateUserRef", true, r => r._Value.CreateUserRef, null, null);
             private static Property<Calculation, Ragtime.Security.User> _CreateUserProperty
                 = new Property<Calculation, Ragtime.Security.User>("CreateUserRef", "CreateUserRef", false, r => r._Value.CreateUser, null, null, r => new Ragtime.Security.User());
             private static Property<Calculation, DateTimeOffset> _CreateDateProperty
-                = new Property<Calculation, DateTimeOffset>("CreateDate", "CreateDate", true, r => r._Value.CreateDate);
+                = new Property<Calculation, DateTimeOffset>("CreateDate", "CreateDate", true, r => r._Value.CreateDate, null, null);
             private static Property<Calculation, Guid> _ModifyUserRefProperty
-                = new Property<Calculation, Guid>("ModifyUserRef", "ModifyUserRef", true, r => r._Value.ModifyUserRef);
+                = new Property<Calculation, Guid>("ModifyUserRef", "ModifyUserRef", true, r => r._Value.ModifyUserRef, null, null);
             private static Property<Calculation, Ragtime.Security.User> _ModifyUserProperty
                 = new Property<Calculation, Ragtime.Security.User>("ModifyUserRef", "ModifyUserRef", false, r => r._Value.ModifyUser, null, null, r => new Ragtime.Security.User());
             private static Property<Calculation, DateTimeOffset> _ModifyDateProperty
-                = new Property<Calculation, DateTimeOffset>("ModifyDate", "ModifyDate", true, r => r._Value.ModifyDate);
+                = new Property<Calculation, DateTimeOffset>("ModifyDate", "ModifyDate", true, r => r._Value.ModifyDate, null, null);
             private static Property<Calculation, String> _DocNoProperty
-                = new Property<Calculation, String>("DocNo", "DocNo", true, r => r._Value.DocNo);
+                = new Property<Calculation, String>("DocNo", "DocNo", true, r => r._Value.DocNo, null, null);
             private static Property<Calculation, Guid> _DocNo_NumberRefProperty
-                = new Property<Calculation, Guid>("DocNo_NumberRef", "DocNo_NumberRef", true, r => r._Value.DocNo_NumberRef);
+                = new Property<Calculation, Guid>("DocNo_NumberRef", "DocNo_NumberRef", true, r => r._Value.DocNo_NumberRef, null, null);
             private static Property<Calculation, DateTime> _DocDateProperty
-                = new Property<Calculation, DateTime>("DocDate", "DocDate", true, r => r._Value.DocDate);
+                = new Property<Calculation, DateTime>("DocDate", "DocDate", true, r => r._Value.DocDate, null, null);
             private static Property<Calculation, WayBillType> _TypeProperty
-                = new Property<Calculation, WayBillType>("Type", "Type", true, r => r._Value.Type);
+                = new Property<Calculation, WayBillType>("Type", "Type", true, r => r._Value.Type, null, null);
             private static Property<Calculation, Decimal> _TotalSummaProperty
                 = new Property<Calculation, Decimal>
                 (
@@ -2689,8 +2687,8 @@ namespace Docs
 					a => a.calcTotalSum()
                 );
 
-            protected override bool HasProperty(Property p) => _Index.Contains(p);
-            private static HashSet<Property> _Index = new HashSet<Property>
+            protected override bool HasProperty(Ragtime.Calculation.Property p) => _Index.Contains(p);
+            private static HashSet<Ragtime.Calculation.Property> _Index = new HashSet<Ragtime.Calculation.Property>
             {
 				_RefProperty,
 				_FamilyRefProperty,

@@ -1,6 +1,5 @@
 using System;
 using Ragtime;
-using Ragtime.Common;
 using Ragtime.Metadata;
 
 namespace Docs

@@ -4,17 +4,12 @@ using System.ComponentModel.Design.Serialization;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using System.Runtime.CompilerServices;
-using System.Windows.Threading;
-using System.Windows;
 using System.Data.Common;
 using System.Data.SqlClient;
 
 using Ragtime;
-using Ragtime.Common;
 using Ragtime.Dev;
-using Ragtime.Core;
 using Ragtime.Metadata;
-using Ragtime.Extensions;
 
 using LinqToDB;
 

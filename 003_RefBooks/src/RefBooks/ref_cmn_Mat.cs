@@ -16,8 +16,6 @@ using Ragtime.Dev;
 using Ragtime.ImportExport;
 using Ragtime.Metadata;
 using Ragtime.RefObject;
-using Ragtime.RefObject.Slaves;
-using Ragtime.RefObject.Log;
 using Ragtime.Runtime;
 using Ragtime.Security;
 using Ragtime.Serialization;
@@ -31,7 +29,7 @@ namespace RefBooks {
 	[MetadataLocationAttribute("MyFirstApplication.Main", "RefBooks.ref_cmn_Mat", "RefBooks.ref_cmn_Mat", @"C:\Work\MyFirstApplication\MyFirstApplication.Main\Src\RefBooks\ref_cmn_Mat.metadata")]
 	[MetadataItemAttribute(typeof(ref_cmn_Mat), "b183f792-a4e8-4b08-907b-267725d86457", "")]
 	[TableAttribute("ref_cmn_Mat", IsColumnAttributeRequired=true)]
-	public class ref_cmn_Mat : IAny, IRefObject, IReferencable, IHasFulltextLookup, IExportable, IImportable {
+	public class ref_cmn_Mat : IAny, IRefObject, Ragtime.RefObject.IReferencable, IHasFulltextLookup, IExportable, IImportable {
 		#region Collection
 		public static Event<EntityEventHandler<ref_cmn_Mat>> BeforeMakeNew = new Event<EntityEventHandler<ref_cmn_Mat>>();
 		public static Event<NewEventHandler<Guid, ref_cmn_Mat>> OnMakeNew = new Event<NewEventHandler<Guid, ref_cmn_Mat>>();
@@ -534,7 +532,7 @@ namespace RefBooks {
 
 		#region PessimisticLocking
 
-		Guid IReferencable.TypeId { get => GetMetadata().Id; }
+		Guid Ragtime.RefObject.IReferencable.TypeId { get => GetMetadata().Id; }
 
 		#endregion PessimisticLocking
 

@@ -17,8 +17,6 @@ using Ragtime.Presentation;
 using Ragtime.RefObject;
 using Ragtime.Security;
 using Ragtime.Serialization;
-using Ragtime.Services;
-using Ragtime.Services.WebClient;
 using Ragtime.TableViewer;
 using Ragtime.ViewModel;
 using Log = Ragtime.Log;
@@ -30,7 +28,7 @@ namespace RefBooks
 	[MetadataLocation("MyFirstApplication.Main", "RefBooks.ref_cmn_OKEI", "RefBooks.ref_cmn_OKEI", @"C:\Work\MyFirstApplication\MyFirstApplication.Main\Src\RefBooks\ref_cmn_OKEI.metadata")]
 	[MetadataItem(typeof(ref_cmn_OKEI), "3b879463-f03c-4940-a229-adfb0dfc3b97", "")]
 	[Table(@"ref_cmn_OKEI", IsColumnAttributeRequired = true)]
-	public partial class ref_cmn_OKEI : IAny, IRefObject, IReferencable, IHasFulltextLookup, IExportable, IImportable
+	public partial class ref_cmn_OKEI : IAny, IRefObject, Ragtime.RefObject.IReferencable, IHasFulltextLookup, IExportable, IImportable
 	{
 		public static Ragtime.Event<EntityEventHandler<ref_cmn_OKEI>> BeforeMakeNew = new Event<EntityEventHandler<ref_cmn_OKEI>>();
 		public static Ragtime.Event<NewEventHandler<Guid, ref_cmn_OKEI>> OnMakeNew = new Event<NewEventHandler<Guid, ref_cmn_OKEI>>();

@@ -15,8 +15,6 @@ using Ragtime.Presentation;
 using Ragtime.RefObject;
 using Ragtime.Security;
 using Ragtime.Serialization;
-using Ragtime.Services;
-using Ragtime.Services.WebClient;
 
 namespace RefBooks
 {

@@ -352,7 +352,7 @@ namespace RefBooks
 		public void AddLog(Ragtime.Log logRecord) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, logRecord);
 		public Ragtime.Log AddLog(Action<Ragtime.Log> init) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, init);
 		public Ragtime.Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
-		Guid IReferencable.TypeId { get => GetMetadata().Id; }
+		Guid Ragtime.RefObject.IReferencable.TypeId { get => GetMetadata().Id; }
 
 		public IEnumerable<object> GetTablePart(string name)
 		{
@@ -430,21 +430,21 @@ namespace RefBooks
 			var type = typeof(ref_cmn_OKEI);
 			// When no trait exists for this type, none of the trait hooks are wired, saving calls
 			// on every event.
-			if (!Trait.Exists(type)) return;
+			if (!Ragtime.RefObject.Trait.Exists(type)) return;
 			BeforeMakeNew += (ref_cmn_OKEI e) => e.ΞTraits.GetAll(e, true);
-			OnMakeNew += (owner, sourceRef) => Trait.CodeHelper.MakeNew(owner, sourceRef);
-			OnComplete += (owner) => Trait.CodeHelper.Complete(owner);
-			OnCalculate += (owner, sources, result) => Trait.CodeHelper.Calculate(owner, sources, result);
-			OnValidate += (owner, getOld, getDiff) => Trait.CodeHelper.Validate(owner);
-			OnApplyRules += (owner) => Trait.CodeHelper.ApplyRules(owner);
-			BeforeStore += (owner) => Trait.CodeHelper.BeforeStore(owner);
-			AfterStore += (owner) => Trait.CodeHelper.Store(owner);
-			BeforeDelete += (ownerRef, getOld) => Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
-			AfterDelete += (ownerRef, getOld) => Trait.CodeHelper.Delete(type, ownerRef, getOld);
-			BeforeKill += (owner) => Trait.CodeHelper.BeforeKill(owner);
-			AfterKill += (owner) => Trait.CodeHelper.AfterKill(owner);
-			BeforeRevive += (owner) => Trait.CodeHelper.BeforeRevive(owner);
-			AfterRevive += (owner) => Trait.CodeHelper.AfterRevive(owner);
+			OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
+			OnComplete += (owner) => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
+			OnCalculate += (owner, sources, result) => Ragtime.RefObject.Trait.CodeHelper.Calculate(owner, sources, result);
+			OnValidate += (owner, getOld, getDiff) => Ragtime.RefObject.Trait.CodeHelper.Validate(owner);
+			OnApplyRules += (owner) => Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
+			BeforeStore += (owner) => Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
+			AfterStore += (owner) => Ragtime.RefObject.Trait.CodeHelper.Store(owner);
+			BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
+			AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(type, ownerRef, getOld);
+			BeforeKill += (owner) => Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
+			AfterKill += (owner) => Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
+			BeforeRevive += (owner) => Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
+			AfterRevive += (owner) => Ragtime.RefObject.Trait.CodeHelper.AfterRevive(owner);
 		}
 	}
 }

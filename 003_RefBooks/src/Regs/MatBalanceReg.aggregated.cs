@@ -9,34 +9,13 @@ using System.Reflection;
 using System.CodeDom.Compiler;
 
 using Ragtime;
-using Ragtime.Commands;
 using Ragtime.Data;
 using Ragtime.DataService;
-using Ragtime.DataSheet;
-using Ragtime.DocOperation;
-using Ragtime.Exceptions;
-using Ragtime.Form;
-using Ragtime.FullText;
-using Ragtime.Journal;
-using Ragtime.MapPath;
 using Ragtime.Metadata;
-using Ragtime.Office;
-using Ragtime.Plan;
 using Ragtime.RefObject;
-using Ragtime.RefObject.Aspects;
 using Ragtime.Runtime;
 using Ragtime.Security;
 using Ragtime.Serialization;
-using Ragtime.Server;
-using Ragtime.Thinclient;
-using Ragtime.Toolbar;
-using Ragtime.Ui;
-using Ragtime.Ui.Web;
-using Ragtime.Ui.Web.Mvc;
-using Ragtime.Upgrade;
-using Ragtime.Workflow;
-using Ragtime.Workflow.Activities;
-using Ragtime.Workflow.Design;
 
 using LinqToDB;
 using LinqToDB.Expressions;
@@ -56,7 +35,7 @@ namespace Regs {
             private Guid ΞId;
             private Ragtime.AccReg.ItemType ΞItemType;
             private Guid ΞOwnerRef;
-            private IReferencable ΞOwner;
+            private Ragtime.RefObject.IReferencable ΞOwner;
             private Guid ΞOwnerTypeId;
             private string ΞOwnerTypeCaption;
             private int ΞOwnerEdition;
@@ -107,7 +86,7 @@ namespace Regs {
             public static Field OwnerRefMetadata { get { return Metadata.Fields.Get("OwnerRef"); } }
             
             [AssociationAttribute(ThisKey="OwnerRef,OwnerTypeId", OtherKey="Ref,TypeId", CanBeNull=true)]
-            public IReferencable Owner {
+            public Ragtime.RefObject.IReferencable Owner {
                 get { return CodeHelper.GetCached(OwnerRef, OwnerTypeId, ref ΞOwner); }
                 set { CodeHelper.SetCached(ref ΞOwner, value, a => OwnerRef = a, a => OwnerTypeId = a); }
             }

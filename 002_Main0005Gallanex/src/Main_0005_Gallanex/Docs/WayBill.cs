@@ -6,8 +6,6 @@ using Ragtime;
 using Ragtime.Data;
 using Ragtime.Data.DbUpgrade;
 using static Ragtime.Data.DbUpgrade.StdTables;
-using Ragtime.Docs;
-using Ragtime.DistributedObjects;
 using Ragtime.Metadata;
 
 namespace Main_0005_Gallanex.Docs

@@ -1,12 +1,10 @@
 ///<remarks>This file is generated.</remarks>
 using Ragtime;
 using Ragtime.Dev;
-using Ragtime.Plugin.DataService;
 using Ragtime.Data;
 using Ragtime.TableViewer;
 using LinqToDB;
 using Ragtime.Reports.FastReport.DataService;
-using Ragtime.Plugin.Reports.FastReport;
 namespace Ragtime.Private {
   /// <summary>
   /// Report data service for the material stock report: Start opens a report instance and Reload
@@ -25,9 +23,9 @@ namespace Ragtime.Private {
     [Ragtime.DataService.Method()] //3
     static void Reload(Ragtime.DataService.Call call) {
       var args = call.GetParam<ReloadArgs<global::Reports.MatRests.Parameters>>("args");
-      // allowCreate lets a reload recreate an instance that no longer exists, using the original
-      // start parameters.
-      var instance = Instance.Get(args.Start.InstanceId, allowCreate: true);
+      // An instance that no longer exists (closed or expired) is refused; the client starts the
+      // report again.
+      var instance = Instance.Get(args.Start.InstanceId, true);
       var reportSource = new global::Reports.MatRests(args.Start.Parameters);
       var result = new ReloadResponse();
       // The page is read only when Reload returns false; otherwise Get stays unset in the
