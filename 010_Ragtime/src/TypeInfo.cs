@@ -34,7 +34,7 @@ namespace Ragtime
 		{
 			typeof(Byte).FullName,
 			typeof(SByte).FullName,
-			typeof(Enum).FullName,
+			typeof(System.Enum).FullName,
 			typeof(Int16).FullName,
 			typeof(Int32).FullName,
 			typeof(Int64).FullName,
@@ -196,7 +196,7 @@ namespace Ragtime
 				CodeInfo.InternalName == typeof(Byte[]).FullName;
 
 			public override bool IsEnum =>
-				PrimitiveTypeName == typeof(Enum).FullName;
+				PrimitiveTypeName == typeof(System.Enum).FullName;
 
 			public override bool IsSystemObject =>
 				CodeInfo.InternalName == typeof(Object).FullName;
@@ -406,16 +406,16 @@ namespace Ragtime
 					if (IsEnum)
 					{
 						var result = new List<Metadata.EnumMember>();
-						var values = Enum.GetValues(Type);
+						var values = System.Enum.GetValues(Type);
 						foreach (var value in values)
 						{
 							var builder = new Metadata.EnumMember.Builder(null);
-							var valueName = Enum.GetName(Type, value);
+							var valueName = System.Enum.GetName(Type, value);
 							// Unboxing to Int32 throws for enums whose underlying type is not int.
 							builder.Value.Value = (Int32)value;
 							builder.Name.Value = valueName;
 							builder.Caption.Value = valueName;
-							result.Add(builder.Build(null, null));
+							result.Add(builder.Build(null, null, int.MinValue));
 						}
 						return result.ToArray();
 					}

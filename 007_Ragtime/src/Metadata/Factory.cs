@@ -90,9 +90,9 @@ namespace Ragtime.Metadata
 			if(element == null)
 				throw new ArgumentException("element");
 			
-			// By default the parser types are looked up in the Ragtime.Dev assembly.
+			// By default the parser types are looked up in the assembly that holds the metadata model.
 			if(assembly == null)
-				assembly = Assembly.Load("Ragtime.Dev");
+				assembly = typeof(Factory).Assembly;
 			
 			// The XML root name picks the type: <Foo> resolves the nested class
 			// "Ragtime.Metadata.Foo+Parser". The type lookup ignores case.
@@ -116,7 +116,7 @@ namespace Ragtime.Metadata
 				return null;
 			}
 			
-			var parserInstance = Activator.CreateInstance(parserType);
+			var parserInstance = System.Activator.CreateInstance(parserType);
 
 			try
 			{

@@ -36,7 +36,7 @@ namespace Ragtime.Data
 			{ typeof(DateTimeOffset).FullName, DataType.DateTimeOffset },
 			{ typeof(TimeSpan).FullName, DataType.Time },
 			{ typeof(Guid).FullName, DataType.Guid },
-			{ typeof(Enum).FullName, DataType.Int16 }
+			{ typeof(System.Enum).FullName, DataType.Int16 }
 		};
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace Ragtime.Data
 			// Int32.MaxValue; unparsable text leaves Length unset.
 			if (param.IsNullOrEmpty())
 				param = defaultValue;
-			if (param.eq("max"))
+			if (param.Eq("max"))
 				_Result.Length = Int32.MaxValue;
 			else if (Int32.TryParse(param, out var length))
 				_Result.Length = length;

@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using System.IO;
 using System.Diagnostics;
 using Ragtime;
-using Ragtime.Formats.Csv;
-using Ragtime.Formats.Xml;
 using System.Xml;
 using System.Xml.Linq;
 using System.Linq.Expressions;
@@ -124,9 +122,9 @@ namespace Ragtime.Metadata
 			builder.Name.Value = BALANCE_RECORD;
 			// The hash input is the register Id followed by "BalanceRecord", so the three
 			// generated records of one register get three different fixed Ids.
-			builder.Id.Value = MurmurGuid(new BinaryKeyBuilder().Append(Id).Append(builder.Name.Value).Build());
+			builder.Id.Value = Utils.MurmurGuid(new BinaryKeyBuilder().Append(Id).Append(builder.Name.Value).Build());
 			builder.Doc.Summary.Value = "Таблица остатков";
-			builder.Key.Fields.Value = Join(Dimensions.GetFieldNames(), ",");
+			builder.Key.Fields.Value = Utils.Join(Dimensions.GetFieldNames(), ",");
 			builder.Ui.Caption.Value = Ui.Caption + ": Остатки";
 			builder.Fields.AddRange(Dimensions.GetFields().Select(b => b.Clone(builder)));
 			builder.Fields.AddRange(Measures.GetFields().Select(b => b.Clone(builder)));
@@ -167,9 +165,9 @@ namespace Ragtime.Metadata
 			builder.Namespace.Value = this.Namespace;
 			builder.Class.Value = this.Name;
 			builder.Name.Value = TURNOVER_RECORD;
-			builder.Id.Value = MurmurGuid(new BinaryKeyBuilder().Append(Id).Append(builder.Name.Value).Build());
+			builder.Id.Value = Utils.MurmurGuid(new BinaryKeyBuilder().Append(Id).Append(builder.Name.Value).Build());
 			builder.Doc.Summary.Value = "Таблица оборотов";
-			builder.Key.Fields.Value = Join(Dimensions.GetFieldNames(), ",");
+			builder.Key.Fields.Value = Utils.Join(Dimensions.GetFieldNames(), ",");
 			builder.Ui.Caption.Value = Ui.Caption + ": Обороты";
 			builder.Fields.AddRange(Dimensions.GetFields().Select(b => b.Clone(builder)));
 			builder.Fields.AddRange(Measures.GetFields().Select(b => b.Clone(builder)));
@@ -190,9 +188,9 @@ namespace Ragtime.Metadata
 			builder.Name.Value = TOTALS_RECORD;
 			builder.Storage.Stored.Value = true;
 			builder.Storage.Name.Value = this.Storage.Name + "_Totals";
-			builder.Id.Value = MurmurGuid(new BinaryKeyBuilder().Append(Id).Append(builder.Name.Value).Build());
+			builder.Id.Value = Utils.MurmurGuid(new BinaryKeyBuilder().Append(Id).Append(builder.Name.Value).Build());
 			builder.Doc.Summary.Value = "Таблица итогов";
-			builder.Key.Fields.Value = Join(Dimensions.GetFieldNames().Append(PERIOD), ",");
+			builder.Key.Fields.Value = Utils.Join(Dimensions.GetFieldNames().Append(PERIOD), ",");
 			builder.Ui.Caption.Value = Ui.Caption + ": Итоги";
 			// Period goes first, ahead of the dimensions.
 			builder.Fields.Add(PeriodField.Clone(builder));
@@ -793,7 +791,7 @@ namespace Ragtime.Metadata
 				// The source XML bytes are kept as they were read; AsXmlBytes then returns them
 				// instead of serializing again.
 				if (source != null)
-					dest.ΞAsXmlBytes = SaveToBytes(source);
+					dest.ΞAsXmlBytes = Utils.SaveToBytes(source);
 				return dest;
 			}
 
@@ -865,7 +863,7 @@ namespace Ragtime.Metadata
 				NamePlural.GetDefaultValue = _ => this.Name.Value + "s";
 				// The caption falls back from the doc summary to the name, whichever comes first
 				// in this order; the plural caption then defaults to the caption.
-				Ui.Caption.GetDefaultValue = _ => new[] { this.Doc.Summary.Value, this.Name.Value }.OneOf();
+				Ui.Caption.GetDefaultValue = _ => Utils.OneOf(this.Doc.Summary.Value, this.Name.Value);
 				DbName.DefaultValue = "Main";
 				Ui.CaptionPlural.GetDefaultValue = _ => this.Ui.Caption.Value;
 				DoSetup();

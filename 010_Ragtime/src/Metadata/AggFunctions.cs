@@ -15,7 +15,7 @@ public static class AggFunctions
     /// </summary>
     public static IEnumerable<AggFunction> GetAll()
     {
-        foreach (AggFunction x in Enum.GetValues(typeof(AggFunction)))
+        foreach (AggFunction x in System.Enum.GetValues(typeof(AggFunction)))
         {
             if (x == AggFunction.None)
                 continue;
@@ -27,7 +27,7 @@ public static class AggFunctions
     public static IEnumerable<string> GetAllNames()
     {
         foreach (var x in GetAll())
-            yield return Enum.GetName(typeof(AggFunction), x)!;
+            yield return System.Enum.GetName(typeof(AggFunction), x)!;
     }
 
     /// <summary>

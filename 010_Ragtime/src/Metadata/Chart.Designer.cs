@@ -6,7 +6,6 @@ using System.ComponentModel;
 #pragma warning disable 0169,0219,1591
 
 using Microsoft.Language.Xml;
-using Ragtime.Metadata.Design.Xml;
 
 namespace Ragtime.Metadata
 {

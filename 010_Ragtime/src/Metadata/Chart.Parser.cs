@@ -5,7 +5,6 @@ using System.Xml.Linq;
 #nullable enable
 #pragma warning disable 0169,0219,1591
 
-using Ragtime.Metadata.Design.Xml;
 
 namespace Ragtime.Metadata
 {

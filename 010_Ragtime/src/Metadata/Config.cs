@@ -39,7 +39,7 @@ namespace Ragtime.Metadata
 				// optional Class, then Name: "A", "B", "C" gives "A.B.C", and with no Class it
 				// gives "A.C".
 				if(GetOwner() is IMetadataObject owner) return owner.FullName + "." + Name;
-				else return Namespace + IfAssigned(Class, "." + Class, "") + "." + Name;
+				else return Namespace + Utils.IfAssigned(Class, "." + Class, "") + "." + Name;
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace Ragtime.Metadata
 				// "A.B+C", and with no Class it gives "A.C". An owned object uses its owner's
 				// EntityType plus "+Name".
 				if(GetOwner() is IMetadataObject owner) return owner.EntityType + "+" + Name;
-				else return Namespace + IfAssigned(Class, "." + Class + "+", ".") + Name;
+				else return Namespace + Utils.IfAssigned(Class, "." + Class + "+", ".") + Name;
 			}
 		}
 

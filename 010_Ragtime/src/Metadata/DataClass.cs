@@ -604,18 +604,18 @@ namespace Ragtime.Metadata
 				result.Group = Group.Value;
 				result.ΞInfo.Set(Group);
 
-				result.Ui = Ui.Build(result);
+				result.Ui = Ui.Build(result, null, int.MinValue);
 
-				result.Storage = Storage.Build(result);
+				result.Storage = Storage.Build(result, null, int.MinValue);
 
-				result.Doc = Doc.Build(result);
+				result.Doc = Doc.Build(result, null, int.MinValue);
 
 				result.Internal = Internal.Value;
 				result.ΞInfo.Set(Internal);
 
-				result.Security = Security.Build(result);
+				result.Security = Security.Build(result, null, int.MinValue);
 
-				result.Key = Key.Build(result);
+				result.Key = Key.Build(result, null, int.MinValue);
 
 				result.RootFieldGroups = RootFieldGroups.Build(result);
 
@@ -1268,7 +1268,7 @@ namespace Ragtime.Metadata
 			{
 				if (e.Name == "Id")
 				{
-					Id = ParseGuid(e.Value);
+					Id = Parser<Builder>.ParseGuid(e.Value);
 					return true;
 				}
 				else if (e.Name == "DbName")
@@ -1326,7 +1326,7 @@ namespace Ragtime.Metadata
 				}
 				else if (e.Name == "Internal")
 				{
-					Internal = ParseBool(e.Value);
+					Internal = Parser<Builder>.ParseBool(e.Value);
 					return true;
 				}
 				else if (e.Name == "Security")
@@ -1382,7 +1382,7 @@ namespace Ragtime.Metadata
 					if (Subname != null)
 						throw new ArgumentException($"Bad name: {name}");
 
-					Id = ParseGuid(value);
+					Id = Parser<Builder>.ParseGuid(value);
 
 					return true;
 				}
@@ -1469,7 +1469,7 @@ namespace Ragtime.Metadata
 					if (Subname != null)
 						throw new ArgumentException($"Bad name: {name}");
 
-					Internal = ParseBool(value);
+					Internal = Parser<Builder>.ParseBool(value);
 
 					return true;
 				}

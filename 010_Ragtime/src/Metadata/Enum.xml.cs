@@ -123,7 +123,7 @@ namespace Ragtime.Metadata
 			{
 				// Computed once and cached; the cache is never cleared here.
 				if (ΞAsXmlBytes == null)
-					ΞAsXmlBytes = ((IMetadataObject)this).Serialize<Enum>(
+					ΞAsXmlBytes = this.Serialize<Enum>(
 						new Serializer()
 						, GetType().Name
 						, this

@@ -166,7 +166,7 @@ namespace Ragtime.Metadata
                     },
                     Ui =
                     {
-                        Hidden = { Value = FieldHide.True }
+                        Hidden = { Value = FieldHide.@true }
                     }
                 };
             }
@@ -214,7 +214,7 @@ namespace Ragtime.Metadata
                     NonClonable = { Value = true },
                     Ui =
                     {
-                        Hidden = { Value = FieldHide.True }
+                        Hidden = { Value = FieldHide.@true }
                     }
                 };
             }
@@ -231,7 +231,7 @@ namespace Ragtime.Metadata
                     },
                     Ui =
                     {
-                        Hidden = { Value = FieldHide.True }
+                        Hidden = { Value = FieldHide.@true }
                     }
                 };
             }
@@ -250,7 +250,7 @@ namespace Ragtime.Metadata
                     Internal = { Value = true },
                     Ui =
                     {
-                        Hidden = { Value = FieldHide.True }
+                        Hidden = { Value = FieldHide.@true }
                     }
                 };
             }
@@ -298,7 +298,7 @@ namespace Ragtime.Metadata
                     {
                         Hidden =
                         {
-                            DefaultValue = FieldHide.True
+                            DefaultValue = FieldHide.@true
                         }
                     }
                 };
@@ -323,7 +323,7 @@ namespace Ragtime.Metadata
                     {
                         Hidden =
                         {
-                            Value = FieldHide.True
+                            Value = FieldHide.@true
                         }
                     },
                     Storage =
@@ -533,7 +533,7 @@ namespace Ragtime.Metadata
                     Type.Value = "Guid";
                     Storage.CanBeNull.Value = false;
                     Storage.DefaultValue.Value = "NewId()";
-                    Ui.Hidden.Value = FieldHide.True;
+                    Ui.Hidden.Value = FieldHide.@true;
                 }
                 // A bare member name becomes a lambda. Example: "Total" becomes "_ => _.Total".
                 // Text that already contains "=>" is left as it is.
@@ -548,8 +548,8 @@ namespace Ragtime.Metadata
                 if(IsAuxiliary)
                     Ui.Hidden.Translate = (_, v) => v switch
                     {
-                        FieldHide.False => FieldHide.List,
-                        FieldHide.Form => FieldHide.True,
+                        FieldHide.@false => FieldHide.List,
+                        FieldHide.Form => FieldHide.@true,
                         _ => v
                     };
                 if(RecNo.Value)

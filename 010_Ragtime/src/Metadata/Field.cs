@@ -53,7 +53,7 @@ namespace Ragtime.Metadata
             if(AggFunctions != null)
                 foreach(var f in AggFunctions.Split(',').Select(b => b.Trim()).Where(b => !Ragtime.Utils.IsNullOrEmpty(b)))
                 {
-                    if(!Enum.TryParse<AggFunction>(f, true, out var d))
+                    if(!System.Enum.TryParse<AggFunction>(f, true, out var d))
                         throw new OperationError("4A5074560738", $"Bad AggFunction: {f}");
                     rv.Add(d);
                 }
@@ -146,7 +146,7 @@ namespace Ragtime.Metadata
                 var agg = (AggFunctions ?? "").Split(new[] { ',' },
                     StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
                 if(agg != null)
-                    if(Enum.TryParse<AggFunction>(agg, true, out var f))
+                    if(System.Enum.TryParse<AggFunction>(agg, true, out var f))
                         AggFunction = f;
             }
             // Runs after the defaults are filled in, so both the derived list and an explicit list
@@ -156,7 +156,7 @@ namespace Ragtime.Metadata
                     $"Тип поля {Name} {value.FullName} не совместим с агрегатной функцией {f}");
         }
 
-        protected override void DoSetCodeInfo(Dev.CodeInfo.Field value)
+        protected override void DoSetCodeInfo(Ragtime.Dev.CodeInfo.Field value)
         {
             base.DoSetCodeInfo(value);
             VirtualPath = value.VirtualPath;

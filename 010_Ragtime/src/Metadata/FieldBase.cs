@@ -10,7 +10,6 @@ namespace Ragtime.Metadata
     #region <Using> Using directives <Using>
     using System.Xml.Linq;
     using Ragtime;
-    using Ragtime.Dev.CodeInfo;
     using Ragtime.Metadata;
     using System.Linq.Expressions;
     using Ragtime.Metadata.Dev;
@@ -251,13 +250,13 @@ namespace Ragtime.Metadata
         #endregion <HasValueType>
 
         #region <SetCodeInfo> SetCodeInfo
-		void IFieldDev.SetCodeInfo(Field value) => DoSetCodeInfo(value);
+		void IFieldDev.SetCodeInfo(Ragtime.Dev.CodeInfo.Field value) => DoSetCodeInfo(value);
 		/// <summary>
 		/// RefTo and LinkTo get a type only when the code info carries one, so a plain field leaves
 		/// them untyped. The value itself must not be null, because value.Type is read before any
 		/// null check.
 		/// </summary>
-		protected virtual void DoSetCodeInfo(Field value)
+		protected virtual void DoSetCodeInfo(Ragtime.Dev.CodeInfo.Field value)
 		{
 			((IHasType)this).SetType(TypeInfo.Get(value.Type));
 			if (value.RefToType != null) ((IHasType)RefTo).SetType(TypeInfo.Get(value.RefToType));
@@ -467,7 +466,7 @@ namespace Ragtime.Metadata
 					// defaults that Populate then reads.
 					Setup();
 					ΞResult = new FieldBase(owner, collection, GetKey(), index);
-					((Item)ΞResult)._Position = _Position;
+					((FieldBase)ΞResult)._Position = _Position;
 					Populate((FieldBase)ΞResult);
 					Validate((FieldBase)ΞResult);
 				}
@@ -608,7 +607,7 @@ namespace Ragtime.Metadata
 			#region <DoValidate> DoValidate
 			private void DoValidate(FieldBase value)
 			{
-				((ItemBuilder)this).MustBeAssigned(value.Name, Name);
+				MustBeAssigned(value.Name, Name);
 				if (value.RefTo.Assigned)
 				{
 					// This rule matches GetColName: a reference name needs at least 4 characters
@@ -619,7 +618,7 @@ namespace Ragtime.Metadata
 				}
 				if (value.LinkTo.Assigned)
 				{
-					((ItemBuilder)this).MustBeAssigned(value.LinkTo.Name, LinkTo.Name);
+					MustBeAssigned(value.LinkTo.Name, LinkTo.Name);
 				}
 			}
 			#endregion <DoValidate>

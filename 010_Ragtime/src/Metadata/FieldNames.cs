@@ -8,7 +8,6 @@ using System.Xml.Linq;
 using System.Linq;
 using Microsoft.Language.Xml;
 using Ragtime.Dev;
-using Ragtime.Linq;
 using Ragtime.Metadata.Design;
 
 namespace Ragtime.Metadata
@@ -229,7 +228,7 @@ namespace Ragtime.Metadata
                         list.Add(r);
                         foreach(var a in fields[r].GetSupplementaryItems())
                         {
-                            var n = a.Name.Value;
+                            var n = ((FieldBase.Builder)a).Name.Value;
                             if(rr.Add(n))
                                 list.Add(n);
                         }

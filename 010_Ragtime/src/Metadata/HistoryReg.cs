@@ -7,7 +7,6 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Runtime.Serialization;
 using Ragtime.Metadata.Design;
-using Ragtime.ComponentModel;
 using Ragtime.Dev;
 using Microsoft.Language.Xml;
 
@@ -771,15 +770,15 @@ public class HistoryReg : Item
 			result.ΞInfo.Set(NamePlural);
 			result.Group = Group.Value;
 			result.ΞInfo.Set(Group);
-			result.Ui = Ui.Build(result);
-			result.Storage = Storage.Build(result);
-			result.Doc = Doc.Build(result);
+			result.Ui = Ui.Build(result, null, int.MinValue);
+			result.Storage = Storage.Build(result, null, int.MinValue);
+			result.Doc = Doc.Build(result, null, int.MinValue);
 			result.Internal = Internal.Value;
 			result.ΞInfo.Set(Internal);
-			result.Security = Security.Build(result);
+			result.Security = Security.Build(result, null, int.MinValue);
 			result.Fields = Fields.Build(result);
-			result.Dimensions = Dimensions.Build(result);
-			result.Measures = Measures.Build(result);
+			result.Dimensions = Dimensions.Build(result, null, int.MinValue);
+			result.Measures = Measures.Build(result, null, int.MinValue);
 			result.DefaultGranularity = DefaultGranularity.Value;
 			result.ΞInfo.Set(DefaultGranularity);
 			result.UseTransitionRef = UseTransitionRef.Value;
@@ -809,7 +808,7 @@ public class HistoryReg : Item
 			// NamePlural defaults to Name plus "s". For example, Name "Rate" gives "Rates". This
 			// default applies only when no NamePlural is given.
 			NamePlural.GetDefaultValue = _ => Name.Value + "s";
-			Ui.Caption.GetDefaultValue = _ => new[] { Doc.Summary.Value, Name.Value }.OneOf();
+			Ui.Caption.GetDefaultValue = _ => Utils.OneOf(Doc.Summary.Value, Name.Value);
 			DbName.DefaultValue = "Main";
 			// CaptionPlural defaults to whatever Caption resolves to, including Caption's own
 			// default.

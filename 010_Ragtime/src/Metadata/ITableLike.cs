@@ -45,7 +45,7 @@ namespace Ragtime.Metadata
 
         ICollection<ITableLike> Children { get; }
 
-        Type EntityType { get; }
+        System.Type EntityType { get; }
 
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Ragtime.Metadata
 	[DataContract]
 	public class Index : FieldNames, IHasName
 	{
-		protected Index(Item owner, Collection collection, string key, int index) : base(owner, collection, key, index) { }
+		protected Index(Item owner, Ragtime.Metadata.Collection collection, string key, int index) : base(owner, collection, key, index) { }
 
 		[DataMember]
 		public string Name { get { return ΞName; } protected set { ΞName = value; } }
@@ -82,7 +82,7 @@ namespace Ragtime.Metadata
 			Index ΞResult;
 
 			public override string GetKey() => Name.Value;
-			public Index Build(Item owner, Collection collection, int index)
+			public Index Build(Item owner, Ragtime.Metadata.Collection collection, int index)
 			{
 				if (ΞResult == null)
 				{

@@ -511,13 +511,13 @@ namespace Ragtime.Metadata
 					result.ΞInfo.Set(NamePlural);
 				result.Group = Group.Value;
 					result.ΞInfo.Set(Group);
-				result.Ui = Ui.Build(result);
-				result.Storage = Storage.Build(result);
-				result.Doc = Doc.Build(result);
+				result.Ui = Ui.Build(result, null, int.MinValue);
+				result.Storage = Storage.Build(result, null, int.MinValue);
+				result.Doc = Doc.Build(result, null, int.MinValue);
 				result.Internal = Internal.Value;
 					result.ΞInfo.Set(Internal);
-				result.Security = Security.Build(result);
-				result.Key = Key.Build(result);
+				result.Security = Security.Build(result, null, int.MinValue);
+				result.Key = Key.Build(result, null, int.MinValue);
 				result.RootFieldGroups = RootFieldGroups.Build(result);
 				result.Fields = Fields.Build(result);
 				result.Indexes = Indexes.Build(result);

@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
-using Ragtime.Transactions;
 namespace Ragtime.Metadata
 {
 	#region Item

@@ -1,7 +1,4 @@
-using Ragtime.Core;
 using Ragtime.Unit;
-using Ragtime.Storage;
-using Ragtime.Console;
 
 namespace Ragtime.Metadata
 {

@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 using System;
 using System.Xml;
 using System.Xml.Linq;
-using Ragtime.Core;
 using Ragtime.Unit;
 using System.Linq;
 using System.Linq.Expressions;
@@ -13,7 +12,7 @@ using Microsoft.Language.Xml;
 namespace Ragtime.Metadata
 {
     [DataContract]
-    public class MetadataUi: Item, IMetadataUiBase, IMetadataUi, Ragtime.Unit.IUi, Ragtime.Unit.IHasForms
+    public class MetadataUi: Item, IMetadataUiBase, IMetadataUi, IUi, IHasForms
     {
         #region IHasForms members
         /// <summary>
@@ -29,9 +28,9 @@ namespace Ragtime.Metadata
         /// Among forms of the same role the highest Priority wins; with none of that role the
         /// result is null. Ties keep list order, so the earliest form of equal priority is chosen.
         /// </summary>
-        public Form ItemForm { get => Forms.Where(b => b.Role == FormRole.OneItem).OrderByDescending(b => b.Priority).FirstOrDefault(); }
+        public Form ItemForm { get => Forms.Where(b => b.Role == FormRole.Item).OrderByDescending(b => b.Priority).FirstOrDefault(); }
         public Form FolderForm { get => Forms.Where(b => b.Role == FormRole.Folder).OrderByDescending(b => b.Priority).FirstOrDefault(); }
-        public Form ListForm { get => Forms.Where(b => b.Role == FormRole.ManyItems).OrderByDescending(b => b.Priority).FirstOrDefault(); }
+        public Form ListForm { get => Forms.Where(b => b.Role == FormRole.List).OrderByDescending(b => b.Priority).FirstOrDefault(); }
         public Form LookupForm { get => Forms.Where(b => b.Role == FormRole.Lookup).OrderByDescending(b => b.Priority).FirstOrDefault(); }
         #endregion
     
@@ -121,7 +120,7 @@ namespace Ragtime.Metadata
         #endregion
     
         #region Builder class
-        public new class Builder: ItemBuilder, Ragtime.Unit.IMetadataUiBuilder, IItemBuilder<Builder, MetadataUi>
+        public new class Builder: ItemBuilder, IMetadataUiBuilder, IItemBuilder<Builder, MetadataUi>
         {
             #region Constructors
             public Builder(ItemBuilder owner): base(owner) {}

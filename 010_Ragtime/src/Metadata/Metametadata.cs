@@ -169,7 +169,7 @@ namespace Ragtime.Metadata{
                 Doc.Setup();
                 // The caption defaults to Doc.Summary and falls back to Name. Both lambdas read
                 // values lazily when the caption is requested.
-                Ui.Caption.GetDefaultValue=(p)=>new string[]{Doc.Summary.Value,Name.Value}.OneOf();
+                Ui.Caption.GetDefaultValue=(p)=>Utils.OneOf(Doc.Summary.Value,Name.Value);
                 // The plural caption defaults to the singular caption when none is given.
                 Ui.CaptionPlural.GetDefaultValue=(p)=>Ui.Caption.Value;
             }

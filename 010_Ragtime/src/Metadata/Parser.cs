@@ -62,7 +62,7 @@ public abstract class Parser<TargetBuilder>
     public static EnumType ParseEnum<EnumType>(string value)
         where EnumType : struct
     {
-        if (!Enum.TryParse(value, true, out EnumType x)) throw new Exception("Bad enum value: " + value);
+        if (!System.Enum.TryParse(value, true, out EnumType x)) throw new Exception("Bad enum value: " + value);
         return x;
     }
 

@@ -151,7 +151,7 @@ namespace Ragtime.Metadata
 			private IEnumerable<Field.Builder> GetBuiltInFields() {
 				var refField=Field.Builder.NewRefField(this);
 				// For hierarchical types the Ref field is hidden on the form.
-				if(Hierarchy.Value!=HierarchyType.ItemsOnly)
+				if(Hierarchy.Value!=HierarchyType.None)
 					refField.Ui.Hidden.Value=FieldHide.Form;
 				yield return refField;
 				
@@ -182,7 +182,7 @@ namespace Ragtime.Metadata
 					yield return this.NewAttachmentCountField();
 				}
 
-				if(Hierarchy.Value!=HierarchyType.ItemsOnly) {
+				if(Hierarchy.Value!=HierarchyType.None) {
 					yield return this.NewParentRefField();
 					yield return this.NewIsFolderField();
 					yield return this.NewCanHaveChildrenField();

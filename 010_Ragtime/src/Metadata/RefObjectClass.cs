@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using PropertyInfo = Ragtime.PropertyInfo;
-using IPropertyInfo = Ragtime.IPropertyInfo;
+using PropertyInfo = Ragtime.Metadata.PropertyInfo;
+using IPropertyInfo = Ragtime.Metadata.IPropertyInfo;
 using System.Linq.Expressions;
 using System.Linq;
 using System.Collections.ObjectModel;
-using Ragtime.Extensibility.ObjectModel;
 
 namespace Ragtime.Metadata
 {
@@ -42,10 +41,10 @@ namespace Ragtime.Metadata
 		
 
 		/// <summary>
-		/// A type counts as hierarchical for every hierarchy mode except ItemsOnly. The builder
+		/// A type counts as hierarchical for every hierarchy mode except None (a flat list). The builder
 		/// uses the same test to decide whether to add ParentRef, IsFolder and CanHaveChildren.
 		/// </summary>
-		public bool Hierarchical { get => Hierarchy!=HierarchyType.ItemsOnly; }
+		public bool Hierarchical { get => Hierarchy!=HierarchyType.None; }
 
 		ICollection<ITableLike> ITableLike.Children { get => TableParts; }
 

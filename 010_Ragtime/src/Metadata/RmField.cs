@@ -26,7 +26,7 @@ namespace Ragtime.Metadata
 
 		protected RmField(
 			Item owner,
-			Collection collection,
+			Ragtime.Metadata.Collection collection,
 			string key,
 			int index)
 			: base(
@@ -304,7 +304,7 @@ namespace Ragtime.Metadata
 			/// </summary>
 			public RmField Build(
 				Item owner,
-				Collection collection,
+				Ragtime.Metadata.Collection collection,
 				int index
 			) {
 				// The result is built once and cached. Later calls return the same instance and
@@ -631,19 +631,19 @@ namespace Ragtime.Metadata
 				// Designer elements are matched by name alone, without the namespace check the
 				// parser uses.
 				if (e.Name == "DependsOnDate") {
-					DependsOnDate = ParseBool(e.Value);
+					DependsOnDate = Parser<Builder>.ParseBool(e.Value);
 					return true;
 				}
 				if (e.Name == "IsDescription") {
-					IsDescription = ParseBool(e.Value);
+					IsDescription = Parser<Builder>.ParseBool(e.Value);
 					return true;
 				}
 				if (e.Name == "IsDocId") {
-					IsDocId = ParseBool(e.Value);
+					IsDocId = Parser<Builder>.ParseBool(e.Value);
 					return true;
 				}
 				if (e.Name == "IsDate") {
-					IsDate = ParseBool(e.Value);
+					IsDate = Parser<Builder>.ParseBool(e.Value);
 					return true;
 				}
 				return false;
@@ -676,22 +676,22 @@ namespace Ragtime.Metadata
 				var quoted = false;
 				if (name == "DependsOnDate") {
 					if (subname != null) throw new ArgumentException("Bad name: {0}", name);
-					DependsOnDate = ParseBool(value);
+					DependsOnDate = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				if (name == "IsDescription") {
 					if (subname != null) throw new ArgumentException("Bad name: {0}", name);
-					IsDescription = ParseBool(value);
+					IsDescription = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				if (name == "IsDocId") {
 					if (subname != null) throw new ArgumentException("Bad name: {0}", name);
-					IsDocId = ParseBool(value);
+					IsDocId = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				if (name == "IsDate") {
 					if (subname != null) throw new ArgumentException("Bad name: {0}", name);
-					IsDate = ParseBool(value);
+					IsDate = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				return false;

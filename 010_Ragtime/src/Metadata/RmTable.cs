@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Xml;
 using Ragtime;
 using Ragtime.Metadata;
-using Ragtime.Types;
 
 
 namespace Ragtime.Metadata
@@ -76,10 +75,10 @@ namespace Ragtime.Metadata
         Documentation ITableLike.Doc { get { return Doc; } }
         
         
-        System.Collections.Generic.ICollection<ITableLike> ITableLike.Children { get { return Children; } }
+        ICollection<ITableLike> ITableLike.Children { get { return Children; } }
         
         
-        System.Collections.Generic.ICollection<Field> ITableLike.Fields { get { return Fields; } }
+        ICollection<Field> ITableLike.Fields { get { return Fields; } }
 
 
 

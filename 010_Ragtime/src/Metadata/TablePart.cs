@@ -321,7 +321,7 @@ namespace Ragtime.Metadata
 
 				// The caption defaults to the documentation summary and otherwise to the name, as
 				// chosen by OneOf.
-				Ui.Caption.GetDefaultValue = p => (new[]{ Doc.Summary.Value, Name.Value }).OneOf();
+				Ui.Caption.GetDefaultValue = p => Utils.OneOf(Doc.Summary.Value, Name.Value);
 
 				DoSetup();
 			}
@@ -418,7 +418,7 @@ namespace Ragtime.Metadata
 				Id.GetDefaultValue = p =>
 				{
 					var owner = GetOwner<ITableLikeBuilder>();
-					return MurmurGuid(new BinaryKeyBuilder()
+					return Utils.MurmurGuid(new BinaryKeyBuilder()
 						.Append(owner.Id.Value)
 						.Append(Name.Value)
 						.Build(true, false));

@@ -494,7 +494,7 @@ namespace Ragtime.Metadata
 				NamePlural.GetDefaultValue = p => Name.Value + "s";
 				// The caption default comes from Doc.Summary and Name through OneOf. The plural
 				// caption then defaults to whatever Caption resolves to.
-				Ui.Caption.GetDefaultValue = p => Doc.Summary.Value.OneOf(Name.Value);
+				Ui.Caption.GetDefaultValue = p => Utils.OneOf(Doc.Summary.Value, Name.Value);
 				Ui.CaptionPlural.GetDefaultValue = p => Ui.Caption.Value;
 
 				// DoSetup runs after the child setups and the defaults, so the OwnerRef default

@@ -187,7 +187,7 @@ namespace Ragtime.Metadata
 			/// The first call builds and caches the result; later calls return the same instance
 			/// even when given a different owner, collection or index.
 			/// </summary>
-			public TransitionUi Build(Item owner, Collection collection, int index)
+			public TransitionUi Build(Item owner, Ragtime.Metadata.Collection collection, int index)
 			{
 				if (ΞResult == null)
 				{

@@ -5,11 +5,7 @@ namespace Ragtime.Metadata
 {
 	using Collection = Ragtime.Metadata.Collection;
 	
-	using Symbols = Ragtime.Metadata.Symbols;
 	
-	using Source = Ragtime.Compilation.Source;
-	using Location = Ragtime.Compilation.Location;
-	using Diagnostics = Ragtime.Compilation.Diagnostics;
 	
 	using Icon = Ragtime.Metadata.Design.Icon;
 

@@ -7,11 +7,7 @@ namespace Ragtime.Metadata
 {
 	using Collection = Ragtime.Metadata.Collection;
 	
-	using Symbols = Ragtime.Metadata.Symbols;
 	
-	using Source = Ragtime.Compilation.Source;
-	using Location = Ragtime.Compilation.Location;
-	using Diagnostics = Ragtime.Compilation.Diagnostics;
 	
 	using DesignerBase = Ragtime.Metadata.Design.DesignerBase;
 	using IDesignNode = Ragtime.Metadata.Design.IDesignNode;

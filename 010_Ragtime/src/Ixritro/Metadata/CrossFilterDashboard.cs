@@ -9,10 +9,10 @@ using Microsoft.Language.Xml;
 using System.ComponentModel;
 using Newtonsoft.Json;
 
-using Ixritro.Metadata;
+using Ragtime.Metadata;
 using Xo=System.Xml.XmlConvert;
-using Ds=Ixritro.Dev.Utils;
-using Rp=Ixritro.Metadata.Parser<Ixritro.Metadata.CrossFilterDashboard.Builder>;
+using Ds=Ragtime.Utils;
+using Rp=Ragtime.Metadata.Parser<Ragtime.Metadata.CrossFilterDashboard.Builder>;
 
 
 
@@ -20,7 +20,7 @@ using Rp=Ixritro.Metadata.Parser<Ixritro.Metadata.CrossFilterDashboard.Builder>;
 
 
 
-namespace Ixritro.Metadata
+namespace Ragtime.Metadata
 {
     /// <summary>
     /// Панель перекрестных фильтров.
@@ -125,7 +125,7 @@ namespace Ixritro.Metadata
             IMetadataObject IMetadataObjectBuilder.Build(XElement source)
             {
                 var result = Build(null, null, Int32.MinValue);
-                if (source != null) result.ΞAsXmlBytes = Ixritro.Utils.SaveToBytes(source);
+                if (source != null) result.ΞAsXmlBytes = Ragtime.Utils.SaveToBytes(source);
                 return result;
             }
 
@@ -199,7 +199,7 @@ namespace Ixritro.Metadata
                 // The caption is evaluated lazily and defaults to the documentation summary,
                 // falling back to Name, with the choice made by OneOf. The plural caption then
                 // defaults to whatever the caption resolves to.
-                Ui.Caption.GetDefaultValue = p => Ixritro.Utils.OneOf(Doc.Summary.Value, Name.Value);
+                Ui.Caption.GetDefaultValue = p => Ragtime.Utils.OneOf(Doc.Summary.Value, Name.Value);
                 // Used when DbName is not given explicitly.
                 DbName.DefaultValue = "Main";
                 Ui.CaptionPlural.GetDefaultValue = p => Ui.Caption.Value;
@@ -307,7 +307,7 @@ namespace Ixritro.Metadata
 
             #region ' Collection '
 
-        public class Collection : Ixritro.Metadata.Collection<CrossFilterDashboard>
+        public class Collection : Ragtime.Metadata.Collection<CrossFilterDashboard>
         {
             private Collection(Item owner, Builder builder) : base(owner, builder) { }
 
@@ -463,7 +463,7 @@ namespace Ixritro.Metadata
 
         #region ' Designer '
 
-        public class Designer : Ixritro.Metadata.Design.DesignerBase, Ixritro.Metadata.Design.IDesignObject
+        public class Designer : Ragtime.Metadata.Design.DesignerBase, Ragtime.Metadata.Design.IDesignObject
         {
             public Designer() : this(null) { }
 
@@ -492,7 +492,7 @@ namespace Ixritro.Metadata
             #endregion
 
             protected override string GetCaption() => "CrossFilterDashboard: " + (this.Name ?? "?");
-            Ixritro.Metadata.Design.IDesignNode Ixritro.Metadata.Design.IDesignObject.Node => this;
+            Ragtime.Metadata.Design.IDesignNode Ragtime.Metadata.Design.IDesignObject.Node => this;
 
 
 
@@ -623,7 +623,7 @@ namespace Ixritro.Metadata
         string IMetadataObject.NamePlural => this.Name + "s";
 
         [DataMember]
-        public string FullName => GetOwner() is IMetadataObject owner ? owner.FullName + "." + Name : Namespace + Ixritro.Utils.IfAssigned(Class, "." + Class, "") + "." + Name;
+        public string FullName => GetOwner() is IMetadataObject owner ? owner.FullName + "." + Name : Namespace + Ragtime.Utils.IfAssigned(Class, "." + Class, "") + "." + Name;
 
 
         /// <summary>
@@ -631,7 +631,7 @@ namespace Ixritro.Metadata
         /// "+" + Name. Otherwise Namespace "A", Class "B", Name "C" gives "A.B+C", and without a
         /// Class it gives "A.C".
         /// </summary>
-        public string EntityTypeName => GetOwner() is IMetadataObject owner ? owner.EntityType?.ToString() + "+" + Name : Namespace + Ixritro.Utils.IfAssigned(Class, "." + Class + "+", ".") + Name;
+        public string EntityTypeName => GetOwner() is IMetadataObject owner ? owner.EntityType?.ToString() + "+" + Name : Namespace + Ragtime.Utils.IfAssigned(Class, "." + Class + "+", ".") + Name;
 
 
         /// <summary>

@@ -9,18 +9,18 @@ using System.Runtime.Serialization;
 
 using Microsoft.Language.Xml;
 
-using Ixritro.Metadata;
-using Ixritro.Metadata.Design;
+using Ragtime.Metadata;
+using Ragtime.Metadata.Design;
 
 
-namespace Ixritro.Metadata
+namespace Ragtime.Metadata
 {
   [DataContract]
   public class TableStorage : Item, ITableStorage, IHasName
   {
     protected PropertyInfo ΞInfo = new PropertyInfo();
 
-    protected TableStorage(Item owner, Collection collection, string key, int index)
+    protected TableStorage(Item owner, Ragtime.Metadata.Collection collection, string key, int index)
       : base(owner, collection, key, index)
     {
     }
@@ -156,7 +156,7 @@ namespace Ixritro.Metadata
 
       public override string GetKey() => Name.Value;
 
-      public TableStorage Build(Item owner, Collection collection, int index)
+      public TableStorage Build(Item owner, Ragtime.Metadata.Collection collection, int index)
       {
         // The built item is cached, so later calls return the first result even if owner,
         // collection or index differ. Setup must run before the item is created, because GetKey

@@ -14,7 +14,7 @@ public abstract class CollectionDesignerBase<T> : DesignerBase
     /// </summary>
     public T Append()
     {
-        var x = Activator.CreateInstance<T>()!;
+        var x = System.Activator.CreateInstance<T>()!;
         _Children.Add(x);
         return x;
     }

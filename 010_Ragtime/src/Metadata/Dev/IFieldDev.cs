@@ -7,6 +7,6 @@ namespace Ragtime.Metadata.Dev
     /// </summary>
     public interface IFieldDev
     {
-        void SetCodeInfo(Field value);
+        void SetCodeInfo(Ragtime.Dev.CodeInfo.Field value);
     }
 }

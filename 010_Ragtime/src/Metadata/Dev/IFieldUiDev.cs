@@ -7,6 +7,6 @@ namespace Ragtime.Metadata.Dev
     /// </summary>
     public interface IFieldUiDev
     {
-        void SetCodeInfo(FieldUi value);
+        void SetCodeInfo(Ragtime.Dev.CodeInfo.FieldUi value);
     }
 }
