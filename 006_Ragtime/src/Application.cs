@@ -195,14 +195,14 @@ namespace Ragtime
         {
             var srcFile = Path.ChangeExtension(EntryAssembly.Location, ".db");
             OperationError.ThrowIfNot(
-                File.Exists(srcFile),
+                System.IO.File.Exists(srcFile),
                 "95926DAFDBD1", $"File not found: {srcFile}");
 
             try
             {
                 // Probes for write access before LiteDB opens the file; any failure falls into the
                 // copy path below.
-                using (File.OpenWrite(srcFile)) { }
+                using (System.IO.File.OpenWrite(srcFile)) { }
                 return new LiteDatabase(srcFile);
             }
             catch
@@ -213,7 +213,7 @@ namespace Ragtime
                 var sourceFileId = new BinaryKeyBuilder()
                 .Append(srcFileInfo.Length)
                 .Append(srcFileInfo.LastWriteTimeUtc.Ticks)
-                .Build(throwNullOrEmpty: true, throwOnError: false)
+                .Build(true, false)
                 .MurmurString();
 
                 var workFolder = new DirectoryInfo(
@@ -225,7 +225,7 @@ namespace Ragtime
 
                 if (indexFile.Exists)
                 {
-                    var lines = File.ReadAllLines(indexFile.FullName);
+                    var lines = System.IO.File.ReadAllLines(indexFile.FullName);
                     // The index holds exactly two lines, the source file id and the copy's file
                     // name; any other shape is treated as stale.
                     if (lines.Length == 2)
@@ -245,11 +245,11 @@ namespace Ragtime
 
                 var dbFile = $"{Guid.NewGuid()}.db";
                 var dbFilePath = Path.Combine(workFolder.FullName, dbFile);
-                File.Copy(srcFileInfo.FullName, dbFilePath, overwrite: true);
+                System.IO.File.Copy(srcFileInfo.FullName, dbFilePath, overwrite: true);
 
                 // The index is written after the copy completes, so a present index always names a
                 // copy that was fully written.
-                File.WriteAllLines(indexFile.FullName,
+                System.IO.File.WriteAllLines(indexFile.FullName,
                     new[] { sourceFileId, dbFile });
 
                 return new LiteDatabase(dbFilePath);

@@ -8,6 +8,9 @@ namespace Ragtime.Data
   [Flags]
   public enum DbFlags
   {
+    None = 0,
+    /// <summary>The flags a scope gets when none are asked for: none.</summary>
+    Default = None,
     ServiceMode = 0x0001
   }
 

@@ -359,12 +359,12 @@ namespace Ragtime.Debug
 
 			switch(database.Provider.Type)
 			{
-				case ProviderType.MSSQL:
+				case ProviderType.SqlServer:
 					// The storage has no connection string. It is used only for table names and
 					// creation scripts.
 					storage = new SqlServerStorage((string)null);
 					break;
-				case ProviderType.Postgres:
+				case ProviderType.PostgreSql:
 					storage = new PostgreSqlStorage((string)null);
 					break;
 				default:

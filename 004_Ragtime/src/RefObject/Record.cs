@@ -150,7 +150,7 @@ namespace Ragtime.RefObject
         if( provider.ViewExists( VIEW_NAME ) )
           Database.Execute( "DROP VIEW " + provider.Ident( VIEW_NAME ) );
         string command = "CREATE VIEW " + provider.Ident( VIEW_NAME ) + " AS SELECT * FROM " + provider.Ident( RefObject.Record.Metadata.Storage.Name );
-        if( provider.Type == ProviderType.MSSQL )
+        if( provider.Type == ProviderType.SqlServer )
           command += " WITH (NOLOCK)";
         Database.Execute( command );
       }

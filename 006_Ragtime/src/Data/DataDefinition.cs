@@ -158,7 +158,7 @@ namespace Ragtime.Data
 		public void RemoveIndex(string tableDbName, string indexName)
 		{
 			if (this.Provider.IndexExists(tableDbName, indexName))
-				this.Connection.Execute("DROP INDEX " + this.Provider.Ident(IndexDbName(tableDbName, indexName)) + " ON " + this.Provider.Ident(tableDbName));
+				this.Connection.Execute("DROP INDEX " + this.Provider.Ident(IndexDbName(tableDbName, indexName)) + (this.Provider.Type == ProviderType.SqlServer ? " ON " + this.Provider.Ident(tableDbName) : ""));
 		}
 
 		public string[] GetIndexColumnNames(string tableDbName, string indexName)

@@ -32,7 +32,7 @@ namespace Ragtime.Data {
       // Being BEFORE INSERT OR UPDATE, the trigger fills the column only for rows written after it
       // exists.
       Connection.Execute($"CREATE TRIGGER {Ident(LOOKUP_TRIGGER)} BEFORE INSERT OR UPDATE ON {Ident(tableDbName)} " +
-        $"FOR EACH ROW EXECUTE PROCEDURE tsvector_update_trigger({Ident(LOOKUP_INDEX)}, 'pg_catalog.russian', {Ident(nameof(ILookup.LookupText))})");
+        $"FOR EACH ROW EXECUTE PROCEDURE tsvector_update_trigger({Ident(LOOKUP_INDEX)}, 'pg_catalog.russian', {Ident(nameof(RefObject.IHasFulltextLookup.LookupText))})");
     }
 
 
@@ -42,7 +42,7 @@ namespace Ragtime.Data {
     /// </summary>
     public override void DropFulltextIndex(string tableDbName) {
       Connection.Execute($"DROP TRIGGER IF EXISTS {Ident(LOOKUP_TRIGGER)} ON {Ident(tableDbName)}");
-      Connection.Execute($"DROP INDEX {Ident(DataDefinition.IndexDbName(tableDbName, LOOKUP_INDEX))} ON {Ident(tableDbName)}");
+      Connection.Execute($"DROP INDEX {Ident(DataDefinition.IndexDbName(tableDbName, LOOKUP_INDEX))}");
       Connection.Execute($"ALTER TABLE {Ident(tableDbName)} DROP COLUMN IF EXISTS {Ident(LOOKUP_INDEX)}");
     }
 

@@ -1,7 +1,6 @@
 using LiteDB;
 using System; using System.Linq;
 using System.IO;
-using static Ragtime.Domain;
 using System.Text;
 using System.Reflection;
 

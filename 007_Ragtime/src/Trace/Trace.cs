@@ -1,3 +1,4 @@
+using LinqToDB;
 using LinqToDB.Mapping;
 using LiteDB;
 using System;
@@ -41,7 +42,7 @@ namespace Ragtime.Trace
 		/// Matching ignores case.
 		/// </summary>
 		[BsonIgnore]
-		public RecordType Type { get { return Enum.TryParse(_Type, true, out RecordType val) ? val : RecordType.None; } set { _Type = value.ToString(); }  }
+		public RecordType Type { get { return System.Enum.TryParse(_Type, true, out RecordType val) ? val : RecordType.None; } set { _Type = value.ToString(); }  }
 		
 		/// <summary>
 		/// The type is stored as its name, not its number, so reordering the RecordType members
@@ -262,7 +263,7 @@ namespace Ragtime.Trace
 			Checkpoint(_Enabled);
 			
 			return _Directory.GetFiles()
-				.Where(file => !Utils.eq(file.FullName, _DatabaseFilePath))
+				.Where(file => !Utils.Eq(file.FullName, _DatabaseFilePath))
 				.Select(file => file.Name);
 		}
 		

@@ -20,7 +20,6 @@ using Ragtime.RowPolicy;
 using Ragtime.Runtime;
 using Ragtime.Subscriptions;
 using Ragtime.Security;
-using Ragtime.Utils;
 using Ragtime.UserInterface;
 using Ragtime.ViewModel;
 using Ragtime.VirtualMachine;

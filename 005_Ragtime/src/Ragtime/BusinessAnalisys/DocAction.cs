@@ -19,7 +19,7 @@ using Ragtime.RefObject;
 using Ragtime.ImportExport;
 using Ragtime.Security;
 using Ragtime.Calculation;
-using Utils = Ragtime.Calculation.Utils;
+using Utils = Ragtime.Utils;
 
 namespace Ragtime.BusinessAnalisys
 {

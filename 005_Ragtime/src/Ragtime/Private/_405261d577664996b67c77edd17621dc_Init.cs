@@ -20,7 +20,7 @@ namespace Ragtime.Private
 		private static void Initialize()
 		{
 			// referenced assemblies may have to be initialized first
-			global::Ragtime.BusinessAnalisys.DocActionType.Array<global::Ragtime.BusinessAnalisys.DocActionType>.Initialize();
+			global::Ragtime.Array<global::Ragtime.BusinessAnalisys.DocActionType>.Initialize();
 			// Registered after the dependency's enumeration is initialized.
 			global::Ragtime.Presentation.Service.RegisterProvider(Guid.Parse("405261d5-7766-4996-b67c-77edd17621dc"), global::Ragtime.Enum.Presentation.Provider);
 		}
