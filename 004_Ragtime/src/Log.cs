@@ -867,7 +867,7 @@ namespace Ragtime
 					DynamicFilterHelper.Where(PermittedRecords(), call.TryGetParam<DynamicFilter<Log>>("filter"))
 						.ToArray();
 
-				call.SetResult(_result, new SerializerSettings { IdentityReferences = true });
+				call.SetResult(_result, new SerializerSettings());
 			}
 		}
 

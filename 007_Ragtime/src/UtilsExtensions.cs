@@ -116,11 +116,11 @@ public static class UtilsExtensions
   /// Cuts the sequence into arrays of size items; the last one may be shorter. The source is read
   /// once, lazily.
   /// </summary>
-  public static IEnumerable<T[]> Batch<T>(this IEnumerable<T> source, int size)
+  public static IEnumerable<List<T>> Batch<T>(this IEnumerable<T> source, int size)
     {
     if(size <= 0)
       throw new ArgumentOutOfRangeException(nameof(size));
-    return source.Chunk(size);
+    return source.Chunk(size).Select(a => a.ToList());
     }
 
   public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)

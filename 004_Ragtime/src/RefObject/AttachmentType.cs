@@ -1058,7 +1058,7 @@ public void Store()
 		{
 			var result = AttachmentType.PermittedRecords().Where(call.TryGetParam<Ragtime.Data.DynamicFilter<AttachmentType>>("filter"))
                 .ToArray();
-			call.SetResult(result, new Serialization.SerializerSettings(withLog: false));
+			call.SetResult(result, new Serialization.SerializerSettings());
         }
 	}
 

@@ -57,7 +57,7 @@ namespace Ragtime.Dev.CrossFilterDashboard {
     void Layout() {
       var layout = _.Metadata.Layout;
 
-      if (layout.IsNullOrWhitespace())
+      if (string.IsNullOrWhiteSpace(layout))
         layout = _.Metadata.Charts.Select(b => "[" + b.Name + "]").Join(Environment.NewLine);
 
       // Splitting on both CRLF and the lone characters still leaves empty strings, but lines with
