@@ -4,12 +4,10 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Ragtime;
 using Ragtime.AspNet;
-using Ragtime.Backup;
 using Ragtime.Doc;
 using Ragtime.Doc.Dynamic;
 using Ragtime.Doc.Security;
 using Ragtime.Runtime;
-using Ragtime.Web.Service;
 using SoapCore;
 
 namespace Ragtime.Web

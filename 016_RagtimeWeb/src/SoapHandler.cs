@@ -29,6 +29,8 @@ namespace Ragtime.Web
 					}
 				}
 			}
+			if(_Services.Count>0)
+				services.AddSoapCore();
 		}
 
 		public void Use(IApplicationBuilder app)
@@ -41,13 +43,12 @@ namespace Ragtime.Web
 				binding.ReaderQuotas.MaxDepth = int.MaxValue;
 				binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
 				binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-				var bindingElement = binding.CreateBindingElements().Find<MessageEncodingBindingElement>();
-				var messageEncoderFactory = bindingElement.CreateMessageEncoderFactory();
-				var messageEncoder = messageEncoderFactory.Encoder;
+				var bindingElement = binding.CreateBindingElements().Find<TextMessageEncodingBindingElement>();
+				var encoderOptions = new SoapEncoderOptions { MessageVersion = bindingElement.MessageVersion, WriteEncoding = bindingElement.WriteEncoding, ReaderQuotas = binding.ReaderQuotas };
 
 				foreach(string path in _Services.Keys)
 				{
-					app.UseMiddleware<SoapCore.SoapEndpointMiddleware>(_Services[path], path, messageEncoder, SoapSerializer.DataContractSerializer);
+					app.UseSoapEndpoint(_Services[path], path, encoderOptions, SoapSerializer.DataContractSerializer);
 				}
 			}
 		}

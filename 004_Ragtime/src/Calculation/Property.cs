@@ -50,7 +50,7 @@ namespace Ragtime.Calculation
                 => _Set(record as R, _Calc(record as R));
 
         public Property(string name, string path, bool stored,
-            Func<R, V> get, Action<R, V> set, Func<R, V> calc)
+            Func<R, V> get, Action<R, V> set = null, Func<R, V> calc = null, Func<R, V> emptyValue = null)
         {
             Name = name;
             Path = path;
@@ -58,19 +58,7 @@ namespace Ragtime.Calculation
             Get = get;
             // Without an explore delegate, exploring reads the default of V instead of the real
             // value.
-            Explore = (R r) => default(V);
-            _Set = set;
-            _Calc = calc;
-        }
-
-        public Property(string name, string path, bool stored,
-            Func<R, V> get, Action<R, V> set, Func<R, V> calc, Func<R, V> explore)
-        {
-            Name = name;
-            Path = path;
-            Stored = stored;
-            Get = get;
-            Explore = explore;
+            Explore = emptyValue ?? ((R r) => default(V));
             _Set = set;
             _Calc = calc;
         }

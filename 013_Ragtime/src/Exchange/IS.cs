@@ -13,7 +13,6 @@ using Ragtime;
 using Ragtime.Client;
 using Ragtime.Data;
 using Ragtime.ImportExport;
-using Ragtime.Linq;
 using Ragtime.Metadata;
 using Ragtime.Presentation;
 using Ragtime.RefObject;
@@ -28,7 +27,7 @@ namespace Ragtime.Exchange
 	[MetadataLocationAttribute("Ragtime.Exchange", "Ragtime.Exchange.IS", "Ragtime.Exchange.IS", "C:\\Work\\Ragtime\\Ragtime.PG\\Main\\Ragtime.Exchange\\Src\\IS.metadata")]
 	[MetadataItemAttribute(typeof(IS), "40bf6696-0be4-47fd-b0f5-97699f993a00", "")]
 	[Table("Ragtime_Exchange_IS", IsColumnAttributeRequired=true)]
-	public class IS: IRefObject, IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
+	public class IS: IRefObject, Ragtime.RefObject.IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
 	{
 		private Guid ΞRef;
 		private Guid ΞFamilyRef;
@@ -803,7 +802,7 @@ namespace Ragtime.Exchange
 				scope.Commit();
 			}
 			
-			Signal.Notify(Metadata.Id, FamilyRef, Ver);
+			Ragtime.RefObject.Signal.Notify(Metadata.Id, FamilyRef, Ver);
 		}
 		
 		void DoAfterStore()
@@ -841,7 +840,7 @@ namespace Ragtime.Exchange
 			}
 			
 			foreach(IS record in records)
-				Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
+				Ragtime.RefObject.Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
 		}
 		
 		void ΞPreStore()
@@ -944,7 +943,7 @@ namespace Ragtime.Exchange
 		
 		public Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
 		
-		Guid IReferencable.TypeId => GetMetadata().Id;
+		Guid Ragtime.RefObject.IReferencable.TypeId => GetMetadata().Id;
 		
 		public IEnumerable<object> GetTablePart(string name)
 		{

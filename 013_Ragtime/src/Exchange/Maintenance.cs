@@ -35,7 +35,7 @@ namespace Ragtime.Exchange
 			{
 				var l = new Log();
 				l.Op = "Обмен: очистка";
-				l.TimeToLive = Log.Lifetime.Day;
+				l.TimeToLive = Log.Lifetime.Days;
 				l.TypeRef = IS.Metadata.Id;
 				l.Description = "Ошибка: " + ex.Message;
 				l.LongDescription = "При очистке возникла ошибка\n";
@@ -83,7 +83,7 @@ namespace Ragtime.Exchange
 			{
 				var l = new Log();
 				l.Op = "Обмен: очистка";
-				l.TimeToLive = Log.Lifetime.Day;
+				l.TimeToLive = Log.Lifetime.Days;
 				l.TypeRef = IS.Metadata.Id;
 				l.ObjectRef = @is.Ref;
 				l.Description = $"Удалено {c} старых сообщений";

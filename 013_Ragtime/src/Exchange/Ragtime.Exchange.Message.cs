@@ -1,6 +1,3 @@
-using Ragtime.RefObject.Log;
-using Ragtime.RefObject.Slaves;
-using Ragtime.RefObject.ImportExport;
 using Ragtime.DataService;
 using Ragtime.Serialization;
 using Ragtime.ViewModel;
@@ -36,7 +33,7 @@ namespace Ragtime.Exchange
     [MetadataLocation("Ragtime.Exchange", "Ragtime.Exchange.Message", "Ragtime.Exchange.Message", @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime.Exchange\Src\Message.metadata")]
     [MetadataItem(typeof(Message), "3afb1935-93c2-4e74-b972-4fcd95470cc6", @"")]
     [MetadataAttribute("H4sIAAAAAAAACq1W3U4TQRR+lclc01L+xCZtCRTQJmgJLd6SYXcKa3Z3mtlZAl7xo6LRyI0m3mjkyttirBJ+yivMPImv4JnZXdvtAsGEkMDszJnzfeec75zhz/lVaWbbc9EW5YHD/DIeyxcwor7FbMffKONQtHIP8UyltEJb9fXn1BKoZpfxxOzi3FhxYipXnKiO5yYXpidzc8VpWC1W54tTk9OFavUBRk+JR4M2sWgZr5AN4Xg0v7BtbRJ/g0aHZfyEBgGBz0qpIRiHVbwf268l9muJIRqtlFYdVCVtYfjKY9mDnxP1VnblpTyVXZwcLrshJ27WRB1hVLP05RZBLZKj/hZ1WZvmGEbz1KWCNqhHfOFYQRlHGxFsQGeFINamR30RVAQPaWl0aLO06FDXjoOoNSBrGMGvJtNfGK06+T7zz/JSvZQ9tSsvZEe9Bu49oHcJ6yOk9oDnntoHxnAIPkKXBvlaa8Fri50yXuCcceNuhRK77ruwp/kYnoMUljkNgBjRkBg1d9qwFwgOtcUozni+4byA3alCwTisc5vyMp7MuJp3OJR/wE9ckoH9VHhfZEdeQXAd+UOe94tzYyQx8EQGuAH0w2AINdlMQR5DwjpqXx2ovWuT00cpZMMjgtyeIY9sD+F9hOCgYuqdDgxOHju2TeFgyQkEaMwXlPtagdeWRgOO34gIfyk0Wou4wfVXm5uht96GWyLx8Sh07CzqPLOA6VfIzJXsqkOdH9DZGZI/E/LqVQbgGXEd+75RRpA8A7nDgdrVKUNGHj31BuRxikAlHb3QN3QzqA9ZMbNAtJlP7YTLOmPuUEk0hXOA/mUUdwmrbsZPIlyiGzvypNdNGDj1ViugIltmLayMdmdDwQZFNWY+Fhn3iICSbjIutN+GXmjnd2tYZgG9/+WGzIDTzXZiUnwmTweZjd8DsxUahK64vUXG4yHS5/cN6vBbHchz9T5qzn4Wm4wtMf3INHnoWybgDKTgO1UW9tVnhJgC+K4HpS45gmp3AUnr5zBSHCgM8nIFS6PGoTFzl5C3nC2y7tK04K4X/ydD4xTpvRGkEWGKm5hB5KB2OO6lXyoEH5pvV+0b8ihiH0/LHvRLx/jRydOtE4VzYRrMWOhbYDJ4y8xYCKPm23Q7eYegKCYseM/MmzQSTc+RgdE9fAW0nL6Sappha9BX2jolY7Ae/ff/Q+Uvf5MLoXQIAAA=", true)]
-    public class Message: IRefObject, IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
+    public class Message: IRefObject, Ragtime.RefObject.IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
     {
         private Guid ΞRef;
         private Guid ΞFamilyRef;
@@ -1307,7 +1304,7 @@ namespace Ragtime.Exchange
         public static void ΞTraitsInitΞ()
         {
             var type_ = typeof(Message);
-            if (!Trait.Exists(type_)) return;
+            if (!Ragtime.RefObject.Trait.Exists(type_)) return;
             BeforeMakeNew += e => e.ΞTraits.GetAll(e, true);
             OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
             OnComplete += owner => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ragtime;
-using Ragtime.Common;
-using Ragtime.Sys;
 using Newtonsoft.Json;
 
 namespace Ragtime.Exchange
@@ -72,7 +70,7 @@ namespace Ragtime.Exchange
       var message = new Log
       {
         Op = Service.SCHEDULED,
-        TimeToLive = Log.Lifetime.hour,
+        TimeToLive = Log.Lifetime.Hours,
         TypeRef = IS.Metadata.Id,
         ObjectRef = @is.Ref,
         Description = title,
@@ -134,7 +132,7 @@ namespace Ragtime.Exchange
             var message = new Log
             {
               Op = Service.PROCESS_MESSAGES,
-              TimeToLive = Log.Lifetime.hour,
+              TimeToLive = Log.Lifetime.Hours,
               TypeRef = IS.Metadata.Id,
               ObjectRef = _ISRef,
               Description = "Обработано: " + ok_in + " входящих; " + ok_out + " исходящих",
@@ -148,7 +146,7 @@ namespace Ragtime.Exchange
           var message = new Log
           {
             Op = Service.PROCESS_MESSAGES,
-            TimeToLive = Log.Lifetime.hour,
+            TimeToLive = Log.Lifetime.Hours,
             TypeRef = IS.Metadata.Id,
             ObjectRef = _ISRef,
             Description = "Ошибка: " + exception.Message,
@@ -171,7 +169,7 @@ namespace Ragtime.Exchange
         var message = new Log
         {
           Op = Service.PROCESS_MESSAGES,
-          TimeToLive = Log.Lifetime.hour,
+          TimeToLive = Log.Lifetime.Hours,
           TypeRef = IS.Metadata.Id,
           ObjectRef = _ISRef,
           Description = "Дополнительные действия перед обработкой входящих сообщений",
@@ -190,7 +188,7 @@ namespace Ragtime.Exchange
         var message = new Log
         {
           Op = Service.PROCESS_MESSAGES,
-          TimeToLive = Log.Lifetime.hour,
+          TimeToLive = Log.Lifetime.Hours,
           TypeRef = IS.Metadata.Id,
           ObjectRef = _ISRef,
           Description = "Дополнительные действия перед обработкой исходящих сообщений",

@@ -4,8 +4,6 @@ using System.Linq;
 using LinqToDB;
 using System.Data;
 using Newtonsoft.Json;
-using Dbms = Ragtime.Dbms;
-using Ragtime.Common;
 using Ragtime.Data;
 using Ragtime.DataService;
 using Ragtime.TableViewer;

@@ -14,7 +14,7 @@ namespace Ragtime.Mailing
         public const string OpSendFailed = "Почтовая рассылка: не удалось послать письмо";
 
         /// <summary>
-        /// Written on every run, so it uses the ultrashort lifetime to keep the log small.
+        /// Written on every run, so it uses the shortest lifetime (hours) to keep the log small.
         /// </summary>
         public static Ragtime.Log Step() =>
             new Ragtime.Log
@@ -22,7 +22,7 @@ namespace Ragtime.Mailing
                 Op = OpStep,
                 Description = "Очередная итерация почтовой рассылки",
                 LongDescription = "Очередная итерация почтовой рассылки",
-                TimeToLive = Ragtime.Log.Lifetime.Ultrashort
+                TimeToLive = Ragtime.Log.Lifetime.Hours
             };
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Ragtime.Mailing
                 Op = OpInactive,
                 Description = "Почтовая рассылка отключена",
                 LongDescription = "Почтовая рассылка отключена. Причина: " + reason,
-                TimeToLive = Ragtime.Log.Lifetime.Short
+                TimeToLive = Ragtime.Log.Lifetime.Days
             };
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Ragtime.Mailing
                 Op = OpSent,
                 Description = $"Послано письмо '{list}'",
                 LongDescription = $"Пользователю {user.Name} на адрес {user.Email} послано очередное письмо в рамках почтовой рассылки '{list}'",
-                TimeToLive = Ragtime.Log.Lifetime.Medium
+                TimeToLive = Ragtime.Log.Lifetime.Weeks
             };
 
             // Attaches the user to the entry before it is returned for writing.
@@ -68,7 +68,7 @@ namespace Ragtime.Mailing
                 Op = OpSendFailed,
                 Description = $"Не удалось послать письмо '{list}'",
                 LongDescription = $"Не удалось послать письмо на адрес {user.Email}. Причина: {reason}",
-                TimeToLive = Ragtime.Log.Lifetime.Medium
+                TimeToLive = Ragtime.Log.Lifetime.Weeks
             };
 
             Ragtime.RefObject.Log.Complete(log, user);

@@ -3,46 +3,32 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Linq.Expressions;
-using Ragtime.Analysis;
-using Ragtime.AppCore;
 using Ragtime.Calculation;
 using Ragtime.Data;
-using Ragtime.DataResource;
-using Ragtime.Errors;
-using Ragtime.Events;
-using Ragtime.ExceptionManagement;
-using Ragtime.Lexes;
-using Ragtime.Log;
 using Ragtime.Metadata;
-using Ragtime.Operations;
 using Ragtime.RefObject;
-using Ragtime.RowPolicy;
 using Ragtime.Runtime;
-using Ragtime.Subscriptions;
 using Ragtime.Security;
-using Ragtime.UserInterface;
 using Ragtime.ViewModel;
-using Ragtime.VirtualMachine;
 using LinqToDB;
 using LinqToDB.Mapping;
 using Ragtime.Presentation;
 using L4p = LinqToDB.LinqExtensions;
 using L4d = LinqToDB.DataExtensions;
-using Ragtime.Common;
 using Dev = Ragtime.Dev;
 
 
 namespace Ragtime.Mailing
 {
 	[System.CodeDom.Compiler.GeneratedCode("Ragtime", "0")]
-	[Metadata.MetadataLocation(assembly : "Ragtime.Mailing", typeName : "Ragtime.Mailing.RoleConfig", metadataName : "Ragtime.Mailing.RoleConfig", content : @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime.Mailing\Src\RoleConfig.metadata")]
+	[Metadata.MetadataLocation(unit : "Ragtime.Mailing", clrName : "Ragtime.Mailing.RoleConfig", fullName : "Ragtime.Mailing.RoleConfig", sourcePath : @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime.Mailing\Src\RoleConfig.metadata")]
 	[Ragtime.Metadata.MetadataItemAttribute(typeof(RoleConfig), "0073c71c-51b9-423b-b924-43cc8a772377", "")]
 	[LinqToDB.Mapping.Table("Ragtime_Mailing_RoleConfig", IsColumnAttributeRequired = true)]
 	[Ragtime.RefObject.TraitAttribute(typeof(Role))]
 	[MetadataAttribute("H4sIAAAAAAAACl2RwU7CQBCGX2Wz91KgmEKyLZEaEw+iEYxHspalbrJ0SSkiN8GDBw8+AfHotYGQoCi8wu6T+AruthDB7Glmvvln5t+f1QZVH7oM3JOoT3nowEIuDwEJfd6mYeDAQdwxyrDqomaEaQzO2g7M523LswuecVSoVYxS0aoZtUqxZJQszysf23bRsm0I6rhL+j3sEwde4SCmXZI7x5Qp0aym0pwRj4cdGkAXXQxDEjVHPeLu6AbxBxGNRznNIfMPQCfcd8VUJHIsJ/JRrMWH+BRLIDZiLZ/lRCVmOglUTTNj+SJWGfEtEiCf0p6ZChYaWaviEplaFF1T4OFenBoh3vbkEvn6Xy6BO/aSDSLMDjsUlKofLACB6aJGzCMckJ0J2bWtrTetPVM0fEoJa2/Rmzsc9+tkCIHaVU1715P0Tdm9cx3MlAvpTXM9W3ypt4BA2+bAW85ZKmqmf+n+AqxvNG78AQAA", true)]
-	public partial class RoleConfig : ITrait, IReferencable
+	public partial class RoleConfig : ITrait, Ragtime.RefObject.IReferencable
 	{
-		Guid IReferencable.TypeId
+		Guid Ragtime.RefObject.IReferencable.TypeId
 		{
 			get { return Guid.Parse("0073c71c-51b9-423b-b924-43cc8a772377"); }
 		}

@@ -1,20 +1,12 @@
 using System.Linq.Expressions;
-using Ragtime.AppCore;
 using Ragtime.Data;
 using Ragtime.DataService;
-using Ragtime.DependentObjects;
-using Ragtime.Errors;
-using Ragtime.ExceptionManagement;
-using Ragtime.Lexes;
-using Ragtime.Log;
-using Ragtime.Operations;
 using Ragtime.Runtime;
 using Ragtime.ViewModel;
 using LinqToDB.Mapping;
 using Ragtime.Presentation;
 using L4p = LinqToDB.LinqExtensions;
 using L4d = LinqToDB.DataExtensions;
-using Ragtime.Common;
 using Dev = Ragtime.Dev;
 
 namespace Ragtime.Mailing

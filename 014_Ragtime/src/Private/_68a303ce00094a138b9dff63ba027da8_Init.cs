@@ -2,7 +2,6 @@
 
 namespace Ragtime.Private
 {
-    using Ragtime.Business;
     using Ragtime.DataService;
     using Ragtime.Enum;
     using Ragtime.Metadata;

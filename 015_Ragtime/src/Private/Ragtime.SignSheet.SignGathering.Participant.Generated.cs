@@ -1,6 +1,8 @@
 namespace Ragtime.Private {
     using System.Linq;
     using System.Linq.Expressions;
+    using Ragtime.Data;
+    using Ragtime.TableViewer;
     
     
     /// <summary>

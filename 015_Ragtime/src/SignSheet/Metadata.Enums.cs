@@ -1,10 +1,10 @@
 using System;
 using System.CodeDom.Compiler;
 using Ragtime.Metadata;
-using Enum = Ragtime.Metadata.Enum;
 
 namespace Ragtime.SignSheet
 {
+    using Enum = Ragtime.Metadata.Enum;
     [GeneratedCode("Ragtime", "0")]
     public static class SignActionMetadata
     {

@@ -12,23 +12,18 @@ using Newtonsoft.Json.Linq;
 using Ragtime;
 using Ragtime.Calculation;
 using Ragtime.Data;
-using Ragtime.Data.Query;
 using Ragtime.DataService;
 using Ragtime.ImportExport;
 using Ragtime.Metadata;
 using Ragtime.Presentation;
 using Ragtime.RefObject;
-using Ragtime.RefObject.ImportExport;
-using Ragtime.RefObject.Log;
-using Ragtime.RefObject.Slaves;
 using Ragtime.Runtime;
 using Ragtime.Security;
 using Ragtime.Serialization;
 using Ragtime.TableViewer;
 using Ragtime.ViewModel;
-using Ragtime.ViewModel.IO;
-using Ragtime.Workflow.Stateless;
-using Ragtime.Projections;
+using Record = Ragtime.RefObject.Record;
+using Trait = Ragtime.RefObject.Trait;
 
 
 #pragma warning disable CS0108
@@ -41,7 +36,7 @@ namespace Ragtime.SignSheet
 	[Ragtime.Metadata.MetadataItemAttribute(typeof(SignParticipant), "93b92288-d54d-455b-825c-5858abd7cb17", "")]
 
 	[Table(Name = "Ragtime_SignSheet_Participant", IsColumnAttributeRequired = true)]
-	public class SignParticipant : IRefObject, IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
+	public class SignParticipant : IRefObject, RefObject.IReferencable, IAny, IHasFulltextLookup, IExportable, IImportable
 	{
 		[Metadata.MetadataAttribute(typeof(SignParticipant), "Parameters", true)]
 		public class Parameters : Ragtime.Data.Parameters
@@ -662,7 +657,7 @@ namespace Ragtime.SignSheet
 				AfterStore.Delegate?.Invoke(this);
 				tx.Commit();
 			}
-			Signal.Notify(Metadata.Id, FamilyRef, Ver);
+			Ragtime.RefObject.Signal.Notify(Metadata.Id, FamilyRef, Ver);
 		}
 
 		public static void Store(IEnumerable<SignParticipant> records)
@@ -687,7 +682,7 @@ namespace Ragtime.SignSheet
 				tx.Commit();
 			}
 
-			foreach (var record in records) Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
+			foreach (var record in records) Ragtime.RefObject.Signal.Notify(Metadata.Id, record.FamilyRef, record.Ver);
 		}
 
 		void ΞPreStore()
@@ -803,7 +798,7 @@ namespace Ragtime.SignSheet
 
 		#region IReferencable impementation
 
-		Guid IReferencable.TypeId => GetMetadata().Id;
+		Guid RefObject.IReferencable.TypeId => GetMetadata().Id;
 		#endregion
 
 		#region TableParts support

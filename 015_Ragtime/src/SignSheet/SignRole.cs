@@ -9,22 +9,16 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Ragtime.Calculation;
 using Ragtime.Data;
-using Ragtime.Data.Resultants;
 using Ragtime.ImportExport;
 using Ragtime.Metadata;
 using Ragtime.Presentation;
-using Ragtime.QueryAnalysis;
-using Ragtime.Ref;
 using Ragtime.RefObject;
-using Ragtime.RefObject.Log;
-using Ragtime.RefObject.Slaves;
-using Ragtime.RefObject.ImportExport;
-using Ragtime.RefObject.Presentation;
 using Ragtime.Security;
 using Ragtime.Serialization;
 using Ragtime.TableViewer;
-using Ragtime.Data.Attributes;
 using Ragtime.ViewModel;
+using Record = Ragtime.RefObject.Record;
+using Trait = Ragtime.RefObject.Trait;
 
 namespace Ragtime.SignSheet
 {
@@ -33,7 +27,7 @@ namespace Ragtime.SignSheet
 	[MetadataLocation("Ragtime.SignSheet", "Ragtime.SignSheet.SignRole", "Ragtime.SignSheet.SignRole", "C:\\Work\\Ragtime\\Ragtime.PG\\Main\\Ragtime.SignSheet\\Src\\SignRole.metadata")]
 	[MetadataItem(typeof(SignRole), "2d574b57-aa82-4ed5-94c0-36263294cd72", "")]
 	[LinqToDB.Mapping.Table("Ragtime_SignSheet_Role", IsColumnAttributeRequired=true)]
-	public partial class SignRole: IRefObject, IReferencable, IAny, IHasFulltextLookup
+	public partial class SignRole: IRefObject, RefObject.IReferencable, IAny, IHasFulltextLookup
 	{
 		private Guid ΞRef;
 		private Guid ΞFamilyRef;
@@ -283,7 +277,7 @@ namespace Ragtime.SignSheet
 		
 		public static IQueryable<SignRole> Records(bool withKilled, bool withHidden)
 		{
-			var items = Table(true);
+			IQueryable<SignRole> items = Table(true);
 			if(!withKilled) items = items.Where(_ => !_.Killed);
 			if(!withHidden) items = items.Where(_ => !_.Hidden);
 			return items;
@@ -572,7 +566,7 @@ namespace Ragtime.SignSheet
 	
 	public partial class SignRole
 	{
-		Guid IReferencable.TypeId => GetMetadata().Id;
+		Guid RefObject.IReferencable.TypeId => GetMetadata().Id;
 		
 		public IEnumerable<object> GetTablePart(string name)
 		{

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Ragtime.Linq;
 using Ragtime.Metadata;
 using Ragtime.RefObject;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Ragtime.Client;
-using Ragtime.Linq;
 using Ragtime.Mail;
 using Ragtime.Metadata;
 using Ragtime.RefObject;

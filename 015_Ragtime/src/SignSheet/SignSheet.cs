@@ -253,11 +253,11 @@ namespace Ragtime.SignSheet
         {
             get
             {
-                return this.GetCached<global::Ragtime.Security.User>(CreateUserRef, ref ΞCreateUser);
+                return global::Ragtime.CodeHelper.GetCached<global::Ragtime.Security.User>(CreateUserRef, ref ΞCreateUser);
             }
             set
             {
-                this.SetCached<global::Ragtime.Security.User>(ref ΞCreateUser, value, _ => CreateUserRef = _);
+                global::Ragtime.CodeHelper.SetCached<global::Ragtime.Security.User>(ref ΞCreateUser, value, _ => CreateUserRef = _);
             }
         }
         public string CreateUserPresentation
@@ -309,11 +309,11 @@ namespace Ragtime.SignSheet
         {
             get
             {
-                return this.GetCached<global::Ragtime.Security.User>(ModifyUserRef, ref ΞModifyUser);
+                return global::Ragtime.CodeHelper.GetCached<global::Ragtime.Security.User>(ModifyUserRef, ref ΞModifyUser);
             }
             set
             {
-                this.SetCached<global::Ragtime.Security.User>(ref ΞModifyUser, value, _ => ModifyUserRef = _);
+                global::Ragtime.CodeHelper.SetCached<global::Ragtime.Security.User>(ref ΞModifyUser, value, _ => ModifyUserRef = _);
             }
         }
         public string ModifyUserPresentation
@@ -912,7 +912,7 @@ namespace Ragtime.SignSheet
                 if (ΞNodes != null)
                 {
                     global::LinqToDB.LinqExtensions.Delete(Node.Table(Ref));
-                    global::Ragtime.Data.Database.BulkCopy(ΞNodes, null);
+                    global::Ragtime.Data.Database.BulkCopy(ΞNodes);
                 }
                 WriteLog();
                 AfterStore.Delegate?.Invoke(this);
@@ -933,7 +933,7 @@ namespace Ragtime.SignSheet
                 {
                     var refs = records.Where(r => r.ΞNodes != null).Select(a => a.Ref).ToArray();
                     global::LinqToDB.LinqExtensions.Delete(Node.Table().Where(_ => refs.Contains(_.OwnerRef)));
-                    global::Ragtime.Data.Database.BulkCopy(records.Where(r => r.ΞNodes != null).SelectMany(a => a.ΞNodes), null);
+                    global::Ragtime.Data.Database.BulkCopy(records.Where(r => r.ΞNodes != null).SelectMany(a => a.ΞNodes));
                 }
                 WriteLog(records);
                 foreach (var record in records)
@@ -1253,11 +1253,11 @@ namespace Ragtime.SignSheet
             {
                 get
                 {
-                    return this.GetCached<global::Ragtime.SignSheet.SignSheet>(OwnerRef, ref ΞOwner);
+                    return global::Ragtime.CodeHelper.GetCached<global::Ragtime.SignSheet.SignSheet>(OwnerRef, ref ΞOwner);
                 }
                 set
                 {
-                    this.SetCached<global::Ragtime.SignSheet.SignSheet>(ref ΞOwner, value, _ => OwnerRef = _);
+                    global::Ragtime.CodeHelper.SetCached<global::Ragtime.SignSheet.SignSheet>(ref ΞOwner, value, _ => OwnerRef = _);
                 }
             }
             public string OwnerPresentation
@@ -1332,11 +1332,11 @@ namespace Ragtime.SignSheet
             {
                 get
                 {
-                    return this.GetCached<global::Ragtime.SignSheet.SignRole>(RoleRef, ref ΞRole);
+                    return global::Ragtime.CodeHelper.GetCached<global::Ragtime.SignSheet.SignRole>(RoleRef, ref ΞRole);
                 }
                 set
                 {
-                    this.SetCached<global::Ragtime.SignSheet.SignRole>(ref ΞRole, value, _ => RoleRef = _);
+                    global::Ragtime.CodeHelper.SetCached<global::Ragtime.SignSheet.SignRole>(ref ΞRole, value, _ => RoleRef = _);
                 }
             }
             public string RolePresentation
@@ -1369,11 +1369,11 @@ namespace Ragtime.SignSheet
             {
                 get
                 {
-                    return this.GetCached<global::Ragtime.SignSheet.SignParticipant>(ParticipantRef, ref ΞParticipant);
+                    return global::Ragtime.CodeHelper.GetCached<global::Ragtime.SignSheet.SignParticipant>(ParticipantRef, ref ΞParticipant);
                 }
                 set
                 {
-                    this.SetCached<global::Ragtime.SignSheet.SignParticipant>(ref ΞParticipant, value, _ => ParticipantRef = _);
+                    global::Ragtime.CodeHelper.SetCached<global::Ragtime.SignSheet.SignParticipant>(ref ΞParticipant, value, _ => ParticipantRef = _);
                 }
             }
             public string ParticipantPresentation
@@ -1467,11 +1467,11 @@ namespace Ragtime.SignSheet
             {
                 get
                 {
-                    return this.GetCached<global::Ragtime.SignSheet.SignParticipant>(DelegateRef, ref ΞDelegate);
+                    return global::Ragtime.CodeHelper.GetCached<global::Ragtime.SignSheet.SignParticipant>(DelegateRef, ref ΞDelegate);
                 }
                 set
                 {
-                    this.SetCached<global::Ragtime.SignSheet.SignParticipant>(ref ΞDelegate, value, _ => DelegateRef = _);
+                    global::Ragtime.CodeHelper.SetCached<global::Ragtime.SignSheet.SignParticipant>(ref ΞDelegate, value, _ => DelegateRef = _);
                 }
             }
             public string DelegatePresentation

@@ -1,11 +1,11 @@
 using System;
-using Ixritro;
-using Ixritro.Metadata;
-using Ixritro.BusinessAnalisys.Schema;
-using Ixritro.BusinessAnalisys.Securty;
-using static Ixritro.NullOrEmpty;
+using Ragtime;
+using Ragtime.Metadata;
+using Ragtime.BusinessAnalisys.Schema;
+using Ragtime.BusinessAnalisys.Securty;
+using static Ragtime.NullOrEmpty;
 
-namespace Ixritro.BusinessAnalisys
+namespace Ragtime.BusinessAnalisys
 {
     /// <summary>
     /// Access rights for the business-process area, using the state model returned by
@@ -13,9 +13,9 @@ namespace Ixritro.BusinessAnalisys
     /// </summary>
     public class BusinessProcessGuard : GuardBase
     {
-        public BusinessProcessGuard() : base("Ixritro.BusinessAnalisys", "Бизнес-процессы", new Guid("903B3C77-92D1-45DA-9C1A-7749669294C0"))
+        public BusinessProcessGuard() : base("Ragtime.BusinessAnalisys", "Бизнес-процессы", new Guid("903B3C77-92D1-45DA-9C1A-7749669294C0"))
         { }
-        protected override StateModel GetStateModel() { return BusinessProcess.GetStateModel(); }
+        protected override Metadata.StateModel GetStateModel() { return BusinessProcess.GetStateModel(); }
     }
 
 }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Ixritro.NullOrEmpty;
-using Ixritro.BusinessAnalisys.Schema;
+using static Ragtime.NullOrEmpty;
+using Ragtime.BusinessAnalisys.Schema;
 
-namespace Ixritro.BusinessAnalisys
+namespace Ragtime.BusinessAnalisys
 {
     /// <summary>
     /// Fixed-point analysis of document states over the diagram: per element it keeps incoming,
@@ -450,9 +450,9 @@ namespace Ixritro.BusinessAnalisys
                 var transition = Document.StateModelTransition.TryGet(action.TransitionRef, false);
                 if (transition != null)
                 {
-                    if (IsNotNullOrEmpty(transition.EdsSet))
+                    if (NullOrEmpty.IsNotNullOrEmpty(transition.EdsSet))
                         status.Add(action.Transition.EdsSet);
-                    if (IsNotNullOrEmpty(transition.EdsDrop))
+                    if (NullOrEmpty.IsNotNullOrEmpty(transition.EdsDrop))
                         status.Remove(action.Transition.EdsDrop);
                 }
             }

@@ -1,4 +1,4 @@
-using Ixritro;
+using Ragtime;
 using System;
 using System.Data.Common;
 using System.Linq.Expressions;
@@ -6,18 +6,18 @@ using LinqToDB;
 using LinqToDB.Linq;
 
 using System.CodeDom.Compiler;
-namespace Ixritro.Private {
+namespace Ragtime.Private {
   internal static class _838351c9c51f41e4b2e6a63a9732494d_Init {
-    [Ixritro.Runtime.InitAttribute]
+    [Ragtime.Runtime.InitAttribute]
     static void Initialize() {
-      Array<Ixritro.BusinessAnalisys.DocumentType>.Initialize();
+      Array<Ragtime.BusinessAnalisys.DocumentType>.Initialize();
       // This id must stay equal to the one passed to Record.Update in InitializeContent below.
-      Ixritro.Presentation.Service.RegisterProvider(Guid.Parse("838351c9-c51f-41e4-b2e6-a63a9732494d"), Ixritro.Enum.Presentation.Provider);
+      Ragtime.Presentation.Service.RegisterProvider(Guid.Parse("838351c9-c51f-41e4-b2e6-a63a9732494d"), Ragtime.Enum.Presentation.Provider);
     }
-    [Ixritro.Runtime.InitContentAttribute]
+    [Ragtime.Runtime.InitContentAttribute]
     static void InitializeContent() {
       // Same id as the provider registered in Initialize; change both together.
-      Ixritro.Enum.Record.Update(Guid.Parse("838351c9-c51f-41e4-b2e6-a63a9732494d"));
+      Ragtime.Enum.Record.Update(Guid.Parse("838351c9-c51f-41e4-b2e6-a63a9732494d"));
     }
   }
 }

@@ -142,7 +142,7 @@ namespace Ragtime.BusinessAnalisys
                 var operation = _Process.Operation;
                 OperationError.ThrowIf( operation == null, "E7704AD7850A", "No operation" );
                 SetProgress( "Преобразование..." );
-                using( var tx = Database.Current.EnterTransaction() )
+                using( var tx = Ragtime.Data.Database.Current.EnterTransaction() )
                 {
                     // The process is cut from its operation and saved before deletion. Delete
                     // passes the record itself to AfterDelete, which deletes
@@ -208,7 +208,7 @@ namespace Ragtime.BusinessAnalisys
             /// </summary>
             public override Guid Body()
             {
-                using( var tx = Database.Current.EnterTransaction() )
+                using( var tx = Ragtime.Data.Database.Current.EnterTransaction() )
                 {
                     var process = GetDeep( _Operation, true, false );
                     // Refuses when the operation already is the root of a process.
@@ -265,7 +265,7 @@ namespace Ragtime.BusinessAnalisys
                 
                 void processNext( Operation op )
                 {
-                    AddLog( "Подготовка: " + op.Name, ErrorSeverity.Overview );
+                    AddLog( "Подготовка: " + op.Name, ErrorSeverity.Info );
                     // The return also skips every sub-process below this operation.
                     if( NullOrEmpty.IsNullOrEmpty( op.Schema ) ) return; // Сюда попадает, если процесс не открывался пользователем.
                     result.Add( new Item { Ref = op.Ref, Name = op.Presentation, Schema = op.Schema } );

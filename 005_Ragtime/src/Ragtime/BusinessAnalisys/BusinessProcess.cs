@@ -49,7 +49,7 @@ namespace Ragtime.BusinessAnalisys
         private System.Guid ΞFamilyRef;
         private System.String ΞPresentation;
         private System.Boolean ΞHidden;
-        private System.Collections.Generic.List<Ragtime.RefObject.Log> ΞLog;
+        private System.Collections.Generic.List<Ragtime.Log> ΞLog;
         private System.Collections.Generic.List<Ragtime.RefObject.IRefObject> ΞSlaves;
         private System.Guid ΞVer;
         private System.Boolean ΞKilled;
@@ -155,7 +155,7 @@ namespace Ragtime.BusinessAnalisys
 
         public static Metadata.Field LogMetadata => Metadata.Fields.Get( "Log" );
         
-        public System.Collections.Generic.List<Ragtime.RefObject.Log> Log
+        public System.Collections.Generic.List<Ragtime.Log> Log
         {
             get
             {
@@ -941,7 +941,7 @@ namespace Ragtime.BusinessAnalisys
                 DoAfterStore();
                 tx.Commit();
             }
-            Signal.Notify( Metadata.Id, FamilyRef, Ver );
+            Ragtime.RefObject.Signal.Notify( Metadata.Id, FamilyRef, Ver );
         }
         
         private void DoAfterStore()
@@ -968,7 +968,7 @@ namespace Ragtime.BusinessAnalisys
                 }
                 tx.Commit();
             }
-            foreach( var entity in records ) Signal.Notify( Metadata.Id, entity.FamilyRef, entity.Ver );
+            foreach( var entity in records ) Ragtime.RefObject.Signal.Notify( Metadata.Id, entity.FamilyRef, entity.Ver );
         }
         
         private void ΞPreStore()
@@ -1051,13 +1051,13 @@ namespace Ragtime.BusinessAnalisys
 
         public static void WriteLog( IEnumerable<Ragtime.BusinessAnalisys.BusinessProcess> records ) => Ragtime.RefObject.Log.CodeHelper.WriteLog( records, Metadata );
 
-        public void AddLog( Ragtime.RefObject.Log logRecord ) => Ragtime.RefObject.Log.CodeHelper.AddLog( this, logRecord );
+        public void AddLog( Ragtime.Log logRecord ) => Ragtime.RefObject.Log.CodeHelper.AddLog( this, logRecord );
 
-        public Ragtime.RefObject.Log AddLog( Action<Ragtime.RefObject.Log> init ) => Ragtime.RefObject.Log.CodeHelper.AddLog( this, init );
+        public Ragtime.Log AddLog( Action<Ragtime.Log> init ) => Ragtime.RefObject.Log.CodeHelper.AddLog( this, init );
 
-        public Ragtime.RefObject.Log[] GetLog( string op = null ) => Ragtime.RefObject.Log.CodeHelper.GetLog( this, op );
+        public Ragtime.Log[] GetLog( string op = null ) => Ragtime.RefObject.Log.CodeHelper.GetLog( this, op );
 
-        System.Guid IReferencable.TypeId => GetMetadata().Id;
+        System.Guid Ragtime.RefObject.IReferencable.TypeId => GetMetadata().Id;
         
         public IEnumerable<object> GetTablePart( string name )
         {
@@ -1252,7 +1252,7 @@ namespace Ragtime.BusinessAnalisys
             var transitionInstance = new TransitionInstance(transition);
             var transitionState = transition.ToState;
             var result = new TransitionResult( transition );
-            metadataItem.IsValidTransition( state, transition, raiseError : true );
+            metadataItem.IsValidTransition( state, transition, throwException : true );
             
             if( checkPermission ) Guard.CheckPermission( this, Ragtime.Security.Action.For(transition) );
             if( checkTransition != null && !checkTransition(transition) ) return;
@@ -1396,7 +1396,7 @@ namespace Ragtime.BusinessAnalisys
         [Runtime.InitContent]
         public static void ΞStateModelInitContentΞ()
         {
-            using( Database.Use(settings: "Main") )
+            using( Database.Use(dbName: "Main") )
             {
                 Ragtime.Enum.Record.Update(GetStateModel().StateEnum);
                 Ragtime.Enum.Record.Update(GetStateModel().TransitionEnum);

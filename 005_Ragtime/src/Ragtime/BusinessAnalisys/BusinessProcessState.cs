@@ -1,5 +1,3 @@
-using Ragtime.Core;
-using Ragtime.Core.Interaction;
 using Ragtime.Metadata;
 using Ragtime.BusinessAnalisys.Schema;
 

@@ -32,7 +32,7 @@ namespace Ragtime.BusinessAnalisys
         IDocInstance,
         IDocAction,
         IRefObject,
-        IReferencable,
+        Ragtime.RefObject.IReferencable,
         IAny,
         IHasFulltextLookup,
         ISlave,
@@ -70,7 +70,7 @@ namespace Ragtime.BusinessAnalisys
         private bool ΞKilled;
         private string ΞLookupText;
         private Guid ΞOwnerRef;
-        private IReferencable ΞOwner;
+        private Ragtime.RefObject.IReferencable ΞOwner;
         private Guid ΞOwnerTypeId;
         private int ΞN;
         private DocActionType ΞType;
@@ -281,7 +281,7 @@ namespace Ragtime.BusinessAnalisys
         public static Metadata.Field OwnerRefMetadata { get { return Metadata.Fields.Get("OwnerRef"); } }
 
         [Association(ThisKey = "OwnerRef,OwnerTypeId", OtherKey = "Ref,TypeId", CanBeNull = true)]
-        public IReferencable Owner
+        public Ragtime.RefObject.IReferencable Owner
         {
             get
             {
@@ -969,7 +969,7 @@ namespace Ragtime.BusinessAnalisys
             return Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
         }
 
-        Guid IReferencable.TypeId
+        Guid Ragtime.RefObject.IReferencable.TypeId
         {
             get { return GetMetadata().Id; }
         }
@@ -1396,7 +1396,7 @@ namespace Ragtime.BusinessAnalisys
             public bool Killed { get { return GetValue<Calculation, bool>(_KilledProperty); } }
             public string LookupText { get { return GetValue<Calculation, string>(_LookupTextProperty); } }
             public Guid OwnerRef { get { return GetValue<Calculation, Guid>(_OwnerRefProperty); } }
-            public IReferencable Owner { get { return GetReferenceValue<Calculation, IReferencable>(_OwnerRefProperty, _OwnerProperty); } }
+            public Ragtime.RefObject.IReferencable Owner { get { return GetReferenceValue<Calculation, Ragtime.RefObject.IReferencable>(_OwnerRefProperty, _OwnerProperty); } }
             public Guid OwnerTypeId { get { return GetValue<Calculation, Guid>(_OwnerTypeIdProperty); } }
             public int N { get { return GetValue<Calculation, int>(_NProperty); } }
             public DocActionType Type { get { return GetValue<Calculation, DocActionType>(_TypeProperty); } }
@@ -1415,10 +1415,10 @@ namespace Ragtime.BusinessAnalisys
 
             protected override IProperties Properties { get { return Utils.Cached(ref _Properties, () => new Properties(_Index)); } }
             static Properties _Properties;
-            protected override bool HasProperty(Property p) => _Index.Contains(p);
+            protected override bool HasProperty(Ragtime.Calculation.Property p) => _Index.Contains(p);
             protected override ITables Tables { get { return _Tables; } }
 
-            protected override Record GetProbe() => new Calculation(new DocAction());
+            protected override Ragtime.Calculation.Record GetProbe() => new Calculation(new DocAction());
 
             static Property<Calculation, Guid> _RefProperty = new Property<Calculation,Guid>("Ref" ,"Ref", true, r => r._Value.Ref);
             static Property<Calculation, Guid> _FamilyRefProperty = new Property<Calculation,Guid>("FamilyRef" ,"FamilyRef", true, r => r._Value.FamilyRef);
@@ -1430,7 +1430,7 @@ namespace Ragtime.BusinessAnalisys
             static Property<Calculation, bool> _KilledProperty = new Property<Calculation,bool>("Killed" ,"Killed", true, r => r._Value.Killed);
             static Property<Calculation, string> _LookupTextProperty = new Property<Calculation,string>("LookupText" ,"LookupText", true, r => r._Value.LookupText);
             static Property<Calculation, Guid> _OwnerRefProperty = new Property<Calculation,Guid>("OwnerRef" ,"OwnerRef", true, r => r._Value.OwnerRef);
-            static Property<Calculation, IReferencable> _OwnerProperty = new Property<Calculation,IReferencable>("OwnerRef" ,"OwnerRef", false, r => r._Value.Owner, emptyValue: r => null);
+            static Property<Calculation, Ragtime.RefObject.IReferencable> _OwnerProperty = new Property<Calculation,Ragtime.RefObject.IReferencable>("OwnerRef" ,"OwnerRef", false, r => r._Value.Owner, emptyValue: r => null);
             static Property<Calculation, Guid> _OwnerTypeIdProperty = new Property<Calculation,Guid>("OwnerTypeId" ,"OwnerTypeId", true, r => r._Value.OwnerTypeId);
             static Property<Calculation, int> _NProperty = new Property<Calculation,int>("N" ,"N", true, r => r._Value.N);
             static Property<Calculation, DocActionType> _TypeProperty = new Property<Calculation,DocActionType>("Type" ,"Type", true, r => r._Value.Type);
@@ -1447,7 +1447,7 @@ namespace Ragtime.BusinessAnalisys
             static Property<Calculation, bool> _IsTerminationProperty = new Property<Calculation,bool>("IsTermination" ,"IsTermination", false, r => r._Value.IsTermination, (r, v) => r._Value.IsTermination = v, a => a.State.Terminal);
             static Property<Calculation, bool> _ScanProperty = new Property<Calculation,bool>("Scan" ,"Scan", true, r => r._Value.Scan);
 
-            static HashSet<Property> _Index = new HashSet<Property>()
+            static HashSet<Ragtime.Calculation.Property> _Index = new HashSet<Ragtime.Calculation.Property>()
             {
                 _RefProperty, _FamilyRefProperty, _PresentationProperty, _HiddenProperty, _LogProperty, _SlavesProperty, _VerProperty, _KilledProperty, _LookupTextProperty, _OwnerRefProperty, _OwnerProperty, _OwnerTypeIdProperty, _NProperty, _TypeProperty, _ShortDescriptionProperty, _LongDescriptionProperty, _ResultDescriptionProperty, _DocTypeRefProperty, _DocTypeProperty, _InstanceNameProperty, _TransitionRefProperty, _TransitionProperty, _StateRefProperty, _StateProperty, _IsTerminationProperty, _ScanProperty
             };
@@ -1521,35 +1521,35 @@ namespace Ragtime.BusinessAnalisys
         public static void ΞTraitsInitΞ()
         {
             var traitsType = typeof(DocAction);
-            if( !Trait.Exists(traitsType) )
+            if( !Ragtime.RefObject.Trait.Exists(traitsType) )
                 return;
             BeforeMakeNew += e => e.ΞTraits.GetAll(e, true);
             OnMakeNew += (owner, sourceRef) =>
-                Trait.CodeHelper.MakeNew(owner, sourceRef);
+                Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
             OnComplete += owner =>
-                Trait.CodeHelper.Complete(owner);
+                Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
             OnCalculate += (owner, sources, result) =>
-                Trait.CodeHelper.Calculate(owner, sources, result);
+                Ragtime.RefObject.Trait.CodeHelper.Calculate(owner, sources, result);
             OnValidate += (owner, getOld, getDiff) =>
-                Trait.CodeHelper.Validate(owner);
+                Ragtime.RefObject.Trait.CodeHelper.Validate(owner);
             OnApplyRules += owner =>
-                Trait.CodeHelper.ApplyRules(owner);
+                Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
             BeforeStore += owner =>
-                Trait.CodeHelper.BeforeStore(owner);
+                Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
             AfterStore += owner =>
-                Trait.CodeHelper.Store(owner);
+                Ragtime.RefObject.Trait.CodeHelper.Store(owner);
             BeforeDelete += (ownerRef, getOld) =>
-                Trait.CodeHelper.BeforeDelete(traitsType, ownerRef, getOld);
+                Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(traitsType, ownerRef, getOld);
             AfterDelete += (ownerRef, getOld) =>
-                Trait.CodeHelper.Delete(traitsType, ownerRef, getOld);
+                Ragtime.RefObject.Trait.CodeHelper.Delete(traitsType, ownerRef, getOld);
             BeforeKill += owner =>
-                Trait.CodeHelper.BeforeKill(owner);
+                Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
             AfterKill += owner =>
-                Trait.CodeHelper.AfterKill(owner);
+                Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
             BeforeRevive += owner =>
-                Trait.CodeHelper.BeforeRevive(owner);
+                Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
             AfterRevive += owner =>
-                Trait.CodeHelper.AfterRevive(owner);
+                Ragtime.RefObject.Trait.CodeHelper.AfterRevive(owner);
         }
     }
 }

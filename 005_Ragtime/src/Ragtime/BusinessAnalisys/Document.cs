@@ -1506,7 +1506,7 @@ namespace Ragtime.BusinessAnalisys
         var typeId = new Guid("5e3e26fc-da32-b040-e5d4-50e892597917");
         Document.BeforeStore += (e) => RefObject.Record.ForgetLater(typeId, e.Ref, e.StateModelStates);
         Document.AfterStore += (e) => RefObject.Record.Update(typeId, e.Ref, e.StateModelStates);
-        Document.BeforeDelete += (@ref, getOld) => RefObject.Record.Update(typeId, getOld().StateModelStates.Select(a => a.Ref));
+        Document.BeforeDelete += (@ref, getOld) => RefObject.Record.Update(typeId, getOld().StateModelStates.Select(a => a.Ref), null);
         global::Ragtime.Presentation.Service.RegisterProvider(typeId, RefObject.Presentation.Provider);
       }
 
@@ -1853,7 +1853,7 @@ namespace Ragtime.BusinessAnalisys
         var typeId = new Guid("28085eb3-76a3-8c0e-a6a0-4966dfe6a545");
         Document.BeforeStore += (e) => RefObject.Record.ForgetLater(typeId, e.Ref, e.StateModelTransitions);
         Document.AfterStore += (e) => RefObject.Record.Update(typeId, e.Ref, e.StateModelTransitions);
-        Document.BeforeDelete += (@ref, getOld) => RefObject.Record.Update(typeId, getOld().StateModelTransitions.Select(a => a.Ref));
+        Document.BeforeDelete += (@ref, getOld) => RefObject.Record.Update(typeId, getOld().StateModelTransitions.Select(a => a.Ref), null);
         global::Ragtime.Presentation.Service.RegisterProvider(typeId, RefObject.Presentation.Provider);
       }
 

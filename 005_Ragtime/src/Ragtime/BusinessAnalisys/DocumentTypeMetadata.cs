@@ -13,7 +13,7 @@ namespace Ragtime.BusinessAnalisys{
         /// <summary>
         /// Получить описание перечисления DocumentType
         ///</summary>
-        public static Enum Get() => Ragtime.Metadata.Cataloque.GetItem<Enum>(new System.Guid("838351c9-c51f-41e4-b2e6-a63a9732494d"), true);
+        public static Ragtime.Metadata.Enum Get() => Ragtime.Metadata.Cataloque.GetItem<Ragtime.Metadata.Enum>(new System.Guid("838351c9-c51f-41e4-b2e6-a63a9732494d"), true);
         /// <summary>
         /// Получить описание значения перечисления DocumentType
         ///</summary>

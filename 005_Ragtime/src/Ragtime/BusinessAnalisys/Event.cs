@@ -7,20 +7,15 @@ using System.Data;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using Ragtime;
-using Ragtime.Ext;
 using Ragtime.Client;
 using LinqToDB;
 using LinqToDB.Mapping;
 using LinqToDB.Data;
-using LinqToDB.SqlProvider;
 using Ragtime.Metadata;
 using Ragtime.Serialization;
 using Ragtime.Data;
-using Ragtime.Data.Sql;
 using Ragtime.Calculation;
 using Ragtime.TableViewer;
-using Ragtime.BusinessProcess;
-using Ragtime.BusinessProcess.Runtime;
 
 namespace Ragtime.BusinessAnalisys
 {
@@ -731,7 +726,7 @@ namespace Ragtime.BusinessAnalisys
 		/// <metadata>
 		/// <id>1b89173a-3838-4ec2-832e-8ef061acd128</id>
 		/// </metadata>
-		public List<Ragtime.RefObject.Log.Log> Log
+		public List<Ragtime.Log> Log
 		{
 			get
 			{
@@ -1005,7 +1000,7 @@ namespace Ragtime.BusinessAnalisys
 		private System.Guid ΞFamilyRef;
 		private string ΞPresentation;
 		private bool ΞHidden;
-		private List<Ragtime.RefObject.Log.Log> ΞLog;
+		private List<Ragtime.Log> ΞLog;
 		private List<Ragtime.RefObject.IRefObject> ΞSlaves;
 		private System.Guid ΞVer;
 		private bool ΞKilled;
@@ -1081,8 +1076,8 @@ namespace Ragtime.BusinessAnalisys
 		/// </metadata>
 		private void DoGetRuleSet(RuleSet ruleSet)
 		{
-			BusinessProcess.BusinessProcess process = this.Operation.Process;
-			if( process.State() != BusinessProcessState.Created )
+			BusinessProcess process = this.Operation.Process;
+			if( process.State() != BusinessProcessState.Draft )
 				ruleSet.ForEach(a => a.ReadOnly = true);
 		}
 		#endregion
@@ -1130,7 +1125,7 @@ namespace Ragtime.BusinessAnalisys
 
 		public static IQueryable<Event> Records( bool withKilled, bool withHidden )
 		{
-			var result = Table(true);
+			IQueryable<Event> result = Table(true);
 			if( !withKilled )
 				result = result.Where( _ => !_.Killed );
 			if( !withHidden )
@@ -1469,7 +1464,7 @@ namespace Ragtime.BusinessAnalisys
 		{
 			return Ragtime.RefObject.Log.CodeHelper.AddLog( this, init );
 		}
-		public Ragtime.RefObject.Log.Log[] GetLog( string op = null)
+		public Ragtime.Log[] GetLog( string op = null)
 		{
 			return Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
 		}

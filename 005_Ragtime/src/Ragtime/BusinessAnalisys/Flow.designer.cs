@@ -509,7 +509,7 @@ namespace Ragtime.BusinessAnalisys
     private void DoGetRuleSet(RuleSet ruleSet)
     {
       var process = Operation.Process;
-      if (process.State() != ExecutionState.NotStarted)
+      if (process.State() != BusinessProcessState.Draft)
         ruleSet.ForEach(_ => _.ReadOnly = true);
     }
 
@@ -531,7 +531,7 @@ namespace Ragtime.BusinessAnalisys
 
     public static IQueryable<Flow> Records(bool withKilled, bool withHidden)
     {
-      var records = Table(true);
+      IQueryable<Flow> records = Table(true);
 
       if (!withKilled) records = records.Where(_ => !_.Killed);
       if (!withHidden) records = records.Where(_ => !_.Hidden);

@@ -12,7 +12,7 @@ namespace Ragtime.BusinessAnalisys{
         /// <summary>
         /// Получить описание перечисления FlowType
         ///</summary>
-        public static Enum Get() => Cataloque.GetItem<Enum>(new System.Guid("0ce78c5d-6573-49f3-b3cf-ab3762357e78"), true);
+        public static Ragtime.Metadata.Enum Get() => Cataloque.GetItem<Ragtime.Metadata.Enum>(new System.Guid("0ce78c5d-6573-49f3-b3cf-ab3762357e78"), true);
         /// <summary>
         /// Получить описание значения перечисления FlowType
         ///</summary>
@@ -32,7 +32,7 @@ namespace Ragtime.BusinessAnalisys{
         /// <summary>
         /// Получить описание перечисления DocActionType
         ///</summary>
-        public static Enum Get() => Cataloque.GetItem<Enum>(new System.Guid("405261d5-7766-4996-b67c-77edd17621dc"), true);
+        public static Ragtime.Metadata.Enum Get() => Cataloque.GetItem<Ragtime.Metadata.Enum>(new System.Guid("405261d5-7766-4996-b67c-77edd17621dc"), true);
         /// <summary>
         /// Получить описание значения перечисления DocActionType
         ///</summary>

@@ -1,5 +1,4 @@
 using Ragtime.BusinessAnalisys.Schema;
-using Ragtime.Core;
 
 namespace Ragtime.BusinessAnalisys
 {

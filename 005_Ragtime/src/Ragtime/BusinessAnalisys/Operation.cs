@@ -22,12 +22,9 @@ using Ragtime.Client;
 using Ragtime.DataService;
 using Ragtime.TableViewer;
 using Ragtime.RefObject;
-using Ragtime.RefObject.Slaves;
 using Ragtime.ViewModel;
 using Ragtime.Calculation;
 using Ragtime.ImportExport;
-using Ragtime.RefObject.Log;
-using Ragtime.BusinessAnalisys.Properties;
 using Ragtime.BusinessAnalisys.Schema;
 using Ragtime.Serialization;
 
@@ -42,7 +39,7 @@ namespace Ragtime.BusinessAnalisys
 	[MetadataItem(typeof(Operation), "c2ca2567-fd33-4b8d-996c-459e71f01fba", "")]
 	//$tableName: Ragtime_BusibessAnalisys_Operation
 	[Table("Ragtime_BusibessAnalisys_Operation", IsColumnAttributeRequired=true)]
-	public class Operation : IElement, _IElement, ISupportsDataFlow, IRefObject, IReferencable, IAny, IHasFulltextLookup, ISlave, IExportable, IImportable
+	public class Operation : IElement, _IElement, ISupportsDataFlow, IRefObject, Ragtime.RefObject.IReferencable, IAny, IHasFulltextLookup, ISlave, IExportable, IImportable
 	{
 
 		#region Элементы схемы
@@ -575,7 +572,7 @@ namespace Ragtime.BusinessAnalisys
 			get { if (GetHasValue(2)) return ΞProcessRef; DoLoadProcessRef(ref ΞProcessRef); SetHasValue(2); return ΞProcessRef; }
 			set { ΞProcessRef = value; SetHasValue(2); }
 		}
-		private void DoLoadProcessRef(ref Guid value) { value = BusinessProcess.GetDeep(this)?.Ref ?? Guid.Empty; }
+		private void DoLoadProcessRef(ref Guid value) { value = BusinessProcess.GetDeep(this, false, false)?.Ref ?? Guid.Empty; }
 		
 		public static Field ProcessRefMetadata
 		{
@@ -651,7 +648,7 @@ namespace Ragtime.BusinessAnalisys
 		private void DoGetRuleSet(RuleSet ruleSet)
 		{
 			var process = Process;
-			if (process != null && process.State() != ProcessState.Undefined)
+			if (process != null && process.State() != BusinessProcessState.Draft)
 				ruleSet.ForEach(_ => _.ReadOnly = true);
 
 			if (Type == ElementType.Call)
@@ -680,7 +677,7 @@ namespace Ragtime.BusinessAnalisys
 
 		public static IQueryable<Operation> Records(bool withKilled, bool withHidden)
 		{
-			var result = Table(true);
+			IQueryable<Operation> result = Table(true);
 			if (!withKilled) result = result.Where(_ => !_.Killed);
 			if (!withHidden) result = result.Where(_ => !_.Hidden);;
 			return result;
@@ -950,7 +947,7 @@ namespace Ragtime.BusinessAnalisys
 				AfterStore.Delegate?.Invoke(this);
 				scope.Commit();
 			}
-			Signal.Notify(Metadata.Id, FamilyRef, Ver);
+			Ragtime.RefObject.Signal.Notify(Metadata.Id, FamilyRef, Ver);
 		}
 		public static void Store(IEnumerable<Operation> records)
 		{
@@ -969,7 +966,7 @@ namespace Ragtime.BusinessAnalisys
 				}
 				scope.Commit();
 			}
-			foreach (var a in records) Signal.Notify(Metadata.Id, a.FamilyRef, a.Ver);
+			foreach (var a in records) Ragtime.RefObject.Signal.Notify(Metadata.Id, a.FamilyRef, a.Ver);
 		}
 		private void ΞPreStore()
 		{
@@ -1078,7 +1075,7 @@ namespace Ragtime.BusinessAnalisys
 
 		#region IRefObject
 
-		Guid IReferencable.TypeId { get { return GetMetadata().Id; } }
+		Guid Ragtime.RefObject.IReferencable.TypeId { get { return GetMetadata().Id; } }
 		#endregion
 
 		#region Табличные части
@@ -1192,50 +1189,50 @@ namespace Ragtime.BusinessAnalisys
 		{
 			var tWithTraits = typeof(Operation);
 
-			if (!Trait.Exists(tWithTraits))
+			if (!Ragtime.RefObject.Trait.Exists(tWithTraits))
 				return;
 
 			BeforeMakeNew += e =>
 				e.ΞTraits.GetAll(e, true);
 
 			OnMakeNew += (owner, sourceRef) =>
-				Trait.CodeHelper.MakeNew(owner, sourceRef);
+				Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
 				
 			OnComplete += owner =>
-				Trait.CodeHelper.Complete(owner);
+				Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
 
 			OnCalculate += (owner, sources, result) =>
-				Trait.CodeHelper.Calculate(owner, sources, result);
+				Ragtime.RefObject.Trait.CodeHelper.Calculate(owner, sources, result);
 				
 			OnValidate += (owner, getOld, getDiff) =>
-				Trait.CodeHelper.Validate(owner);
+				Ragtime.RefObject.Trait.CodeHelper.Validate(owner);
 
 			OnApplyRules += owner =>
-				Trait.CodeHelper.ApplyRules(owner);
+				Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
 
 			BeforeStore += owner =>
-				Trait.CodeHelper.BeforeStore(owner);
+				Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
 
 			AfterStore += owner =>
-				Trait.CodeHelper.Store(owner);
+				Ragtime.RefObject.Trait.CodeHelper.Store(owner);
 
 			BeforeDelete += (ownerRef, getOld) =>
-				Trait.CodeHelper.BeforeDelete(tWithTraits, ownerRef, getOld);
+				Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(tWithTraits, ownerRef, getOld);
 
 			AfterDelete += (ownerRef, getOld) =>
-				Trait.CodeHelper.Delete(tWithTraits, ownerRef, getOld);
+				Ragtime.RefObject.Trait.CodeHelper.Delete(tWithTraits, ownerRef, getOld);
 
 			BeforeKill += owner =>
-				Trait.CodeHelper.BeforeKill(owner);
+				Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
 
 			AfterKill += owner =>
-				Trait.CodeHelper.AfterKill(owner);
+				Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
 
 			BeforeRevive += owner =>
-				Trait.CodeHelper.BeforeRevive(owner);
+				Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
 
 			AfterRevive += owner =>
-				Trait.CodeHelper.AfterRevive(owner);
+				Ragtime.RefObject.Trait.CodeHelper.AfterRevive(owner);
 		}
 
 		#endregion
@@ -1488,7 +1485,7 @@ namespace Ragtime.BusinessAnalisys
 
 		#region Parameters
 
-		[Metadata(typeof(Operation), "Parameters", hasInitMessage: true)]
+		[Metadata(typeof(Operation), "Parameters", true)]
 		public class Parameters: Data.Parameters
 		{
 			public static new Ragtime.Metadata.Parameter.Collection Metadata

@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using LinqToDB.SqlQuery;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Ragtime.Errors;
 using Ragtime.Runtime;
 using Ragtime.Data;
 using Ragtime.Metadata;
@@ -16,7 +15,6 @@ using Ragtime.Serialization;
 using Ragtime.DataService;
 using Ragtime.TableViewer;
 using Ragtime.ViewModel;
-using Ragtime.Threading;
 using Ragtime.RefObject;
 using Ragtime;
 using LinqToDB;
@@ -272,7 +270,7 @@ namespace Ragtime.BusinessAnalisys
 		private void DoGetRuleSet(Ragtime.BusinessAnalisys.OrgUnit.RuleSet ruleSet)
 		{
 			BusinessProcess process = Operation.Process;
-			if(process.State() != DocState.Project) ruleSet.ForEach(a => a.ReadOnly = true);
+			if(process.State() != BusinessProcessState.Draft) ruleSet.ForEach(a => a.ReadOnly = true);
 		}
 		
 		[Ragtime.DataService.ServiceAttribute("Ragtime.BusinessAnalisys.OrgUnit")]
@@ -522,15 +520,15 @@ namespace Ragtime.BusinessAnalisys
 		}
 		public void WriteLog() => Ragtime.RefObject.Log.CodeHelper.WriteLog(this);
 		public static void WriteLog(IEnumerable<Ragtime.BusinessAnalisys.OrgUnit> records) => Ragtime.RefObject.Log.CodeHelper.WriteLog(records, Metadata);
-		public void AddLog(Ragtime.RefObject.Log.Log logRecord) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, logRecord);
-		public Ragtime.RefObject.Log.Log AddLog(System.Action<Ragtime.RefObject.Log.Log> init) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, init);
-		public Ragtime.RefObject.Log.Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
+		public void AddLog(Ragtime.Log logRecord) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, logRecord);
+		public Ragtime.Log AddLog(System.Action<Ragtime.Log> init) => Ragtime.RefObject.Log.CodeHelper.AddLog(this, init);
+		public Ragtime.Log[] GetLog(string op = null) => Ragtime.RefObject.Log.CodeHelper.GetLog(this, op);
 		System.Guid Ragtime.RefObject.IReferencable.TypeId => GetMetadata().Id;
 		public System.Collections.Generic.IEnumerable<object> GetTablePart(string name)
 		{
 			switch(name)
 			{
-				default: throw new Ragtime.Errors.OperationError("18E98E730B62", "Табличная часть не найдена: " + name);
+				default: throw new Ragtime.OperationError("18E98E730B62", "Табличная часть не найдена: " + name);
 			}
 		}
 		public void RemoveEmptyLinesFromTableParts()
@@ -613,7 +611,7 @@ namespace Ragtime.BusinessAnalisys
 		{
 			var owner = typeof(Ragtime.BusinessAnalisys.OrgUnit);
 			if(!Ragtime.RefObject.Trait.Exists(owner)) return;
-			BeforeMakeNew += e => e.ΞTraits.GetAll(e, create: true);
+			BeforeMakeNew += e => e.ΞTraits.GetAll(e, true);
 			OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
 			OnComplete += owner => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
 			OnCalculate += (owner, sources, result) => Ragtime.RefObject.Trait.CodeHelper.Calculate(owner, sources, result);
@@ -761,7 +759,7 @@ namespace Ragtime.BusinessAnalisys
 				}
 				return _Result.Set(Ragtime.BusinessAnalisys.OrgUnit.Metadata, result);
 			}
-			Ragtime.RefObject.EntityDiff.Builder _Result = new Ragtime.RefObject.EntityDiff.Builder();
+			Ragtime.EntityDiff.Builder _Result = new Ragtime.EntityDiff.Builder();
 		}
 		
 		public static EntityEventHandler<OrgUnit> OnDeserialized;

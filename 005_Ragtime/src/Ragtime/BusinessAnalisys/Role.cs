@@ -7,12 +7,9 @@ using Ragtime.Calculation;
 using Ragtime.Data;
 using Ragtime.DataService;
 using Ragtime.ImportExport;
-using Ragtime.IoC;
 using Ragtime.Metadata;
 using Ragtime.Presentation;
 using Ragtime.RefObject;
-using Ragtime.RefObject.Log;
-using Ragtime.RefObject.Slaves;
 using Ragtime.Runtime;
 using Ragtime.Security;
 using Ragtime.Serialization;
@@ -59,7 +56,7 @@ namespace Ragtime.BusinessAnalisys
 	///  Данные о последнем изменении: 24.02.2020 11:36:32 
 	/// </summary>
 	[MetadataAttribute("H4sIAAAAAAAACn1Sy04CMRT9laZrZmBkCJjwCAgkbMTwWJMycyE1wwyZzii4QhJdmfAFGj/BEIkoAr/Q+RJ/wTs8FFm4aHt77uk957b9WqzTuUHPIlfgCu7YGaqpMUrANhyT290M9b2OkqK5bLoGnWr7EgyPVMwMzWsF7TQZLyqxvF5WdF2LK4VyMqakYslSsaTlC5quU3LOeiD6zIAMrbGux3ugFnzBbRAibzOLi6HYkjDvWECz6SYnZ6zvbZzIZ7mSi+CB7qELy3eZtU/IOSXRbLoOhu9yb0iKXLC2BWjOc33Y5jzHZV3YS2wttI4ttDbaIb/MwTJ37GofXBaqYuOUFB0DdZ/kWs6CkXwJ7uU8mESInJJwKz/lB4J3BJdVMMYxQofvRC5DFMNXpI+D22AS0ndNYd2Gc6CzQ9SKqF7b4B60cWirYlLSGPYxEp6LL0TJrkm1zm8QTeDrHR0JZ0qaXP292Uf0/CanOC/lXM7+L3mSSGxqVmwTBnsbKLPREH9vKhL6Q27057tkvwHcTg83YwIAAA==", true)]
-	public class Role : IElement, IRefObject, IReferencable, IAny, IHasFulltextLookup, ISlave, IExportable, IImportable
+	public class Role : IElement, IRefObject, Ragtime.RefObject.IReferencable, IAny, IHasFulltextLookup, ISlave, IExportable, IImportable
 	{		
 		[MetadataAttribute(typeof(Role), "Parameters", true)]
 		public class Parameters : Ragtime.Data.Parameters
@@ -131,7 +128,7 @@ namespace Ragtime.BusinessAnalisys
 		private Traits ΞTraits;
 
 	///<GENERATED/>
-		public static Ragtime.Metadata.RefObject Metadata { get { return Cataloque.GetItem<Ragtime.Metadata.RefObject>(typeof(Role), local: true); } }
+		public static Ragtime.Metadata.RefObject Metadata { get { return Cataloque.GetItem<Ragtime.Metadata.RefObject>(typeof(Role), true); } }
 		public Ragtime.Metadata.RefObject GetMetadata() { return Metadata; }
 		
 		///<summary>
@@ -420,7 +417,7 @@ namespace Ragtime.BusinessAnalisys
 		///<GENERATED/>
 		public static IQueryable<Role> Records (bool withKilled, bool withHidden)
 		{
-			var result = Table(withCalculatedFields: true);
+			IQueryable<Role> result = Table(withCalculatedFields: true);
 			if (!withKilled) result = result.Where(_ => _.Killed == false);
 			if (!withHidden) result = result.Where(_ => _.Hidden == false);
 			return result;
@@ -456,15 +453,15 @@ namespace Ragtime.BusinessAnalisys
 			Guid TypeId = Guid.Parse("a1b1973d-0a4f-4413-bf70-807ede1ab144");
 			
 			// Bind handlers
-			OnMakeNew.Add(handler: (e, sourceRef) => {e.Presentation = null;}, tag: "Presentation", enablers: new string[] { "Numerator" });
+			OnMakeNew.Add(handler: (e, sourceRef) => {e.Presentation = null;}, name: "Presentation", after: new string[] { "Numerator" });
 
-			OnComplete.Add(handler: _ => _.GeneratePresentation(), tag: "Presentation", enablers: new string[] { "Numerator" });
+			OnComplete.Add(handler: _ => _.GeneratePresentation(), name: "Presentation", after: new string[] { "Numerator" });
 
 			Ragtime.Presentation.Service.RegisterProvider(TypeId, RefObject.Presentation.Provider);
 				// Register delegates
-			AfterStore.Add(handler: _ => Record.Update(_), tag:"Presentation", enablers: new string[] {"Numerator"});
+			AfterStore.Add(handler: _ => Ragtime.RefObject.Record.Update(_), name: "Presentation", after: new string[] { "Numerator" });
 	
-			AfterDelete.Add(handler: (@ref, getOld) => Record.Update(TypeId, @ref), tag:"Presentation", enablers: new string[] {"Numerator"});
+			AfterDelete.Add(handler: (@ref, getOld) => Ragtime.RefObject.Record.Update(TypeId, @ref), name: "Presentation", after: new string[] { "Numerator" });
 		}
 		
 		public static string PresentationOf(Guid @ref, string defaultValue = "(неизвестно)")
@@ -736,7 +733,7 @@ namespace Ragtime.BusinessAnalisys
 			return RefObject.Log.CodeHelper.GetLog(this, op);
 		}
 
-		System.Guid IReferencable.TypeId
+		System.Guid Ragtime.RefObject.IReferencable.TypeId
 		{
 			get { return GetMetadata().Id; }
 		}
@@ -939,19 +936,19 @@ namespace Ragtime.BusinessAnalisys
 			if (!RefObject.Trait.Exists(type)) return;
 			
 			BeforeMakeNew																		+= e =>	e.ΞTraits.GetAll(e, true);
-			OnMakeNew						+= (owner, sourceRef) =>								Trait.CodeHelper.MakeNew(owner, sourceRef);
-			OnComplete						+= (owner) =>											Trait.CodeHelper.Complete(owner);
-			OnCalculate						+= (owner, sources, result) =>							Trait.CodeHelper.Calculate(owner, sources, result);
-			OnValidate						+= (owner, getOld, getDiff) =>							Trait.CodeHelper.Validate(owner);
-			OnApplyRules					+= (owner) =>											Trait.CodeHelper.ApplyRules(owner);
-			BeforeStore						+= (owner) =>											Trait.CodeHelper.BeforeStore(owner);
-			AfterStore						+= (owner) =>											Trait.CodeHelper.Store(owner);
-			BeforeDelete					+= (ownerRef, getOld) =>								Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
-			AfterDelete						+= (ownerRef, getOld) =>								Trait.CodeHelper.Delete(type, ownerRef, getOld);
-			BeforeKill						+= (owner) =>											Trait.CodeHelper.BeforeKill(owner);
-			AfterKill						+= (owner) =>											Trait.CodeHelper.AfterKill(owner);
-			BeforeRevive													+= (owner) =>											Trait.CodeHelper.BeforeRevive(owner);
-			AfterRevive														+= (owner) =>											Trait.CodeHelper.AfterRevive(owner);
+			OnMakeNew						+= (owner, sourceRef) =>								Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
+			OnComplete						+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
+			OnCalculate						+= (owner, sources, result) =>							Ragtime.RefObject.Trait.CodeHelper.Calculate(owner, sources, result);
+			OnValidate						+= (owner, getOld, getDiff) =>							Ragtime.RefObject.Trait.CodeHelper.Validate(owner);
+			OnApplyRules					+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
+			BeforeStore						+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
+			AfterStore						+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.Store(owner);
+			BeforeDelete					+= (ownerRef, getOld) =>								Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
+			AfterDelete						+= (ownerRef, getOld) =>								Ragtime.RefObject.Trait.CodeHelper.Delete(type, ownerRef, getOld);
+			BeforeKill						+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
+			AfterKill						+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
+			BeforeRevive													+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
+			AfterRevive														+= (owner) =>											Ragtime.RefObject.Trait.CodeHelper.AfterRevive(owner);
 		}
 		
 		/// GENERATED
@@ -984,9 +981,9 @@ namespace Ragtime.BusinessAnalisys
 		[Init]
 		public static void FullTextLookupInit()
 		{
-			OnMakeNew.Add(handler: (e, sourceRef) => {e.LookupText = null;}, tag: "FullText", enablers: new string[] { "Presentation" });
+			OnMakeNew.Add(handler: (e, sourceRef) => {e.LookupText = null;}, name: "FullText", after: new string[] { "Presentation" });
 
-			OnComplete.Add(handler: e => {e.GenerateLookupText();}, tag: "FullText", enablers: new string[] { "Presentation" });
+			OnComplete.Add(handler: e => {e.GenerateLookupText();}, name: "FullText", after: new string[] { "Presentation" });
 
 		}
 

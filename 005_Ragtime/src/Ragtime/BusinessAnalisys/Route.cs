@@ -17,7 +17,7 @@ namespace Ragtime.BusinessAnalisys
     [Ragtime.Metadata.MetadataAttribute("H4sIAAAAAAAAClWPTQrCMBBGrxJmn1bbii6aSvoTcONCvEBoRwm0iXRSsWdz4ZG8grWK4Gbge98bmHneH+n21rXsij0ZZwUsgwUwtLVrjD0LGPyJb2CbpaX2umg1Eds1AioZVZEq11zKasUTVUiex7LkSsllEuVVvonXwPa6Q7roGgUc9NmbDoN8IGORSFrdGhrpI029GzxCliqDbfNlpauP4wUPeAI2jaOb0dCh9cDCf3dnyWtb4zsBe68JIN9PP8xq+Ds/ewFV9zcw8wAAAA==", true)]
     [Ragtime.Metadata.MetadataItemAttribute(typeof(Ragtime.BusinessAnalisys.Route), "ea2e2fd7-aae5-4fca-b3ad-ffa142beb837", "")]
     [LinqToDB.Mapping.TableAttribute("Route",IsColumnAttributeRequired=true)]
-    public partial class Route : Ragtime.Data.IDocInstance
+    public partial class Route : IDocInstance
     {
         internal DocInstanceKey Key => new DocInstanceKey(this);
         public static Ragtime.Metadata.DataClass Metadata

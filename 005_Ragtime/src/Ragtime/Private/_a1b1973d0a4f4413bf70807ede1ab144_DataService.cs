@@ -4,16 +4,8 @@ using Newtonsoft.Json;
 using Ragtime.BusinessAnalisys;
 using Ragtime.Data;
 using Ragtime.DataService;
-using Ragtime.DataService.Filters;
-using Ragtime.Exceptions;
 using Ragtime.Serialization;
-using Ragtime.SQL.DynamicRecordFilter.Configuration;
-using Ragtime.SQL.DynamicRecordFilter.Filter;
-using Ragtime.Staff;
 using Ragtime.TableViewer;
-using Ragtime.Types;
-using Ragtime.Utilities;
-using Ragtime.WorkContext;
 
 namespace Ragtime.Private
 {

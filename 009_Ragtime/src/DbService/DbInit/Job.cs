@@ -9,15 +9,12 @@ using LinqToDB;
 using Newtonsoft.Json;
 using Ragtime.Data;
 using Ragtime.Data.DbUpgrade;
-using Ragtime.Data.QueryModel;
 using Ragtime.Debug;
 using Ragtime.DataService;
-using Ragtime.Exceptions;
 using Ragtime.Jobs;
 using Ragtime.Runtime;
 using Ragtime.Security;
 using Ragtime.Unit;
-using Ragtime.Utilities;
 using StackExchange.Profiling;
 using StackExchange.Redis;
 
@@ -201,7 +198,7 @@ namespace Ragtime.DbService.DbInit
         {
             // если имеются неземпоральные данные требемые для функционирования единицы, то нужно инициализировать их до вызова операций встроенного языка
             if (!Database.Configured()) return;
-            if (Config.Get().SkipInitContent) return;
+            if (Ragtime.Debug.Config.Get().SkipInitContent) return;
             AddLog("Инициализируем встроенные данные", ErrorSeverity.Debug);
             using (Database.Use())
             {
@@ -300,7 +297,7 @@ namespace Ragtime.DbService.DbInit
         private void RunScheduledJobs()
         {
             if (!Database.Configured()) return;
-            if (Config.Get().SkipScheduledJobs) return;
+            if (Ragtime.Debug.Config.Get().SkipScheduledJobs) return;
             AddLog("Выполняем запланированные работы", ErrorSeverity.Debug);
 
             using (Database.Use())
@@ -374,7 +371,7 @@ namespace Ragtime.DbService.DbInit
                 return false;
             AddLog(job.Title, ErrorSeverity.Debug);
 
-            var profile = Config.Get().Profiling.ShouldProfile(job.GetType());
+            var profile = Ragtime.Debug.Config.Get().Profiling.ShouldProfile(job.GetType());
             using (Database.Use(null, profile, false, default))
             {
                 if (profile)
@@ -394,7 +391,7 @@ namespace Ragtime.DbService.DbInit
                         var profilingData = JsonConvert.SerializeObject(profiler);
                         AddLog(i =>
                         {
-                            i.Severity = ErrorSeverity.Message;
+                            i.Severity = ErrorSeverity.Info;
                             i.Text = "⚙ " + job.Title;
                             i.ProfilingData = profilingData;
                         });

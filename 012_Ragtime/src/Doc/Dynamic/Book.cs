@@ -82,7 +82,7 @@ namespace Ragtime.Doc.Dynamic
 		{
 			LinkTableParts(false);
 		}
-		public static Ragtime.Metadata.Field RefMetadata { get => (Field)Metadata.Fields["Ref"]; }
+		public static Ragtime.Metadata.Field RefMetadata { get => (Field)Metadata.Fields.Get("Ref"); }
 		private Guid ΞFamilyRef;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Guid, Name = "FamilyRef")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Guid, Name = "FamilyRef")]
@@ -97,7 +97,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞFamilyRef = value;
 			}
 		}
-		public static Ragtime.Metadata.Field FamilyRefMetadata { get => (Field)Metadata.Fields["FamilyRef"]; }
+		public static Ragtime.Metadata.Field FamilyRefMetadata { get => (Field)Metadata.Fields.Get("FamilyRef"); }
 		private String ΞPresentation;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "Presentation")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "Presentation", Length = 255, Null = true)]
@@ -112,7 +112,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞPresentation = value;
 			}
 		}
-		public static Ragtime.Metadata.Field PresentationMetadata { get => (Field)Metadata.Fields["Presentation"]; }
+		public static Ragtime.Metadata.Field PresentationMetadata { get => (Field)Metadata.Fields.Get("Presentation"); }
 		private bool ΞHidden;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Boolean, Name = "Hidden")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Boolean, Name = "Hidden")]
@@ -127,7 +127,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞHidden = value;
 			}
 		}
-		public static Ragtime.Metadata.Field HiddenMetadata { get => (Field)Metadata.Fields["Hidden"]; }
+		public static Ragtime.Metadata.Field HiddenMetadata { get => (Field)Metadata.Fields.Get("Hidden"); }
 		private System.Collections.Generic.List<Ragtime.Log> ΞLog;
 		public System.Collections.Generic.List<Ragtime.Log> Log
 		{
@@ -146,7 +146,7 @@ namespace Ragtime.Doc.Dynamic
 				SetHasValue(0, true);
 			}
 		}
-		public static Ragtime.Metadata.Field LogMetadata { get => (Field)Metadata.Fields["Log"]; }
+		public static Ragtime.Metadata.Field LogMetadata { get => (Field)Metadata.Fields.Get("Log"); }
 		private System.Collections.Generic.List<Ragtime.RefObject.IRefObject> ΞSlaves;
 		public System.Collections.Generic.List<Ragtime.RefObject.IRefObject> Slaves
 		{
@@ -170,7 +170,7 @@ namespace Ragtime.Doc.Dynamic
 		{
 			value = Ragtime.RefObject.Slaves.CodeHelper.GetSlaves(Metadata.Id, this.Ref).ToList();
 		}
-		public static Ragtime.Metadata.Field SlavesMetadata { get => (Field)Metadata.Fields["Slaves"]; }
+		public static Ragtime.Metadata.Field SlavesMetadata { get => (Field)Metadata.Fields.Get("Slaves"); }
 		private Guid ΞVer;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Guid, Name = "Ver")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Guid, Name = "Ver")]
@@ -185,7 +185,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞVer = value;
 			}
 		}
-		public static Ragtime.Metadata.Field VerMetadata { get => (Field)Metadata.Fields["Ver"]; }
+		public static Ragtime.Metadata.Field VerMetadata { get => (Field)Metadata.Fields.Get("Ver"); }
 		private bool ΞKilled;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Boolean, Name = "Killed")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Boolean, Name = "Killed")]
@@ -200,7 +200,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞKilled = value;
 			}
 		}
-		public static Ragtime.Metadata.Field KilledMetadata { get => (Field)Metadata.Fields["Killed"]; }
+		public static Ragtime.Metadata.Field KilledMetadata { get => (Field)Metadata.Fields.Get("Killed"); }
 		private Guid ΞLabelThumbprint;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Guid, Name = "LabelThumbprint")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Guid, Name = "LabelThumbprint")]
@@ -215,7 +215,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞLabelThumbprint = value;
 			}
 		}
-		public static Ragtime.Metadata.Field LabelThumbprintMetadata { get => (Field)Metadata.Fields["LabelThumbprint"]; }
+		public static Ragtime.Metadata.Field LabelThumbprintMetadata { get => (Field)Metadata.Fields.Get("LabelThumbprint"); }
 		private String ΞLookupText;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "LookupText")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "LookupText", Length = 1000, Null = true)]
@@ -230,7 +230,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞLookupText = value;
 			}
 		}
-		public static Ragtime.Metadata.Field LookupTextMetadata { get => (Field)Metadata.Fields["LookupText"]; }
+		public static Ragtime.Metadata.Field LookupTextMetadata { get => (Field)Metadata.Fields.Get("LookupText"); }
 		private String ΞId;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "Id")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "Id", Length = 50, Null = true)]
@@ -245,7 +245,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞId = value;
 			}
 		}
-		public static Ragtime.Metadata.Field IdMetadata { get => (Field)Metadata.Fields["Id"]; }
+		public static Ragtime.Metadata.Field IdMetadata { get => (Field)Metadata.Fields.Get("Id"); }
 		private String ΞDescription;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "Description")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "Description", Length = 255, Null = true)]
@@ -260,7 +260,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞDescription = value;
 			}
 		}
-		public static Ragtime.Metadata.Field DescriptionMetadata { get => (Field)Metadata.Fields["Description"]; }
+		public static Ragtime.Metadata.Field DescriptionMetadata { get => (Field)Metadata.Fields.Get("Description"); }
 		private System.Collections.Specialized.BitVector32 ΞHasValue = new System.Collections.Specialized.BitVector32();
 		private bool GetHasValue(int flag)
 		{
@@ -301,7 +301,7 @@ namespace Ragtime.Doc.Dynamic
 		{
 			public static Ragtime.Metadata.Parameter.Collection Metadata { get => (Parameter.Collection)Book.Metadata.Parameters; }
 			public Boolean WithKilled { get; set; }
-			public static Ragtime.Metadata.Parameter WithKilledMetadata { get => (Parameter)Metadata["WithKilled"]; }
+			public static Ragtime.Metadata.Parameter WithKilledMetadata { get => (Parameter)Metadata.Get("WithKilled"); }
 			public override void Complete()
 			{
 				if (!HasValue("WithKilled")) WithKilled = false;
@@ -483,7 +483,7 @@ namespace Ragtime.Doc.Dynamic
 				DoAfterStore();
 				scope.Commit();
 			}
-			Signal.Notify(Metadata.Id, this.FamilyRef, this.Ver);
+			Ragtime.RefObject.Signal.Notify(Metadata.Id, this.FamilyRef, this.Ver);
 		}
 		private void DoAfterStore()
 		{
@@ -509,7 +509,7 @@ namespace Ragtime.Doc.Dynamic
 				}
 				scope.Commit();
 			}
-			foreach (var entity in records) Signal.Notify(Metadata.Id, entity.FamilyRef, entity.Ver);
+			foreach (var entity in records) Ragtime.RefObject.Signal.Notify(Metadata.Id, entity.FamilyRef, entity.Ver);
 		}
 		void ΞPreStore()
 		{

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Xml;
 using System.Xml.Serialization;
-namespace Ixritro.BusinessAnalisys.Bpmn
+namespace Ragtime.BusinessAnalisys.Bpmn
 {
     [GeneratedCodeAttribute("xsd", "4.7.3081.0")]
     [SerializableAttribute()]

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Ragtime.BusinessAnalisys.Schema;
-using Ragtime.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using Ragtime.Core;
 using System.CodeDom.Compiler;
 using Ragtime.Metadata;
 
@@ -20,5 +19,19 @@ namespace Ragtime.BusinessAnalisys.Schema
         Flow = 8,
         Participant,
         Lane,
+        /// <summary>
+        /// The names below are not values of their own (the metadata knows only the ones above):
+        /// they name operations by what the user does with them. A user task is broken down by the
+        /// user in a diagram of its own: a sub-process.
+        /// </summary>
+        UserTask = SubProcess,
+        /// <summary>
+        /// A call of another business process.
+        /// </summary>
+        UserCallTask = Call,
+        /// <summary>
+        /// An operation that is not broken down further: a plain task.
+        /// </summary>
+        Atomic = Task,
     }
 }

@@ -13,7 +13,7 @@ namespace Ragtime.BusinessAnalisys.Schema{
         /// <summary>
         /// Получить описание перечисления Notation
         ///</summary>
-        public static Enum Get() => Ragtime.Metadata.Cataloque.GetItem<Enum>(new System.Guid("3d8a958c-5189-4714-b2a1-fe44ff44a3c7"), true);
+        public static Ragtime.Metadata.Enum Get() => Ragtime.Metadata.Cataloque.GetItem<Ragtime.Metadata.Enum>(new System.Guid("3d8a958c-5189-4714-b2a1-fe44ff44a3c7"), true);
         /// <summary>
         /// Получить описание значения перечисления Notation
         ///</summary>
@@ -34,7 +34,7 @@ namespace Ragtime.BusinessAnalisys.Schema{
         /// <summary>
         /// Получить описание перечисления ElementType
         ///</summary>
-        public static Enum Get() => Ragtime.Metadata.Cataloque.GetItem<Enum>(new System.Guid("83b77c48-44cc-4ea5-834b-30639db5bc45"), true);
+        public static Ragtime.Metadata.Enum Get() => Ragtime.Metadata.Cataloque.GetItem<Ragtime.Metadata.Enum>(new System.Guid("83b77c48-44cc-4ea5-834b-30639db5bc45"), true);
         /// <summary>
         /// Получить описание значения перечисления ElementType
         ///</summary>

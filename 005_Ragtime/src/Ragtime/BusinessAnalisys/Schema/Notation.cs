@@ -1,4 +1,3 @@
-using Ragtime.Core;
 using System.CodeDom.Compiler;
 using Ragtime.Metadata;
 

@@ -4,7 +4,6 @@ using Ragtime.Data.DbUpgrade;
 using Ragtime.BusinessAnalisys;
 using Ragtime.Metadata;
 using Ragtime.Data;
-using Ragtime.BusinessAnalisys.Dom;
 
 namespace Main_0185_BA.Ragtime.BusinessAnalisys
 {
