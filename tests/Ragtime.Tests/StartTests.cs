@@ -1,0 +1,22 @@
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ragtime.Tests
+{
+	[Collection("program")]
+	public class StartTests
+	{
+		readonly TestProgram _Program;
+		public StartTests(ProgramFixture fixture) => _Program = fixture.Program;
+
+		[Fact]
+		public void StartsAndServesManifestMainPageAndConfig()
+		{
+			var manifest = JObject.Parse(_Program.Get("/manifest.json"));
+			Assert.NotNull(manifest["debug"]);
+			Assert.Contains("<title>My First Application</title>", _Program.Get("/"));
+			Assert.Equal("My First Application", (string)_Program.Call("Ragtime.Application", "GetConfig")["Title"]);
+			Assert.Null(_Program.Call("Ragtime.Application", "Alive"));
+		}
+	}
+}
