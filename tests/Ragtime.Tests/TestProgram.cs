@@ -88,10 +88,34 @@ namespace Ragtime.Tests
 		}
 	}
 
-	/// <summary>One program for the tests of a collection that need no database of their own.</summary>
+	/// <summary>
+	/// One program for the tests of the "program" collection, on a new database "ragtime_test" and an
+	/// emptied Redis (the database job keeps its state there).
+	/// </summary>
 	public sealed class ProgramFixture : IDisposable
 	{
-		public readonly TestProgram Program = new TestProgram();
+		public const string Database = "ragtime_test";
+		public readonly TestProgram Program;
+
+		public ProgramFixture()
+		{
+			NewDatabase(Database);
+			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database);
+		}
+
+		public static void NewDatabase(string name)
+		{
+			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
+				redis.GetServer(redis.GetEndPoints()[0]).FlushAllDatabases();
+			using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
+			{
+				db.Open();
+				foreach (var sql in new[] { $"drop database if exists {name} with (force)", $"create database {name}" })
+					using (var command = new Npgsql.NpgsqlCommand(sql, db))
+						command.ExecuteNonQuery();
+			}
+		}
+
 		public void Dispose() => Program.Dispose();
 	}
 
