@@ -18,5 +18,13 @@ namespace Ragtime.Tests
 			Assert.Equal("My First Application", (string)_Program.Call("Ragtime.Application", "GetConfig")["Title"]);
 			Assert.Null(_Program.Call("Ragtime.Application", "Alive"));
 		}
+
+		[Fact]
+		public void CatalogueHoldsTheMetadataDecodedFromTheAttributes()
+		{
+			var items = _Program.Call("Ragtime.Metadata.Cataloque", "GetItems", new { fullName = "Ragtime.Metadata.RefObject" });
+			var okei = Assert.Single(items, i => (string)i["FullName"] == "RefBooks.ref_cmn_OKEI");
+			Assert.Equal("ОКЕИ", (string)okei["Ui"]["Caption"]);
+		}
 	}
 }
