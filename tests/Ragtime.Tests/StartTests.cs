@@ -17,6 +17,8 @@ namespace Ragtime.Tests
 			Assert.Contains("<title>My First Application</title>", _Program.Get("/"));
 			Assert.Equal("My First Application", (string)_Program.Call("Ragtime.Application", "GetConfig")["Title"]);
 			Assert.Null(_Program.Call("Ragtime.Application", "Alive"));
+			// No unit of the program declares a SOAP or XML service (examples/ does).
+			Assert.Throws<System.Net.Http.HttpRequestException>(() => _Program.Get("/example/totals"));
 		}
 
 		[Fact]

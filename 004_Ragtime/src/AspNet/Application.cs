@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Loader;
 using LiteDB;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
@@ -22,6 +24,12 @@ namespace Ragtime.AspNet
         public void Run(string[] args)
         {
             var baseDirectory = AppContext.BaseDirectory;
+            // Units load by name (Runtime.Unit); one the program does not reference is looked for beside it.
+            AssemblyLoadContext.Default.Resolving += (context, name) =>
+            {
+                var file = Path.Combine(baseDirectory, name.Name + ".dll");
+                return File.Exists(file) ? context.LoadFromAssemblyPath(file) : null;
+            };
             Ragtime.Configuration.Set(new ConfigurationBuilder()
                 .SetBasePath(baseDirectory)
                 .AddJsonFile("appsettings.json", optional: true)
