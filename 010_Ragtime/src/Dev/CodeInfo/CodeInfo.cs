@@ -259,7 +259,8 @@ namespace Ragtime.Dev.CodeInfo
         private string GetFullName(ISymbol t)
         {
             return t.ToDisplayString(new SymbolDisplayFormat(
-                typeQualificationStyle: SymbolDisplayTypeQualificationStyle.NameAndContainingTypesAndNamespaces));
+                typeQualificationStyle: SymbolDisplayTypeQualificationStyle.NameAndContainingTypesAndNamespaces,
+                genericsOptions: SymbolDisplayGenericsOptions.IncludeTypeParameters));
         }
 
         private string GetInternalName(ISymbol t)

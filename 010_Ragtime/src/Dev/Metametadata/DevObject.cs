@@ -25,11 +25,11 @@ namespace Ragtime.Dev.Metametadata
         public override string GenerateCli() => new CliFileBuilder(this).Text;
 
         /// <summary>
-        /// Computed once: every Item subtype in the loaded assembly plus TypeInfo.
+        /// Computed once: every Item subtype in the assembly of the metadata model (the core) plus TypeInfo.
         /// </summary>
         public HashSet<Type> Types => Utils.Cached(ref _Types, () =>
         {
-            var assembly = Assembly.Load("Ragtime.Dev");
+            var assembly = typeof(Item).Assembly;
             var types = new HashSet<Type>(assembly.GetTypes().Where(type => typeof(Item).IsAssignableFrom(type)));
             types.Add(typeof(Ragtime.TypeInfo));
             return types;
