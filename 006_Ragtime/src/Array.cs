@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using LinqToDB;
 using LinqToDB.Data;
 using LinqToDB.Mapping;
+using Newtonsoft.Json;
 
 namespace Ragtime
 {
@@ -9,8 +11,9 @@ namespace Ragtime
     /// Array columns and parameters of T for linq2db. T is an enum (stored as its underlying
     /// integer), a Ref&lt;X&gt; or other RefLike (stored as Guid) or a plain type. Initialize must run
     /// once for each such T before queries use T[] (the generated [Init] methods call it); it
-    /// registers on the default mapping schema the conversions between T[] and the stored array,
-    /// and T[] to DataParameter, so that PostgreSQL receives a typed array (uuid[], int[], ...).
+    /// registers on the default mapping schema the conversions between T[] and the column text,
+    /// and T[] to DataParameter: array columns are declared NVarChar, so the array is stored as
+    /// the JSON array of its stored values (e.g. ["3f2e…","9a01…"] or [1,2]).
     /// </summary>
     public static class Array<T>
     {
@@ -43,9 +46,7 @@ namespace Ragtime
                     Register(m, v => ((RefLike)v).Value, (Guid g) => (T)ctor.Invoke(new object[] { g }));
                 }
                 else
-                {
-                    m.SetConverter<T[], DataParameter>(a => new DataParameter(null, a));
-                }
+                    Register(m, v => v, (T v) => v);
 
                 _Initialized = true;
             }
@@ -53,9 +54,9 @@ namespace Ragtime
 
         private static void Register<S>(MappingSchema m, Func<T, S> toStored, Func<S, T> fromStored)
         {
-            m.SetConverter<T[], S[]>(a => a == null ? null : a.Select(toStored).ToArray());
-            m.SetConverter<S[], T[]>(a => a == null ? null : a.Select(fromStored).ToArray());
-            m.SetConverter<T[], DataParameter>(a => new DataParameter(null, a == null ? null : a.Select(toStored).ToArray()));
+            m.SetConverter<T[], string>(a => a == null ? null : JsonConvert.SerializeObject(a.Select(toStored)));
+            m.SetConverter<string, T[]>(s => string.IsNullOrEmpty(s) ? null : JsonConvert.DeserializeObject<S[]>(s).Select(fromStored).ToArray());
+            m.SetConverter<T[], DataParameter>(a => new DataParameter(null, a == null ? null : JsonConvert.SerializeObject(a.Select(toStored)), DataType.NVarChar));
         }
     }
 }

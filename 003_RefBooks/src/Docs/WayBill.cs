@@ -2100,6 +2100,7 @@ namespace Docs
 
         [CodeGen(true)]
         [Metadata(typeof(WayBill), "TableParts[MatLine]")]
+        [MetadataItem(typeof(WayBill), "ee3ce48d-f9cc-bbec-f7e5-56c2d8807297", "TableParts[MatLine]")]
         [Table("doc_WayBill_MatLine", IsColumnAttributeRequired = true)]
         public class MatLine
         {

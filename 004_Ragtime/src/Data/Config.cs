@@ -20,6 +20,8 @@ namespace Ragtime.Data
 			public string Database { get; set; }
 			public string User { get; set; }
 			public string Password { get; set; }
+			// Bound before ConnectionString, whose first read depends on it.
+			public string ProviderName { get; set; } = "SqlServer";
 			private string _ConnectionString;
 			public string ConnectionString
 			{
@@ -43,7 +45,6 @@ namespace Ragtime.Data
 				}
 				set => _ConnectionString = value;
 			}
-			public string ProviderName { get; set; } = "SqlServer";
 		}
 	}
 }

@@ -9,6 +9,8 @@ namespace Ragtime.Exchange
   /// Внешняя система, обменивающаяся с нашей целевой системой.<br/>
   /// Реализует пустой обработчик сообщений для тестирования алгоритмов.
   /// </summary>
+  // Named here too: linq2db would otherwise take the table of the IReferencable interface.
+  [LinqToDB.Mapping.Table("Ragtime_Exchange_IS", IsColumnAttributeRequired = true)]
   public class EmptyIS : IS
   {
     /// <summary>

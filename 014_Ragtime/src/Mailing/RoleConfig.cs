@@ -175,7 +175,7 @@ namespace Ragtime.Mailing
 			return result;
 		}
 		
-		[ExpressionMethod("ΞRefExpression")]
+		[ExpressionMethod("ΞRefExpression"), NotColumn]
 		public Guid Ref
 		{
 			get { return OwnerRef; }
@@ -187,7 +187,7 @@ namespace Ragtime.Mailing
 			return @_ => @_.OwnerRef;
 		}
 		
-		[ExpressionMethod("ΞFamilyRefExpression")]
+		[ExpressionMethod("ΞFamilyRefExpression"), NotColumn]
 		public Guid FamilyRef
 		{
 			get { return Owner.FamilyRef; }
@@ -223,7 +223,7 @@ namespace Ragtime.Mailing
 			return @_ => @_.Owner.Killed;
 		}
 		
-		[ExpressionMethod("ΞPresentationExpression")]
+		[ExpressionMethod("ΞPresentationExpression"), NotColumn]
 		public string Presentation
 		{
 			get { return Owner.Presentation; }

@@ -64,6 +64,8 @@ namespace Ragtime.DbService.DbInit
 
         public override bool Body()
         {
+            // The job's own scopes bypass the service-mode check that its running flag raises.
+            using (Database.Use(null, false, false, DbFlags.ServiceMode))
             try
             {
                 try

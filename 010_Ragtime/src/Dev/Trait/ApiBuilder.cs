@@ -29,13 +29,13 @@ namespace Ragtime.Dev.Trait {
       // Each property gets a linq2db ExpressionMethod, so a query that filters on it becomes SQL
       // through OwnerRef or the Owner association. Without it, linq2db could not turn these
       // properties into SQL. Ref and OwnerRef are the same value, so the trait has no key of its
-      // own.
+      // own. NotColumn keeps the [Column] of IReferencable's members off these properties.
       WriteLine($@"
-        [global::LinqToDB.ExpressionMethod(""ΞRefExpression"")]
+        [global::LinqToDB.ExpressionMethod(""ΞRefExpression""), global::LinqToDB.Mapping.NotColumn]
         public Guid Ref {{ get => OwnerRef; set => OwnerRef = value; }}
         private static Expression<Func<{_.Metadata.FullName}, System.Guid>> ΞRefExpression() {{ return _ => _.OwnerRef; }}
 
-        [global::LinqToDB.ExpressionMethod(""ΞFamilyRefExpression"")]
+        [global::LinqToDB.ExpressionMethod(""ΞFamilyRefExpression""), global::LinqToDB.Mapping.NotColumn]
         public Guid FamilyRef {{ get => Owner.FamilyRef; set => Owner.FamilyRef = value; }}
         private static Expression<Func<{_.Metadata.FullName}, System.Guid>> ΞFamilyRefExpression() {{ return _ => _.Owner.FamilyRef; }}
 
@@ -47,7 +47,7 @@ namespace Ragtime.Dev.Trait {
         public bool Killed {{ get => Owner.Killed; set => Owner.Killed = value; }}
         private static Expression<Func<{_.Metadata.FullName}, bool>> ΞKilledExpression() {{ return _ => _.Owner.Killed; }}
 
-        [global::LinqToDB.ExpressionMethod(""ΞPresentationExpression"")]
+        [global::LinqToDB.ExpressionMethod(""ΞPresentationExpression""), global::LinqToDB.Mapping.NotColumn]
         public string Presentation {{ get => Owner.Presentation; set => Owner.Presentation = value; }}
         private static Expression<Func<{_.Metadata.FullName}, string>> ΞPresentationExpression() {{ return _ => _.Owner.Presentation; }}
       ");
