@@ -133,7 +133,8 @@ namespace Ragtime.Data.DbUpgrade
             var mobj = Factory.LoadFromXmlBytes<IMetadataObject>(Factory.Decompress(ma.Value), null, true);
             var path = mia.Path ?? "";
 
-            if (path == "")
+            // Some steps give the object's caption as the path of the object itself: its id tells.
+            if (path == "" || mobj.Id == mia.Id)
                 result = mobj as T;
             else
                 result = mobj.GetItem(path) as T;
