@@ -26,14 +26,17 @@ namespace Ragtime.Tests
 		readonly Process _Process;
 		readonly HttpClient _Http = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
 
-		public TestProgram(params string[] args)
+		public TestProgram(params string[] args) : this(Folder, args) { }
+
+		/// <summary>The program started from another folder (e.g. a copy with other manifests).</summary>
+		public TestProgram(string folder, string[] args)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
 
-			var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Folder, RedirectStandardOutput = true, RedirectStandardError = true };
+			var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardOutput = true, RedirectStandardError = true };
 			start.ArgumentList.Add("MyFirstApplication.dll");
 			start.ArgumentList.Add("--urls");
 			start.ArgumentList.Add(Url);
