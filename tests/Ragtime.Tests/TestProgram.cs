@@ -28,6 +28,7 @@ namespace Ragtime.Tests
 
 		public TestProgram(params string[] args) : this(Folder, args) { }
 
+		/// <summary>The program started from another folder (e.g. a copy with other manifests).</summary>
 		public TestProgram(string folder, string[] args)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
