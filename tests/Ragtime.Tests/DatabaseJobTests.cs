@@ -149,8 +149,15 @@ namespace Ragtime.Tests
 			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
 				foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + host + "]*").ToArray())
 					redis.GetDatabase().KeyDelete(key);
-			using (var program = new TestProgram(folder, new[] { "--ragtime:data:Db:Main:Database=" + db, "--ragtime:host:Id=" + host }))
-				return WaitForJob(program);
+			try
+			{
+				using (var program = new TestProgram(folder, new[] { "--ragtime:data:Db:Main:Database=" + db, "--ragtime:host:Id=" + host }))
+					return WaitForJob(program);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
 		}
 
 		/// <summary>The application's tables and steps left out, the BA steps too (its tables stay).</summary>
