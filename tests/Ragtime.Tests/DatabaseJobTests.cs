@@ -36,7 +36,7 @@ namespace Ragtime.Tests
 			Assert.Contains("Администратор системы", users);
 
 			var before = Snapshot(ProgramFixture.Database);
-			using (var second = new TestProgram("--ragtime:data:Db:Main:Database=" + ProgramFixture.Database))
+			using (var second = new TestProgram(ProgramFixture.Args))
 			{
 				Thread.Sleep(3000);
 				var again = WaitForJob(second);

@@ -92,34 +92,38 @@ namespace Ragtime.Tests
 	}
 
 	/// <summary>
-	/// One program for the tests of the "program" collection, on a new database "ragtime_test" and an
-	/// emptied Redis (the database job keeps its state there).
+	/// One program for the tests of the "program" collection, on a new database of this test run,
+	/// named also as the host id, which prefixes the program's keys in Redis.
 	/// </summary>
 	public sealed class ProgramFixture : IDisposable
 	{
-		public const string Database = "ragtime_test";
+		public static readonly string Database = "ragtime_test_" + Environment.ProcessId;
+		public static readonly string[] Args = { "--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database };
 		public readonly TestProgram Program;
 
 		public ProgramFixture()
 		{
 			NewDatabase(Database);
-			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database);
+			Program = new TestProgram(Args);
 		}
 
-		public static void NewDatabase(string name)
+		public static void NewDatabase(string name, bool drop = false)
 		{
-			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
-				redis.GetServer(redis.GetEndPoints()[0]).FlushAllDatabases();
 			using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
 			{
 				db.Open();
-				foreach (var sql in new[] { $"drop database if exists {name} with (force)", $"create database {name}" })
+				foreach (var sql in drop ? new[] { $"drop database if exists {name} with (force)" }
+					: new[] { $"drop database if exists {name} with (force)", $"create database {name}" })
 					using (var command = new Npgsql.NpgsqlCommand(sql, db))
 						command.ExecuteNonQuery();
 			}
 		}
 
-		public void Dispose() => Program.Dispose();
+		public void Dispose()
+		{
+			Program.Dispose();
+			NewDatabase(Database, drop: true);
+		}
 	}
 
 	[CollectionDefinition("program")]
