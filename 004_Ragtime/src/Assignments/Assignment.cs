@@ -1284,7 +1284,7 @@ namespace Ragtime.Assignments
             var targetState = transition.ToState;
             var transitionResult = new Ragtime.StateModel.TransitionResult(transition);
 
-            stateModel.IsValidTransition(state, transition);
+            stateModel.IsValidTransition(state, transition, true);
             if (checkTransition != null && !checkTransition(transition))
                 return;
 

@@ -22,6 +22,7 @@ namespace Ragtime.ImportExport
 
 		HashSet<string> _InProcess = new HashSet<string>();
 		HashSet<string> _Ignore = new HashSet<string>();
+		List<string> _Imported = new List<string>();
 
 		public ImportJob(Guid sourceId)
 		{
@@ -115,6 +116,10 @@ namespace Ragtime.ImportExport
 				if (count == 0)
 					break;
 			}
+			// Fields taken from references (such as presentations) saw the prepared stubs of records
+			// written later, so the imported records are written once more with all of them in place.
+			foreach (var key in _Imported)
+				try { LoadEntity(key)?.Write(); } catch (Exception ex) { AddLog(ex); }
 			foreach (var key in _InProcess.ToArray())
 			{
 				if (!_Ignore.Contains(key))
@@ -193,6 +198,7 @@ namespace Ragtime.ImportExport
 				_Success++;
 
 				_InProcess.Remove(key);
+				_Imported.Add(key);
 
 				return true;
 			}

@@ -26,7 +26,7 @@ namespace Ragtime.RefObject
                 Data.Table<IHasStateModel>(typeId)
                     .Where(_ => refs.Contains(_.Ref))
                     .Select(_ => _._State)
-                    .Distinct()
+                    .AsEnumerable().Distinct() // the state is read through an interface member, which the query cannot make distinct
                     .ToArray();
 
             call.SetResult(states);

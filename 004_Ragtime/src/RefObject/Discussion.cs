@@ -647,7 +647,7 @@ namespace Ragtime.RefObject
 		private void DoComplete()
 		{
 			LastModificationDate=DateTimeOffset.Now;
-			if( User.Ref.IsNullOrEmpty() ) User=User.GetCurrent();
+			if( UserRef.IsNullOrEmpty() ) User=User.GetCurrent();
 			else
 				CheckCanEdit();
 			if( Topic.IsNullOrEmpty() ) Topic=Text;
