@@ -40,7 +40,7 @@ namespace Ragtime.Security
 		/// <param name="token">Проверочный код.</param>
 		public static RecoverPassword FromToken(string token)
 		{
-			var rp = new RecoverPassword() { User = User.Records().Where(_ => _.RecoverPasswordToken == token).FirstOrDefault() };
+			var rp = new RecoverPassword() { User = token.IsNullOrEmpty() ? null : User.Records().Where(_ => _.RecoverPasswordToken == token).FirstOrDefault() };
 			if (rp.User == null || rp.User.RecoverPasswordTokenExpireDate <= DateTime.UtcNow)
 				throw new ApplicationError("Ссылка, по которой Вы пытаетесь сменить пароль, устарела");
 			return rp;
