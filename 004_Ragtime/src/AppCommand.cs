@@ -81,9 +81,8 @@ namespace Ragtime
         [Client.Ui]
         static string[] GetPermitted(Guid ownerRef)
         {
-            IQueryable<IGuardedAppCommand> all = All.AsQueryable();
-            all = AppCommandGuard.Instance.Permitted(all, _ => AppCommandGuard.Instance.CreateLabel(_), null);
-            return all.Select(_ => _.Id).ToArray();
+            // The list is in memory: each command is checked alone, as it cannot be joined with the stored values.
+            return All.Where(_ => AppCommandGuard.Instance.Permitted(_, new Security.ViewAction())).Select(_ => _.Id).ToArray();
         }
 
         public static AppCommand ById(string id) => All.FirstOrDefault(a => a.Id == id);

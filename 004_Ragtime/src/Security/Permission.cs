@@ -37,6 +37,7 @@ public class PermissionObject
 
 	public PermissionObject(string fullName)
 	{
+		if (fullName.IndexOf('/') < 0) fullName += "/"; // a bare name is the object with an empty parameter, e.g. "Security"
 		int num = fullName.IndexOf('/');
 		OperationError.ThrowIf(num <= 0, "B6092B2AE44A", () => "Bad name: " + fullName);
 		this.Name = fullName.Substring(0, num);

@@ -1,0 +1,132 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ragtime.Tests
+{
+	/// <summary>
+	/// Log in, tokens, passwords and guards (004 Security) through the data service of the running program.
+	/// </summary>
+	[Collection("program")]
+	public class SecurityTests
+	{
+		public const string Admin = "Администратор";
+		public const string UserType = "59326d0b-1eb1-4c24-944c-cd24c2206de4";
+		const string RoleType = "2867dba4-923e-4538-a571-952676418c96";
+		const string OkeiType = "3b879463-f03c-4940-a229-adfb0dfc3b97";
+		const string ViewAction = "a4d23d1f-7d1a-43c2-8802-82bf7df1b6b0";
+		const string CreateAction = "df146c3e-ca7d-4e5c-94b0-11b0437d18e8";
+
+		readonly TestProgram _Program;
+		public SecurityTests(ProgramFixture fixture) => _Program = WaitForDatabase(fixture.Program);
+
+		/// <summary>The program answers while its database job still runs: wait until the job is done.</summary>
+		public static TestProgram WaitForDatabase(TestProgram program)
+		{
+			for (var i = 0; (bool)program.Post(new { calls = new object[0] })["dbUnderMaintenance"]; i++)
+			{
+				Assert.True(i < 1200, "the database job did not end");
+				System.Threading.Thread.Sleep(100);
+			}
+			return program;
+		}
+
+		public static string Login(TestProgram program, string name, string password) =>
+			(string)program.Call("Ragtime.Security.User", "Login", new { loginName = name, password });
+
+		public static string Refused(Action call) => Assert.Throws<InvalidOperationException>(call).Message;
+
+		bool Authenticated(string token) => (bool)_Program.Post(new { user = token, calls = new object[0] })["authenticated"];
+
+		JToken Write(string typeId, object data, string token) => _Program.Call("Ragtime.RefObject", "Write", new { typeId, data }, token);
+
+		/// <summary>A new active user with the given password (set by the admin) and roles.</summary>
+		string NewUser(string admin, string name, string password, params string[] roleRefs)
+		{
+			var user = (string)Write(UserType, new { Name = name, Active = true, RoleRefs = roleRefs }, admin)["Ref"];
+			_Program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = password }, admin);
+			return user;
+		}
+
+		void Grant(string admin, string ownerRef, string permissionObject, string action) =>
+			_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues",
+				new { ownerRef, values = new[] { new { PermissionObject = permissionObject, Actions = new[] { new { Id = action, Enabled = true } } } } }, admin);
+
+		[Fact]
+		public void AdminLogsInAndItsTokenAuthenticatesCalls()
+		{
+			var token = Login(_Program, Admin, "");
+			Assert.False(string.IsNullOrEmpty(token));
+
+			Assert.True(Authenticated(token));
+			Assert.Equal(Admin, (string)_Program.Call("Ragtime.Security.User", "GetCurrent", null, token)["Name"]);
+			Assert.False(Authenticated(null));
+			Assert.False(Authenticated("not a token"));
+			Assert.Null((string)_Program.Call("Ragtime.Security.User", "GetCurrent")["Name"]);
+		}
+
+		[Fact]
+		public void WrongPasswordOrUnknownUserIsRefused()
+		{
+			Assert.Equal("Неверное имя пользователя или пароль", Refused(() => Login(_Program, Admin, "wrong")));
+			Assert.Equal("Неверное имя пользователя или пароль", Refused(() => Login(_Program, "nobody-" + Guid.NewGuid(), "")));
+		}
+
+		[Fact]
+		public void ChangedPasswordWorksAtNextLoginAndOnlyTheOwnerOrSecurityMayChangeIt()
+		{
+			var admin = Login(_Program, Admin, "");
+			var name = "ivan-" + Guid.NewGuid().ToString("N");
+			NewUser(admin, name, "first");
+			var ivan = Login(_Program, name, "first");
+
+			const string service = "Ragtime.Security.User";
+			Assert.Equal("Старый пароль неверен", Refused(() => _Program.Call(service, "ChangePassword", new { old = "bad", new1 = "second", new2 = "second" }, ivan)));
+			Assert.Equal("Новые пароли не совпадают", Refused(() => _Program.Call(service, "ChangePassword", new { old = "first", new1 = "second", new2 = "other" }, ivan)));
+			Assert.Equal("Вы не вошли в систему", Refused(() => _Program.Call(service, "ChangePassword", new { old = "first", new1 = "second", new2 = "second" })));
+			_Program.Call(service, "ChangePassword", new { old = "first", new1 = "second", new2 = "second" }, ivan);
+
+			Refused(() => Login(_Program, name, "first"));
+			Assert.True(Authenticated(Login(_Program, name, "second")));
+
+			// Another user's password needs the Security update permission, which ivan lacks.
+			var adminRef = (string)_Program.Call(service, "GetCurrent", null, admin)["Ref"];
+			Assert.StartsWith("Недостаточно прав", Refused(() => _Program.Call(service, "SetPasswordFromUI", new { userRef = adminRef, value = "x" }, ivan)));
+			Assert.True(Authenticated(Login(_Program, Admin, "")));
+		}
+
+		[Fact]
+		public void PermittedCommandsAreAmongAllCommands()
+		{
+			var admin = Login(_Program, Admin, "");
+			var all = _Program.Call("Ragtime.AppCommand", "GetAll", null, admin).Select(c => (string)(c["id"] ?? c["Id"])).ToArray();
+			var permitted = _Program.Call("Ragtime.AppCommand", "GetPermitted", new { ownerRef = Guid.Empty }, admin).Select(c => (string)c).ToArray();
+			Assert.Empty(permitted.Except(all));
+		}
+
+		[Fact]
+		public void ReferenceBookRecordNeedsTheViewPermission()
+		{
+			var admin = Login(_Program, Admin, "");
+			var suffix = Guid.NewGuid().ToString("N");
+			var role = (string)Write(RoleType, new { Name = "Кладовщик " + suffix }, admin)["Ref"];
+			var user = NewUser(admin, "petr-" + suffix, "pw", role);
+			// The user may create units of measure but his role may not view them.
+			Grant(admin, user, "RefObjectGuard/ref_cmn_OKEI", CreateAction);
+			var petr = Login(_Program, "petr-" + suffix, "pw");
+			var name = "u" + suffix.Substring(0, 6);
+			var okei = (string)Write(OkeiType, new { Code = "796", Name = name }, petr)["Ref"];
+
+			var get = new { typeId = OkeiType, @ref = okei };
+			Assert.Equal("Недостаточно прав, чтобы выполнить действие 'Просмотреть'", Refused(() => _Program.Call("Ragtime.RefObject", "Get", get, petr)));
+
+			Grant(admin, role, "RefObjectGuard/ref_cmn_OKEI", ViewAction);
+			Assert.Equal(name, (string)_Program.Call("Ragtime.RefObject", "Get", get, petr)["Name"]);
+			var tree = _Program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = role }, admin);
+			Assert.True((bool)tree["IsRole"]);
+			Assert.Contains((JArray)tree["Nodes"], n => (string)n["PermissionObject"] == "RefObjectGuard/ref_cmn_OKEI"
+				&& (bool?)n["Actions"].First(a => (string)a["Id"] == ViewAction)["Enabled"] == true);
+		}
+	}
+}
