@@ -24,10 +24,10 @@ namespace Ragtime.Tests
 		/// <summary>The program answers while its database job still runs: wait until the job is done.</summary>
 		public static TestProgram WaitForDatabase(TestProgram program)
 		{
-			for (var i = 0; (bool)program.Post(new { calls = new object[0] })["dbUnderMaintenance"]; i++)
+			for (var i = 0; program.Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId = "Ragtime.Data.DbService" })?["Completed"]?.Value<bool>() != true; i++)
 			{
-				Assert.True(i < 1200, "the database job did not end");
-				System.Threading.Thread.Sleep(100);
+				Assert.True(i < 600, "the database job did not end");
+				System.Threading.Thread.Sleep(200);
 			}
 			return program;
 		}
