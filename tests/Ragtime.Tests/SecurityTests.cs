@@ -67,10 +67,17 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
-		public void WrongPasswordOrUnknownUserIsRefused()
+		public void WrongPasswordUnknownOrInactiveUserIsRefused()
 		{
-			Assert.Equal("Неверное имя пользователя или пароль", Refused(() => Login(_Program, Admin, "wrong")));
-			Assert.Equal("Неверное имя пользователя или пароль", Refused(() => Login(_Program, "nobody-" + Guid.NewGuid(), "")));
+			const string refused = "Неверное имя пользователя или пароль";
+			Assert.Equal(refused, Refused(() => Login(_Program, Admin, "wrong")));
+			Assert.Equal(refused, Refused(() => Login(_Program, "nobody-" + Guid.NewGuid(), "")));
+
+			var admin = Login(_Program, Admin, "");
+			var name = "gone-" + Guid.NewGuid().ToString("N");
+			var user = (string)Write(UserType, new { Name = name, Active = false }, admin)["Ref"];
+			_Program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" }, admin);
+			Assert.Equal(refused, Refused(() => Login(_Program, name, "pw")));
 		}
 
 		[Fact]
