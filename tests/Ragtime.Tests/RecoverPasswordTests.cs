@@ -11,20 +11,20 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// Password recovery by mail: a program of its own (database "ragtime_mail", its own Redis keys)
-	/// whose ragtime:mail settings point at a small SMTP sink of the test.
+	/// Password recovery by mail: a program of its own (its own database and host id) whose ragtime:mail
+	/// settings point at a small SMTP sink of the test.
 	/// </summary>
 	[Collection("program")]
 	public class RecoverPasswordTests
 	{
 		const string Service = "Ragtime.Security.User";
-		const string Database = "ragtime_mail";
+		static readonly string Database = "ragtime_mail_" + Environment.ProcessId;
 
 		[Fact]
 		public void RecoveryMailTokenSetsANewPasswordOnceAndExpires()
 		{
 			using var smtp = new SmtpSink();
-			NewDatabase();
+			ProgramFixture.NewDatabase(Database);
 			using var program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
 				"--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + smtp.Port);
 
@@ -61,19 +61,8 @@ namespace Ragtime.Tests
 				Assert.Equal(1, command.ExecuteNonQuery());
 			}
 			Assert.Equal(stale, SecurityTests.Refused(() => program.Call(Service, "CompleteRecoverPassword", new { token, password = "late" })));
-		}
-
-		/// <summary>A new database, and none of the Redis keys of this program's host id (the shared program keeps its own).</summary>
-		static void NewDatabase()
-		{
-			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost"))
-				foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "\\[" + Database + "\\]*"))
-					redis.GetDatabase().KeyDelete(key);
-			using var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime");
-			db.Open();
-			foreach (var sql in new[] { $"drop database if exists {Database} with (force)", $"create database {Database}" })
-				using (var command = new Npgsql.NpgsqlCommand(sql, db))
-					command.ExecuteNonQuery();
+			program.Dispose();
+			ProgramFixture.NewDatabase(Database, drop: true);
 		}
 	}
 
