@@ -144,13 +144,14 @@ namespace Ragtime.BusinessAnalisys
                 SetProgress( "Преобразование..." );
                 using( var tx = Ragtime.Data.Database.Current.EnterTransaction() )
                 {
-                    // The process is cut from its operation and saved before deletion. Delete
+                    // The process is cut from its operation and stored before deletion (Store, as
+                    // Validate refuses a process without its operation). Delete
                     // passes the record itself to AfterDelete, which deletes
                     // getOld().OperationRef; that ref is empty by then, so the operation being
                     // reused survives.
                     _Process.Operation = null;
                     _Process.OperationRef = Guid.Empty;
-                    _Process.Write();
+                    _Process.Store();
                     _Process.Delete();
                     // The reused operation takes the caller's Id and owner, then the caller
                     // operation is deleted.
@@ -159,10 +160,13 @@ namespace Ragtime.BusinessAnalisys
                     operation.OwnerRef = oldOp.OwnerRef;
                     operation.Type = ElementType.SubProcess;
                     Operation.Delete( oldOp.Ref );
-                    var editor = Schema.Schema.GetEditor( operation.Schema );
+                    // The call element sits in the owner's diagram, not in the operation's own.
+                    var owner = Operation.Get( operation.OwnerRef );
+                    var editor = Schema.Schema.GetEditor( owner.Schema );
                     editor.ChangeElementType( operation.Id, ElementType.SubProcess );
                     editor.ChangeElementName( operation.Id, operation.Name );
-                    operation.Schema = editor.GetXml();
+                    owner.Schema = editor.GetXml();
+                    owner.Write();
                     operation.Write();
                     tx.Commit();
                 }
