@@ -538,7 +538,7 @@ namespace Ragtime.BusinessAnalisys
             return _ => _.State.Terminal;
         }
 
-        static Func<DocAction,bool> ΞIsTerminationLambda { get { return a => a.State.Terminal; } }
+        static Func<DocAction,bool> ΞIsTerminationLambda { get { return a => a.State?.Terminal ?? false; } }
         public static Metadata.Field IsTerminationMetadata { get { return Metadata.Fields.Get("IsTermination"); } }
 
         [Column("Scan", CanBeNull = false, DataType = DataType.Boolean)]
@@ -1444,7 +1444,7 @@ namespace Ragtime.BusinessAnalisys
             static Property<Calculation, Document.StateModelTransition> _TransitionProperty = new Property<Calculation,Document.StateModelTransition>("TransitionRef" ,"TransitionRef", false, r => r._Value.Transition, emptyValue: r => new Document.StateModelTransition());
             static Property<Calculation, Guid> _StateRefProperty = new Property<Calculation,Guid>("StateRef" ,"StateRef", true, r => r._Value.StateRef);
             static Property<Calculation, Document.StateModelState> _StateProperty = new Property<Calculation,Document.StateModelState>("StateRef" ,"StateRef", false, r => r._Value.State, emptyValue: r => new Document.StateModelState());
-            static Property<Calculation, bool> _IsTerminationProperty = new Property<Calculation,bool>("IsTermination" ,"IsTermination", false, r => r._Value.IsTermination, (r, v) => r._Value.IsTermination = v, a => a.State.Terminal);
+            static Property<Calculation, bool> _IsTerminationProperty = new Property<Calculation,bool>("IsTermination" ,"IsTermination", false, r => r._Value.IsTermination, (r, v) => r._Value.IsTermination = v, a => a.State?.Terminal ?? false);
             static Property<Calculation, bool> _ScanProperty = new Property<Calculation,bool>("Scan" ,"Scan", true, r => r._Value.Scan);
 
             static HashSet<Ragtime.Calculation.Property> _Index = new HashSet<Ragtime.Calculation.Property>()
