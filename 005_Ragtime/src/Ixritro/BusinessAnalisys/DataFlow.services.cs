@@ -79,8 +79,8 @@ namespace Ragtime.BusinessAnalisys
             HashSet<IElement> initialized = new HashSet<IElement>();
             void init(IElement element)
             {
-                // Для входной вначале пустой
-                if (!initialized.Add(element))
+                // Для входной вначале пустой (a flow without source or target has no end there)
+                if (element == null || !initialized.Add(element))
                     return;
 
                 _InData[element] = new DocState[0];
@@ -179,7 +179,7 @@ namespace Ragtime.BusinessAnalisys
             // Уже обошёл, нельзя обходить дважды.
             // Так как в обходе сильное зацикливание, если не проверить до начала,
             // то бесконечный цикл с переполнением
-            if (!_Visited.Add(element))
+            if (element == null || !_Visited.Add(element))
                 return;
 
             #region Пробежать по действиям на элементе (для контейнеров есть заглушка)
@@ -213,7 +213,7 @@ namespace Ragtime.BusinessAnalisys
             #region Закидываем документы по оставшимся маршрутам
             // The flow's own output, produced while walking the flow, is then passed to the target
             // element.
-            foreach (var outFlow in outFlows)
+            foreach (var outFlow in outFlows.Where(a => a.To != null))
                 _InData[outFlow.To] = Combine(_OutData[outFlow], _InData[outFlow.To]);
             #endregion
 
