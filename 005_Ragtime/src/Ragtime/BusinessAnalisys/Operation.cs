@@ -205,9 +205,11 @@ namespace Ragtime.BusinessAnalisys
 
 		public Guid GetRootRef()
 		{
-			var seed = Ref;
+			// The owner leads to the root also before this operation is stored (its process is
+			// looked up while it is written).
+			var seed = OwnerRef;
 			if (seed == Guid.Empty)
-				seed = OwnerRef;
+				seed = Ref;
 			return GetRootRef(seed);
 		}
 
