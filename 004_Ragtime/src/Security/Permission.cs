@@ -37,10 +37,11 @@ public class PermissionObject
 
 	public PermissionObject(string fullName)
 	{
-		int num = fullName.IndexOf('/');
+		// A bare name (guards name their object so) has an empty param.
+		int num = fullName.IndexOf('/') is var i && i >= 0 ? i : fullName.Length;
 		OperationError.ThrowIf(num <= 0, "B6092B2AE44A", () => "Bad name: " + fullName);
 		this.Name = fullName.Substring(0, num);
-		this.Param = fullName.Substring(num + 1);
+		this.Param = num < fullName.Length ? fullName.Substring(num + 1) : "";
 	}
 
 	public PermissionObject(string name, string param)
