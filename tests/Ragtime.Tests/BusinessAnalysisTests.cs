@@ -69,6 +69,9 @@ namespace Ragtime.Tests
 		[Fact]
 		public void ProcessIsStoredAndAnalysedIntoOperationsEventsAndFlows()
 		{
+			var created = Call("Ragtime.RefObject", "Create", new { typeId = ProcessType });
+			Assert.Equal(JTokenType.Null, created["Ref"].Type);
+			Assert.Equal("Создан документ", (string)created["Log"].Single()["Description"]);
 			var (process, op) = NewProcess("Stored");
 
 			var operations = Call(Operation, "GetPresentations", new { @ref = op });
