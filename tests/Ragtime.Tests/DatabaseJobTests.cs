@@ -36,7 +36,7 @@ namespace Ragtime.Tests
 			Assert.Contains("Администратор системы", users);
 
 			var before = Snapshot(ProgramFixture.Database);
-			using (var second = new TestProgram("--ragtime:data:Db:Main:Database=" + ProgramFixture.Database))
+			using (var second = new TestProgram(ProgramFixture.Args))
 			{
 				Thread.Sleep(3000);
 				var again = WaitForJob(second);
@@ -149,8 +149,15 @@ namespace Ragtime.Tests
 			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
 				foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + host + "]*").ToArray())
 					redis.GetDatabase().KeyDelete(key);
-			using (var program = new TestProgram(folder, new[] { "--ragtime:data:Db:Main:Database=" + db, "--ragtime:host:Id=" + host }))
-				return WaitForJob(program);
+			try
+			{
+				using (var program = new TestProgram(folder, new[] { "--ragtime:data:Db:Main:Database=" + db, "--ragtime:host:Id=" + host }))
+					return WaitForJob(program);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
 		}
 
 		/// <summary>The application's tables and steps left out, the BA steps too (its tables stay).</summary>
