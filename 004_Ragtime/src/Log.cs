@@ -264,8 +264,9 @@ namespace Ragtime
 		{
 			return (Log _) => _.User.ParentRef;
 		}
+		// A record not yet completed (a new document's "created" entry) has no user, hence no group.
 		static Func<Log, Guid> ΞUserGroupRefLambda
-			{ get { return (Log _) => _.User.ParentRef; } }
+			{ get { return (Log _) => _.User?.ParentRef ?? Guid.Empty; } }
 		public static Field UserGroupRefMetadata
 			{ get { return Metadata.Fields.Get("UserGroupRef"); } }
 

@@ -5,15 +5,15 @@ using LinqToDB.Mapping;
 namespace Ragtime.RefObject
 {
 	/// <summary>
-	/// All referencable objects share this one mapped table name.
+	/// Carries no column attributes: linq2db hands an interface's mapping on to every implementor,
+	/// and traits compute Ref, FamilyRef and Presentation instead of storing them.
 	/// </summary>
-	[Table(Name = "Ragtime_RefObject_Referencable")]
 	public interface IReferencable
 	{
-		[Column] Guid Ref { get; set; }
-		[Column] Guid TypeId { get; }
-		[Column] Guid FamilyRef { get; set; }
-		[Column] string Presentation { get; set; }
+		Guid Ref { get; set; }
+		Guid TypeId { get; }
+		Guid FamilyRef { get; set; }
+		string Presentation { get; set; }
 
 	}
 }
