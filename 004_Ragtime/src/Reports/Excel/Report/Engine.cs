@@ -506,8 +506,8 @@ namespace Ragtime.Reports.Excel.Report
 		{
 			AddLog("Форматируем отчет", ErrorSeverity.Info);
 			// The fixed widths below override autofit for every leaf column; autofit only remains
-			// for columns that are not leaves.
-			_Sheet.Cells.AutoFitColumns();
+			// for columns that are not leaves. Autofit measures text through GDI+, found on Windows only.
+			if (OperatingSystem.IsWindows()) _Sheet.Cells.AutoFitColumns();
 
 			foreach (var column in _Columns.GetLeaves().OrderBy(a => a.CIndex))
 			{
