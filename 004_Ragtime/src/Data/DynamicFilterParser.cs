@@ -161,12 +161,14 @@ namespace Ragtime.Data
 					list.Add(v);
             }
 
-			string v2 = bNeedNull ? "|| " + fieldName + " == null" : "";
+			string v2 = bNeedNull ? "|| @_." + fieldName + " == null" : "";
 			_Predicate.Append(_Predicate.AddParameter(listType, list) + ".Contains(@_." + fieldName + ") " + v2);
         }
 
 		private void ParseBinary(string fieldName, string op, JToken value, Type type)
         {
+			// The predicate is C#: "=" and "<>" are written as "==" and "!=".
+			op = op == "=" ? "==" : op == "<>" ? "!=" : op;
 			_Predicate.Append("@_." + fieldName + " " + op + " " + _Predicate.AddParameter(type, value.ToObject(type, _Serializer)));
         }
 
