@@ -305,7 +305,7 @@ namespace RefBooks {
 			if (Presentation == null || Presentation == "") Presentation = Name ?? "";
 		}
 		private void GetPresentation() {
-			Presentation = Name + " (" + Okei.Name + ")";
+			Presentation = Name + " (" + Okei?.Name + ")";
 		}
 
 		public static string PresentationOf(Guid @ref, String defaultValue = "(неизвестно)") => Ragtime.Presentation.Service.Get(Guid.Parse("b183f792-a4e8-4b08-907b-267725d86457"), @ref) ?? defaultValue;

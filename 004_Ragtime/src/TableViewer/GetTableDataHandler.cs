@@ -74,6 +74,9 @@ namespace Ragtime.TableViewer
 
             if (_Args.LookupText.IsNotNullOrEmpty())
             {
+                // Tables with a full-text index are searched through it, by word prefixes.
+                if (_Metadata.UseFulltextLookup)
+                    return Database.Current.Provider.ApplyFullTextQuery(data, _Args.LookupText);
                 // Each word of the text must occur in the lookup column, ignoring case.
                 var field = (_Metadata.UseFulltextLookup ? _Metadata.Fields.TryGet(Field.LOOKUP_TEXT) : null)
                     ?? _Metadata.Fields.TryGet(Field.PRESENTATION);

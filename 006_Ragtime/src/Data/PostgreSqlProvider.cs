@@ -13,6 +13,22 @@ namespace Ragtime.Data {
   internal class PostgreSqlProvider: Provider {
     public PostgreSqlProvider(DataConnection connection)
         : base(connection) {
+      connection.AddInterceptor(MoneyAsDecimal.Instance);
+    }
+
+    /// <summary>
+    /// Money columns are made decimal here (see the column types below), so their parameters go
+    /// as numeric too: PostgreSQL has no comparison of numeric with money.
+    /// </summary>
+    private class MoneyAsDecimal: LinqToDB.Interceptors.CommandInterceptor {
+      public static readonly MoneyAsDecimal Instance = new MoneyAsDecimal();
+
+      public override System.Data.Common.DbCommand CommandInitialized(LinqToDB.Interceptors.CommandEventData eventData, System.Data.Common.DbCommand command) {
+        foreach(var parameter in command.Parameters.OfType<Npgsql.NpgsqlParameter>())
+          if(parameter.NpgsqlDbType == NpgsqlTypes.NpgsqlDbType.Money)
+            parameter.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Numeric;
+        return command;
+      }
     }
 
     private const string LOOKUP_INDEX = "LookupIndex";
@@ -76,9 +92,9 @@ namespace Ragtime.Data {
 
       /// <summary>
       /// The column name is written into the SQL text and must match LOOKUP_INDEX. The query is
-      /// passed as a parameter.
+      /// passed as a parameter and read with the configuration the trigger builds the index with.
       /// </summary>
-      [LinqToDB.Sql.Extension("\"LookupIndex\" @@ to_tsquery({query})", IsPredicate = true, ServerSideOnly = true)]
+      [LinqToDB.Sql.Extension("\"LookupIndex\" @@ to_tsquery('pg_catalog.russian', {query})", IsPredicate = true, ServerSideOnly = true)]
       private bool IsMatch([ExprParameter]string query) {
         throw new OperationError("3B3D10EC6B9A", "Invalid call to server-side only method");
       }
