@@ -48,7 +48,7 @@ namespace Ragtime.Tests
 		[Fact]
 		public void UpgradeFromAnEarlierStepRunsTheLaterStepsInOrderAndTheQueuedJobs()
 		{
-			const string db = "ragtime_dbupgrade", host = "dbupgrade";
+			string db = "ragtime_dbupgrade_" + Environment.ProcessId, host = db;
 			NewDatabase(db);
 			// the new database without the application's steps and tables, then its steps 1..4 by their own code
 			RunPhase(db, host, WithoutApplication);
@@ -73,7 +73,7 @@ namespace Ragtime.Tests
 		[Fact]
 		public void FailingStepIsRolledBackWithItsFlagAndRunsAgainNextStart()
 		{
-			const string db = "ragtime_dbfail", host = "dbfail";
+			string db = "ragtime_dbfail_" + Environment.ProcessId, host = db;
 			NewDatabase(db);
 			RunPhase(db, host, WithoutApplication);
 			// step 3 names a class that is not there: its transaction is rolled back, step 4 does not run
@@ -137,7 +137,7 @@ namespace Ragtime.Tests
 		/// <summary>One start of a copy of the program whose unit manifests <paramref name="edit"/> changed; the job's info.</summary>
 		static JToken RunPhase(string db, string host, Action<Dictionary<string, JObject>> edit)
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "ragtime_" + host);
+			var folder = Path.Combine(Path.GetTempPath(), host);
 			if (Directory.Exists(folder))
 				Directory.Delete(folder, true);
 			Copy(TestProgram.Folder, folder);
