@@ -32,6 +32,8 @@ public class Indexer
 		var i = new Term("PageRef", page.Ref.ToString());
 		
 		Writer.UpdateDocument(i, doc);
+		// Committed at once: uncommitted changes are lost when the process ends.
+		Writer.Commit();
 	}
 	 
 	public static void Remove(
@@ -40,6 +42,7 @@ public class Indexer
 		var i = new Term("PageRef", pageRef.ToString());
 		
 		Writer.DeleteDocuments(i);
+		Writer.Commit();
 	}
 	
 	

@@ -1930,6 +1930,7 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 		Table()
 			.Where(_ => _.Ref == @ref)
 			.Delete();
+		Indexer.Remove(@ref);
 	}
 
 	void Ragtime.RefObject.IRefObject._Delete() => _Delete(Ref);
