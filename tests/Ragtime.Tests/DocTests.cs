@@ -1,0 +1,246 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
+using LiteDB;
+using Lucene.Net.Index;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ragtime.Tests
+{
+	/// <summary>
+	/// The documentation server through the running program: a copy of the program folder whose
+	/// LiteDB store and private folder hold one static book ("handbook"), its own database for the
+	/// dynamic books, and the admin user's token for the calls.
+	/// </summary>
+	[Collection("program")]
+	public class DocTests : IClassFixture<DocTests.DocProgram>
+	{
+		const string PageType = "b0400f35-e6a1-4a5b-8733-bc7b493c8668";
+		const string BookType = "e08617fd-9902-40bb-a609-dc2e9655797e";
+
+		public sealed class DocProgram : IDisposable
+		{
+			public const string Database = "ragtime_doc_tests";
+			public const string HostId = "ragtime-doc-tests";
+			public readonly string Folder = Path.Combine(Path.GetTempPath(), "ragtime-doc-tests-" + Guid.NewGuid().ToString("N"));
+			public readonly TestProgram Program;
+			public readonly string User;
+
+			public DocProgram()
+			{
+				foreach (var file in Directory.GetFiles(TestProgram.Folder, "*", SearchOption.AllDirectories))
+				{
+					var target = Path.Combine(Folder, Path.GetRelativePath(TestProgram.Folder, file));
+					Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+					File.Copy(file, target);
+				}
+				var privateDirectory = Path.Combine(Folder, "private");
+				WriteStaticBook(Path.Combine(Folder, "MyFirstApplication.db"), Path.Combine(privateDirectory, "Doc.Index"));
+
+				// Its own database and its own Redis keys (by host id), so other programs keep theirs.
+				using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost"))
+					foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + HostId + "]*"))
+						redis.GetDatabase().KeyDelete(key);
+				using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
+				{
+					db.Open();
+					foreach (var sql in new[] { $"drop database if exists {Database} with (force)", $"create database {Database}" })
+						using (var command = new Npgsql.NpgsqlCommand(sql, db))
+							command.ExecuteNonQuery();
+				}
+
+				Program = new TestProgram(Folder, new[] { "--ragtime:data:Db:Main:Database=" + Database,
+					"--ragtime:host:Id=" + HostId, "--ragtime:application:Directory=" + privateDirectory });
+				// The database job of the new database runs after the program starts serving.
+				for (var i = 0; (bool)Program.Post(new { calls = new object[0] })["dbUnderMaintenance"]; i++)
+				{
+					Assert.True(i < 1200, "the database job did not end: " + Program.Output);
+					System.Threading.Thread.Sleep(100);
+				}
+				User = (string)Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+			}
+
+			/// <summary>The static store as a publisher leaves it: a root page with one child, an image, and their index.</summary>
+			static void WriteStaticBook(string dbFile, string indexDirectory)
+			{
+				using (var db = new LiteDatabase(dbFile))
+				{
+					db.GetCollection<Doc.Static.Page>("Ragtime_Doc__Pages").Upsert(new[]
+					{
+						new Doc.Static.Page { Id = "handbook", Book = "handbook", Title = "Handbook" },
+						new Doc.Static.Page { Id = "handbook.tides", Book = "handbook", Title = "Tides" },
+					});
+					db.GetCollection<Doc.PageContent>("Ragtime_Doc__Contents").Upsert(new Doc.PageContent
+					{
+						PageId = "handbook.tides", PageTitle = "Tides", MimeType = "text/html", FilenameExtension = ".html",
+						Content = "<p>The moon pulls the tides twice a day.</p>".AsUtf8(),
+					});
+					db.GetCollection<Doc.Static.HierarchyNode>("Ragtime_Doc__Hierarchy").Upsert(new[]
+					{
+						new Doc.Static.HierarchyNode { Id = "n1", PageId = "handbook", Title = "Handbook" },
+						new Doc.Static.HierarchyNode { Id = "n2", ParentId = "n1", PageId = "handbook.tides", Title = "Tides" },
+					});
+					db.GetCollection<Doc.Image>("Ragtime_Doc__Images").Upsert(new Doc.Image { Id = "moon", FilePath = "moon.png" });
+					db.FileStorage.Upload("Ragtime_Doc--Images/moon", "moon.png", new MemoryStream(new byte[] { 0x89, 0x50, 0x4E, 0x47 }));
+				}
+				Directory.CreateDirectory(indexDirectory);
+				using (var writer = new IndexWriter(Lucene.Net.Store.FSDirectory.Open(indexDirectory),
+					new IndexWriterConfig(Lucene.Net.Util.LuceneVersion.LUCENE_48, Doc.Service.DefaultAnalyzer)))
+				{
+					writer.AddDocument(new Lucene.Net.Documents.Document
+					{
+						Doc.Service.NewPageRefField(Guid.NewGuid()), Doc.Service.NewPageIdField("handbook.tides"),
+						Doc.Service.NewBookField("handbook"), Doc.Service.NewTitleField("Tides"),
+						Doc.Service.NewTextField("The moon pulls the tides twice a day."),
+					});
+					writer.Commit();
+				}
+			}
+
+			public void Dispose()
+			{
+				Program.Dispose();
+				try { Directory.Delete(Folder, true); } catch (IOException) { }
+			}
+		}
+
+		readonly DocProgram _Doc;
+		public DocTests(DocProgram doc) => _Doc = doc;
+
+		JToken Call(string service, string method, object parameters = null) => _Doc.Program.Call(service, method, parameters, _Doc.User);
+
+		JToken Search(string word) => Call("Ragtime.Doc", "search", new { searchString = word, start = 0, count = 10 })["items"];
+
+		/// <summary>A dynamic book "<paramref name="book"/>" with pages "book.a" and "book.b" under its root; "book.a" holds the docx.</summary>
+		(JObject a, JObject b) NewBook(string book, string sentence)
+		{
+			Call("Ragtime.RefObject", "Write", new { typeId = BookType, data = new { Id = book, Description = book + " book" } });
+			var a = Write(Call("Ragtime.Doc.Dynamic.Page", "CreateNew", new { currentPageId = book + ".Root", createChild = true }), book + ".a", "Page A");
+			var b = Write(Call("Ragtime.Doc.Dynamic.Page", "CreateNew", new { currentPageId = book + ".a", createChild = false }), book + ".b", "Page B");
+
+			a["ContentType"] = 2;
+			a["SourceFileName"] = "a.docx";
+			a["Source64"] = Convert.ToBase64String(Docx(sentence));
+			var answer = _Doc.Program.Post(new { user = _Doc.User, calls = new[] { new { service = "Ragtime.Doc.Dynamic.Page", method = "UpdateContent", @params = new { }, @this = a } } });
+			a = (JObject)Call("Ragtime.RefObject", "Write", new { typeId = PageType, data = answer["results"][0]["this"] });
+			a = (JObject)Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = PageType, @ref = a["Ref"], name = "Activate" });
+			return (a, b);
+		}
+
+		JObject Write(JToken page, string id, string title)
+		{
+			page["Id"] = id;
+			page["Title"] = title;
+			return (JObject)Call("Ragtime.RefObject", "Write", new { typeId = PageType, data = page });
+		}
+
+		static byte[] Docx(string sentence)
+		{
+			var stream = new MemoryStream();
+			using (var doc = WordprocessingDocument.Create(stream, WordprocessingDocumentType.Document))
+				doc.AddMainDocumentPart().Document = new DocumentFormat.OpenXml.Wordprocessing.Document(new Body(new Paragraph(new Run(new Text(sentence)))));
+			return stream.ToArray();
+		}
+
+		string RootNode(string book) => (string)Call("Ragtime.Doc", "fetchMainMenu", new { editorMode = true }).Single(e => (string)e["id"] == book + ".Root")["nodeId"];
+
+		[Fact]
+		public void NewBookIsListedWithBothPagesAndTheDocxAsHtml()
+		{
+			var (a, _) = NewBook("atlas", "Glaciers carve deep valleys.");
+
+			Assert.Contains(Call("Ragtime.Doc", "fetchMainMenu"), e => (string)e["id"] == "atlas.Root" && (string)e["presentation"] == "atlas book");
+			var tree = Call("Ragtime.Doc", "fetchHierarchy", new { id = RootNode("atlas"), editorMode = true })["tree"][0];
+			Assert.Equal(new[] { "atlas.a", "atlas.b" }, tree["children"].Select(e => (string)e["value"]["id"]));
+
+			var page = Call("Ragtime.Doc", "fetchPage", new { id = "atlas.a" });
+			Assert.Equal("Page A", (string)page["title"]);
+			Assert.Equal("atlas", (string)page["book"]);
+			// A dynamic page is isolated: its body comes through /$doc.content.
+			Assert.True((bool)page["isolate"]);
+			Assert.Contains("<p>Glaciers carve deep valleys.</p>", _Doc.Program.Get("/$doc.content?id=atlas.a"));
+		}
+
+		[Fact]
+		public void SearchFindsTheActivePageWithTheWordHighlighted()
+		{
+			NewBook("bestiary", "Narwhals sing under the ice.");
+
+			var hit = Assert.Single(Search("narwhals"));
+			Assert.Equal("bestiary.a", (string)hit["page"]["id"]);
+			Assert.EndsWith("<B>Narwhals</B> sing under the ice.", (string)hit["text"]);
+			Assert.Equal(new[] { "bestiary.Root", "bestiary.a" }, hit["path"].Select(e => (string)e["id"]));
+		}
+
+		[Fact]
+		public void PageMovedUnderTheOtherShowsThere()
+		{
+			var (a, _) = NewBook("compass", "North is up.");
+
+			Call("Ragtime.Doc.Dynamic.Page", "PlacePage", new { pageId = "compass.b", refPageRef = a["Ref"], placeAsChild = true });
+
+			var tree = Call("Ragtime.Doc", "fetchHierarchy", new { id = RootNode("compass"), editorMode = true })["tree"][0];
+			var child = Assert.Single(tree["children"]);
+			Assert.Equal("compass.a", (string)child["value"]["id"]);
+			Assert.Equal("compass.b", (string)Assert.Single(child["children"])["value"]["id"]);
+			// Not under itself or its own child.
+			Assert.Throws<InvalidOperationException>(() =>
+				Call("Ragtime.Doc.Dynamic.Page", "PlacePage", new { pageId = "compass.a", refPageRef = Call("Ragtime.Doc.Dynamic.Page", "GetById", new { pageId = "compass.b", editorMode = true })["Ref"], placeAsChild = true }));
+		}
+
+		[Fact]
+		public void ClearedAndRemovedPagesLeaveTheSearch()
+		{
+			var (a, _) = NewBook("ember", "Sparks drift upward.");
+			NewBook("flint", "Sparks fly sideways.");
+			Assert.Equal(2, Search("sparks").Count());
+
+			Call("Ragtime.Doc.Dynamic.Page", "ClearContent", new { @ref = a["Ref"] });
+			Call("Ragtime.Doc.Dynamic.Page", "Remove", new { pageId = "flint.a", deleteChildren = false });
+
+			Assert.Empty(Search("sparks"));
+			Assert.Equal("$error", (string)Call("Ragtime.Doc", "fetchPage", new { id = "flint.a" })["id"]);
+			// The other page of the book stays; the root cannot be removed.
+			Assert.Equal("flint.b", (string)Assert.Single(Call("Ragtime.Doc", "fetchHierarchy", new { id = RootNode("flint"), editorMode = true })["tree"][0]["children"])["value"]["id"]);
+			Assert.Throws<InvalidOperationException>(() => Call("Ragtime.Doc.Dynamic.Page", "Remove", new { pageId = "flint.Root", deleteChildren = true }));
+		}
+
+		[Fact]
+		public void UnknownPageGivesTheNotFoundPage()
+		{
+			var page = Call("Ragtime.Doc", "fetchPage", new { id = "no.such.page" });
+
+			Assert.Equal("$error", (string)page["id"]);
+			Assert.Equal("Страница не найдена", (string)page["content"]);
+		}
+
+		[Fact]
+		public void StaticBookComesFromTheStoreWithItsHtmlImageAndIndex()
+		{
+			Assert.Contains("<title>Documentation</title>", _Doc.Program.Get("/doc"));
+			Assert.Contains(Call("Ragtime.Doc", "fetchMainMenu"), e => (string)e["id"] == "n1" && (string)e["presentation"] == "Handbook");
+			var tree = Call("Ragtime.Doc", "fetchHierarchy", new { id = "n1" })["tree"][0];
+			Assert.Equal("handbook.tides", (string)Assert.Single(tree["children"])["value"]["id"]);
+
+			var page = Call("Ragtime.Doc", "fetchPage", new { id = "handbook.tides" });
+			Assert.Equal("<p>The moon pulls the tides twice a day.</p>", (string)page["content"]);
+			Assert.Equal("n1", (string)page["hierarchyId"]);
+
+			var hit = Assert.Single(Search("moon"));
+			Assert.Equal("The <B>moon</B> pulls the tides twice a day.", (string)hit["text"]);
+			Assert.Equal(new[] { "n1", "n2" }, hit["path"].Select(e => (string)e["id"]));
+
+			using (var http = new HttpClient())
+			{
+				var image = http.GetAsync(_Doc.Program.Url + "/$doc.image?id=moon").Result;
+				Assert.Equal("image/png", image.Content.Headers.ContentType.MediaType);
+				Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, image.Content.ReadAsByteArrayAsync().Result);
+			}
+		}
+	}
+}
