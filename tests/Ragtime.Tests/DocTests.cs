@@ -204,6 +204,7 @@ namespace Ragtime.Tests
 			Call("Ragtime.Doc.Dynamic.Page", "Remove", new { pageId = "flint.a", deleteChildren = false });
 
 			Assert.Empty(Search("sparks"));
+			Assert.Equal("", _Doc.Program.Get("/$doc.content?id=ember.a"));
 			Assert.Equal("$error", (string)Call("Ragtime.Doc", "fetchPage", new { id = "flint.a" })["id"]);
 			// The other page of the book stays; the root cannot be removed.
 			Assert.Equal("flint.b", (string)Assert.Single(Call("Ragtime.Doc", "fetchHierarchy", new { id = RootNode("flint"), editorMode = true })["tree"][0]["children"])["value"]["id"]);

@@ -324,6 +324,8 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 			page.SourceFileName = null;
 			page.SourceMimeType = null;
 			page.SourceBytes = null;
+			// Else Write keeps the old type with no bytes, and the page's content can't be served.
+			page.ContentType = ContentType.None;
 			page.Write();
 		}
 
