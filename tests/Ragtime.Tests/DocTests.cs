@@ -194,6 +194,19 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void ArchivedPageLeavesTheSearchAndReadersGetTheNotice()
+		{
+			var (a, _) = NewBook("glacier", "Moraines mark old ice.");
+
+			Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = PageType, @ref = a["Ref"], name = "Archive" });
+			Assert.Empty(Search("moraines"));
+			Assert.Equal("Страница находится в архиве", _Doc.Program.Get("/$doc.content?id=glacier.a"));
+
+			Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = PageType, @ref = a["Ref"], name = "BackToActive" });
+			Assert.Single(Search("moraines"));
+		}
+
+		[Fact]
 		public void ClearedAndRemovedPagesLeaveTheSearch()
 		{
 			var (a, _) = NewBook("ember", "Sparks drift upward.");
