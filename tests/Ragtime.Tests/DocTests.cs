@@ -56,13 +56,19 @@ namespace Ragtime.Tests
 
 				Program = new TestProgram(Folder, new[] { "--ragtime:data:Db:Main:Database=" + Database,
 					"--ragtime:host:Id=" + HostId, "--ragtime:application:Directory=" + privateDirectory });
-				// The database job of the new database runs after the program starts serving.
-				for (var i = 0; (bool)Program.Post(new { calls = new object[0] })["dbUnderMaintenance"]; i++)
+				// The database job of the new database (which makes the admin user) runs after the
+				// program starts serving.
+				for (var i = 0; User == null; i++)
 				{
-					Assert.True(i < 1200, "the database job did not end: " + Program.Output);
-					System.Threading.Thread.Sleep(100);
+					try
+					{
+						User = (string)Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+					}
+					catch (InvalidOperationException) when (i < 1200)
+					{
+						System.Threading.Thread.Sleep(100);
+					}
 				}
-				User = (string)Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
 			}
 
 			/// <summary>The static store as a publisher leaves it: a root page with one child, an image, and their index.</summary>
@@ -164,6 +170,10 @@ namespace Ragtime.Tests
 			// A dynamic page is isolated: its body comes through /$doc.content.
 			Assert.True((bool)page["isolate"]);
 			Assert.Contains("<p>Glaciers carve deep valleys.</p>", _Doc.Program.Get("/$doc.content?id=atlas.a"));
+			// Editors get the source .docx back as the page's attachment "Content".
+			var source = Convert.FromBase64String((string)Call("Ragtime.Doc", "getAttachment", new { pageId = "atlas.a", name = "Content", editorMode = true }));
+			using (var docx = WordprocessingDocument.Open(new MemoryStream(source), false))
+				Assert.Equal("Glaciers carve deep valleys.", docx.MainDocumentPart.Document.Body.InnerText);
 		}
 
 		[Fact]
