@@ -58,16 +58,25 @@ namespace Ragtime.Tests
 					"--ragtime:host:Id=" + HostId, "--ragtime:application:Directory=" + privateDirectory });
 				// The database job of the new database (which makes the admin user) runs after the
 				// program starts serving.
-				for (var i = 0; User == null; i++)
+				try
 				{
-					try
+					for (var i = 0; User == null; i++)
 					{
-						User = (string)Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+						try
+						{
+							User = (string)Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+						}
+						catch (InvalidOperationException) when (i < 1200)
+						{
+							System.Threading.Thread.Sleep(100);
+						}
 					}
-					catch (InvalidOperationException) when (i < 1200)
-					{
-						System.Threading.Thread.Sleep(100);
-					}
+				}
+				catch
+				{
+					// xunit disposes no fixture whose constructor failed.
+					Dispose();
+					throw;
 				}
 			}
 
