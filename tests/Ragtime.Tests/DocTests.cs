@@ -17,7 +17,7 @@ namespace Ragtime.Tests
 	/// LiteDB store and private folder hold one static book ("handbook"), its own database for the
 	/// dynamic books, and the admin user's token for the calls.
 	/// </summary>
-	[Collection("program")]
+	[Collection("doc")]
 	public class DocTests : IClassFixture<DocTests.DocProgram>
 	{
 		const string PageType = "b0400f35-e6a1-4a5b-8733-bc7b493c8668";
@@ -25,8 +25,7 @@ namespace Ragtime.Tests
 
 		public sealed class DocProgram : IDisposable
 		{
-			public const string Database = "ragtime_doc_tests";
-			public const string HostId = "ragtime-doc-tests";
+			public static readonly string Database = "ragtime_doc_" + Environment.ProcessId;
 			public readonly string Folder = Path.Combine(Path.GetTempPath(), "ragtime-doc-tests-" + Guid.NewGuid().ToString("N"));
 			public readonly TestProgram Program;
 			public readonly string User;
@@ -42,20 +41,10 @@ namespace Ragtime.Tests
 				var privateDirectory = Path.Combine(Folder, "private");
 				WriteStaticBook(Path.Combine(Folder, "MyFirstApplication.db"), Path.Combine(privateDirectory, "Doc.Index"));
 
-				// Its own database and its own Redis keys (by host id), so other programs keep theirs.
-				using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost"))
-					foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + HostId + "]*"))
-						redis.GetDatabase().KeyDelete(key);
-				using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
-				{
-					db.Open();
-					foreach (var sql in new[] { $"drop database if exists {Database} with (force)", $"create database {Database}" })
-						using (var command = new Npgsql.NpgsqlCommand(sql, db))
-							command.ExecuteNonQuery();
-				}
-
+				// Its own database and host id (the prefix of its Redis keys), as the shared program has.
+				ProgramFixture.NewDatabase(Database);
 				Program = new TestProgram(Folder, new[] { "--ragtime:data:Db:Main:Database=" + Database,
-					"--ragtime:host:Id=" + HostId, "--ragtime:application:Directory=" + privateDirectory });
+					"--ragtime:host:Id=" + Database, "--ragtime:application:Directory=" + privateDirectory });
 				// The database job of the new database (which makes the admin user) runs after the
 				// program starts serving.
 				try
@@ -120,6 +109,7 @@ namespace Ragtime.Tests
 			public void Dispose()
 			{
 				Program.Dispose();
+				ProgramFixture.NewDatabase(Database, drop: true);
 				try { Directory.Delete(Folder, true); } catch (IOException) { }
 			}
 		}
