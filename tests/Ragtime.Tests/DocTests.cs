@@ -203,6 +203,26 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void NewEditionReplacesTheSearchedTextWhenActivated()
+		{
+			var (a, _) = NewBook("diary", "Herons wait patiently.");
+
+			var draft = Call("Ragtime.RefObject", "NewEdition", new { typeId = PageType, @ref = a["Ref"] });
+			Assert.Equal(2, (int)draft["Edition"]);
+			draft["ContentType"] = 4;
+			draft["Source64"] = Convert.ToBase64String("<p>Pelicans dive boldly.</p>".AsUtf8());
+			var answer = _Doc.Program.Post(new { user = _Doc.User, calls = new[] { new { service = "Ragtime.Doc.Dynamic.Page", method = "UpdateContent", @params = new { }, @this = draft } } });
+			draft = Call("Ragtime.RefObject", "Write", new { typeId = PageType, data = answer["results"][0]["this"] });
+			// Until the draft is activated readers get the active edition.
+			Assert.Single(Search("herons"));
+			Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = PageType, @ref = draft["Ref"], name = "Activate" });
+
+			Assert.Empty(Search("herons"));
+			Assert.Equal("diary.a", (string)Assert.Single(Search("pelicans"))["page"]["id"]);
+			Assert.Contains("Pelicans dive boldly.", _Doc.Program.Get("/$doc.content?id=diary.a"));
+		}
+
+		[Fact]
 		public void ArchivedPageLeavesTheSearchAndReadersGetTheNotice()
 		{
 			var (a, _) = NewBook("glacier", "Moraines mark old ice.");
