@@ -324,6 +324,8 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 			page.SourceFileName = null;
 			page.SourceMimeType = null;
 			page.SourceBytes = null;
+			// Else Write keeps the old type with no bytes, and the page's content can't be served.
+			page.ContentType = ContentType.None;
 			page.Write();
 		}
 
@@ -1930,6 +1932,7 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 		Table()
 			.Where(_ => _.Ref == @ref)
 			.Delete();
+		Indexer.Remove(@ref);
 	}
 
 	void Ragtime.RefObject.IRefObject._Delete() => _Delete(Ref);
