@@ -319,14 +319,8 @@ namespace Ragtime.Tests
 			using (var archive = new ZipArchive(new MemoryStream(zip)))
 				Assert.Equal(4, archive.Entries.Count(e => JObject.Parse(new StreamReader(e.Open()).ReadToEnd())["$type"] != null));
 
-			const string database = "ragtime_att_import";
-			using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
-			{
-				db.Open();
-				foreach (var sql in new[] { $"drop database if exists {database} with (force)", $"create database {database}" })
-					using (var command = new Npgsql.NpgsqlCommand(sql, db))
-						command.ExecuteNonQuery();
-			}
+			var database = "ragtime_att_import_" + Environment.ProcessId;
+			ProgramFixture.NewDatabase(database);
 			using (var other = new TestProgram("--ragtime:data:Db:Main:Database=" + database, "--ragtime:host:Id=" + database))
 			{
 				var user = LoginWithReferenceBooks(other);
