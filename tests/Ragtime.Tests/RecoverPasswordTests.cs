@@ -139,6 +139,9 @@ namespace Ragtime.Tests
 			return message;
 		}
 
+		/// <summary>The next message arriving within <paramref name="wait"/>, or null.</summary>
+		public string TryNext(TimeSpan wait) => _Messages.TryTake(out var message, wait) ? message : null;
+
 		/// <summary>The text of a message's body (UTF-8, base64 when the headers say so).</summary>
 		public static string Body(string message)
 		{
