@@ -185,7 +185,7 @@ public static partial class Utils
   public static Guid MurmurGuid(byte[] value)
     {
     using(var hash = new Murmur3())
-      return new Guid(hash.ComputeHash(value));
+      return new Guid(hash.ComputeHash(value ?? Array.Empty<byte>()));
     }
 
   /// <summary>

@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ragtime.Tests
+{
+	/// <summary>
+	/// Exchange with information systems (013): the built-in empty IS and its message queue,
+	/// through the data service of the running program, as the predefined administrator.
+	/// </summary>
+	[Collection("program")]
+	public class ExchangeTests
+	{
+		const string IS = "Ragtime.Exchange.IS";
+		const string Message = "Ragtime.Exchange.Message";
+		const string ISType = "40bf6696-0be4-47fd-b0f5-97699f993a00";
+		const string MessageType = "3afb1935-93c2-4e74-b972-4fcd95470cc6";
+		const string EmptyIS = "152e5ac9-d1c9-4df5-acc5-719cc6f71902";
+
+		readonly TestProgram _Program;
+		readonly string _User;
+
+		public ExchangeTests(ProgramFixture fixture)
+		{
+			_Program = SecurityTests.WaitForDatabase(fixture.Program);
+			_User = SecurityTests.Login(_Program, SecurityTests.Admin, "");
+		}
+
+		JToken Call(string service, string method, object parameters = null) => _Program.Call(service, method, parameters, _User);
+
+		JToken Messages() => Call(Message, "GetTableData_3afb193593c24e74b9724fcd95470cc6", new { args = new { startRow = 0, endRow = 1000 } })["rowData"];
+
+		[Fact]
+		public void EmptyISIsPresentAfterStartWithItsParams()
+		{
+			var @is = Call("Ragtime.RefObject", "Get", new { typeId = ISType, @ref = EmptyIS });
+			Assert.Equal("Отладка", (string)@is["Name"]);
+			Assert.Equal(new[] { "WsAddress", "WsPassword" }, @is["Params"].Select(p => (string)p["Name"]));
+		}
+
+		/// <summary>Turns the queue of the empty IS on, as an administrator would in its form.</summary>
+		void EnableQueue()
+		{
+			var @is = (JObject)Call("Ragtime.RefObject", "Get", new { typeId = ISType, @ref = EmptyIS });
+			@is["Period"] = 60;
+			@is["RetryCount"] = 2;
+			Call("Ragtime.RefObject", "Write", new { typeId = ISType, data = @is });
+		}
+
+		string NewMessage(object data) => (string)Call("Ragtime.RefObject", "Write", new { typeId = MessageType, data })["Ref"];
+
+		/// <summary>Waits until the queue gives the message the status (2 processed); the message's row.</summary>
+		JToken WaitForStatus(string @ref, int status)
+		{
+			for (var i = 0; ; i++)
+			{
+				var row = Messages().Single(m => (string)m["Ref"] == @ref);
+				if ((int)row["Status"] == status)
+					return row;
+				Assert.True(i < 100, "the message was not processed");
+				Thread.Sleep(200);
+			}
+		}
+
+		[Fact]
+		public void PostEmptyOutQueuesAMessageThatIsProcessedWithALog()
+		{
+			EnableQueue();
+			var before = Messages().Select(m => (string)m["Ref"]).ToHashSet();
+			Call(IS, "PostEmptyOut", new { isRef = EmptyIS });
+			var message = (string)Messages().Single(m => !before.Contains((string)m["Ref"]))["Ref"];
+			var row = WaitForStatus(message, 2);
+			Assert.Equal(EmptyIS, (string)row["ISRef"]);
+			Assert.Equal(2, (int)row["Direction"]);
+			Assert.Equal("Пустое сообщение проигнорировано", (string)Call(Message, "GetLastProcessLog", new { @ref = message }));
+		}
+
+		[Fact]
+		public void RunNowSendsAPendingOutgoingMessage()
+		{
+			EnableQueue();
+			var message = NewMessage(new { ISRef = EmptyIS, Direction = 2, Data2 = "<order><n>1</n></order>" });
+			Call(IS, "RunNow", new { isRef = EmptyIS });
+			WaitForStatus(message, 2);
+			Assert.Equal("Начинаем отсылку...\nПродолжаем отсылку...\nГотово", (string)Call(Message, "GetLastProcessLog", new { @ref = message }));
+			Assert.Equal("<order><n>1</n></order>", (string)Call(Message, "GetData", new { @ref = message }));
+		}
+
+		[Fact]
+		public void ProcessAgainPutsAFailedIncomingMessageBackInTheQueue()
+		{
+			EnableQueue();
+			var message = NewMessage(new { ISRef = EmptyIS, Direction = 1, Status = 3, RetryCount = 2, Data2 = "<a/>" });
+			Call(IS, "ProcessAgain", new { refs = new[] { message } });
+			Assert.Equal(0, (int)WaitForStatus(message, 2)["RetryCount"]);
+			Assert.Equal("Начинаем обработку...\nПродолжаем обработку...\nГотово", (string)Call(Message, "GetLastProcessLog", new { @ref = message }));
+		}
+
+		[Fact]
+		public void MaintenanceRemovesProcessedMessagesOlderThanTheLifetime()
+		{
+			// the empty IS keeps 14 days of history
+			var old = NewMessage(new { ISRef = EmptyIS, Direction = 2, Status = 2, ProcessDate = DateTimeOffset.UtcNow.AddDays(-15) });
+			var newer = NewMessage(new { ISRef = EmptyIS, Direction = 2, Status = 2, ProcessDate = DateTimeOffset.UtcNow.AddDays(-13) });
+			// the hourly run is due now: its timer key in Redis expires
+			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost"))
+				redis.GetDatabase().KeyExpire("[" + ProgramFixture.Database + "]Ragtime.Jobs.Scheduler+Scheduled/Ragtime.Exchange.Maintenance", TimeSpan.FromMilliseconds(1));
+			for (var i = 0; Messages().Any(m => (string)m["Ref"] == old); i++)
+			{
+				Assert.True(i < 100, "the old message was not removed");
+				Thread.Sleep(200);
+			}
+			Assert.Contains(Messages(), m => (string)m["Ref"] == newer);
+		}
+	}
+}
