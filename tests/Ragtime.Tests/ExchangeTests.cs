@@ -40,6 +40,14 @@ namespace Ragtime.Tests
 			Assert.Equal(new[] { "WsAddress", "WsPassword" }, @is["Params"].Select(p => (string)p["Name"]));
 		}
 
+		[Fact]
+		public void CheckParamsOfTheEmptyISAnswersReady()
+		{
+			var answer = _Program.Post(new { user = _User, calls = new[] { new { service = IS, method = "CheckParams", @params = new { },
+				@this = new { Ref = EmptyIS, Params = new[] { new { Name = "WsAddress", Value = "http://127.0.0.1:1/ws" } } } } } });
+			Assert.Equal("Готово", (string)answer["results"][0]["result"]);
+		}
+
 		/// <summary>Turns the queue of the empty IS on, as an administrator would in its form.</summary>
 		void EnableQueue()
 		{
