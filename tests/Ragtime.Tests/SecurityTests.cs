@@ -123,7 +123,7 @@ namespace Ragtime.Tests
 			Grant(admin, user, "RefObjectGuard/ref_cmn_OKEI", CreateAction);
 			var petr = Login(_Program, "petr-" + suffix, "pw");
 			var name = "u" + suffix.Substring(0, 6);
-			var okei = (string)Write(OkeiType, new { Code = "796", Name = name }, petr)["Ref"];
+			var okei = (string)Write(OkeiType, new { Code = "999", Name = name }, petr)["Ref"];
 
 			var get = new { typeId = OkeiType, @ref = okei };
 			Assert.Equal("Недостаточно прав, чтобы выполнить действие 'Просмотреть'", Refused(() => _Program.Call("Ragtime.RefObject", "Get", get, petr)));
