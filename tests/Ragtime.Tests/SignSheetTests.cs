@@ -8,81 +8,146 @@ namespace Ragtime.Tests
 	/// <summary>
 	/// Sign sheets (issue 14) through the data service of a program of their own, mailing to a local SMTP sink.
 	/// </summary>
-	public class SignSheetTests
+	public class SignSheetTests : IClassFixture<SignSheetTests.Fixture>
 	{
 		const string Sheet = "Ragtime.SignSheet.SignSheet";
 		static readonly Guid SheetType = new Guid("fbdd5241-29dc-4c3c-a488-6b4e31b9752f");
 		static readonly Guid ParticipantType = new Guid("93b92288-d54d-455b-825c-5858abd7cb17");
 		static readonly Guid RoleType = new Guid("2d574b57-aa82-4ed5-94c0-36263294cd72");
 		static readonly Guid WayBillType = new Guid("0a5c7cc1-52c3-400a-b0e8-aed6cabfcdb0");
+		const int Endorse = 1, Approve = 2, PreliminaryControl = 3;
 		static readonly string Database = "ragtime_sign_" + Environment.ProcessId;
 
-		[Fact]
-		public void TwoApprovalsSignTheWayBillAndARejectionReturnsIt()
+		/// <summary>
+		/// A program of its own mailing to a sink; the administrator with every permission, a gathering "Sign" for way bills,
+		/// a sign role and two signers (users with mail addresses, logged in).
+		/// </summary>
+		public sealed class Fixture : IDisposable
 		{
-			using var smtp = new SmtpSink();
-			ProgramFixture.NewDatabase(Database);
-			using var program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
-				"--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + smtp.Port);
-			SecurityTests.WaitForDatabase(program);
-			var admin = SecurityTests.Login(program, SecurityTests.Admin, "");
-			JToken Write(Guid typeId, object data) => program.Call("Ragtime.RefObject", "Write", new { typeId, data }, admin);
-			var adminRole = program.Call("Ragtime.Security.Role", "GetEditableRoles", null, admin).Single(r => (string)r["Name"] == SecurityTests.Admin)["Ref"];
-			var nodes = program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = adminRole }, admin)["Nodes"]
-				.Where(n => n["PermissionObject"]?.Type == JTokenType.String).ToArray();
-			foreach (var action in nodes.SelectMany(n => n["Actions"]))
-				action["Enabled"] = true;
-			program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = adminRole, values = nodes }, admin);
+			public readonly SmtpSink Smtp = new SmtpSink();
+			public readonly TestProgram Program;
+			public readonly string Admin, Role;
+			public readonly string[] Users = new string[2], Participants = new string[2];
 
-			program.Call("Ragtime.SignSheet.SignGathering", "Save", new { gathering = new { Code = "Sign", Name = "Подписание", AcceptTransitionName = "Sign", RejectTransitionName = "PriceCheckedToDraft" } }, admin);
-			var role = (string)Write(RoleType, new { Name = "Директор" })["Ref"];
-			var users = new string[2];
-			var participants = new string[2];
-			for (var i = 0; i < 2; i++)
+			public Fixture()
 			{
-				var user = (string)Write(new Guid(SecurityTests.UserType), new { Name = "signer" + i, Active = true, Email = $"signer{i}@localhost" })["Ref"];
-				program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" }, admin);
-				users[i] = SecurityTests.Login(program, "signer" + i, "pw");
-				participants[i] = (string)Write(ParticipantType, new { Name = "Signer", LastName = "N" + i, RoleRef = role, UserRef = user })["Ref"];
-			}
+				ProgramFixture.NewDatabase(Database);
+				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
+					"--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + Smtp.Port);
+				SecurityTests.WaitForDatabase(Program);
+				Admin = SecurityTests.Login(Program, SecurityTests.Admin, "");
+				var adminRole = Program.Call("Ragtime.Security.Role", "GetEditableRoles", null, Admin).Single(r => (string)r["Name"] == SecurityTests.Admin)["Ref"];
+				var nodes = Program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = adminRole }, Admin)["Nodes"]
+					.Where(n => n["PermissionObject"]?.Type == JTokenType.String).ToArray();
+				foreach (var action in nodes.SelectMany(n => n["Actions"]))
+					action["Enabled"] = true;
+				Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = adminRole, values = nodes }, Admin);
 
-			// A way bill in PriceChecked and a started sheet for its Sign transition, both signers approving in turn.
-			string WayBill()
-			{
-				var bill = (string)Write(WayBillType, new { })["Ref"];
-				foreach (var name in new[] { "CheckMat", "CheckPrice" })
-					program.Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = WayBillType, @ref = bill, name }, admin);
-				return bill;
-			}
-			string Start(string bill)
-			{
-				var sheet = (string)Write(SheetType, new
+				Program.Call("Ragtime.SignSheet.SignGathering", "Save", new { gathering = new { Code = "Sign", Name = "Подписание", AcceptTransitionName = "Sign", RejectTransitionName = "PriceCheckedToDraft", RevokeTransitionName = "PriceCheckedToMatChecked" } }, Admin);
+				Role = (string)Write(RoleType, new { Name = "Директор" })["Ref"];
+				for (var i = 0; i < 2; i++)
 				{
-					DocDate = DateTime.Today, DocumentTypeId = WayBillType, DocumentTypeCaption = "Накладная", TransitionName = "Sign", TransitionCaption = "Подписать", DocumentRef = bill, DateApprovalPlan = DateTime.Today.AddDays(3),
-					Nodes = participants.Select(p => new { Action = 2, RoleRef = role, ParticipantRef = p }).ToArray()
-				})["Ref"];
-				program.Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = SheetType, @ref = sheet, name = "Start" }, admin);
-				Assert.Matches("(?m)^To:.*signer0@localhost", smtp.Next());
-				return sheet;
+					var user = (string)Write(new Guid(SecurityTests.UserType), new { Name = "signer" + i, Active = true, Email = $"signer{i}@localhost" })["Ref"];
+					Program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" }, Admin);
+					Users[i] = SecurityTests.Login(Program, "signer" + i, "pw");
+					Participants[i] = (string)Write(ParticipantType, new { Name = "Signer", LastName = "N" + i, RoleRef = Role, UserRef = user })["Ref"];
+				}
 			}
-			int State(Guid typeId, string @ref) => (int)program.Call("Ragtime.RefObject", "Get", new { typeId, @ref }, admin)["_State"];
 
-			var bill1 = WayBill();
-			var sheet1 = Start(bill1);
-			Assert.Equal(1, (int)program.Call(Sheet, "GetMyCount", null, users[0]));
-			program.Call(Sheet, "Approve", new { sheetRef = sheet1, notes = "да" }, users[0]);
-			Assert.Matches("(?m)^To:.*signer1@localhost", smtp.Next());
-			Assert.Throws<InvalidOperationException>(() => program.Call(Sheet, "Approve", new { sheetRef = sheet1, notes = "ещё раз" }, users[0]));
-			program.Call(Sheet, "Approve", new { sheetRef = sheet1, notes = "да" }, users[1]);
-			Assert.Equal(20, State(WayBillType, bill1)); // Signed
+			public JToken Write(Guid typeId, object data) => Program.Call("Ragtime.RefObject", "Write", new { typeId, data }, Admin);
 
-			var bill2 = WayBill();
-			var sheet2 = Start(bill2);
-			program.Call(Sheet, "Reject", new { sheetRef = sheet2, notes = "нет" }, users[0]);
-			Assert.Equal(0, State(WayBillType, bill2)); // Draft
-			Assert.Equal(0, (int)program.Call(Sheet, "GetMyCount", null, users[0]));
-			program.Dispose();
-			ProgramFixture.NewDatabase(Database, drop: true);
+			public void Dispose()
+			{
+				Program.Dispose();
+				Smtp.Dispose();
+				ProgramFixture.NewDatabase(Database, drop: true);
+			}
+		}
+
+		readonly Fixture _F;
+		public SignSheetTests(Fixture fixture) => _F = fixture;
+
+		/// <summary>A way bill brought to PriceChecked.</summary>
+		string WayBill()
+		{
+			var bill = (string)_F.Write(WayBillType, new { })["Ref"];
+			foreach (var name in new[] { "CheckMat", "CheckPrice" })
+				Transition(WayBillType, bill, name);
+			return bill;
+		}
+
+		void Transition(Guid typeId, string @ref, string name) => _F.Program.Call("Ragtime.RefObject", "ExecuteTransition", new { typeId, @ref, name }, _F.Admin);
+
+		int State(Guid typeId, string @ref) => (int)_F.Program.Call("Ragtime.RefObject", "Get", new { typeId, @ref }, _F.Admin)["_State"];
+
+		void Act(string method, string sheet, int signer) => _F.Program.Call(Sheet, method, new { sheetRef = sheet, notes = method }, _F.Users[signer]);
+
+		void Mailed(int signer) => Assert.Matches("(?m)^To:.*signer" + signer + "@localhost", _F.Smtp.Next());
+
+		/// <summary>A started sheet for the bill's Sign transition with the nodes (action, signer); the first awaited signer is mailed.</summary>
+		string Start(string bill, params (int Action, int Signer)[] nodes)
+		{
+			var sheet = (string)_F.Write(SheetType, new
+			{
+				DocDate = DateTime.Today, DocumentTypeId = WayBillType, DocumentTypeCaption = "Накладная", TransitionName = "Sign", TransitionCaption = "Подписать", DocumentRef = bill,
+				DatePreControlPlan = DateTime.Today.AddDays(3), DateEndorsementPlan = DateTime.Today.AddDays(3), DateApprovalPlan = DateTime.Today.AddDays(3),
+				Nodes = nodes.Select(n => new { Action = n.Action, RoleRef = _F.Role, ParticipantRef = _F.Participants[n.Signer] }).ToArray()
+			})["Ref"];
+			Transition(SheetType, sheet, "Start");
+			Assert.Equal(1, State(SheetType, sheet)); // InProcess
+			Mailed(nodes[0].Signer);
+			return sheet;
+		}
+
+		[Fact]
+		public void TwoApprovalsSignTheWayBillOnceEach()
+		{
+			var bill = WayBill();
+			var sheet = Start(bill, (Approve, 0), (Approve, 1));
+			Assert.Equal(1, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
+			Act("Approve", sheet, 0);
+			Mailed(1);
+			Assert.Throws<InvalidOperationException>(() => Act("Approve", sheet, 0));
+			Act("Approve", sheet, 1);
+			Assert.Equal(2, State(SheetType, sheet)); // Accepted
+			Assert.Equal(20, State(WayBillType, bill)); // Signed
+		}
+
+		[Fact]
+		public void ARejectionEndsTheSheetAndReturnsTheWayBillToDraft()
+		{
+			var bill = WayBill();
+			var sheet = Start(bill, (Approve, 0), (Approve, 1));
+			Act("Reject", sheet, 0);
+			Assert.Equal(3, State(SheetType, sheet)); // Rejected
+			Assert.Equal(0, State(WayBillType, bill)); // Draft
+		}
+
+		[Fact]
+		public void PhasesRunControlEndorseApproveAndCancelLeavesTheWayBillSigned()
+		{
+			var bill = WayBill();
+			var sheet = Start(bill, (PreliminaryControl, 0), (Endorse, 1), (Approve, 0));
+			Act("PreliminaryControl", sheet, 0);
+			Mailed(1);
+			Act("Endorse", sheet, 1);
+			Mailed(0);
+			Act("Approve", sheet, 0);
+			Assert.Equal(20, State(WayBillType, bill)); // Signed
+			Transition(SheetType, sheet, "Cancel");
+			Assert.Equal(0, State(SheetType, sheet)); // Draft
+			Assert.Equal(20, State(WayBillType, bill)); // Signed
+		}
+
+		[Fact]
+		public void RevokeTakesTheSheetBackToDraftAndRunsTheRevokeTransition()
+		{
+			var bill = WayBill();
+			var sheet = Start(bill, (Approve, 0));
+			Transition(SheetType, sheet, "Revoke");
+			Assert.Equal(0, State(SheetType, sheet)); // Draft
+			Assert.Equal(10, State(WayBillType, bill)); // MatChecked
+			Assert.Equal(0, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
 		}
 	}
 }

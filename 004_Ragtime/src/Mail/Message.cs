@@ -193,7 +193,7 @@ namespace Ragtime.Mail
         {
             if(this.NoLog) return;
 
-            using(Database.Use())
+            using(Database.Use(null, true))
             {
                 var m = new Ragtime.Log();
 

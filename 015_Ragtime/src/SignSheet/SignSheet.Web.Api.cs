@@ -189,9 +189,9 @@ namespace Ragtime.SignSheet
         }
 
         [global::Ragtime.Client.UiAttribute]
-        public static void Endorse(Guid seetRef, string notes)
+        public static void Endorse(Guid sheetRef, string notes)
         {
-            var sheet = Get(seetRef);
+            var sheet = Get(sheetRef);
             if (sheet.Phase != SignAction.Endorse) throw new ApplicationError("Этот лист не ожидает согласования");
             var pRefs = GetCurrentParticipants();
             //Проверить, содержится ли в списке участников текущий пользователь
