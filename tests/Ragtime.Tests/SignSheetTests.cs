@@ -149,5 +149,22 @@ namespace Ragtime.Tests
 			Assert.Equal(10, State(WayBillType, bill)); // MatChecked
 			Assert.Equal(0, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
 		}
+
+		[Fact]
+		public void ADelegateGetsTheMailAndApprovesInsteadOfTheSigner()
+		{
+			Assert.True((bool)_F.Program.Call(Sheet, "CheckDelegationPermissions", null, _F.Admin));
+			Assert.False((bool)_F.Program.Call(Sheet, "CheckDelegationPermissions", null, _F.Users[0]));
+			var bill = WayBill();
+			var sheet = Start(bill, (Approve, 0));
+			_F.Program.Call(Sheet, "ResendLetterToParticipant", new { sheetRef = sheet, participantRef = _F.Participants[0] }, _F.Admin);
+			Mailed(0);
+			_F.Program.Call(Sheet, "DelegatedParticipant", new { sheetRef = sheet, roleRef = _F.Role, participantRef = _F.Participants[1], position = "Зам.", oldParticipantRef = _F.Participants[0] }, _F.Admin);
+			Mailed(1);
+			Assert.Throws<InvalidOperationException>(() => Act("Approve", sheet, 0));
+			Assert.Equal(_F.Participants[1], (string)_F.Program.Call(Sheet, "GetParticipantNode", new { sheetRef = sheet }, _F.Users[1])["ParticipantRef"]);
+			Act("Approve", sheet, 1);
+			Assert.Equal(20, State(WayBillType, bill)); // Signed
+		}
 	}
 }
