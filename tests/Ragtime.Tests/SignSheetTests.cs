@@ -121,6 +121,8 @@ namespace Ragtime.Tests
 			Act("Reject", sheet, 0);
 			Assert.Equal(3, State(SheetType, sheet)); // Rejected
 			Assert.Equal(0, State(WayBillType, bill)); // Draft
+			Assert.True((bool)_F.Program.Call(Sheet, "DocExists", new { documentTypeId = WayBillType, documentRef = bill }, _F.Users[0]));
+			Assert.False((bool)_F.Program.Call(Sheet, "DocExists", new { documentTypeId = WayBillType, documentRef = Guid.NewGuid() }, _F.Users[0]));
 		}
 
 		[Fact]
