@@ -15,7 +15,8 @@ namespace Ragtime.Web
 			services.AddMiniProfiler(options =>
 			{
 				options.RouteBasePath = new PathString(Path);
-				options.Storage = new SqlServerStorage(Data.Database.GetDbSettings("Main", true).ConnectionString);
+				var db = Data.Database.GetDbSettings("Main", true);
+				options.Storage = db.ProviderName.StartsWith("PostgreSQL") ? new PostgreSqlStorage(db.ConnectionString) : new SqlServerStorage(db.ConnectionString);
 				options.ShowControls = true;
 				options.TrackConnectionOpenClose = false;
 			});

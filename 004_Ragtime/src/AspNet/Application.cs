@@ -10,8 +10,9 @@ namespace Ragtime.AspNet
 {
     /// <summary>
     /// The ASP.NET Core host of a Ragtime application: reads the configuration (appsettings.json
-    /// beside the program, then the command line), starts Ragtime.Application with the handler of
-    /// CreateApplicationHandler, serves HTTP with Kestrel until shut down, then stops it.
+    /// beside the program, then the command line), starts the trace service when ragtime:trace:Enabled
+    /// is set, starts Ragtime.Application with the handler of CreateApplicationHandler, serves HTTP
+    /// with Kestrel until shut down, then stops both.
     /// </summary>
     public abstract class Application
     {
@@ -27,6 +28,10 @@ namespace Ragtime.AspNet
                 .AddJsonFile("appsettings.json", optional: true)
                 .AddEnvironmentVariables()
                 .AddCommandLine(args));
+
+            var trace = Ragtime.Configuration.Current.Get<Trace.Config>(Trace.Config.Section);
+            if (trace.Enabled)
+                Trace.Service.Start(Ragtime.Application.PrivateDirectory, trace);
 
             Ragtime.Application.SetHandler(CreateApplicationHandler());
             Ragtime.Application.Start();
@@ -46,6 +51,7 @@ namespace Ragtime.AspNet
             finally
             {
                 Ragtime.Application.Stop().GetAwaiter().GetResult();
+                Trace.Service.Stop();
             }
         }
 

@@ -402,12 +402,13 @@ namespace Ragtime.Data
 
             public static Database CreateDatabase(Config.DbSettings settings)
             {
-                Error.ThrowIf(!Utils.startswith(settings.ProviderName, "SqlServer"), 
-                    "Профилирование поддерживается только для SqlServer. Поддержка других sql-серверов возможа, но не пока реализована");
-                var provider = SqlServerTools.GetDataProvider(SqlServerVersion.v2012, LinqToDB.DataProvider.SqlServer.SqlServerProvider.MicrosoftDataSqlClient);
+                var sqlServer = Utils.startswith(settings.ProviderName, "SqlServer");
+                var provider = sqlServer
+                    ? SqlServerTools.GetDataProvider(SqlServerVersion.v2012, LinqToDB.DataProvider.SqlServer.SqlServerProvider.MicrosoftDataSqlClient)
+                    : LinqToDB.DataProvider.PostgreSQL.PostgreSQLTools.GetDataProvider(connectionString: settings.ConnectionString);
                 var conn = provider.CreateConnection(settings.ConnectionString) as System.Data.Common.DbConnection;
                 var profiledConn = new ProfiledDbConnection(conn, MiniProfiler.Current);
-                var dataConnection = new Database(provider, profiledConn) { IsMarsEnabled = true };
+                var dataConnection = new Database(provider, profiledConn) { IsMarsEnabled = sqlServer };
                 // These conversions unwrap the profiled wrappers so linq2db reaches the provider's
                 // own connection, reader, transaction and command objects.
                 dataConnection.MappingSchema.SetConvertExpression<ProfiledDbConnection, System.Data.IDbConnection>(db => db.WrappedConnection);
