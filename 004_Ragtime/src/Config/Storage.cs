@@ -53,7 +53,9 @@ namespace Ragtime.Config
         {
             return _Cache.GetOrCreate(key: GetMergedKey(typeId: typeId, userRef: userRef), e =>
             {
-                var storage = Ragtime.Config.Storage.Read(typeId, Guid.Empty, create: true);
+                var global = Ragtime.Config.Storage.Read(typeId, Guid.Empty, create: true);
+                // A copy: the merge below must not change the cached global value.
+                var storage = Ragtime.Serialization.Service.Deserialize(global.GetType(), Ragtime.Serialization.Service.Serialize(global));
                 if (userRef != Guid.Empty)
                 {
                     var user = Ragtime.Config.Storage.Read(typeId, userRef, create: false);
@@ -202,6 +204,9 @@ namespace Ragtime.Config
             _Cache.Remove(GetRawKey(typeId, Guid.Empty));
             _Cache.Remove(GetRawKey(typeId, userRef));
             _Cache.Remove(GetMergedKey(typeId, userRef));
+            // Every user's merged value holds the global one.
+            if (userRef == Guid.Empty)
+                _Cache.Clear();
         }
 
         public static Event<Ragtime.InfoReg.WriteEventHandler<Ragtime.Config.Storage>> BeforeWrite = new Event<Ragtime.InfoReg.WriteEventHandler<Ragtime.Config.Storage>>();

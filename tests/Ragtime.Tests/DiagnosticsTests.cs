@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Ragtime.Tests
+{
+	/// <summary>
+	/// A program of its own with trace and profiling switched on (every data-service request kept as
+	/// a profiling session), on its own database, host id (Redis keys) and private directory.
+	/// </summary>
+	public sealed class DiagnosticsFixture : IDisposable
+	{
+		public const string Database = "ragtime_diagnostics";
+		public readonly string Directory = Path.Combine(Path.GetTempPath(), "ragtime-diagnostics-" + Guid.NewGuid().ToString("N"));
+		public readonly TestProgram Program;
+
+		public DiagnosticsFixture()
+		{
+			using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
+			{
+				db.Open();
+				foreach (var sql in new[] { $"drop database if exists {Database} with (force)", $"create database {Database}" })
+					using (var command = new Npgsql.NpgsqlCommand(sql, db))
+						command.ExecuteNonQuery();
+			}
+			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=diagnostics-test",
+				"--ragtime:application:Directory=" + Directory, "--ragtime:trace:Enabled=true",
+				"--ragtime:debug:Profiling:Enabled=true", "--ragtime:debug:Profiling:EnableImplicit=true", "--ragtime:debug:Profiling:LongSeconds=0");
+			// The profiler's tables are made by the database job, which runs after the start.
+			for (var i = 0; ; i++)
+			{
+				try
+				{
+					Program.Call("Ragtime.Debug.ProfilingSession", "Query");
+					break;
+				}
+				catch (InvalidOperationException) when (i < 600)
+				{
+					System.Threading.Thread.Sleep(100);
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			Program.Dispose();
+			System.IO.Directory.Delete(Directory, true);
+		}
+	}
+
+	[Collection("program")]
+	public class DiagnosticsTests : IClassFixture<DiagnosticsFixture>
+	{
+		readonly TestProgram _Program;
+		public DiagnosticsTests(DiagnosticsFixture fixture) => _Program = fixture.Program;
+
+		static byte[] Gunzip(Stream stream)
+		{
+			using (var gzip = new GZipStream(stream, CompressionMode.Decompress))
+			using (var result = new MemoryStream())
+			{
+				gzip.CopyTo(result);
+				return result.ToArray();
+			}
+		}
+
+		[Fact]
+		public void TraceListsItsFilesAndGivesThem()
+		{
+			var files = _Program.Get("/$trace?list").Split(';', StringSplitOptions.RemoveEmptyEntries);
+			Assert.NotEmpty(files);
+			Assert.All(files, a => Assert.Matches(@"^Trace\.\d+\.db$", a));
+
+			using (var http = new HttpClient())
+			{
+				var file = Gunzip(http.GetStreamAsync(_Program.Url + "/$trace?file=" + files[0]).Result);
+				Assert.Contains("LiteDB", System.Text.Encoding.ASCII.GetString(file, 0, 64));
+				Assert.Equal(System.Net.HttpStatusCode.InternalServerError, http.GetAsync(_Program.Url + "/$trace?file=../../etc/passwd").Result.StatusCode);
+			}
+		}
+
+		[Fact]
+		public void DataServiceCallShowsUpAsProfilingSessionWithItsTrace()
+		{
+			var before = ((JArray)_Program.Call("Ragtime.Debug.ProfilingSession", "Query")).Select(a => (Guid)a["Id"]).ToArray();
+			_Program.Call("Ragtime.Application", "GetConfig");
+
+			var session = ((JArray)_Program.Call("Ragtime.Debug.ProfilingSession", "Query")).Select(a => (Guid)a["Id"]).Except(before).First();
+			Assert.Contains("Profiling Results", _Program.Get("/$profiler/results?id=" + session));
+
+			var blob = (string)_Program.Call("Ragtime.Debug.ProfilingSession", "GetTrace", new { sessionId = session });
+			using (var http = new HttpClient())
+			using (var xlsx = new ZipArchive(new MemoryStream(http.GetByteArrayAsync(_Program.Url + "/ragtime/blob?id=" + blob).Result)))
+			using (var strings = new StreamReader(xlsx.GetEntry("xl/sharedStrings.xml").Open()))
+				Assert.Contains("MethodName", strings.ReadToEnd());
+		}
+	}
+}
