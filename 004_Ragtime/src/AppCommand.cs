@@ -67,7 +67,7 @@ namespace Ragtime
                         // after them in provider order.
                         var manifests = Application.Manifest.Dependencies.Select(a => new Runtime.Unit(a).Manifest);
                         var all = Unit.Manifest.Compose(manifests.ToArray());
-                        IEnumerable<Ragtime.Unit.Command> commands = all.Commands;
+                        IEnumerable<Ragtime.Unit.Command> commands = all.Commands ?? new Ragtime.Unit.Command[0];
                         foreach (var getter in Services.GetList<IAppCommandProvider>())
                             commands = commands.Concat(getter.Get());
                         _All = commands.ToArray();

@@ -77,6 +77,7 @@ public static class Sql
     /// Has no client-side meaning and throws if called outside a query.
     /// </summary>
     [LinqToDB.Sql.Expression("datediff(day, {0}, {1})", ServerSideOnly = true)]
+    [LinqToDB.Sql.Expression(LinqToDB.ProviderName.PostgreSQL, "(CAST({1} AS DATE) - CAST({0} AS DATE))", ServerSideOnly = true)]
     public static int DayDiff(DateTime d1, DateTime d2) => throw new InvalidOperationException();
 
 

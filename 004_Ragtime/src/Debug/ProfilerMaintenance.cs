@@ -49,7 +49,8 @@ namespace Ragtime.Debug
                     {
                         if (query.Count() != 0)
                         {
-                            query.Delete();
+                            // PostgreSQL takes no LIMIT in a DELETE: the batch is chosen in a subquery.
+                            ProfilingSession.Table().Where(s => query.Select(a => a.Id).Contains(s.Id)).Delete();
                             await Task.Delay(TimeSpan.FromSeconds(1));
                         }
                         else
