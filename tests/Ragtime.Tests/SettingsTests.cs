@@ -21,9 +21,20 @@ namespace Ragtime.Tests
 		const string UserType = "59326d0b-1eb1-4c24-944c-cd24c2206de4";
 		const string ViewAction = "a4d23d1f-7d1a-43c2-8802-82bf7df1b6b0";
 		const string UpdateAction = "8b171389-013f-4440-920a-7cf431901cc8";
+		// Ragtime.Config.Scope; enums travel as numbers.
+		const int Global = 0, User = 1;
 
 		readonly TestProgram _Program;
-		public SettingsTests(ProgramFixture fixture) => _Program = fixture.Program;
+		public SettingsTests(ProgramFixture fixture)
+		{
+			_Program = fixture.Program;
+			// The settings and the users are in the database, ready when the database job is done.
+			for (var i = 0; _Program.Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId = "Ragtime.Data.DbService" })?["Completed"]?.Value<bool>() != true; i++)
+			{
+				Assert.True(i < 600, "the database job did not end");
+				System.Threading.Thread.Sleep(200);
+			}
+		}
 
 		string Admin() => (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
 
@@ -42,15 +53,15 @@ namespace Ragtime.Tests
 		string NewUser(string admin, params Guid[] roles)
 		{
 			var name = "user-" + Guid.NewGuid().ToString("N");
-			var user = _Program.Call("Ragtime.RefObject", "Write", new { typeId = UserType, data = new { Name = name, FullName = name, RoleRefs = roles } }, admin);
+			var user = _Program.Call("Ragtime.RefObject", "Write", new { typeId = UserType, data = new { Name = name, FullName = name, Active = true, RoleRefs = roles } }, admin);
 			_Program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = (Guid)user["Ref"], value = "secret" }, admin);
 			return (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = name, password = "secret" });
 		}
 
-		void Write(string user, string scope, string url)
+		void Write(string user, int scope, string url)
 			=> _Program.Call("Ragtime.Config.Storage", "Write", new { typeId = StartScreenConfig, scope, value = new JObject { ["Data"] = url }.ToString() }, user);
 
-		string Read(string user) => (string)_Program.Call("Ragtime.Config.Storage", "Get", new { typeId = StartScreenConfig, scope = "User" }, user)["Data"];
+		string Read(string user) => (string)_Program.Call("Ragtime.Config.Storage", "Get", new { typeId = StartScreenConfig, scope = User }, user)["Data"];
 
 		string StartScreen(string user) => (string)_Program.Call("Ragtime.StartScreen", "GetViewData", new { force = true }, user);
 
@@ -62,17 +73,18 @@ namespace Ragtime.Tests
 			var first = NewUser(admin, role);
 			var second = NewUser(admin, role);
 
-			Write(first, "User", "/first");
+			var global = Read(second);
+			Write(first, User, "/first");
 			Assert.Equal("/first", Read(first));
-			Assert.Null(Read(second));
+			Assert.Equal(global, Read(second));
 
-			Write(second, "Global", "/everyone");
+			Write(second, Global, "/everyone");
 			Assert.Equal("/everyone", Read(second));
 			Assert.Equal("/first", Read(first));
 			Assert.Equal("/everyone", Read(NewUser(admin)));
 
 			// Without the role's permission the global setting may not be changed.
-			Assert.Throws<InvalidOperationException>(() => Write(NewUser(admin), "Global", "/mine"));
+			Assert.Throws<InvalidOperationException>(() => Write(NewUser(admin), Global, "/mine"));
 			Assert.Equal("/everyone", Read(second));
 		}
 
@@ -85,8 +97,8 @@ namespace Ragtime.Tests
 			var withRole = NewUser(admin, role);
 			var withNone = NewUser(admin);
 
-			Write(withRole, "Global", "/application");
-			Write(withOwn, "User", "/own");
+			Write(withRole, Global, "/application");
+			Write(withOwn, User, "/own");
 
 			Assert.Equal("/own", StartScreen(withOwn));
 			Assert.Equal("/role", StartScreen(withRole));
