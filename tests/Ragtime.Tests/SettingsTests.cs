@@ -28,11 +28,18 @@ namespace Ragtime.Tests
 		public SettingsTests(ProgramFixture fixture)
 		{
 			_Program = fixture.Program;
-			// The settings and the users are in the database, ready when the database job is done.
-			for (var i = 0; _Program.Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId = "Ragtime.Data.DbService" })?["Completed"]?.Value<bool>() != true; i++)
+			// The settings and the users are in the database: the admin logs in once the database job is done.
+			for (var i = 0; ; i++)
 			{
-				Assert.True(i < 600, "the database job did not end");
-				System.Threading.Thread.Sleep(200);
+				try
+				{
+					Admin();
+					break;
+				}
+				catch (InvalidOperationException) when (i < 600)
+				{
+					System.Threading.Thread.Sleep(200);
+				}
 			}
 		}
 
@@ -112,6 +119,18 @@ namespace Ragtime.Tests
 
 			Assert.Equal(new[] { "Стол", "Стул", "Шкаф", "Комод" }, rows.Select(a => (string)a["Name"]));
 			Assert.Equal(50000, rows.Sum(a => (double)a["Summa"]));
+		}
+
+		[Fact]
+		public void DataPortInstanceHoldsItsRowsUntilClosed()
+		{
+			const string service = "Ragtime.WhatsNew.WhatsNew", id = "_5f7c56a2e54fdc92b47a1232802ff8e9";
+			var instance = (string)_Program.Call(service, "OpenInstance" + id, new { args = new { Parameters = new { } } });
+			int Rows() => (int)_Program.Call(service, "GetRowCount" + id, new { args = new { instanceId = instance } });
+
+			Assert.True(Rows() >= 1);
+			_Program.Call(service, "CloseInstance" + id, new { id = instance });
+			Assert.Equal(0, Rows());
 		}
 
 		[Fact]
