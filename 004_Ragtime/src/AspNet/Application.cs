@@ -12,8 +12,9 @@ namespace Ragtime.AspNet
 {
     /// <summary>
     /// The ASP.NET Core host of a Ragtime application: reads the configuration (appsettings.json
-    /// beside the program, then the command line), starts Ragtime.Application with the handler of
-    /// CreateApplicationHandler, serves HTTP with Kestrel until shut down, then stops it.
+    /// beside the program, then the command line), starts the trace service when ragtime:trace:Enabled
+    /// is set, starts Ragtime.Application with the handler of CreateApplicationHandler, serves HTTP
+    /// with Kestrel until shut down, then stops both.
     /// </summary>
     public abstract class Application
     {
@@ -36,6 +37,10 @@ namespace Ragtime.AspNet
                 .AddEnvironmentVariables()
                 .AddCommandLine(args));
 
+            var trace = Ragtime.Configuration.Current.Get<Trace.Config>(Trace.Config.Section);
+            if (trace.Enabled)
+                Trace.Service.Start(Ragtime.Application.PrivateDirectory, trace);
+
             Ragtime.Application.SetHandler(CreateApplicationHandler());
             Ragtime.Application.Start();
             try
@@ -54,6 +59,7 @@ namespace Ragtime.AspNet
             finally
             {
                 Ragtime.Application.Stop().GetAwaiter().GetResult();
+                Trace.Service.Stop();
             }
         }
 
