@@ -20,6 +20,10 @@ namespace Ragtime.Runtime
         public static void Initialize(LiteDatabase db, Unit unit)
         {
             var dbres = new Ragtime.Resource.Container(db);
+            // The files that the unit's manifest lists (paths from the unit's folder) are loaded
+            // into the store first; Upsert skips a file whose date is unchanged.
+            foreach (var item in unit.Manifest.ResourceRefs ?? new Ragtime.Unit.ResourceRef[0])
+                dbres.Upsert(unit.Name, item.ClassName, item.MemberName, Path.Combine(Path.GetDirectoryName(unit.Assembly.Location), item.FilePath));
             var list = dbres.GetList(unit.Name);
             foreach (var item in list)
             {
