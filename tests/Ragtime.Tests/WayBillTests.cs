@@ -36,7 +36,7 @@ namespace Ragtime.Tests
 			Assert.Equal("Signed", (string)unexecute["To"]);
 		}
 
-		[Fact(Skip = "needs the tables of the database job (issue 4)")]
+		[Fact]
 		public void MatRestsAndMatBalRunFromTheirTemplatesAndExport()
 		{
 			var parameters = new { FromDate = "2041-03-01", ToDate = "2041-03-31" };
