@@ -265,7 +265,7 @@ namespace Ragtime
 			return (Log _) => _.User.ParentRef;
 		}
 		static Func<Log, Guid> ΞUserGroupRefLambda
-			{ get { return (Log _) => _.User.ParentRef; } }
+			{ get { return (Log _) => _.User?.ParentRef ?? Guid.Empty; } }
 		public static Field UserGroupRefMetadata
 			{ get { return Metadata.Fields.Get("UserGroupRef"); } }
 

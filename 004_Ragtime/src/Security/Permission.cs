@@ -37,10 +37,12 @@ public class PermissionObject
 
 	public PermissionObject(string fullName)
 	{
+		// A name without '/' (e.g. "Security", as the guards of parameterless objects write it) has
+		// an empty Param, so its FullName is "Security/" like PermissionObject("Security", "").
 		int num = fullName.IndexOf('/');
-		OperationError.ThrowIf(num <= 0, "B6092B2AE44A", () => "Bad name: " + fullName);
-		this.Name = fullName.Substring(0, num);
-		this.Param = fullName.Substring(num + 1);
+		OperationError.ThrowIf(num == 0, "B6092B2AE44A", () => "Bad name: " + fullName);
+		this.Name = num < 0 ? fullName : fullName.Substring(0, num);
+		this.Param = num < 0 ? "" : fullName.Substring(num + 1);
 	}
 
 	public PermissionObject(string name, string param)
