@@ -102,7 +102,9 @@ namespace Ragtime.Tests
 		public ProgramFixture()
 		{
 			NewDatabase(Database);
-			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database);
+			// Its own host id: the database job keeps its state in Redis under the host id, which
+			// other programs of the tests (on other databases) must not share.
+			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=test");
 		}
 
 		public static void NewDatabase(string name)

@@ -17,7 +17,28 @@ namespace Ragtime.Tests
 		const string MatBalService = "Ragtime.Reports.FastReport.5eb64151-61f5-4f95-9689-34690c312df6";
 
 		readonly TestProgram _Program;
-		public WayBillTests(ProgramFixture fixture) => _Program = fixture.Program;
+		public WayBillTests(ProgramFixture fixture)
+		{
+			_Program = fixture.Program;
+			lock (typeof(WayBillTests))
+				if (_Scenario2031 == null || _ProgramUrl != _Program.Url)
+				{
+					// The database job of the start comes first: it creates the tables and the
+					// administrator, holding the database in service mode meanwhile.
+					for (var i = 0; ; i++)
+					{
+						var answer = _Program.Post(new { user = (string)null, calls = new[] { new { service = "Ragtime.Security.User", method = "Login", @params = new { loginName = "Администратор", password = "" } } } });
+						if ((bool?)answer["dbUnderMaintenance"] == false && answer["results"]?[0]?["result"] != null)
+							break;
+						Assert.True(i < 1200, "the database job did not end: " + answer);
+						Thread.Sleep(100);
+					}
+					_ProgramUrl = _Program.Url;
+					_User = null;
+					_Scenario2031 = new Lazy<Scenario>(() => NewScenario(2031));
+				}
+		}
+		static string _ProgramUrl;
 
 		[Fact]
 		public void StateModelResolvesEveryTransitionOfTheGeneratedCode()
@@ -37,33 +58,226 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
-		public void MatRestsAndMatBalRunFromTheirTemplatesAndExport()
+		public void BuyAndSaleAreNumberedPerYearAndSummed()
 		{
-			var parameters = new { FromDate = "2041-03-01", ToDate = "2041-03-31" };
+			var s = Scenario2031.Value;
+			Assert.Equal("000001/2031", (string)s.Buy["DocNo"]);
+			Assert.Equal("000002/2031", (string)s.Sale["DocNo"]);
+			Assert.Equal(50.00m, (decimal)s.Buy["TotalSumma"]);
+			Assert.Equal(28.00m, (decimal)s.Sale["TotalSumma"]);
+			Assert.Equal(Executed, (int)Get(s.Buy)["_State"]);
+			Assert.Equal(Executed, (int)Get(s.Sale)["_State"]);
+		}
 
-			var rests = Start(MatRestsService, parameters);
-			Assert.Contains("Обороты товаров с", Html(rests));
+		[Fact]
+		public void LineSummaIsRoundedAndTheTotalSumsTheRoundedLines()
+		{
+			var mat = NewMaterial();
+			// 3 × 0.335 = 1.005 is rounded half to even to 1.00; 1 × 2.125 = 2.125 to 2.12.
+			var bill = NewWayBill(0, "2033-01-10", Line(mat, 3, 0.335m), Line(mat, 1, 2.125m));
+			Assert.Equal(new[] { 1.00m, 2.12m }, bill["MatLines"].Select(a => (decimal)a["Summa"]));
+			Assert.Equal(3.12m, (decimal)bill["TotalSumma"]);
+		}
 
-			var bal = Start(MatBalService, parameters);
-			Assert.Contains("Баланс за период с", Html(bal));
+		[Fact]
+		public void MatRestsGivesStartInOutEndOfTheMonth()
+		{
+			var s = Scenario2031.Value;
+			Assert.Equal(new[] { "0.00000", "10.00000", "4.00000", "6.00000" }, Row(MatRestsService, "2031-05-01", "2031-05-31", s.MatCode).Skip(3));
+		}
 
-			var blob = (string)_Program.Call("Ragtime.Reports.FastReport", "Export", new { args = new { instanceId = bal, format = "xlsx" } });
+		[Fact]
+		public void MatRestsOfTheNextMonthStartsFromTheTotals()
+		{
+			var s = Scenario2031.Value;
+			Assert.Equal(new[] { "6.00000", "0.00000", "0.00000", "6.00000" }, Row(MatRestsService, "2031-06-01", "2031-06-30", s.MatCode).Skip(3));
+		}
+
+		[Fact]
+		public void MatBalGivesTheMaterialsRow()
+		{
+			var s = Scenario2031.Value;
+			// Start quantity, money out for the buy, money in for the sale, end quantity.
+			Assert.Equal(new[] { "0.00000", "50.00", "28.00", "6.00000" }, Row(MatBalService, "2031-05-01", "2031-05-31", s.MatCode).Skip(4));
+
+			var instance = Start(MatBalService, new { FromDate = "2031-05-01", ToDate = "2031-05-31" });
+			Html(instance);
+			var blob = (string)_Program.Call("Ragtime.Reports.FastReport", "Export", new { args = new { instanceId = instance, format = "xlsx" } }, s.User);
 			Assert.StartsWith("PK", _Program.Get("/ragtime/blob?id=" + blob));
 		}
 
+		[Fact]
+		public void PrintFormShowsTheWayBillAndPrintsToPdf()
+		{
+			var s = Scenario2031.Value;
+			var instance = Start(WayBillReportService, new { WayBillRef = (string)s.Buy["Ref"] });
+			var texts = Texts(Html(instance));
+			Assert.Contains(texts, a => a.StartsWith("Накладная № 000001/2031 от "));
+			Assert.Contains("Итого: 50.00", texts);
+
+			var blob = (string)_Program.Call("Ragtime.Reports.FastReport", "Print", new { args = new { instanceId = instance, mode = "pdf" } }, s.User);
+			Assert.StartsWith("%PDF", _Program.Get("/ragtime/blob?id=" + blob));
+		}
+
+		[Fact]
+		public void KillingAnExecutedWayBillIsRefused()
+		{
+			var s = Scenario2031.Value;
+			var result = _Program.Call("Ragtime.RefObject", "Kill", new { typeId = WayBillTypeId, refs = new[] { (string)s.Buy["Ref"] } }, s.User);
+			Assert.Empty(result["success"]);
+			Assert.Contains("Черновик", (string)result["errorMessage"]);
+			Assert.False((bool)Get(s.Buy)["Killed"]);
+		}
+
+		[Fact]
+		public void ATransitionNotAllowedFromTheStateIsRefused()
+		{
+			var s = Scenario2031.Value;
+			var error = Assert.Throws<InvalidOperationException>(() => Transition(s.Buy, "CheckMat"));
+			Assert.Contains("Нельзя выполнить переход", error.Message);
+			Assert.Equal(Executed, (int)Get(s.Buy)["_State"]);
+		}
+
+		[Fact]
+		public void UnexecuteRemovesTheSalesMovements()
+		{
+			var s = NewScenario(2032);
+			Assert.Equal(Signed, (int)Transition(s.Sale, "Unexecute")["_State"]);
+			Assert.Equal(new[] { "0.00000", "10.00000", "0.00000", "10.00000" }, Row(MatRestsService, "2032-05-01", "2032-05-31", s.MatCode).Skip(3));
+		}
+
+		[Fact]
+		public void RepostRewritesTheMovementsWithTheSameValues()
+		{
+			var s = NewScenario(2034);
+			var before = Movements(s);
+			_Program.Call("Ragtime.RefObject", "Repost", new { typeId = WayBillTypeId, refs = new[] { (string)s.Buy["Ref"], (string)s.Sale["Ref"] } }, s.User);
+			JToken[] after = null;
+			for (var i = 0; i < 100 && (after == null || after.Any(a => before.Any(b => (string)b["Id"] == (string)a["Id"]))); i++)
+			{
+				Thread.Sleep(100);
+				after = Movements(s);
+			}
+			// New rows (new ids) with the same item types, quantities and sums.
+			Assert.DoesNotContain(after, a => before.Any(b => (string)b["Id"] == (string)a["Id"]));
+			string Key(JToken a) => $"{a["ItemType"]} {a["Quantity"]} {a["Summa"]} {a["DocNo"]}";
+			Assert.Equal(before.Select(Key).OrderBy(a => a), after.Select(Key).OrderBy(a => a));
+		}
+
+		// --- a new user's way: the administrator grants himself the way bills and reference books,
+		// then writes a unit, a material and two way bills, and takes them to Executed
+
+		const int Signed = 20, Executed = 30;
+		const string MatTypeId = "b183f792-a4e8-4b08-907b-267725d86457";
+		const string OkeiTypeId = "3b879463-f03c-4940-a229-adfb0dfc3b97";
+		const string WayBillReportService = "Ragtime.Reports.FastReport.bbef9ad8-376d-49c7-b5b5-4297d4488186";
+
+		class Scenario
+		{
+			public string User, MatCode;
+			public JToken Buy, Sale;
+		}
+
+		static Lazy<Scenario> _Scenario2031;
+		Lazy<Scenario> Scenario2031 => _Scenario2031;
+		static string _User;
+		static int _Codes;
+
+		Scenario NewScenario(int year)
+		{
+			var mat = NewMaterial();
+			var buy = NewWayBill(0, year + "-05-10", Line(mat, 10, 5.00m));
+			var sale = NewWayBill(1, year + "-05-20", Line(mat, 4, 7.00m));
+			foreach (var bill in new[] { buy, sale })
+				foreach (var name in new[] { "CheckMat", "CheckPrice", "Sign", "Execute" })
+					Transition(bill, name);
+			return new Scenario { User = _User, MatCode = (string)mat["Code"], Buy = buy, Sale = sale };
+		}
+
+		string User
+		{
+			get
+			{
+				lock (typeof(WayBillTests))
+				{
+					if (_User != null) return _User;
+					var user = (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+					var me = _Program.Call("Ragtime.Security.User", "GetCurrent", null, user);
+					var role = (string)_Program.Call("Ragtime.RefObject", "Get", new { typeId = "59326d0b-1eb1-4c24-944c-cd24c2206de4", @ref = (string)me["Ref"] }, user)["RoleRefs"][0];
+					var nodes = _Program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = role }, user)["Nodes"]
+						.Where(a => (string)a["PermissionObject"] == "RefObjectGuard/all" || (string)a["PermissionObject"] == "Docs_Doc_Guard/WayBill").ToArray();
+					foreach (var action in nodes.SelectMany(a => a["Actions"]))
+						action["Enabled"] = true;
+					_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = role, values = nodes }, user);
+					return _User = user;
+				}
+			}
+		}
+
+		JToken Write(string typeId, JToken data) => _Program.Call("Ragtime.RefObject", "Write", new { typeId, data }, User);
+		JToken Create(string typeId) => _Program.Call("Ragtime.RefObject", "Create", new { typeId }, User);
+		JToken Get(JToken bill) => _Program.Call("Ragtime.RefObject", "Get", new { typeId = WayBillTypeId, @ref = (string)bill["Ref"] }, User);
+		JToken Transition(JToken bill, string name) => _Program.Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = WayBillTypeId, @ref = (string)bill["Ref"], name }, User);
+
+		JToken NewMaterial()
+		{
+			var code = Interlocked.Increment(ref _Codes) + 100 * (DateTime.Now.Second + 1);
+			var okei = Create(OkeiTypeId);
+			okei["Code"] = "U" + code;
+			okei["Name"] = "шт";
+			okei = Write(OkeiTypeId, okei);
+			var mat = Create(MatTypeId);
+			mat["Code"] = "M" + code;
+			mat["Name"] = "Гвозди " + code;
+			mat["OkeiRef"] = okei["Ref"];
+			return Write(MatTypeId, mat);
+		}
+
+		static JObject Line(JToken mat, decimal quantity, decimal price) => new JObject { ["MatRef"] = mat["Ref"], ["Quantity"] = quantity, ["Price"] = price };
+
+		JToken NewWayBill(int type, string date, params JObject[] lines)
+		{
+			var bill = Create(WayBillTypeId);
+			bill["Type"] = type;
+			bill["DocDate"] = date;
+			bill["MatLines"] = new JArray(lines);
+			return Write(WayBillTypeId, bill);
+		}
+
+		JToken[] Movements(Scenario s) => _Program.Call("Regs.MatBalanceReg", "Query", null, User)
+			.Where(a => (string)a["OwnerRef"] == (string)s.Buy["Ref"] || (string)a["OwnerRef"] == (string)s.Sale["Ref"]).ToArray();
+
+		/// <summary>The texts of the report's row that starts with the material's code.</summary>
+		string[] Row(string service, string from, string to, string code)
+		{
+			var texts = Texts(Html(Start(service, new { FromDate = from, ToDate = to })));
+			var i = Array.IndexOf(texts, code);
+			Assert.True(i >= 0, "no row for " + code + " in: " + string.Join(" | ", texts));
+			return texts.Skip(i).Take(service == MatBalService ? 8 : 7).ToArray();
+		}
+
+		static string[] Texts(string html) => System.Text.RegularExpressions.Regex.Matches(html, ">([^<>]*)</div>").Select(a => System.Net.WebUtility.HtmlDecode(a.Groups[1].Value)).ToArray();
+
 		/// <summary>Starts a report and gives its instance id.</summary>
 		string Start(string service, object parameters)
-			=> (string)_Program.Call(service, "Start", new { args = new { instanceId = Guid.Empty, parameters } });
+			=> (string)_Program.Call(service, "Start", new { args = new { instanceId = Guid.Empty, parameters } }, User);
 
 		/// <summary>The report's page once prepared (the report runs in the background).</summary>
 		string Html(string instanceId)
 		{
 			for (var i = 0; ; i++)
 			{
-				var page = _Program.Call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } });
-				var html = (string)page["html"];
-				if (!string.IsNullOrEmpty(html) || i == 100)
-					return html;
+				// Get answers once the report's background job has prepared it.
+				try
+				{
+					var html = (string)_Program.Call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } }, User)["html"];
+					if (!string.IsNullOrEmpty(html))
+						return html;
+				}
+				catch (InvalidOperationException) when (i < 100)
+				{
+				}
+				Assert.True(i < 100, "the report was not prepared");
 				Thread.Sleep(100);
 			}
 		}
