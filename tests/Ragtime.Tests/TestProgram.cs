@@ -103,9 +103,7 @@ namespace Ragtime.Tests
 		public ProgramFixture()
 		{
 			NewDatabase(Database);
-			// Its own host id: the database job keeps its state in Redis under the host id, which
-			// other programs of the tests (on other databases) must not share.
-			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=test");
+			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database);
 		}
 
 		public static void NewDatabase(string name)
