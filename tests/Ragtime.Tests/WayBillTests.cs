@@ -10,14 +10,41 @@ namespace Ragtime.Tests
 	/// The application's way bills and reports (003) through the running program.
 	/// </summary>
 	[Collection("program")]
-	public class WayBillTests
+	public class WayBillTests : IClassFixture<WayBillTests.WayBillProgram>
 	{
+		/// <summary>
+		/// The program on its own database and Redis keys (host id), so that the database service's
+		/// jobs that other tests of the collection start don't hold its database in service mode.
+		/// </summary>
+		public sealed class WayBillProgram : IDisposable
+		{
+			const string Host = "wbtest", Database = "ragtime_wbtest";
+			public readonly TestProgram Program;
+
+			public WayBillProgram()
+			{
+				using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
+					foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + Host + "]*").ToArray())
+						redis.GetDatabase().KeyDelete(key);
+				using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
+				{
+					db.Open();
+					foreach (var sql in new[] { $"drop database if exists {Database} with (force)", $"create database {Database}" })
+						using (var command = new Npgsql.NpgsqlCommand(sql, db))
+							command.ExecuteNonQuery();
+				}
+				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Host);
+			}
+
+			public void Dispose() => Program.Dispose();
+		}
+
 		const string WayBillTypeId = "0a5c7cc1-52c3-400a-b0e8-aed6cabfcdb0";
 		const string MatRestsService = "Ragtime.Reports.FastReport.0a4f623f-e73a-47c6-aa27-bdde2e75d67a";
 		const string MatBalService = "Ragtime.Reports.FastReport.5eb64151-61f5-4f95-9689-34690c312df6";
 
 		readonly TestProgram _Program;
-		public WayBillTests(ProgramFixture fixture)
+		public WayBillTests(WayBillProgram fixture)
 		{
 			_Program = fixture.Program;
 			lock (typeof(WayBillTests))
@@ -43,7 +70,7 @@ namespace Ragtime.Tests
 		[Fact]
 		public void StateModelResolvesEveryTransitionOfTheGeneratedCode()
 		{
-			var model = _Program.Call("Ragtime.RefObject", "GetStateModel", new { typeId = WayBillTypeId });
+			var model = Call("Ragtime.RefObject", "GetStateModel", new { typeId = WayBillTypeId });
 
 			// The numbers of the generated Docs.WayBillTransition enum, Unexecute included.
 			var expected = new[] { "CheckMat", "CheckPrice", "Sign", "Execute", "Unexecute", "MatCheckedToDraft", "PriceCheckedToDraft",
@@ -102,7 +129,7 @@ namespace Ragtime.Tests
 
 			var instance = Start(MatBalService, new { FromDate = "2031-05-01", ToDate = "2031-05-31" });
 			Html(instance);
-			var blob = (string)_Program.Call("Ragtime.Reports.FastReport", "Export", new { args = new { instanceId = instance, format = "xlsx" } }, s.User);
+			var blob = (string)Call("Ragtime.Reports.FastReport", "Export", new { args = new { instanceId = instance, format = "xlsx" } }, s.User);
 			Assert.StartsWith("PK", _Program.Get("/ragtime/blob?id=" + blob));
 		}
 
@@ -115,7 +142,7 @@ namespace Ragtime.Tests
 			Assert.Contains(texts, a => a.StartsWith("Накладная № 000001/2031 от "));
 			Assert.Contains("Итого: 50.00", texts);
 
-			var blob = (string)_Program.Call("Ragtime.Reports.FastReport", "Print", new { args = new { instanceId = instance, mode = "pdf" } }, s.User);
+			var blob = (string)Call("Ragtime.Reports.FastReport", "Print", new { args = new { instanceId = instance, mode = "pdf" } }, s.User);
 			Assert.StartsWith("%PDF", _Program.Get("/ragtime/blob?id=" + blob));
 		}
 
@@ -123,7 +150,7 @@ namespace Ragtime.Tests
 		public void KillingAnExecutedWayBillIsRefused()
 		{
 			var s = Scenario2031.Value;
-			var result = _Program.Call("Ragtime.RefObject", "Kill", new { typeId = WayBillTypeId, refs = new[] { (string)s.Buy["Ref"] } }, s.User);
+			var result = Call("Ragtime.RefObject", "Kill", new { typeId = WayBillTypeId, refs = new[] { (string)s.Buy["Ref"] } }, s.User);
 			Assert.Empty(result["success"]);
 			Assert.Contains("Черновик", (string)result["errorMessage"]);
 			Assert.False((bool)Get(s.Buy)["Killed"]);
@@ -151,7 +178,7 @@ namespace Ragtime.Tests
 		{
 			var s = NewScenario(2034);
 			var before = Movements(s);
-			_Program.Call("Ragtime.RefObject", "Repost", new { typeId = WayBillTypeId, refs = new[] { (string)s.Buy["Ref"], (string)s.Sale["Ref"] } }, s.User);
+			Call("Ragtime.RefObject", "Repost", new { typeId = WayBillTypeId, refs = new[] { (string)s.Buy["Ref"], (string)s.Sale["Ref"] } }, s.User);
 			JToken[] after = null;
 			for (var i = 0; i < 100 && (after == null || after.Any(a => before.Any(b => (string)b["Id"] == (string)a["Id"]))); i++)
 			{
@@ -201,23 +228,23 @@ namespace Ragtime.Tests
 				lock (typeof(WayBillTests))
 				{
 					if (_User != null) return _User;
-					var user = (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
-					var me = _Program.Call("Ragtime.Security.User", "GetCurrent", null, user);
-					var role = (string)_Program.Call("Ragtime.RefObject", "Get", new { typeId = "59326d0b-1eb1-4c24-944c-cd24c2206de4", @ref = (string)me["Ref"] }, user)["RoleRefs"][0];
-					var nodes = _Program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = role }, user)["Nodes"]
+					var user = (string)Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+					var me = Call("Ragtime.Security.User", "GetCurrent", null, user);
+					var role = (string)Call("Ragtime.RefObject", "Get", new { typeId = "59326d0b-1eb1-4c24-944c-cd24c2206de4", @ref = (string)me["Ref"] }, user)["RoleRefs"][0];
+					var nodes = Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = role }, user)["Nodes"]
 						.Where(a => (string)a["PermissionObject"] == "RefObjectGuard/all" || (string)a["PermissionObject"] == "Docs_Doc_Guard/WayBill").ToArray();
 					foreach (var action in nodes.SelectMany(a => a["Actions"]))
 						action["Enabled"] = true;
-					_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = role, values = nodes }, user);
+					Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = role, values = nodes }, user);
 					return _User = user;
 				}
 			}
 		}
 
-		JToken Write(string typeId, JToken data) => _Program.Call("Ragtime.RefObject", "Write", new { typeId, data }, User);
-		JToken Create(string typeId) => _Program.Call("Ragtime.RefObject", "Create", new { typeId }, User);
-		JToken Get(JToken bill) => _Program.Call("Ragtime.RefObject", "Get", new { typeId = WayBillTypeId, @ref = (string)bill["Ref"] }, User);
-		JToken Transition(JToken bill, string name) => _Program.Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = WayBillTypeId, @ref = (string)bill["Ref"], name }, User);
+		JToken Write(string typeId, JToken data) => Call("Ragtime.RefObject", "Write", new { typeId, data }, User);
+		JToken Create(string typeId) => Call("Ragtime.RefObject", "Create", new { typeId }, User);
+		JToken Get(JToken bill) => Call("Ragtime.RefObject", "Get", new { typeId = WayBillTypeId, @ref = (string)bill["Ref"] }, User);
+		JToken Transition(JToken bill, string name) => Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = WayBillTypeId, @ref = (string)bill["Ref"], name }, User);
 
 		JToken NewMaterial()
 		{
@@ -244,7 +271,7 @@ namespace Ragtime.Tests
 			return Write(WayBillTypeId, bill);
 		}
 
-		JToken[] Movements(Scenario s) => _Program.Call("Regs.MatBalanceReg", "Query", null, User)
+		JToken[] Movements(Scenario s) => Call("Regs.MatBalanceReg", "Query", null, User)
 			.Where(a => (string)a["OwnerRef"] == (string)s.Buy["Ref"] || (string)a["OwnerRef"] == (string)s.Sale["Ref"]).ToArray();
 
 		/// <summary>The texts of the report's row that starts with the material's code.</summary>
@@ -258,9 +285,28 @@ namespace Ragtime.Tests
 
 		static string[] Texts(string html) => System.Text.RegularExpressions.Regex.Matches(html, ">([^<>]*)</div>").Select(a => System.Net.WebUtility.HtmlDecode(a.Groups[1].Value)).ToArray();
 
+		/// <summary>
+		/// A data-service call, again while the database is in service mode (the database job, or a
+		/// job of the database service that another test of the collection starts, holds it so).
+		/// </summary>
+		JToken Call(string service, string method, object parameters = null, string user = null)
+		{
+			for (var i = 0; ; i++)
+			{
+				try
+				{
+					return _Program.Call(service, method, parameters, user);
+				}
+				catch (InvalidOperationException e) when (e.Message.Contains("режиме обслуживания") && i < 1200)
+				{
+					Thread.Sleep(100);
+				}
+			}
+		}
+
 		/// <summary>Starts a report and gives its instance id.</summary>
 		string Start(string service, object parameters)
-			=> (string)_Program.Call(service, "Start", new { args = new { instanceId = Guid.Empty, parameters } }, User);
+			=> (string)Call(service, "Start", new { args = new { instanceId = Guid.Empty, parameters } }, User);
 
 		/// <summary>The report's page once prepared (the report runs in the background).</summary>
 		string Html(string instanceId)
@@ -270,7 +316,7 @@ namespace Ragtime.Tests
 				// Get answers once the report's background job has prepared it.
 				try
 				{
-					var html = (string)_Program.Call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } }, User)["html"];
+					var html = (string)Call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } }, User)["html"];
 					if (!string.IsNullOrEmpty(html))
 						return html;
 				}
