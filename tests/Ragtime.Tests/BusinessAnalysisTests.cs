@@ -176,7 +176,10 @@ namespace Ragtime.Tests
 			var doc = WayBillDocument();
 
 			Assert.Equal(new[] { "Draft", "MatChecked", "PriceChecked", "Signed", "Executed" }, doc["StateModelStates"].Select(s => (string)s["Name"]));
-			Assert.True((bool)doc["StateModelStates"].Single(s => (string)s["Name"] == "Executed")["Terminal"]);
+			// Unexecute leads back out of Executed, so no state of the way bill is terminal
+			Assert.False((bool)doc["StateModelStates"].Single(s => (string)s["Name"] == "Executed")["Terminal"]);
+			var unexecute = doc["StateModelTransitions"].Single(t => (string)t["Name"] == "Unexecute");
+			Assert.Equal(State(doc, "Signed"), (string)unexecute["ToRef"]);
 			var check = doc["StateModelTransitions"].Single(t => (string)t["Name"] == "CheckMat");
 			Assert.Equal(State(doc, "Draft"), (string)check["FromRef"]);
 			Assert.Equal(State(doc, "MatChecked"), (string)check["ToRef"]);
@@ -223,7 +226,7 @@ namespace Ragtime.Tests
 
 			var terminal = CallThis("Ragtime.BusinessAnalisys.DocAction", "Calculate", new { OwnerRef = a["Ref"], OwnerTypeId = OperationType, Type = 2,
 				DocTypeRef = doc["Ref"], StateRef = State(doc, "Executed") }, new { sources = new[] { "StateRef" } });
-			Assert.True((bool)terminal["this"]["IsTermination"]);
+			Assert.False((bool)terminal["this"]["IsTermination"]);
 			var manual = CallThis("Ragtime.BusinessAnalisys.DocAction", "Calculate", new { OwnerRef = a["Ref"], OwnerTypeId = OperationType, Type = 0 },
 				new { sources = new[] { "StateRef" } });
 			Assert.False((bool)manual["this"]["IsTermination"]);

@@ -14,7 +14,7 @@ namespace Ragtime.Tests
 	/// </summary>
 	public sealed class DiagnosticsFixture : IDisposable
 	{
-		public const string Database = "ragtime_diagnostics";
+		public static readonly string Database = "ragtime_diagnostics_" + Environment.ProcessId;
 		public readonly string Directory = Path.Combine(Path.GetTempPath(), "ragtime-diagnostics-" + Guid.NewGuid().ToString("N"));
 		public readonly TestProgram Program;
 
@@ -27,7 +27,7 @@ namespace Ragtime.Tests
 					using (var command = new Npgsql.NpgsqlCommand(sql, db))
 						command.ExecuteNonQuery();
 			}
-			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=diagnostics-test",
+			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
 				"--ragtime:application:Directory=" + Directory, "--ragtime:trace:Enabled=true",
 				"--ragtime:debug:Profiling:Enabled=true", "--ragtime:debug:Profiling:EnableImplicit=true", "--ragtime:debug:Profiling:LongSeconds=0");
 			// The profiler's tables are made by the database job, which runs after the start.
