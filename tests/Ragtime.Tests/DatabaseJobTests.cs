@@ -49,7 +49,7 @@ namespace Ragtime.Tests
 		public void UpgradeFromAnEarlierStepRunsTheLaterStepsInOrderAndTheQueuedJobs()
 		{
 			string db = "ragtime_dbupgrade_" + Environment.ProcessId, host = db;
-			NewDatabase(db);
+			ProgramFixture.NewDatabase(db);
 			// the new database without the application's steps and tables, then its steps 1..4 by their own code
 			RunPhase(db, host, WithoutApplication);
 			var early = RunPhase(db, host, m => { Steps(m, "MyFirstApplication.Main", 4); m["Ragtime.BusinessAnalisys"].Remove("dbTransitions"); });
@@ -74,7 +74,7 @@ namespace Ragtime.Tests
 		public void FailingStepIsRolledBackWithItsFlagAndRunsAgainNextStart()
 		{
 			string db = "ragtime_dbfail_" + Environment.ProcessId, host = db;
-			NewDatabase(db);
+			ProgramFixture.NewDatabase(db);
 			RunPhase(db, host, WithoutApplication);
 			// step 3 names a class that is not there: its transaction is rolled back, step 4 does not run
 			var failed = RunPhase(db, host, m => { Steps(m, "MyFirstApplication.Main", 4); m["MyFirstApplication.Main"]["dbTransitions"][2]["className"] = "Main_0003_Gallanex.Missing"; m["Ragtime.BusinessAnalisys"].Remove("dbTransitions"); });
@@ -178,12 +178,6 @@ namespace Ragtime.Tests
 				File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
 			foreach (var dir in Directory.GetDirectories(from))
 				Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
-		}
-
-		static void NewDatabase(string name)
-		{
-			foreach (var sql in new[] { $"drop database if exists {name} with (force)", $"create database {name}" })
-				Execute("postgres", sql);
 		}
 
 		static string Snapshot(string db) => string.Join("\n",

@@ -20,13 +20,7 @@ namespace Ragtime.Tests
 
 		public DiagnosticsFixture()
 		{
-			using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
-			{
-				db.Open();
-				foreach (var sql in new[] { $"drop database if exists {Database} with (force)", $"create database {Database}" })
-					using (var command = new Npgsql.NpgsqlCommand(sql, db))
-						command.ExecuteNonQuery();
-			}
+			ProgramFixture.NewDatabase(Database);
 			Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
 				"--ragtime:application:Directory=" + Directory, "--ragtime:trace:Enabled=true",
 				"--ragtime:debug:Profiling:Enabled=true", "--ragtime:debug:Profiling:EnableImplicit=true", "--ragtime:debug:Profiling:LongSeconds=0");

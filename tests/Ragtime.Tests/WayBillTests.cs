@@ -26,13 +26,7 @@ namespace Ragtime.Tests
 				using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
 					foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + Host + "]*").ToArray())
 						redis.GetDatabase().KeyDelete(key);
-				using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
-				{
-					db.Open();
-					foreach (var sql in new[] { $"drop database if exists {Database} with (force)", $"create database {Database}" })
-						using (var command = new Npgsql.NpgsqlCommand(sql, db))
-							command.ExecuteNonQuery();
-				}
+				ProgramFixture.NewDatabase(Database);
 				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Host);
 			}
 
