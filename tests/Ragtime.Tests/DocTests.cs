@@ -22,6 +22,7 @@ namespace Ragtime.Tests
 	{
 		const string PageType = "b0400f35-e6a1-4a5b-8733-bc7b493c8668";
 		const string BookType = "e08617fd-9902-40bb-a609-dc2e9655797e";
+		const string RoleType = "2867dba4-923e-4538-a571-952676418c96";
 
 		public sealed class DocProgram : IDisposable
 		{
@@ -261,6 +262,33 @@ namespace Ragtime.Tests
 			Assert.Equal("$error", (string)page["id"]);
 			Assert.Equal("Страница не найдена", (string)page["content"]);
 		}
+
+		[Fact]
+		public void BookDeniedToTheUsersRoleGivesTheNoticeUntilTheUserIsGranted()
+		{
+			var suffix = Guid.NewGuid().ToString("N");
+			var role = (string)Call("Ragtime.RefObject", "Write", new { typeId = RoleType, data = new { Name = "Читатель " + suffix } })["Ref"];
+			var user = (string)Call("Ragtime.RefObject", "Write", new { typeId = SecurityTests.UserType, data = new { Name = "reader-" + suffix, Active = true, RoleRefs = new[] { role } } })["Ref"];
+			Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" });
+			// The role may not view the static book; the user's own grant overrides it.
+			SetBookView(role, false);
+			var reader = SecurityTests.Login(_Doc.Program, "reader-" + suffix, "pw");
+			JToken Read(string method, object parameters = null) => _Doc.Program.Call("Ragtime.Doc", method, parameters, reader);
+
+			var page = Read("fetchPage", new { id = "handbook.tides" });
+			Assert.Equal("Доступ к странице закрыт системой безопасности", (string)page["content"]);
+			Assert.DoesNotContain(Read("fetchMainMenu"), e => (string)e["id"] == "n1");
+			Assert.Empty(Read("search", new { searchString = "moon", start = 0, count = 10 })["items"]);
+
+			SetBookView(user, true);
+			Assert.Equal("<p>The moon pulls the tides twice a day.</p>", (string)Read("fetchPage", new { id = "handbook.tides" })["content"]);
+			Assert.Contains(Read("fetchMainMenu"), e => (string)e["id"] == "n1");
+			Assert.Single(Read("search", new { searchString = "moon", start = 0, count = 10 })["items"]);
+		}
+
+		void SetBookView(string ownerRef, bool enabled) =>
+			Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef, values = new[] { new { PermissionObject = "Ragtime.Doc.Security/handbook",
+				Actions = new[] { new { Id = "a4d23d1f-7d1a-43c2-8802-82bf7df1b6b0", Enabled = enabled } } } } });
 
 		[Fact]
 		public void StaticBookComesFromTheStoreWithItsHtmlImageAndIndex()
