@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -121,6 +122,131 @@ namespace Ragtime.Tests
 				Thread.Sleep(200);
 			}
 			Assert.Contains(Messages(), m => (string)m["Ref"] == newer);
+		}
+	}
+
+	/// <summary>
+	/// The queue's retries and a FileGate, through tests/Ragtime.Tests.Exchange: a unit that registers
+	/// an IS exchanging files through folders (its FolderIS), loaded beside the program on a database of its own.
+	/// </summary>
+	public class ExchangeFolderISTests : IClassFixture<ExchangeFolderISTests.FolderISProgram>
+	{
+		public sealed class FolderISProgram : UnitProgram
+		{
+			public static readonly string Database = "ragtime_exchange_" + Environment.ProcessId;
+
+			public FolderISProgram() : base("tests/Ragtime.Tests.Exchange", NewDatabase()) { }
+
+			static string[] NewDatabase()
+			{
+				ProgramFixture.NewDatabase(Database);
+				return Args(Database);
+			}
+
+			public static string[] Args(string host) => new[] { "--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + host };
+
+			public override void Dispose()
+			{
+				base.Dispose();
+				ProgramFixture.NewDatabase(Database, drop: true);
+			}
+		}
+
+		const string IS = "Ragtime.Exchange.IS";
+		const string Message = "Ragtime.Exchange.Message";
+		const string ISType = "40bf6696-0be4-47fd-b0f5-97699f993a00";
+		const string MessageType = "3afb1935-93c2-4e74-b972-4fcd95470cc6";
+		const string FolderIS = "596098a5-741e-49f9-985f-0ce0e6fad607";
+
+		readonly FolderISProgram _Fixture;
+		readonly TestProgram _Program;
+		readonly string _User;
+
+		public ExchangeFolderISTests(FolderISProgram fixture)
+		{
+			_Fixture = fixture;
+			_Program = SecurityTests.WaitForDatabase(fixture.Program);
+			_User = SecurityTests.Login(_Program, SecurityTests.Admin, "");
+		}
+
+		JToken Call(string service, string method, object parameters = null) => _Program.Call(service, method, parameters, _User);
+
+		JToken Messages() => Call(Message, "GetTableData_3afb193593c24e74b9724fcd95470cc6", new { args = new { startRow = 0, endRow = 1000 } })["rowData"];
+
+		/// <summary>Sets the IS's queue and folders (null: none), as an administrator would in its form.</summary>
+		void SetUp(string inDirectory, string outDirectory)
+		{
+			var @is = (JObject)Call("Ragtime.RefObject", "Get", new { typeId = ISType, @ref = FolderIS });
+			@is["Period"] = 60;
+			@is["RetryCount"] = 2;
+			@is["Params"].Single(p => (string)p["Name"] == "InDirectory")["Value"] = inDirectory;
+			@is["Params"].Single(p => (string)p["Name"] == "OutDirectory")["Value"] = outDirectory;
+			Call("Ragtime.RefObject", "Write", new { typeId = ISType, data = @is });
+		}
+
+		/// <summary>Runs the queue until a message of the IS matches; its row.</summary>
+		JToken RunUntil(Func<JToken, bool> match)
+		{
+			for (var i = 0; ; i++)
+			{
+				Call(IS, "RunNow", new { isRef = FolderIS });
+				Thread.Sleep(300);
+				var row = Messages().FirstOrDefault(m => (string)m["ISRef"] == FolderIS && match(m));
+				if (row != null)
+					return row;
+				Assert.True(i < 100, "no message came to the expected state");
+			}
+		}
+
+		static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ragtime-exchange-" + Guid.NewGuid().ToString("N"))).FullName;
+
+		[Fact]
+		public void AFailingMessageIsRetriedUpToTheRetryCountThenFailedAndProcessAgainRequeuesIt()
+		{
+			// no out folder: sending fails (FileGate refuses), which the queue retries
+			SetUp(null, null);
+			var message = (string)Call("Ragtime.RefObject", "Write", new { typeId = MessageType, data = new { ISRef = FolderIS, Direction = 2, Data2 = "<order/>" } })["Ref"];
+			var failed = RunUntil(m => (string)m["Ref"] == message && (int)m["Status"] != 0);
+			Assert.Equal(3, (int)failed["Status"]);
+			Assert.Equal(2, (int)failed["RetryCount"]);
+			// opening the message leaves its last process log readable
+			Call("Ragtime.RefObject", "Get", new { typeId = MessageType, @ref = message });
+			Thread.Sleep(500);
+			Assert.Contains("Отправка файлов невозможна", (string)Call(Message, "GetLastProcessLog", new { @ref = message }));
+
+			var outDirectory = NewFolder();
+			SetUp(null, outDirectory);
+			Call(IS, "ProcessAgain", new { refs = new[] { message } });
+			RunUntil(m => (string)m["Ref"] == message && (int)m["Status"] == 2);
+			Assert.Equal("<order/>", File.ReadAllText(Path.Combine(outDirectory, message + ".xml")));
+			Directory.Delete(outDirectory, true);
+		}
+
+		[Fact]
+		public void AFileDroppedIntoTheInFolderBecomesAnIncomingMessage()
+		{
+			var inDirectory = NewFolder();
+			SetUp(inDirectory, null);
+			File.WriteAllText(Path.Combine(inDirectory, "order-7.xml"), "<order n=\"7\"/>");
+			var row = RunUntil(m => (int)m["Direction"] == 1 && (int)m["Status"] == 2);
+			Assert.Equal("<order n=\"7\"/>", (string)Call(Message, "GetData", new { @ref = (string)row["Ref"] }));
+			Assert.Empty(Directory.GetFiles(inDirectory));
+			Directory.Delete(inDirectory);
+		}
+
+		[Fact]
+		public void ParamsOfTheISsAreKeptWhenTheDatabaseJobRunsAgain()
+		{
+			var inDirectory = NewFolder();
+			SetUp(inDirectory, null);
+			// another host (as after an update) runs the database job, and so the ISs' sync, on this database again
+			using (var again = new TestProgram(_Fixture.Folder, FolderISProgram.Args(FolderISProgram.Database + "_again")))
+				SecurityTests.WaitForDatabase(again);
+			var empty = Call("Ragtime.RefObject", "Get", new { typeId = ISType, @ref = "152e5ac9-d1c9-4df5-acc5-719cc6f71902" });
+			Assert.Equal(new[] { "WsAddress", "WsPassword" }, empty["Params"].Select(p => (string)p["Name"]));
+			var folder = Call("Ragtime.RefObject", "Get", new { typeId = ISType, @ref = FolderIS });
+			Assert.Equal(inDirectory, (string)folder["Params"].Single(p => (string)p["Name"] == "InDirectory")["Value"]);
+			Directory.Delete(inDirectory);
 		}
 	}
 }

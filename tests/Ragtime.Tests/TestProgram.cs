@@ -128,4 +128,40 @@ namespace Ragtime.Tests
 
 	[CollectionDefinition("program")]
 	public class ProgramCollection : ICollectionFixture<ProgramFixture> { }
+
+	/// <summary>
+	/// The program with one more unit, loaded as the README shows: a copy of the program's folder, the
+	/// unit's DLL and manifest beside it, the unit named in the program's manifest.
+	/// </summary>
+	public class UnitProgram : IDisposable
+	{
+		public readonly TestProgram Program;
+		public readonly string Folder = Path.Combine(Path.GetTempPath(), "ragtime-unit-" + Guid.NewGuid().ToString("N"));
+
+		/// <param name="project">the unit's project folder from the root, e.g. "examples/Ragtime.Example.Services"</param>
+		public UnitProgram(string project, string[] args)
+		{
+			foreach (var file in Directory.GetFiles(TestProgram.Folder, "*", SearchOption.AllDirectories))
+			{
+				var target = Path.Combine(Folder, Path.GetRelativePath(TestProgram.Folder, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+				File.Copy(file, target);
+			}
+			var unit = Path.GetFileName(project);
+			var output = TestProgram.Folder.Replace(Path.Combine("build", "MyFirstApplication"), project);
+			foreach (var file in new[] { unit + ".dll", unit + ".manifest" })
+				File.Copy(Path.Combine(output, file), Path.Combine(Folder, file));
+			var manifestFile = Path.Combine(Folder, "MyFirstApplication.manifest");
+			var manifest = JObject.Parse(File.ReadAllText(manifestFile));
+			((JArray)manifest["dependencies"]).Add(new JObject { ["name"] = unit });
+			File.WriteAllText(manifestFile, manifest.ToString());
+			Program = new TestProgram(Folder, args);
+		}
+
+		public virtual void Dispose()
+		{
+			Program.Dispose();
+			Directory.Delete(Folder, true);
+		}
+	}
 }

@@ -12,34 +12,9 @@ namespace Ragtime.Tests
 	/// <summary>The example unit of examples/, loaded as the README shows: beside the program, named in its manifest.</summary>
 	public class XmlAndSoapServiceTests : IClassFixture<XmlAndSoapServiceTests.ExampleProgram>
 	{
-		public sealed class ExampleProgram : IDisposable
+		public sealed class ExampleProgram : UnitProgram
 		{
-			public readonly TestProgram Program;
-			readonly string _Folder = Path.Combine(Path.GetTempPath(), "ragtime-example-" + Guid.NewGuid().ToString("N"));
-
-			public ExampleProgram()
-			{
-				foreach (var file in Directory.GetFiles(TestProgram.Folder, "*", SearchOption.AllDirectories))
-				{
-					var target = Path.Combine(_Folder, Path.GetRelativePath(TestProgram.Folder, file));
-					Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-					File.Copy(file, target);
-				}
-				var example = TestProgram.Folder.Replace(Path.Combine("build", "MyFirstApplication"), Path.Combine("examples", "Ragtime.Example.Services"));
-				foreach (var file in new[] { "Ragtime.Example.Services.dll", "Ragtime.Example.Services.manifest" })
-					File.Copy(Path.Combine(example, file), Path.Combine(_Folder, file));
-				var manifestFile = Path.Combine(_Folder, "MyFirstApplication.manifest");
-				var manifest = JObject.Parse(File.ReadAllText(manifestFile));
-				((JArray)manifest["dependencies"]).Add(new JObject { ["name"] = "Ragtime.Example.Services" });
-				File.WriteAllText(manifestFile, manifest.ToString());
-				Program = new TestProgram(_Folder, new string[0]);
-			}
-
-			public void Dispose()
-			{
-				Program.Dispose();
-				Directory.Delete(_Folder, true);
-			}
+			public ExampleProgram() : base("examples/Ragtime.Example.Services", new string[0]) { }
 		}
 
 		readonly TestProgram _Program;

@@ -115,6 +115,7 @@ namespace Ragtime.Exchange
 				is1.Ref = @ref;
 				is1.SendOut = true;
 				is1.ProcessIn = true;
+				is1.Params = is1.GetParams().ToList();
 				
 				if(is1.HistoryLifetime == 0)
 					is1.HistoryLifetime = 14;
@@ -209,7 +210,7 @@ namespace Ragtime.Exchange
 		
 		public virtual IEnumerable<Param> GetParams()
 		{
-			return Enumerable.Empty<Param>();
+			return Params;
 		}
 		
 		public virtual void DoBeforeProcessIn(List<string> processLog)

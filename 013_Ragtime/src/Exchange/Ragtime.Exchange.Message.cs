@@ -194,7 +194,7 @@ namespace Ragtime.Exchange
         [Ragtime.Client.Ui]
         public static String GetLastProcessLog(Guid @ref)
         {
-            return Ragtime.Log.Records().Where(_ => _.ObjectRef == @ref).OrderByDescending(_ => _.Date).Select(_ => _.Data).FirstOrDefault();
+            return Ragtime.Log.Records().Where(_ => _.ObjectRef == @ref && _.Op == Service.PROCESS_MESSAGE).OrderByDescending(_ => _.Date).Select(_ => _.Data).FirstOrDefault();
         }
 
         private static void Message_AfterDelete(Guid @ref, Func<Message> getOld)
