@@ -133,23 +133,7 @@ namespace Ragtime.Tests
 	{
 		public sealed class FolderISProgram : UnitProgram
 		{
-			public static readonly string Database = "ragtime_exchange_" + Environment.ProcessId;
-
-			public FolderISProgram() : base("tests/Ragtime.Tests.Exchange", NewDatabase()) { }
-
-			static string[] NewDatabase()
-			{
-				ProgramFixture.NewDatabase(Database);
-				return Args(Database);
-			}
-
-			public static string[] Args(string host) => new[] { "--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + host };
-
-			public override void Dispose()
-			{
-				base.Dispose();
-				ProgramFixture.NewDatabase(Database, drop: true);
-			}
+			public FolderISProgram() : base("tests/Ragtime.Tests.Exchange", "ragtime_exchange_" + Environment.ProcessId) { }
 		}
 
 		const string IS = "Ragtime.Exchange.IS";
@@ -240,7 +224,7 @@ namespace Ragtime.Tests
 			var inDirectory = NewFolder();
 			SetUp(inDirectory, null);
 			// another host (as after an update) runs the database job, and so the ISs' sync, on this database again
-			using (var again = new TestProgram(_Fixture.Folder, FolderISProgram.Args(FolderISProgram.Database + "_again")))
+			using (var again = new TestProgram(_Fixture.Folder, _Fixture.Args(_Fixture.Database + "_again")))
 				SecurityTests.WaitForDatabase(again);
 			var empty = Call("Ragtime.RefObject", "Get", new { typeId = ISType, @ref = "152e5ac9-d1c9-4df5-acc5-719cc6f71902" });
 			Assert.Equal(new[] { "WsAddress", "WsPassword" }, empty["Params"].Select(p => (string)p["Name"]));

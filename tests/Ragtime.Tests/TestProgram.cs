@@ -138,9 +138,14 @@ namespace Ragtime.Tests
 		public readonly TestProgram Program;
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "ragtime-unit-" + Guid.NewGuid().ToString("N"));
 
+		public readonly string Database;
+
 		/// <param name="project">the unit's project folder from the root, e.g. "examples/Ragtime.Example.Services"</param>
-		public UnitProgram(string project, string[] args)
+		/// <param name="database">a database of its own, made anew, its name also the host id</param>
+		public UnitProgram(string project, string database)
 		{
+			Database = database;
+			ProgramFixture.NewDatabase(Database);
 			foreach (var file in Directory.GetFiles(TestProgram.Folder, "*", SearchOption.AllDirectories))
 			{
 				var target = Path.Combine(Folder, Path.GetRelativePath(TestProgram.Folder, file));
@@ -155,13 +160,16 @@ namespace Ragtime.Tests
 			var manifest = JObject.Parse(File.ReadAllText(manifestFile));
 			((JArray)manifest["dependencies"]).Add(new JObject { ["name"] = unit });
 			File.WriteAllText(manifestFile, manifest.ToString());
-			Program = new TestProgram(Folder, args);
+			Program = new TestProgram(Folder, Args(Database));
 		}
 
-		public virtual void Dispose()
+		public string[] Args(string host) => new[] { "--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + host };
+
+		public void Dispose()
 		{
 			Program.Dispose();
 			Directory.Delete(Folder, true);
+			ProgramFixture.NewDatabase(Database, drop: true);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Ragtime.Tests
 	{
 		public sealed class ExampleProgram : UnitProgram
 		{
-			public ExampleProgram() : base("examples/Ragtime.Example.Services", new string[0]) { }
+			public ExampleProgram() : base("examples/Ragtime.Example.Services", "ragtime_example_" + Environment.ProcessId) { }
 		}
 
 		readonly TestProgram _Program;
