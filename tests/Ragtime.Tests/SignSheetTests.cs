@@ -25,15 +25,16 @@ namespace Ragtime.Tests
 		public sealed class Fixture : IDisposable
 		{
 			public readonly SmtpSink Smtp = new SmtpSink();
-			public readonly TestProgram Program;
-			public readonly string Admin, Role;
+			public TestProgram Program;
+			public string Admin;
+			public readonly string Role;
 			public readonly string[] Users = new string[2], Participants = new string[2];
 
 			public Fixture()
 			{
 				ProgramFixture.NewDatabase(Database);
-				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
-					"--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + Smtp.Port);
+				var args = new[] { "--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database, "--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + Smtp.Port };
+				Program = new TestProgram(args);
 				SecurityTests.WaitForDatabase(Program);
 				Admin = SecurityTests.Login(Program, SecurityTests.Admin, "");
 				var adminRole = Program.Call("Ragtime.Security.Role", "GetEditableRoles", null, Admin).Single(r => (string)r["Name"] == SecurityTests.Admin)["Ref"];
@@ -43,7 +44,6 @@ namespace Ragtime.Tests
 					action["Enabled"] = true;
 				Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = adminRole, values = nodes }, Admin);
 
-				Program.Call("Ragtime.SignSheet.SignGathering", "Save", new { gathering = new { Code = "Sign", Name = "Подписание", AcceptTransitionName = "Sign", RejectTransitionName = "PriceCheckedToDraft", RevokeTransitionName = "PriceCheckedToMatChecked" } }, Admin);
 				Role = (string)Write(RoleType, new { Name = "Директор" })["Ref"];
 				for (var i = 0; i < 2; i++)
 				{
@@ -51,6 +51,32 @@ namespace Ragtime.Tests
 					Program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" }, Admin);
 					Users[i] = SecurityTests.Login(Program, "signer" + i, "pw");
 					Participants[i] = (string)Write(ParticipantType, new { Name = "Signer", LastName = "N" + i, RoleRef = Role, UserRef = user })["Ref"];
+				}
+				// The gathering settings (no service writes them): way bills' "Sign" is approved by every signer of the role; and a
+				// way bill extension's transition in PriceChecked that names the gathering.
+				var gathering = Guid.NewGuid();
+				Sql("insert into \"Ragtime_SignSheet_Gathering\" (\"Ref\", \"Code\", \"Name\", \"DocumentTypeId\", \"AcceptTransitionName\", \"RejectTransitionName\", \"RevokeTransitionName\", \"Days\") values (@p0, 'Sign', 'Подписание', @p1, 'Sign', 'PriceCheckedToDraft', 'PriceCheckedToMatChecked', 3)", gathering, WayBillType);
+				Sql("insert into \"Ragtime_SignSheet_Gathering_Participant\" (\"OwnerRef\", \"N\", \"Action\", \"RoleRef\") values (@p0, 1, @p1, @p2)", gathering, Approve, new Guid(Role));
+				Sql("insert into \"Ragtime_StateModel_Extension\" (\"TypeId\", \"IsSignSheet\", \"State\", \"Data\") values (@p0, true, 15, @p1)", WayBillType,
+					"<StateModel><State Name=\"PriceChecked\" Value=\"15\" Ui.Caption=\"Цены проверены\" /><Transition Name=\"ToSign\" From=\"PriceChecked\" To=\"PriceChecked\" IsUser=\"true\" SignGathering=\"Sign\" Ui.Caption=\"На подпись\" /></StateModel>");
+				// A program reads the state model extensions once: start it again.
+				Program.Dispose();
+				Program = new TestProgram(args);
+				SecurityTests.WaitForDatabase(Program);
+				Admin = SecurityTests.Login(Program, SecurityTests.Admin, "");
+				for (var i = 0; i < 2; i++)
+					Users[i] = SecurityTests.Login(Program, "signer" + i, "pw");
+			}
+
+			public object Sql(string sql, params object[] values)
+			{
+				using (var db = new Npgsql.NpgsqlConnection($"Host=127.0.0.1;Database={Database};Username=ragtime;Password=ragtime"))
+				using (var command = new Npgsql.NpgsqlCommand(sql, db))
+				{
+					db.Open();
+					for (var i = 0; i < values.Length; i++)
+						command.Parameters.AddWithValue("p" + i, values[i]);
+					return command.ExecuteScalar();
 				}
 			}
 
@@ -85,12 +111,14 @@ namespace Ragtime.Tests
 		void Mailed(int signer) => Assert.Matches("(?m)^To:.*signer" + signer + "@localhost", _F.Smtp.Next());
 
 		/// <summary>A started sheet for the bill's Sign transition with the nodes (action, signer); the first awaited signer is mailed.</summary>
-		string Start(string bill, params (int Action, int Signer)[] nodes)
+		string Start(string bill, params (int Action, int Signer)[] nodes) => Start(bill, DateTime.Today.AddDays(3), nodes);
+
+		string Start(string bill, DateTime? plan, params (int Action, int Signer)[] nodes)
 		{
 			var sheet = (string)_F.Write(SheetType, new
 			{
 				DocDate = DateTime.Today, DocumentTypeId = WayBillType, DocumentTypeCaption = "Накладная", TransitionName = "Sign", TransitionCaption = "Подписать", DocumentRef = bill,
-				DatePreControlPlan = DateTime.Today.AddDays(3), DateEndorsementPlan = DateTime.Today.AddDays(3), DateApprovalPlan = DateTime.Today.AddDays(3),
+				DatePreControlPlan = plan, DateEndorsementPlan = plan, DateApprovalPlan = plan,
 				Nodes = nodes.Select(n => new { Action = n.Action, RoleRef = _F.Role, ParticipantRef = _F.Participants[n.Signer] }).ToArray()
 			})["Ref"];
 			Transition(SheetType, sheet, "Start");
@@ -107,7 +135,7 @@ namespace Ragtime.Tests
 			Assert.Equal(1, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
 			Act("Approve", sheet, 0);
 			Mailed(1);
-			Assert.Throws<InvalidOperationException>(() => Act("Approve", sheet, 0));
+			Assert.Contains("не ожидает утверждения", Assert.Throws<InvalidOperationException>(() => Act("Approve", sheet, 0)).Message); // not twice
 			Act("Approve", sheet, 1);
 			Assert.Equal(2, State(SheetType, sheet)); // Accepted
 			Assert.Equal(20, State(WayBillType, bill)); // Signed
@@ -150,6 +178,35 @@ namespace Ragtime.Tests
 			Assert.Equal(0, State(SheetType, sheet)); // Draft
 			Assert.Equal(10, State(WayBillType, bill)); // MatChecked
 			Assert.Equal(0, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
+		}
+
+		[Fact]
+		public void AWayBillTransitionNamingTheGatheringStartsItsSheetForEverySignerOfTheRole()
+		{
+			var bill = WayBill();
+			Transition(WayBillType, bill, "ToSign");
+			Mailed(0);
+			var sheet = _F.Sql("select \"Ref\" from \"Ragtime_SignSheet_Sheet\" where \"DocumentRef\" = @p0", new Guid(bill)).ToString();
+			Act("Approve", sheet, 0);
+			Mailed(1);
+			Act("Approve", sheet, 1);
+			Assert.Equal(20, State(WayBillType, bill)); // Signed
+		}
+
+		[Fact]
+		public void TheGatheringAndItsRowsShowInTheirGeneratedTables()
+		{
+			JToken Rows(string id) => _F.Program.Call("Ragtime.SignSheet.SignGathering", "GetTableData_" + id, new { args = new { startRow = 0, endRow = 100 } }, _F.Admin)["rowData"];
+			Assert.Equal("Sign", (string)Rows("f4aa85ff384a4338b0a5fcb3b17a06e9").Single()["Code"]);
+			Assert.Equal("Директор", (string)Rows("3098f7af5414c33bbf6bc3aed6bdb2a7").Single()["RolePresentation"]);
+			Assert.Throws<InvalidOperationException>(() => _F.Program.Call("Ragtime.SignSheet.SignGathering", "GetRowCount_f4aa85ff384a4338b0a5fcb3b17a06e9", new { args = new { } }, _F.Users[0]));
+		}
+
+		[Fact]
+		public void ASheetWithoutPlanDatesStartsAndMails()
+		{
+			var sheet = Start(WayBill(), null, (Approve, 1));
+			Transition(SheetType, sheet, "Revoke");
 		}
 
 		[Fact]

@@ -1,86 +1,91 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using LinqToDB;
+using LinqToDB.Mapping;
 using Ragtime.Data;
 using Ragtime.Security;
 
 namespace Ragtime.SignSheet
 {
 	/// <summary>
-	/// Настройка сбора подписей: for a document type and one of its transitions, which roles and
-	/// participants take which part (preliminary control, endorsement, approval), and which
-	/// transitions of the document run when the sheet is accepted, rejected or revoked.
-	/// A state model transition names its gathering by Code (Transition.SignGathering); the sheet
-	/// keeps that code in its TransitionName.
+	/// Настройка сбора подписей: for a document type and the transition a sheet gathers signatures
+	/// for (its Code, which a state model transition names in its SignGathering), who takes which
+	/// part, how many days each has, and which transition of the document runs when the sheet is
+	/// accepted, rejected or revoked.
 	/// </summary>
-	[LinqToDB.Mapping.Table("Ragtime_SignSheet_Gathering", IsColumnAttributeRequired = true)]
+	/// <remarks>
+	/// The metadata attribute holds this declaration, gzip-compressed and Base64-encoded:
+	/// <code>
+	/// <RefObject Id="f4aa85ff-384a-4338-b0a5-fcb3b17a06e9" Namespace="Ragtime.SignSheet" Name="SignGathering" Storage.Name="Ragtime_SignSheet_Gathering" UseFulltextLookup="false">
+	///   <Ui Caption="Сбор подписей" CaptionPlural="Настройка сбора подписей" />
+	///   <Field Name="Code" Ui.Caption="Код" Type="string" Storage.Size="50" Rules.IfEmpty="Error" />
+	///   <Field Name="Name" Ui.Caption="Наименование" Type="string" Storage.Size="255" />
+	///   <Field Name="DocumentTypeId" Ui.Caption="Тип документа" Type="Guid" />
+	///   <Field Name="AcceptTransitionName" Ui.Caption="Переход при подписании" Type="string" Storage.Size="50" />
+	///   <Field Name="RejectTransitionName" Ui.Caption="Переход при отказе" Type="string" Storage.Size="50" />
+	///   <Field Name="RevokeTransitionName" Ui.Caption="Переход при отзыве" Type="string" Storage.Size="50" />
+	///   <Field Name="Days" Ui.Caption="Дней на ответ" Type="int" />
+	///   <TablePart Name="Participant" Ui.Caption="Участники">
+	///     <Field Name="Action" Ui.Caption="Действие" Type="Ragtime.SignSheet.SignAction" />
+	///     <Field Name="RoleRef" Ui.Caption="Роль" RefTo="Ragtime.SignSheet.SignRole" />
+	///     <Field Name="SignParticipantRef" Ui.Caption="Участник" RefTo="Ragtime.SignSheet.SignParticipant" />
+	///     <Field Name="Position" Ui.Caption="Должность" Type="string" Storage.Size="255" />
+	///   </TablePart>
+	/// </RefObject>
+	/// </code>
+	/// </remarks>
+	[Metadata.Metadata("H4sIAAAAAAACA51US2/aQBC+51esfOfRAi2VAKnKS0hVi4Cco7UZk22M17LXVekpoap6aI49Var6+gM0Kg2hDfkLu/+oszZQwE6puNj7mPm+mW9mp9IE+5n5HCxB6p2qYRcpLZdsO1MoF2mmWCiUM2aeljK2ZRbMew9p/gE8MshT2oPAoxZUjSbtCtaDbIt13dYJgIhvq4Y+OKTiBHzmdg3SEtynXcjGlzOv44XX8ZLpUQAHoeMIeCmecH4aehgWdQIwajuEVI4Y2aWeYNytGvKL/C6n6ozIWzmVP/A7VudyJK+NuU3DCX3qoOVHOVTnaqDO0PBaTuSQoGXkjMukey7iOmDgdGb57PIOYGws+5f9g/YySLvv4X0gVhNtsVd4WsobpBk6EGTr9n7PE/2qse/73E9j0N81BoxajuVvjOkGuS5xd4P70b8575dKafB73Ap74ArtWu+sEX1F2FuCGkzlRL2OGdVADudMhyHrpIE+tizwRNunbsA0VEoOn+QIRR6pN1otlBo341XF46zGm5VM8jdBt+4W/FPMDrtAXm1S8y7eF/wUtuS9Uu+wllvx7tF+sMbzHtXDniX4G8b4iK0Gc3TmijlQm5oONKgvZmB6ySzmUW2ygvlNvY3fS1SZCdZGAyRqr60T0WAskeflcqcmxkS0miPkUtCb3AGcTWvwn1HMX+oCHxXYbX4XrvZNR9W3S2knCdYy30C0omAaX4PH/ZFQCdOQP/WrjqbSxX+/6NyiiLWdSm4xvGt/AG2yNhLIBQAA", true)]
+	[Metadata.MetadataLocation("Ragtime.SignSheet", "Ragtime.SignSheet.SignGathering", "Ragtime.SignSheet.SignGathering")]
+	[Metadata.MetadataItem(typeof(SignGathering), "f4aa85ff-384a-4338-b0a5-fcb3b17a06e9", "")]
+	[Table("Ragtime_SignSheet_Gathering", IsColumnAttributeRequired = true)]
 	public class SignGathering
 	{
-		[LinqToDB.Mapping.Column("Ref", CanBeNull = false, IsPrimaryKey = true, PrimaryKeyOrder = 0, DataType = LinqToDB.DataType.Guid)]
-		[Ragtime.Data.ColumnDeclaration(Name = "Ref", DataType = LinqToDB.DataType.Guid)]
+		[Column("Ref", CanBeNull = false, DataType = DataType.Guid, IsPrimaryKey = true, PrimaryKeyOrder = 0), ColumnDeclaration(Name = "Ref", DataType = DataType.Guid)]
 		public Guid Ref { get; set; }
 
-		[LinqToDB.Mapping.Column("Killed", CanBeNull = false, DataType = LinqToDB.DataType.Boolean)]
-		[Ragtime.Data.ColumnDeclaration(Name = "Killed", DataType = LinqToDB.DataType.Boolean)]
+		[Column("FamilyRef", CanBeNull = false, DataType = DataType.Guid), ColumnDeclaration(Name = "FamilyRef", DataType = DataType.Guid)]
+		public Guid FamilyRef { get; set; }
+
+		[Column("Presentation", CanBeNull = true, DataType = DataType.NVarChar), ColumnDeclaration(Name = "Presentation", DataType = DataType.NVarChar, Length = 255, Null = true)]
+		public string Presentation { get; set; }
+
+		[Column("Hidden", CanBeNull = false, DataType = DataType.Boolean), ColumnDeclaration(Name = "Hidden", DataType = DataType.Boolean)]
+		public bool Hidden { get; set; }
+
+		[Column("Ver", CanBeNull = false, DataType = DataType.Guid), ColumnDeclaration(Name = "Ver", DataType = DataType.Guid)]
+		public Guid Ver { get; set; }
+
+		[Column("Killed", CanBeNull = false, DataType = DataType.Boolean), ColumnDeclaration(Name = "Killed", DataType = DataType.Boolean)]
 		public bool Killed { get; set; }
 
-		/// <summary>
-		/// The id by which transitions name this gathering
-		/// </summary>
-		[LinqToDB.Mapping.Column("Code", CanBeNull = false, DataType = LinqToDB.DataType.NVarChar)]
-		[Ragtime.Data.ColumnDeclaration(Name = "Code", DataType = LinqToDB.DataType.NVarChar, Length = 50)]
+		[Column("LabelThumbprint", CanBeNull = false, DataType = DataType.Guid), ColumnDeclaration(Name = "LabelThumbprint", DataType = DataType.Guid)]
+		public Guid LabelThumbprint { get; set; }
+
+		[Column("Code", CanBeNull = true, DataType = DataType.NVarChar), ColumnDeclaration(Name = "Code", DataType = DataType.NVarChar, Length = 50, Null = true)]
 		public string Code { get; set; }
 
-		[LinqToDB.Mapping.Column("Name", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
-		[Ragtime.Data.ColumnDeclaration(Name = "Name", DataType = LinqToDB.DataType.NVarChar, Length = 255, Null = true)]
+		[Column("Name", CanBeNull = true, DataType = DataType.NVarChar), ColumnDeclaration(Name = "Name", DataType = DataType.NVarChar, Length = 255, Null = true)]
 		public string Name { get; set; }
 
-		/// <summary>
-		/// Document type the gathering is for; empty means any type
-		/// </summary>
-		[LinqToDB.Mapping.Column("DocumentTypeId", CanBeNull = false, DataType = LinqToDB.DataType.Guid)]
-		[Ragtime.Data.ColumnDeclaration(Name = "DocumentTypeId", DataType = LinqToDB.DataType.Guid)]
+		[Column("DocumentTypeId", CanBeNull = false, DataType = DataType.Guid), ColumnDeclaration(Name = "DocumentTypeId", DataType = DataType.Guid)]
 		public Guid DocumentTypeId { get; set; }
 
-		[LinqToDB.Mapping.Column("AcceptTransitionName", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
-		[Ragtime.Data.ColumnDeclaration(Name = "AcceptTransitionName", DataType = LinqToDB.DataType.NVarChar, Length = 50, Null = true)]
+		[Column("AcceptTransitionName", CanBeNull = true, DataType = DataType.NVarChar), ColumnDeclaration(Name = "AcceptTransitionName", DataType = DataType.NVarChar, Length = 50, Null = true)]
 		public string AcceptTransitionName { get; set; }
 
-		[LinqToDB.Mapping.Column("RejectTransitionName", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
-		[Ragtime.Data.ColumnDeclaration(Name = "RejectTransitionName", DataType = LinqToDB.DataType.NVarChar, Length = 50, Null = true)]
+		[Column("RejectTransitionName", CanBeNull = true, DataType = DataType.NVarChar), ColumnDeclaration(Name = "RejectTransitionName", DataType = DataType.NVarChar, Length = 50, Null = true)]
 		public string RejectTransitionName { get; set; }
 
-		[LinqToDB.Mapping.Column("RevokeTransitionName", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
-		[Ragtime.Data.ColumnDeclaration(Name = "RevokeTransitionName", DataType = LinqToDB.DataType.NVarChar, Length = 50, Null = true)]
+		[Column("RevokeTransitionName", CanBeNull = true, DataType = DataType.NVarChar), ColumnDeclaration(Name = "RevokeTransitionName", DataType = DataType.NVarChar, Length = 50, Null = true)]
 		public string RevokeTransitionName { get; set; }
 
-		/// <summary>
-		/// Days a participant has for the answer in each phase; the sheet's plan dates are set from it
-		/// </summary>
-		[LinqToDB.Mapping.Column("Days", CanBeNull = false, DataType = LinqToDB.DataType.Int32)]
-		[Ragtime.Data.ColumnDeclaration(Name = "Days", DataType = LinqToDB.DataType.Int32)]
+		[Column("Days", CanBeNull = false, DataType = DataType.Int32), ColumnDeclaration(Name = "Days", DataType = DataType.Int32)]
 		public int Days { get; set; }
 
-		private List<Participant> ΞParticipants;
-
-		public List<Participant> Participants
-		{
-			get
-			{
-				if (ΞParticipants == null)
-					ΞParticipants = Ref == Guid.Empty ? new List<Participant>() : Participant.Records(Ref).ToList();
-				return ΞParticipants;
-			}
-			set => ΞParticipants = value;
-		}
-
-		#region Parameters
+		[Metadata.Metadata(typeof(SignGathering), "Parameters", true)]
 		public class Parameters : Ragtime.Data.Parameters
 		{
 			public bool WithKilled { get; set; }
-
-			public Guid DocumentTypeId { get; set; }
 
 			public override void Complete()
 			{
@@ -89,6 +94,7 @@ namespace Ragtime.SignSheet
 
 			public override void Validate()
 			{
+				ValidateRequired(Metadata.Cataloque.GetItem<Metadata.RefObject>(typeof(SignGathering), true).Parameters);
 			}
 		}
 
@@ -96,206 +102,104 @@ namespace Ragtime.SignSheet
 		{
 			parameters.Complete();
 			parameters.Validate();
-			if (!parameters.WithKilled) data = data.Where(_ => !_.Killed);
-			if (parameters.DocumentTypeId != Guid.Empty) data = data.Where(_ => _.DocumentTypeId == parameters.DocumentTypeId);
-			return data;
-		}
-		#endregion Parameters
-
-		#region Init
-		/// <summary>
-		/// The gathering has no metadata object of its own, so its two tables are made here, once the
-		/// database structure is ready, when they are missing.
-		/// </summary>
-		[Ragtime.Runtime.InitContent]
-		public static void ΞTablesInitContentΞ()
-		{
-			using (Database.Use("Main", false, false, DbFlags.None))
-			{
-				var dd = new DataDefinition(Database.Current.Provider);
-				if (!dd.Provider.TableExists(DataDefinition.TableDbName(typeof(SignGathering))))
-				{
-					dd.CreateTable<SignGathering>();
-					dd.CreateIndex(typeof(SignGathering), null, new[] { "Ref" }, true);
-				}
-				if (!dd.Provider.TableExists(DataDefinition.TableDbName(typeof(Participant))))
-				{
-					dd.CreateTable<Participant>();
-					dd.CreateIndex(typeof(Participant), null, new[] { "OwnerRef", "N" }, true);
-				}
-			}
-		}
-		#endregion Init
-
-		#region Records
-		public static ITable<SignGathering> Table() => Database.GetTable<SignGathering>();
-
-		public static IQueryable<SignGathering> Records(bool withKilled = false)
-		{
-			IQueryable<SignGathering> data = Table();
-			if (!withKilled) data = data.Where(_ => !_.Killed);
-			return data;
-		}
-
-		public static SignGatheringGuard Guard => new SignGatheringGuard();
-
-		public static IQueryable<SignGathering> PermittedRecords(bool withKilled)
-		{
-			Guard.CheckPermission(new ViewAction());
-			return Records(withKilled);
-		}
-
-		public static IQueryable<SignGathering> PermittedRecords() => PermittedRecords(false);
-
-		/// <summary>
-		/// The gathering that transitions name by the id. With a document type, one for that type wins
-		/// over one for any type; without, the first with the id.
-		/// </summary>
-		public static SignGathering Find(string id, Guid documentTypeId = default(Guid))
-		{
-			if (string.IsNullOrEmpty(id)) return null;
-			var data = Records().Where(_ => _.Code == id);
-			if (documentTypeId != Guid.Empty)
-				data = data.Where(_ => _.DocumentTypeId == documentTypeId || _.DocumentTypeId == Guid.Empty).OrderByDescending(_ => _.DocumentTypeId == documentTypeId);
-			return data.FirstOrDefault();
-		}
-		#endregion Records
-
-		#region Write
-		public void Write()
-		{
-			ApplicationError.ThrowIf(string.IsNullOrWhiteSpace(Code), "Поле 'Код': значение не указано");
-			ApplicationError.ThrowIf(Participants.Any(_ => _.ParticipantRef == Guid.Empty && _.RoleRef == Guid.Empty), "Участник сбора подписей: не указаны ни участник, ни роль");
-			using (var scope = Database.Current.EnterTransaction(System.Data.IsolationLevel.Unspecified))
-			{
-				if (Ref == Guid.Empty) Ref = DbId.New();
-				for (var i = 0; i < Participants.Count; i++)
-				{
-					Participants[i].OwnerRef = Ref;
-					Participants[i].N = i + 1;
-				}
-				Database.InsertOrReplace(this);
-				LinqExtensions.Delete(Participant.Table(Ref));
-				foreach (var item in Participants) Database.Insert(item);
-				scope.Commit();
-			}
+			return parameters.WithKilled ? data : data.Where(_ => !_.Killed);
 		}
 
 		/// <summary>
-		/// Saves a gathering sent by the client (a killed one stays out of Find); needs the update
-		/// permission of the guard.
+		/// Every gathering, killed ones too (ApplyParameters leaves them out); the settings need the view permission.
 		/// </summary>
-		[Ragtime.Client.Ui]
-		public static SignGathering Save(SignGathering gathering)
+		public static IQueryable<SignGathering> PermittedRecords()
 		{
-			Guard.CheckPermission(new UpdateAction());
-			gathering.Write();
-			return gathering;
+			new SignGatheringGuard().CheckPermission(new ViewAction());
+			return Database.GetTable<SignGathering>();
 		}
-		#endregion Write
 
-		#region Transitions
+		/// <summary>
+		/// The live gathering with the code; one for the document type wins over one for any type (empty DocumentTypeId).
+		/// Read without the settings' permission: the users who run the sheets need it.
+		/// </summary>
+		static SignGathering Find(string id, Guid documentTypeId = default(Guid)) =>
+			Database.GetTable<SignGathering>().Where(_ => !_.Killed && _.Code == id && (documentTypeId == Guid.Empty || _.DocumentTypeId == documentTypeId || _.DocumentTypeId == Guid.Empty))
+				.OrderByDescending(_ => _.DocumentTypeId == documentTypeId).FirstOrDefault();
+
 		public static string GetAcceptTransitionName(string id) => Find(id)?.AcceptTransitionName;
 
 		public static string GetRejectTransitionName(string id) => Find(id)?.RejectTransitionName;
 
 		public static string GetRevokeTransitionName(string id) => Find(id)?.RevokeTransitionName;
-		#endregion Transitions
 
-		#region Start
 		/// <summary>
-		/// Makes the sign sheet of the document for the gathering named by the id and starts it: the
-		/// sheet goes to InProcess and the participants of the first phase are mailed. A row with a
-		/// role and no participant brings in every participant of that role.
+		/// Makes the document's sign sheet for the gathering named by the id and starts it (InProcess, the first
+		/// participants mailed). A row with a role and no participant brings in every active participant of the role.
 		/// </summary>
-		public static SignSheet Start(string id, Ragtime.RefObject.IRefObject document)
+		public static SignSheet Start(string id, RefObject.IRefObject document)
 		{
-			var documentMetadata = document.GetMetadata();
-			var gathering = Find(id, documentMetadata.Id);
-			ApplicationError.ThrowIf(gathering == null, $"Сбор подписей '{id}' не настроен для документов типа '{documentMetadata.Ui.Caption}'");
-
+			var type = document.GetMetadata();
+			var gathering = Find(id, type.Id);
+			ApplicationError.ThrowIf(gathering == null, $"Сбор подписей '{id}' не настроен для документов типа '{type.Ui.Caption}'");
 			var sheet = new SignSheet();
 			sheet.MakeNew();
-			var today = DateTime.Now.Date;
-			sheet.DocDate = today;
-			sheet.DocumentTypeId = documentMetadata.Id;
-			sheet.DocumentTypeCaption = documentMetadata.Ui.Caption;
+			sheet.DocDate = DateTime.Now.Date;
+			sheet.DocumentTypeId = type.Id;
+			sheet.DocumentTypeCaption = type.Ui.Caption;
 			sheet.TransitionName = gathering.Code;
 			sheet.TransitionCaption = gathering.Name ?? gathering.Code;
 			sheet.DocumentRef = document.Ref;
 			sheet.DocumentPresentation = document.Presentation;
-			sheet.DatePreControlPlan = today.AddDays(gathering.Days);
-			sheet.DateEndorsementPlan = today.AddDays(gathering.Days);
-			sheet.DateApprovalPlan = today.AddDays(gathering.Days);
-			foreach (var item in gathering.Participants.OrderBy(_ => _.N))
-			{
-				var participants = item.ParticipantRef != Guid.Empty
-					? new[] { item.ParticipantRef }
-					: SignParticipant.Records().Where(_ => _.RoleRef == item.RoleRef && !_.Disabled).Select(_ => _.Ref).ToArray();
-				foreach (var participantRef in participants)
-				{
-					sheet.Nodes.Add(new SignSheet.Node
-					{
-						Action = item.Action,
-						RoleRef = item.RoleRef,
-						ParticipantRef = participantRef,
-						Position = item.Position,
-						Status = SignStatus.None
-					});
-				}
-			}
+			sheet.DatePreControlPlan = sheet.DateEndorsementPlan = sheet.DateApprovalPlan = sheet.DocDate.AddDays(gathering.Days);
+			foreach (var row in Database.GetTable<Participant>().Where(_ => _.OwnerRef == gathering.Ref).OrderBy(_ => _.N).ToArray())
+				foreach (var participantRef in row.SignParticipantRef != Guid.Empty ? new[] { row.SignParticipantRef }
+					: SignParticipant.Records().Where(_ => _.RoleRef == row.RoleRef && !_.Disabled).Select(_ => _.Ref).ToArray())
+					sheet.Nodes.Add(new SignSheet.Node { Action = row.Action, RoleRef = row.RoleRef, ParticipantRef = participantRef, Position = row.Position });
 			sheet.Write();
 			sheet.ExecuteStartTransition();
 			return sheet;
 		}
-		#endregion Start
 
-		#region Participant
 		/// <summary>
 		/// Who takes which part in the gathering
 		/// </summary>
-		[LinqToDB.Mapping.Table("Ragtime_SignSheet_Gathering_Participant", IsColumnAttributeRequired = true)]
+		[Metadata.Metadata(typeof(SignGathering), "TableParts[Participant]", false)]
+		[Metadata.MetadataLocation("Ragtime.SignSheet", "Ragtime.SignSheet.SignGathering", "Ragtime.SignSheet.SignGathering")]
+		[Metadata.MetadataItem(typeof(SignGathering), "3098f7af-5414-c33b-bf6b-c3aed6bdb2a7", "TableParts[Participant]")]
+		[Table("Ragtime_SignSheet_Gathering_Participant", IsColumnAttributeRequired = true)]
 		public class Participant
 		{
-			[LinqToDB.Mapping.Column("OwnerRef", CanBeNull = false, IsPrimaryKey = true, PrimaryKeyOrder = 0, DataType = LinqToDB.DataType.Guid)]
-			[Ragtime.Data.ColumnDeclaration(Name = "OwnerRef", DataType = LinqToDB.DataType.Guid)]
+			[Column("OwnerRef", CanBeNull = false, DataType = DataType.Guid, IsPrimaryKey = true, PrimaryKeyOrder = 0), ColumnDeclaration(Name = "OwnerRef", DataType = DataType.Guid)]
 			public Guid OwnerRef { get; set; }
 
-			[LinqToDB.Mapping.Column("N", CanBeNull = false, IsPrimaryKey = true, PrimaryKeyOrder = 1, DataType = LinqToDB.DataType.Int32)]
-			[Ragtime.Data.ColumnDeclaration(Name = "N", DataType = LinqToDB.DataType.Int32)]
+			[Association(ThisKey = "OwnerRef", OtherKey = "Ref", CanBeNull = true)]
+			public SignGathering Owner { get; set; }
+
+			[Column("N", CanBeNull = false, DataType = DataType.Int32, IsPrimaryKey = true, PrimaryKeyOrder = 1), ColumnDeclaration(Name = "N", DataType = DataType.Int32)]
 			public int N { get; set; }
 
-			[LinqToDB.Mapping.Column("Action", CanBeNull = false, DataType = LinqToDB.DataType.Int32)]
-			[Ragtime.Data.ColumnDeclaration(Name = "Action", DataType = LinqToDB.DataType.Int32)]
+			[Column("Action", CanBeNull = false, DataType = DataType.Int32), ColumnDeclaration(Name = "Action", DataType = DataType.Int32)]
 			public SignAction Action { get; set; }
 
-			[LinqToDB.Mapping.Column("RoleRef", CanBeNull = false, DataType = LinqToDB.DataType.Guid)]
-			[Ragtime.Data.ColumnDeclaration(Name = "RoleRef", DataType = LinqToDB.DataType.Guid)]
+			[Column("RoleRef", CanBeNull = false, DataType = DataType.Guid), ColumnDeclaration(Name = "RoleRef", DataType = DataType.Guid)]
 			public Guid RoleRef { get; set; }
 
-			[LinqToDB.Mapping.Column("ParticipantRef", CanBeNull = false, DataType = LinqToDB.DataType.Guid)]
-			[Ragtime.Data.ColumnDeclaration(Name = "ParticipantRef", DataType = LinqToDB.DataType.Guid)]
-			public Guid ParticipantRef { get; set; }
+			[Association(ThisKey = "RoleRef", OtherKey = "Ref", CanBeNull = true)]
+			public SignRole Role { get; set; }
 
-			[LinqToDB.Mapping.Column("Position", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
-			[Ragtime.Data.ColumnDeclaration(Name = "Position", DataType = LinqToDB.DataType.NVarChar, Length = 255, Null = true)]
+			[Column("SignParticipantRef", CanBeNull = false, DataType = DataType.Guid), ColumnDeclaration(Name = "SignParticipantRef", DataType = DataType.Guid)]
+			public Guid SignParticipantRef { get; set; }
+
+			[Association(ThisKey = "SignParticipantRef", OtherKey = "Ref", CanBeNull = true)]
+			public SignParticipant SignParticipant { get; set; }
+
+			[Column("Position", CanBeNull = true, DataType = DataType.NVarChar), ColumnDeclaration(Name = "Position", DataType = DataType.NVarChar, Length = 255, Null = true)]
 			public string Position { get; set; }
 
-			public static ITable<Participant> Table() => Database.GetTable<Participant>();
-
-			public static IQueryable<Participant> Table(Guid ownerRef) => Table().Where(_ => _.OwnerRef == ownerRef);
-
-			public static IQueryable<Participant> Records(Guid ownerRef) => Table(ownerRef).OrderBy(_ => _.N);
-
 			/// <summary>
-			/// Rows of the gatherings the user may see
+			/// Rows of the gatherings the settings' permission lets the user see
 			/// </summary>
 			public static IQueryable<Participant> PermittedRecords()
 			{
 				var owners = SignGathering.PermittedRecords();
-				return Table().Where(_ => owners.Any(o => o.Ref == _.OwnerRef));
+				return Database.GetTable<Participant>().Where(_ => owners.Any(o => o.Ref == _.OwnerRef));
 			}
 		}
-		#endregion Participant
 	}
 }

@@ -369,19 +369,19 @@ namespace Ragtime.SignSheet
             Node node;
             if (action == SignAction.PreliminaryControl)
             {
-                msg = $"Вы участвуете в предварительном контроле.\n\nПлановая дата ответа до {DatePreControlPlan.Value.Date.ToShortDateString()} включительно.";
+                msg = "Вы участвуете в предварительном контроле." + Due(DatePreControlPlan);
                 node = Nodes.Where(a => a.Action == SignAction.PreliminaryControl && a.Status == SignStatus.Await).FirstOrDefault();
                 if (node != null) addressees.Add(node.Participant.UserRef);
             }
             else if (action == SignAction.Endorse)
             {
-                msg = $"Вы участвуете в согласовании.\n\nПлановая дата ответа до {DateEndorsementPlan.Value.Date.ToShortDateString()} включительно.";
+                msg = "Вы участвуете в согласовании." + Due(DateEndorsementPlan);
                 var nodes = Nodes.Where(a => a.Action == SignAction.Endorse && a.Status == SignStatus.Await);
                 foreach (var item in nodes) addressees.Add(item.Participant.UserRef);
             }
             else if (action == SignAction.Approve)
             {
-                msg = $"Вы участвуете в утверждении.\n\nПлановая дата ответа до {DateApprovalPlan.Value.Date.ToShortDateString()} включительно.";
+                msg = "Вы участвуете в утверждении." + Due(DateApprovalPlan);
                 node = Nodes.Where(a => a.Action == SignAction.Approve && a.Status == SignStatus.Await).FirstOrDefault();
                 if (node != null) addressees.Add(node.Participant.UserRef);
             }
@@ -404,15 +404,15 @@ namespace Ragtime.SignSheet
             string msg = null;
             if (node.Action == SignAction.PreliminaryControl)
             {
-                msg = $"Вы были делегированы для участвия в предварительном контроле.\n\nПлановая дата ответа до {DatePreControlPlan.Value.Date.ToShortDateString()} включительно.";
+                msg = "Вы были делегированы для участвия в предварительном контроле." + Due(DatePreControlPlan);
             }
             else if (node.Action == SignAction.Endorse)
             {
-                msg = $"Вы были делегированы для участия в согласовании.\n\nПлановая дата ответа до {DateEndorsementPlan.Value.Date.ToShortDateString()} включительно.";
+                msg = "Вы были делегированы для участия в согласовании." + Due(DateEndorsementPlan);
             }
             else if (node.Action == SignAction.Approve)
             {
-                msg = $"Вы были делегированы для участия в утверждении.\n\nПлановая дата ответа до {DateApprovalPlan.Value.Date.ToShortDateString()} включительно.";
+                msg = "Вы были делегированы для участия в утверждении." + Due(DateApprovalPlan);
             }
             if (msg != null)
             {
@@ -424,6 +424,8 @@ namespace Ragtime.SignSheet
                     .TrySend().Forget();
             }
         }
+
+        private static string Due(DateTime? date) => date == null ? null : $"\n\nПлановая дата ответа до {date.Value.ToShortDateString()} включительно.";
 
         private static bool CheckStatus(Node node)
         {
@@ -438,13 +440,13 @@ namespace Ragtime.SignSheet
             switch (sheet.Phase)
             {
                 case SignAction.PreliminaryControl:
-                    msg = $"Вы участвуете в предварительном контроле.\n\nПлановая дата ответа до {sheet.DatePreControlPlan.Value.Date.ToShortDateString()} включительно.";
+                    msg = "Вы участвуете в предварительном контроле." + Due(sheet.DatePreControlPlan);
                     break;
                 case SignAction.Endorse:
-                    msg = $"Вы участвуете в согласовании.\n\nПлановая дата ответа до {sheet.DateEndorsementPlan.Value.Date.ToShortDateString()} включительно.";
+                    msg = "Вы участвуете в согласовании." + Due(sheet.DateEndorsementPlan);
                     break;
                 case SignAction.Approve:
-                    msg = $"Вы участвуете в утверждении.\n\nПлановая дата ответа до {sheet.DateApprovalPlan.Value.Date.ToShortDateString()} включительно.";
+                    msg = "Вы участвуете в утверждении." + Due(sheet.DateApprovalPlan);
                     break;
                 default:
                     break;
