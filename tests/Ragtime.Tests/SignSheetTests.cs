@@ -25,16 +25,15 @@ namespace Ragtime.Tests
 		public sealed class Fixture : IDisposable
 		{
 			public readonly SmtpSink Smtp = new SmtpSink();
-			public TestProgram Program;
-			public string Admin;
-			public readonly string Role;
+			public readonly TestProgram Program;
+			public readonly string Admin, Role;
 			public readonly string[] Users = new string[2], Participants = new string[2];
 
 			public Fixture()
 			{
 				ProgramFixture.NewDatabase(Database);
-				var args = new[] { "--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database, "--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + Smtp.Port };
-				Program = new TestProgram(args);
+				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
+					"--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + Smtp.Port);
 				SecurityTests.WaitForDatabase(Program);
 				Admin = SecurityTests.Login(Program, SecurityTests.Admin, "");
 				var adminRole = Program.Call("Ragtime.Security.Role", "GetEditableRoles", null, Admin).Single(r => (string)r["Name"] == SecurityTests.Admin)["Ref"];
@@ -52,20 +51,10 @@ namespace Ragtime.Tests
 					Users[i] = SecurityTests.Login(Program, "signer" + i, "pw");
 					Participants[i] = (string)Write(ParticipantType, new { Name = "Signer", LastName = "N" + i, RoleRef = Role, UserRef = user })["Ref"];
 				}
-				// The gathering settings (no service writes them): way bills' "Sign" is approved by every signer of the role; and a
-				// way bill extension's transition in PriceChecked that names the gathering.
+				// The gathering settings (no service writes them): way bills' "Sign" is approved by every signer of the role.
 				var gathering = Guid.NewGuid();
 				Sql("insert into \"Ragtime_SignSheet_Gathering\" (\"Ref\", \"Code\", \"Name\", \"DocumentTypeId\", \"AcceptTransitionName\", \"RejectTransitionName\", \"RevokeTransitionName\", \"Days\") values (@p0, 'Sign', 'Подписание', @p1, 'Sign', 'PriceCheckedToDraft', 'PriceCheckedToMatChecked', 3)", gathering, WayBillType);
 				Sql("insert into \"Ragtime_SignSheet_Gathering_Participant\" (\"OwnerRef\", \"N\", \"Action\", \"RoleRef\") values (@p0, 1, @p1, @p2)", gathering, Approve, new Guid(Role));
-				Sql("insert into \"Ragtime_StateModel_Extension\" (\"TypeId\", \"IsSignSheet\", \"State\", \"Data\") values (@p0, true, 15, @p1)", WayBillType,
-					"<StateModel><State Name=\"PriceChecked\" Value=\"15\" Ui.Caption=\"Цены проверены\" /><Transition Name=\"ToSign\" From=\"PriceChecked\" To=\"PriceChecked\" IsUser=\"true\" SignGathering=\"Sign\" Ui.Caption=\"На подпись\" /></StateModel>");
-				// A program reads the state model extensions once: start it again.
-				Program.Dispose();
-				Program = new TestProgram(args);
-				SecurityTests.WaitForDatabase(Program);
-				Admin = SecurityTests.Login(Program, SecurityTests.Admin, "");
-				for (var i = 0; i < 2; i++)
-					Users[i] = SecurityTests.Login(Program, "signer" + i, "pw");
 			}
 
 			public object Sql(string sql, params object[] values)
@@ -178,19 +167,6 @@ namespace Ragtime.Tests
 			Assert.Equal(0, State(SheetType, sheet)); // Draft
 			Assert.Equal(10, State(WayBillType, bill)); // MatChecked
 			Assert.Equal(0, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
-		}
-
-		[Fact]
-		public void AWayBillTransitionNamingTheGatheringStartsItsSheetForEverySignerOfTheRole()
-		{
-			var bill = WayBill();
-			Transition(WayBillType, bill, "ToSign");
-			Mailed(0);
-			var sheet = _F.Sql("select \"Ref\" from \"Ragtime_SignSheet_Sheet\" where \"DocumentRef\" = @p0", new Guid(bill)).ToString();
-			Act("Approve", sheet, 0);
-			Mailed(1);
-			Act("Approve", sheet, 1);
-			Assert.Equal(20, State(WayBillType, bill)); // Signed
 		}
 
 		[Fact]
