@@ -44,11 +44,11 @@ namespace Ragtime
         private static object _Lock = new object();
         public static AppCommand[] All { get => GetAll().Select(a => new AppCommand(a)).ToArray(); }
         /// <summary>
-        /// Clears only the merged list, so _AllDict still keeps the commands it was built from.
+        /// Clears the merged list and the Id lookup built from it.
         /// </summary>
         public static void Changed() { 
             lock (_Lock)
-                _All = null;
+                (_All, _AllDict) = (null, null);
             Signal.Service.Enqueue("AppCommands.Changed");
         }
 

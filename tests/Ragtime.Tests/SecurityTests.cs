@@ -104,12 +104,68 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
-		public void PermittedCommandsAreAmongAllCommands()
+		public void NewBooksCommandIsListedAndPermittedOnlyToWhoMayViewTheBook()
 		{
 			var admin = Login(_Program, Admin, "");
-			var all = _Program.Call("Ragtime.AppCommand", "GetAll", null, admin).Select(c => (string)(c["id"] ?? c["Id"])).ToArray();
-			var permitted = _Program.Call("Ragtime.AppCommand", "GetPermitted", new { ownerRef = Guid.Empty }, admin).Select(c => (string)c).ToArray();
-			Assert.Empty(permitted.Except(all));
+			string[] Permitted(string token) => _Program.Call("Ragtime.AppCommand", "GetPermitted", new { ownerRef = Guid.Empty }, token).Select(c => (string)c).ToArray();
+			Permitted(admin);
+			var suffix = Guid.NewGuid().ToString("N");
+			var user = NewUser(admin, "olga-" + suffix, "pw");
+			var book = "cmd" + suffix.Substring(0, 8);
+			Write("e08617fd-9902-40bb-a609-dc2e9655797e", new { Id = book, Description = book }, admin);
+			_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues",
+				new { ownerRef = user, values = new[] { new { PermissionObject = "Ragtime.Doc.Security/" + book, Actions = new[] { new { Id = ViewAction, Disabled = true } } } } }, admin);
+
+			var command = "Ragtime.Doc.Dynamic.Book." + book;
+			Assert.Contains(_Program.Call("Ragtime.AppCommand", "GetAll", null, admin), c => (string)c["id"] == command);
+			Assert.Contains(command, Permitted(admin));
+			Assert.DoesNotContain(command, Permitted(Login(_Program, "olga-" + suffix, "pw")));
+		}
+
+		[Fact]
+		public void EffectivePermissionsReportListsTheRoleGrantedAndItsUser()
+		{
+			var admin = Login(_Program, Admin, "");
+			var suffix = Guid.NewGuid().ToString("N");
+			var role = (string)Write(RoleType, new { Name = "Учетчик " + suffix }, admin)["Ref"];
+			NewUser(admin, "anna-" + suffix, "pw", role);
+			Grant(admin, role, "RefObjectGuard/ref_cmn_OKEI", ViewAction);
+
+			var parameters = new { ObjectName = "RefObjectGuard/ref_cmn_OKEI", ObjectCaption = "Единицы измерения", ActionId = ViewAction, ActionCaption = "Просмотреть" };
+			var instanceId = (string)_Program.Call("Ragtime.Reports.FastReport.cd7b8a42-44e7-4549-9099-a383b7b545e8", "Start",
+				new { args = new { instanceId = Guid.Empty, parameters } }, admin);
+			string html = null;
+			// Get answers once the report's background job has prepared it.
+			for (var i = 0; string.IsNullOrEmpty(html); i++)
+			{
+				System.Threading.Thread.Sleep(100);
+				try
+				{
+					html = (string)_Program.Call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } }, admin)["html"];
+				}
+				catch (InvalidOperationException) when (i < 100)
+				{
+				}
+			}
+			// Rows: permitted, is a user, name, roles.
+			var texts = System.Text.RegularExpressions.Regex.Matches(html, ">([^<>]*)</div>").Select(m => m.Groups[1].Value).ToList();
+			Assert.Contains("Единицы измерения: Просмотреть", texts);
+			Assert.Equal(new[] { "True", "False", "Учетчик " + suffix }, texts.Skip(texts.LastIndexOf("Учетчик " + suffix) - 2).Take(3));
+			Assert.Equal(new[] { "True", "True", "anna-" + suffix, "Учетчик " + suffix }, texts.Skip(texts.IndexOf("anna-" + suffix) - 2).Take(4));
+		}
+
+		[Fact]
+		public void EditableRolesAreThoseTheUserMayUpdate()
+		{
+			var admin = Login(_Program, Admin, "");
+			var suffix = Guid.NewGuid().ToString("N");
+			var role = (string)Write(RoleType, new { Name = "Редактор " + suffix }, admin)["Ref"];
+			var user = NewUser(admin, "oleg-" + suffix, "pw");
+			var oleg = Login(_Program, "oleg-" + suffix, "pw");
+			Assert.Empty(_Program.Call("Ragtime.Security.Role", "GetEditableRoles", null, oleg));
+			// The update permission on security management makes every role editable.
+			Grant(admin, user, "Security/", "8b171389-013f-4440-920a-7cf431901cc8");
+			Assert.Contains(_Program.Call("Ragtime.Security.Role", "GetEditableRoles", null, oleg), r => (string)r["Ref"] == role);
 		}
 
 		[Fact]

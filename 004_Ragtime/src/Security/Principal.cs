@@ -234,8 +234,8 @@ namespace Ragtime.Security
             Guid[] ownerRefs = roleRefs.Append(User.Ref).ToArray();
 
             // Anonymous users never load grants from storage, so they have no explicit
-            // permissions.
-            if (!User.IsAnonymous)
+            // permissions; a principal built from roles alone loads its roles' grants.
+            if (!User.IsAnonymous || roleRefs.Count > 0)
             {
 
                 _Permissions = Permission.Records().Where(_ => ownerRefs.Contains(_.OwnerRef)).Select(_ => new PermissionItem()

@@ -17,6 +17,10 @@ namespace Ragtime.Security
             return principal.GetExplicitPermission(new PermissionObject("Security"), action) == true;
         }
 
+        public override bool UsesPermissionObject(PermissionObject po, Guid actionId) => po.Name == "Security";
+
+        public override bool ShouldRecalculate(PermissionObject po, Guid actionId, IAny entity) => UsesPermissionObject(po, actionId);
+
         /// <summary>
         /// Publishes the "Security" permission object with View, Create, Update and Delete, the
         /// actions CalculatePermission checks.
