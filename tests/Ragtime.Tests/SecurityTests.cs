@@ -108,18 +108,20 @@ namespace Ragtime.Tests
 		{
 			var admin = Login(_Program, Admin, "");
 			string[] Permitted(string token) => _Program.Call("Ragtime.AppCommand", "GetPermitted", new { ownerRef = Guid.Empty }, token).Select(c => (string)c).ToArray();
-			Permitted(admin);
+			string NewBook(string id) => (string)Write("e08617fd-9902-40bb-a609-dc2e9655797e", new { Id = id, Description = id }, admin)["Id"];
 			var suffix = Guid.NewGuid().ToString("N");
 			var user = NewUser(admin, "olga-" + suffix, "pw");
-			var book = "cmd" + suffix.Substring(0, 8);
-			Write("e08617fd-9902-40bb-a609-dc2e9655797e", new { Id = book, Description = book }, admin);
+			var olga = Login(_Program, "olga-" + suffix, "pw");
+			// A book may be viewed unless denied.
+			Assert.Contains("Ragtime.Doc.Dynamic.Book." + NewBook("old" + suffix.Substring(0, 8)), Permitted(olga));
+
+			var book = NewBook("new" + suffix.Substring(0, 8));
 			_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues",
 				new { ownerRef = user, values = new[] { new { PermissionObject = "Ragtime.Doc.Security/" + book, Actions = new[] { new { Id = ViewAction, Disabled = true } } } } }, admin);
-
 			var command = "Ragtime.Doc.Dynamic.Book." + book;
 			Assert.Contains(_Program.Call("Ragtime.AppCommand", "GetAll", null, admin), c => (string)c["id"] == command);
 			Assert.Contains(command, Permitted(admin));
-			Assert.DoesNotContain(command, Permitted(Login(_Program, "olga-" + suffix, "pw")));
+			Assert.DoesNotContain(command, Permitted(olga));
 		}
 
 		[Fact]
