@@ -15,20 +15,42 @@ namespace Ragtime.Tests
 	/// settings point at a small SMTP sink of the test.
 	/// </summary>
 	[Collection("program")]
-	public class RecoverPasswordTests
+	public class RecoverPasswordTests : IClassFixture<RecoverPasswordTests.MailProgram>
 	{
 		const string Service = "Ragtime.Security.User";
 		static readonly string Database = "ragtime_mail_" + Environment.ProcessId;
 
+		/// <summary>The program of these tests and its SMTP sink; Admin is a token taken at start.</summary>
+		public sealed class MailProgram : IDisposable
+		{
+			public readonly SmtpSink Smtp = new SmtpSink();
+			public readonly TestProgram Program;
+			public readonly string Admin;
+
+			public MailProgram()
+			{
+				ProgramFixture.NewDatabase(Database);
+				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
+					"--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + Smtp.Port);
+				Admin = SecurityTests.Login(SecurityTests.WaitForDatabase(Program), SecurityTests.Admin, "");
+			}
+
+			public void Dispose()
+			{
+				Program.Dispose();
+				Smtp.Dispose();
+				ProgramFixture.NewDatabase(Database, drop: true);
+			}
+		}
+
+		readonly MailProgram _Mail;
+		public RecoverPasswordTests(MailProgram mail) => _Mail = mail;
+
 		[Fact]
 		public void RecoveryMailTokenSetsANewPasswordOnceAndExpires()
 		{
-			using var smtp = new SmtpSink();
-			ProgramFixture.NewDatabase(Database);
-			using var program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database,
-				"--ragtime:mail:Host=127.0.0.1", "--ragtime:mail:Port=" + smtp.Port);
-
-			SecurityTests.WaitForDatabase(program);
+			var smtp = _Mail.Smtp;
+			var program = _Mail.Program;
 			var admin = SecurityTests.Login(program, SecurityTests.Admin, "");
 			var me = program.Call("Ragtime.RefObject", "Get", new { typeId = SecurityTests.UserType, @ref = program.Call(Service, "GetCurrent", null, admin)["Ref"] }, admin);
 			me["Email"] = "admin@localhost";
@@ -61,8 +83,23 @@ namespace Ragtime.Tests
 				Assert.Equal(1, command.ExecuteNonQuery());
 			}
 			Assert.Equal(stale, SecurityTests.Refused(() => program.Call(Service, "CompleteRecoverPassword", new { token, password = "late" })));
-			program.Dispose();
-			ProgramFixture.NewDatabase(Database, drop: true);
+		}
+
+		[Fact]
+		public void InvitationMailLetsTheNewUserSetHisPassword()
+		{
+			var program = _Mail.Program;
+			var name = "new-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			program.Call("Ragtime.RefObject", "Write", new { typeId = SecurityTests.UserType, data = new { Name = name, Active = true, Email = name + "@localhost" } }, _Mail.Admin);
+
+			program.Call(Service, "SendInvitation", new { userNames = new[] { name } }, _Mail.Admin);
+			var mail = _Mail.Smtp.Next();
+			Assert.Contains("To: " + name + "@localhost", mail);
+			var body = SmtpSink.Body(mail);
+			Assert.Contains("Ваше имя пользователя: " + name, body);
+			var token = Regex.Match(body, "#ChangePassword\\?token=(\\w+)").Groups[1].Value;
+			program.Call(Service, "CompleteRecoverPassword", new { token, password = "mine" });
+			SecurityTests.Login(program, name, "mine");
 		}
 	}
 
