@@ -34,34 +34,7 @@ namespace Ragtime.Tests
 		public AttachmentTests(ProgramFixture fixture)
 		{
 			_Program = fixture.Program;
-			_User = LoginWithReferenceBooks(_Program);
-		}
-
-		/// <summary>
-		/// Logs the administrator in (waiting out the database job) and gives the administrators'
-		/// role every action on all reference books, as an administrator would in the permissions tree.
-		/// </summary>
-		static string LoginWithReferenceBooks(TestProgram program)
-		{
-			string user = null;
-			for (var i = 0; user == null; i++)
-			{
-				try
-				{
-					user = (string)program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
-				}
-				catch (InvalidOperationException e) when (i < 600 && e.Message.Contains("режиме обслуживания"))
-				{
-					Thread.Sleep(100);
-				}
-			}
-			var role = program.Call("Ragtime.Security.Role", "GetEditableRoles", null, user).Single(r => (string)r["Name"] == "Администратор");
-			var tree = program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = role["Ref"] }, user);
-			var node = tree["Nodes"].Single(n => (string)n["PermissionObject"] == "RefObjectGuard/all");
-			foreach (var action in node["Actions"])
-				action["Enabled"] = true;
-			program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = role["Ref"], values = new[] { node } }, user);
-			return user;
+			_User = SecurityTests.LoginWithReferenceBooks(_Program);
 		}
 
 		JToken Call(string service, string method, object parameters = null) => _Program.Call(service, method, parameters, _User);
@@ -323,7 +296,7 @@ namespace Ragtime.Tests
 			ProgramFixture.NewDatabase(database);
 			using (var other = new TestProgram("--ragtime:data:Db:Main:Database=" + database, "--ragtime:host:Id=" + database))
 			{
-				var user = LoginWithReferenceBooks(other);
+				var user = SecurityTests.LoginWithReferenceBooks(other);
 				Assert.Throws<InvalidOperationException>(() => other.Call("Ragtime.RefObject", "Get", new { typeId = MaterialType, @ref = steel["Ref"] }, user));
 
 				string Import()

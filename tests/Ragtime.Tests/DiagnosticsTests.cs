@@ -25,18 +25,7 @@ namespace Ragtime.Tests
 				"--ragtime:application:Directory=" + Directory, "--ragtime:trace:Enabled=true",
 				"--ragtime:debug:Profiling:Enabled=true", "--ragtime:debug:Profiling:EnableImplicit=true", "--ragtime:debug:Profiling:LongSeconds=0");
 			// The profiler's tables are made by the database job, which runs after the start.
-			for (var i = 0; ; i++)
-			{
-				try
-				{
-					Program.Call("Ragtime.Debug.ProfilingSession", "Query");
-					break;
-				}
-				catch (InvalidOperationException) when (i < 600)
-				{
-					System.Threading.Thread.Sleep(100);
-				}
-			}
+			SecurityTests.WaitForDatabase(Program);
 		}
 
 		public void Dispose()

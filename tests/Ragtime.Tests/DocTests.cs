@@ -33,12 +33,7 @@ namespace Ragtime.Tests
 
 			public DocProgram()
 			{
-				foreach (var file in Directory.GetFiles(TestProgram.Folder, "*", SearchOption.AllDirectories))
-				{
-					var target = Path.Combine(Folder, Path.GetRelativePath(TestProgram.Folder, file));
-					Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-					File.Copy(file, target);
-				}
+				TestProgram.CopyTo(Folder);
 				var privateDirectory = Path.Combine(Folder, "private");
 				WriteStaticBook(Path.Combine(Folder, "MyFirstApplication.db"), Path.Combine(privateDirectory, "Doc.Index"));
 
@@ -50,17 +45,7 @@ namespace Ragtime.Tests
 				// program starts serving.
 				try
 				{
-					for (var i = 0; User == null; i++)
-					{
-						try
-						{
-							User = (string)Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
-						}
-						catch (InvalidOperationException) when (i < 1200)
-						{
-							System.Threading.Thread.Sleep(100);
-						}
-					}
+					User = SecurityTests.Login(SecurityTests.WaitForDatabase(Program), SecurityTests.Admin, "");
 				}
 				catch
 				{

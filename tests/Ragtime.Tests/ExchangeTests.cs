@@ -7,31 +7,38 @@ using Xunit;
 
 namespace Ragtime.Tests
 {
+	/// <summary>The exchange services and types, called as the predefined administrator once the database job is done.</summary>
+	public abstract class ExchangeCalls
+	{
+		protected const string IS = "Ragtime.Exchange.IS";
+		protected const string Message = "Ragtime.Exchange.Message";
+		protected const string ISType = "40bf6696-0be4-47fd-b0f5-97699f993a00";
+		protected const string MessageType = "3afb1935-93c2-4e74-b972-4fcd95470cc6";
+
+		protected readonly TestProgram _Program;
+		protected readonly string _User;
+
+		protected ExchangeCalls(TestProgram program)
+		{
+			_Program = SecurityTests.WaitForDatabase(program);
+			_User = SecurityTests.Login(_Program, SecurityTests.Admin, "");
+		}
+
+		protected JToken Call(string service, string method, object parameters = null) => _Program.Call(service, method, parameters, _User);
+
+		protected JToken Messages() => Call(Message, "GetTableData_3afb193593c24e74b9724fcd95470cc6", new { args = new { startRow = 0, endRow = 1000 } })["rowData"];
+	}
+
 	/// <summary>
 	/// Exchange with information systems (013): the built-in empty IS and its message queue,
 	/// through the data service of the running program, as the predefined administrator.
 	/// </summary>
 	[Collection("program")]
-	public class ExchangeTests
+	public class ExchangeTests : ExchangeCalls
 	{
-		const string IS = "Ragtime.Exchange.IS";
-		const string Message = "Ragtime.Exchange.Message";
-		const string ISType = "40bf6696-0be4-47fd-b0f5-97699f993a00";
-		const string MessageType = "3afb1935-93c2-4e74-b972-4fcd95470cc6";
 		const string EmptyIS = "152e5ac9-d1c9-4df5-acc5-719cc6f71902";
 
-		readonly TestProgram _Program;
-		readonly string _User;
-
-		public ExchangeTests(ProgramFixture fixture)
-		{
-			_Program = SecurityTests.WaitForDatabase(fixture.Program);
-			_User = SecurityTests.Login(_Program, SecurityTests.Admin, "");
-		}
-
-		JToken Call(string service, string method, object parameters = null) => _Program.Call(service, method, parameters, _User);
-
-		JToken Messages() => Call(Message, "GetTableData_3afb193593c24e74b9724fcd95470cc6", new { args = new { startRow = 0, endRow = 1000 } })["rowData"];
+		public ExchangeTests(ProgramFixture fixture) : base(fixture.Program) { }
 
 		[Fact]
 		public void EmptyISIsPresentAfterStartWithItsParams()
@@ -129,33 +136,18 @@ namespace Ragtime.Tests
 	/// The queue's retries and a FileGate, through tests/Ragtime.Tests.Exchange: a unit that registers
 	/// an IS exchanging files through folders (its FolderIS), loaded beside the program on a database of its own.
 	/// </summary>
-	public class ExchangeFolderISTests : IClassFixture<ExchangeFolderISTests.FolderISProgram>
+	public class ExchangeFolderISTests : ExchangeCalls, IClassFixture<ExchangeFolderISTests.FolderISProgram>
 	{
 		public sealed class FolderISProgram : UnitProgram
 		{
 			public FolderISProgram() : base("tests/Ragtime.Tests.Exchange", "ragtime_exchange_" + Environment.ProcessId) { }
 		}
 
-		const string IS = "Ragtime.Exchange.IS";
-		const string Message = "Ragtime.Exchange.Message";
-		const string ISType = "40bf6696-0be4-47fd-b0f5-97699f993a00";
-		const string MessageType = "3afb1935-93c2-4e74-b972-4fcd95470cc6";
 		const string FolderIS = "596098a5-741e-49f9-985f-0ce0e6fad607";
 
 		readonly FolderISProgram _Fixture;
-		readonly TestProgram _Program;
-		readonly string _User;
 
-		public ExchangeFolderISTests(FolderISProgram fixture)
-		{
-			_Fixture = fixture;
-			_Program = SecurityTests.WaitForDatabase(fixture.Program);
-			_User = SecurityTests.Login(_Program, SecurityTests.Admin, "");
-		}
-
-		JToken Call(string service, string method, object parameters = null) => _Program.Call(service, method, parameters, _User);
-
-		JToken Messages() => Call(Message, "GetTableData_3afb193593c24e74b9724fcd95470cc6", new { args = new { startRow = 0, endRow = 1000 } })["rowData"];
+		public ExchangeFolderISTests(FolderISProgram fixture) : base(fixture.Program) => _Fixture = fixture;
 
 		/// <summary>Sets the IS's queue and folders (null: none), as an administrator would in its form.</summary>
 		void SetUp(string inDirectory, string outDirectory)

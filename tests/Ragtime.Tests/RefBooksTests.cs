@@ -33,23 +33,8 @@ namespace Ragtime.Tests
 			lock (_Tokens)
 			{
 				if (!_Tokens.TryGetValue(_Program.Url, out _Token))
-					_Tokens[_Program.Url] = _Token = LogInWithRightsOnReferenceBooks();
+					_Tokens[_Program.Url] = _Token = SecurityTests.LoginWithReferenceBooks(_Program);
 			}
-		}
-
-		string LogInWithRightsOnReferenceBooks()
-		{
-			// The database job runs after the program starts serving.
-			for (var i = 0; i < 600 && (bool)_Program.Post(new { calls = new object[0] })["dbUnderMaintenance"]; i++)
-				System.Threading.Thread.Sleep(100);
-			var token = (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
-			var me = (string)_Program.Call("Ragtime.Security.User", "GetCurrent", null, token)["Ref"];
-			var nodes = _Program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = me }, token)["Nodes"];
-			var all = nodes.Single(a => (string)a["PermissionObject"] == "RefObjectGuard/all");
-			var actions = all["Actions"].Select(a => new { Id = (string)a["Id"], Enabled = true }).ToArray();
-			_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = me, values = new[] { new { PermissionObject = "RefObjectGuard/all", Actions = actions } } }, token);
-			// The rights come with the next login (the principal keeps its permissions).
-			return (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
 		}
 
 		JToken Call(string service, string method, object parameters) => _Program.Call(service, method, parameters, _Token);

@@ -32,6 +32,22 @@ namespace Ragtime.Tests
 			return program;
 		}
 
+		/// <summary>
+		/// Logs the administrator in (waiting out the database job) and gives the administrators'
+		/// role every action on all reference books, as an administrator would in the permissions tree.
+		/// </summary>
+		public static string LoginWithReferenceBooks(TestProgram program)
+		{
+			var user = Login(WaitForDatabase(program), Admin, "");
+			var role = program.Call("Ragtime.Security.Role", "GetEditableRoles", null, user).Single(r => (string)r["Name"] == "Администратор");
+			var tree = program.Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = role["Ref"] }, user);
+			var node = tree["Nodes"].Single(n => (string)n["PermissionObject"] == "RefObjectGuard/all");
+			foreach (var action in node["Actions"])
+				action["Enabled"] = true;
+			program.Call("Ragtime.Security.PermissionObjectTree", "SetValues", new { ownerRef = role["Ref"], values = new[] { node } }, user);
+			return user;
+		}
+
 		public static string Login(TestProgram program, string name, string password) =>
 			(string)program.Call("Ragtime.Security.User", "Login", new { loginName = name, password });
 
@@ -136,21 +152,8 @@ namespace Ragtime.Tests
 			var parameters = new { ObjectName = "RefObjectGuard/ref_cmn_OKEI", ObjectCaption = "Единицы измерения", ActionId = ViewAction, ActionCaption = "Просмотреть" };
 			var instanceId = (string)_Program.Call("Ragtime.Reports.FastReport.cd7b8a42-44e7-4549-9099-a383b7b545e8", "Start",
 				new { args = new { instanceId = Guid.Empty, parameters } }, admin);
-			string html = null;
-			// Get answers once the report's background job has prepared it.
-			for (var i = 0; string.IsNullOrEmpty(html); i++)
-			{
-				System.Threading.Thread.Sleep(100);
-				try
-				{
-					html = (string)_Program.Call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } }, admin)["html"];
-				}
-				catch (InvalidOperationException) when (i < 100)
-				{
-				}
-			}
 			// Rows: permitted, is a user, name, roles.
-			var texts = System.Text.RegularExpressions.Regex.Matches(html, ">([^<>]*)</div>").Select(m => m.Groups[1].Value).ToList();
+			var texts = WayBillTests.Texts(WayBillTests.ReportHtml(_Program.Call, instanceId, admin)).ToList();
 			Assert.Contains("Единицы измерения: Просмотреть", texts);
 			Assert.Equal(new[] { "True", "False", "Учетчик " + suffix }, texts.Skip(texts.LastIndexOf("Учетчик " + suffix) - 2).Take(3));
 			Assert.Equal(new[] { "True", "True", "anna-" + suffix, "Учетчик " + suffix }, texts.Skip(texts.IndexOf("anna-" + suffix) - 2).Take(4));

@@ -29,18 +29,7 @@ namespace Ragtime.Tests
 		{
 			_Program = fixture.Program;
 			// The settings and the users are in the database: the admin logs in once the database job is done.
-			for (var i = 0; ; i++)
-			{
-				try
-				{
-					Admin();
-					break;
-				}
-				catch (InvalidOperationException) when (i < 600)
-				{
-					System.Threading.Thread.Sleep(200);
-				}
-			}
+			SecurityTests.WaitForDatabase(_Program);
 		}
 
 		string Admin() => (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });

@@ -28,6 +28,17 @@ namespace Ragtime.Tests
 
 		public TestProgram(params string[] args) : this(Folder, args) { }
 
+		/// <summary>Copies the program's build folder into the folder given, to start it there with other manifests or stores.</summary>
+		public static void CopyTo(string folder)
+		{
+			foreach (var file in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
+			{
+				var target = Path.Combine(folder, Path.GetRelativePath(Folder, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+				File.Copy(file, target);
+			}
+		}
+
 		/// <summary>The program started from another folder (e.g. a copy with other manifests).</summary>
 		public TestProgram(string folder, string[] args)
 		{
@@ -146,12 +157,7 @@ namespace Ragtime.Tests
 		{
 			Database = database;
 			ProgramFixture.NewDatabase(Database);
-			foreach (var file in Directory.GetFiles(TestProgram.Folder, "*", SearchOption.AllDirectories))
-			{
-				var target = Path.Combine(Folder, Path.GetRelativePath(TestProgram.Folder, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-				File.Copy(file, target);
-			}
+			TestProgram.CopyTo(Folder);
 			var unit = Path.GetFileName(project);
 			var output = TestProgram.Folder.Replace(Path.Combine("build", "MyFirstApplication"), project);
 			foreach (var file in new[] { unit + ".dll", unit + ".manifest" })

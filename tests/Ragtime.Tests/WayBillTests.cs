@@ -277,7 +277,7 @@ namespace Ragtime.Tests
 			return texts.Skip(i).Take(service == MatBalService ? 8 : 7).ToArray();
 		}
 
-		static string[] Texts(string html) => System.Text.RegularExpressions.Regex.Matches(html, ">([^<>]*)</div>").Select(a => System.Net.WebUtility.HtmlDecode(a.Groups[1].Value)).ToArray();
+		internal static string[] Texts(string html) => System.Text.RegularExpressions.Regex.Matches(html, ">([^<>]*)</div>").Select(a => System.Net.WebUtility.HtmlDecode(a.Groups[1].Value)).ToArray();
 
 		/// <summary>
 		/// A data-service call, again while the database is in service mode (the database job, or a
@@ -302,15 +302,17 @@ namespace Ragtime.Tests
 		string Start(string service, object parameters)
 			=> (string)Call(service, "Start", new { args = new { instanceId = Guid.Empty, parameters } }, User);
 
-		/// <summary>The report's page once prepared (the report runs in the background).</summary>
-		string Html(string instanceId)
+		string Html(string instanceId) => ReportHtml(Call, instanceId, User);
+
+		/// <summary>The report's page once prepared (the report runs in the background), through the call given.</summary>
+		internal static string ReportHtml(Func<string, string, object, string, JToken> call, string instanceId, string user)
 		{
 			for (var i = 0; ; i++)
 			{
 				// Get answers once the report's background job has prepared it.
 				try
 				{
-					var html = (string)Call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } }, User)["html"];
+					var html = (string)call("Ragtime.Reports.FastReport", "Get", new { args = new { instanceId, page = 0, paged = false, zoom = 1 } }, user)["html"];
 					if (!string.IsNullOrEmpty(html))
 						return html;
 				}
