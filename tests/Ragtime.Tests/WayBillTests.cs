@@ -115,6 +115,15 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void MatRestsInsideTheMonthWindsTheTotalsBack()
+		{
+			var s = Scenario2031.Value;
+			// The buy of 10 is on 10 May, the sale of 4 on 20 May.
+			Assert.Equal(new[] { "0.00000", "10.00000", "0.00000", "10.00000" }, Row(MatRestsService, "2031-05-01", "2031-05-15", s.MatCode).Skip(3));
+			Assert.Equal(new[] { "10.00000", "0.00000", "4.00000", "6.00000" }, Row(MatRestsService, "2031-05-16", "2031-05-31", s.MatCode).Skip(3));
+		}
+
+		[Fact]
 		public void MatBalGivesTheMaterialsRow()
 		{
 			var s = Scenario2031.Value;

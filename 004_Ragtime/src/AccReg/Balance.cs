@@ -148,7 +148,7 @@ namespace Ragtime.AccReg
                 .NewLine()
                 .Add("SELECT")
                 .Items(DimensionColumns, a => "M." + Ident(a.Name))
-                .Items(MeasureColumns, a => $"CASE M.{Ident("ItemType")} WHEN {(int)ItemType.Receipt} THEN {Ident(a.Name)} ELSE -{Ident(a.Name)} END")
+                .Items(MeasureColumns, a => $"CASE M.{Ident("ItemType")} WHEN {(int)ItemType.Receipt} THEN -{Ident(a.Name)} ELSE {Ident(a.Name)} END")
                 .AddList(", ")
                 .NewLine()
                 .Add("FROM " + Ident(Metadata.Storage.Name) + " AS M JOIN " + Ident(_PeriodsTable) + " AS P ON")
