@@ -44,11 +44,11 @@ namespace Ragtime
         private static object _Lock = new object();
         public static AppCommand[] All { get => GetAll().Select(a => new AppCommand(a)).ToArray(); }
         /// <summary>
-        /// Clears the merged list and the Id lookup built from it.
+        /// Clears the merged list and the Id lookup and command guards built from it.
         /// </summary>
         public static void Changed() { 
             lock (_Lock)
-                (_All, _AllDict) = (null, null);
+                (_All, _AllDict, AppCommandGuard._CommandGuards) = (null, null, null);
             Signal.Service.Enqueue("AppCommands.Changed");
         }
 

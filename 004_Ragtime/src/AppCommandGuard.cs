@@ -23,9 +23,10 @@ namespace Ragtime
 
         /// <summary>
         /// Guards reached through command types and GuardIds; UsesPermissionObject relies on this
-        /// list so that changes to those guards also trigger recalculation.
+        /// list so that changes to those guards also trigger recalculation. AppCommand.Changed
+        /// clears it with the command list.
         /// </summary>
-        private static Security._IGuard[] _CommandGuards = null;
+        internal static Security._IGuard[] _CommandGuards = null;
         private static Security._IGuard[] CommandGuards
         {
             get

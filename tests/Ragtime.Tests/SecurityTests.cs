@@ -123,15 +123,13 @@ namespace Ragtime.Tests
 		public void NewBooksCommandIsListedAndPermittedOnlyToWhoMayViewTheBook()
 		{
 			var admin = Login(_Program, Admin, "");
-			string[] Permitted(string token) => _Program.Call("Ragtime.AppCommand", "GetPermitted", new { ownerRef = Guid.Empty }, token).Select(c => (string)c).ToArray();
-			string NewBook(string id) => (string)Write("e08617fd-9902-40bb-a609-dc2e9655797e", new { Id = id, Description = id }, admin)["Id"];
 			var suffix = Guid.NewGuid().ToString("N");
 			var user = NewUser(admin, "olga-" + suffix, "pw");
 			var olga = Login(_Program, "olga-" + suffix, "pw");
 			// A book may be viewed unless denied.
-			Assert.Contains("Ragtime.Doc.Dynamic.Book." + NewBook("old" + suffix.Substring(0, 8)), Permitted(olga));
+			Assert.Contains("Ragtime.Doc.Dynamic.Book." + NewBook(admin, "old" + suffix.Substring(0, 8)), Permitted(olga));
 
-			var book = NewBook("new" + suffix.Substring(0, 8));
+			var book = NewBook(admin, "new" + suffix.Substring(0, 8));
 			_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues",
 				new { ownerRef = user, values = new[] { new { PermissionObject = "Ragtime.Doc.Security/" + book, Actions = new[] { new { Id = ViewAction, Disabled = true } } } } }, admin);
 			var command = "Ragtime.Doc.Dynamic.Book." + book;
@@ -139,6 +137,27 @@ namespace Ragtime.Tests
 			Assert.Contains(command, Permitted(admin));
 			Assert.DoesNotContain(command, Permitted(olga));
 		}
+
+		[Fact]
+		public void DenyingABookTakesItsCommandFromWhoListedItBefore()
+		{
+			var admin = Login(_Program, Admin, "");
+			var suffix = Guid.NewGuid().ToString("N");
+			var first = "Ragtime.Doc.Dynamic.Book." + NewBook(admin, "a" + suffix.Substring(0, 8));
+			var second = NewBook(admin, "b" + suffix.Substring(0, 8));
+			var user = NewUser(admin, "gleb-" + suffix, "pw");
+			var gleb = Login(_Program, "gleb-" + suffix, "pw");
+			Assert.Contains("Ragtime.Doc.Dynamic.Book." + second, Permitted(gleb));
+
+			_Program.Call("Ragtime.Security.PermissionObjectTree", "SetValues",
+				new { ownerRef = user, values = new[] { new { PermissionObject = "Ragtime.Doc.Security/" + second, Actions = new[] { new { Id = ViewAction, Disabled = true } } } } }, admin);
+			var permitted = Permitted(gleb);
+			Assert.Contains(first, permitted);
+			Assert.DoesNotContain("Ragtime.Doc.Dynamic.Book." + second, permitted);
+		}
+
+		string[] Permitted(string token) => _Program.Call("Ragtime.AppCommand", "GetPermitted", new { ownerRef = Guid.Empty }, token).Select(c => (string)c).ToArray();
+		string NewBook(string admin, string id) => (string)Write("e08617fd-9902-40bb-a609-dc2e9655797e", new { Id = id, Description = id }, admin)["Id"];
 
 		[Fact]
 		public void EffectivePermissionsReportListsTheRoleGrantedAndItsUser()
