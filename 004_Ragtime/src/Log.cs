@@ -839,7 +839,9 @@ namespace Ragtime
 				{
 					using (var _ = Database.Use("Main"))
 					{
-						var _query = getQuery().Take(500);
+						// The batch of 500 is picked by key in a subquery: PostgreSQL has no DELETE ... LIMIT.
+						var _batch = getQuery().Take(500).Select(_ => _.Ref);
+						var _query = Log.Table().Where(_ => _batch.Contains(_.Ref));
 
 						while (true)
 						{

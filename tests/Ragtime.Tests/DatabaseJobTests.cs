@@ -186,14 +186,14 @@ namespace Ragtime.Tests
 			.Concat(Query(db, "select \"Ref\"::text || \"Ver\"::text from \"Ragtime_Security_User\" order by 1"))
 			.Concat(Query(db, "select count(*)::text from \"Ragtime_Enum_Record\"")));
 
-		static void Execute(string db, string sql)
+		internal static void Execute(string db, string sql)
 		{
 			using (var connection = Connect(db))
 			using (var command = new Npgsql.NpgsqlCommand(sql, connection))
 				command.ExecuteNonQuery();
 		}
 
-		static List<string> Query(string db, string sql)
+		internal static List<string> Query(string db, string sql)
 		{
 			var result = new List<string>();
 			using (var connection = Connect(db))

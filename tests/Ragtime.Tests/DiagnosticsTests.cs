@@ -81,5 +81,20 @@ namespace Ragtime.Tests
 			using (var strings = new StreamReader(xlsx.GetEntry("xl/sharedStrings.xml").Open()))
 				Assert.Contains("MethodName", strings.ReadToEnd());
 		}
+
+		[Fact]
+		public void ShortLogMaintenanceRemovesOldHourLivedEntriesInBatchesAndKeepsFreshOnes()
+		{
+			// 501 hour-lived entries of three hours ago (two batches of the job) and one of now.
+			var db = DiagnosticsFixture.Database;
+			DatabaseJobTests.Execute(db, "insert into \"Ragtime_Log\" (\"LabelThumbprint\", \"ObjectRef\", \"TypeRef\", \"UserRef\", \"Date\", \"Description\", \"Op\", \"Severity\", \"TimeToLive\", \"ContextId\", \"Ref\")"
+				+ " select gen_random_uuid(), gen_random_uuid(), gen_random_uuid(), gen_random_uuid(), now() - case when i > 501 then interval '0 hours' else interval '3 hours' end,"
+				+ " i::text, 'maintenance test', 0, 5, gen_random_uuid(), gen_random_uuid() from generate_series(1, 502) i");
+			const string job = "Ragtime.Log+ShortMaintainance";
+			MailingTests.RunJob(_Program, db, job);
+			var info = _Program.Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId = job });
+			Assert.False((bool)info["Failed"], (string)info["Error"]);
+			Assert.Equal(new[] { "502" }, DatabaseJobTests.Query(db, "select \"Description\" from \"Ragtime_Log\" where \"Op\" = 'maintenance test'"));
+		}
 	}
 }

@@ -81,33 +81,33 @@ namespace Ragtime.Tests
 		}
 
 		/// <summary>Starts the job now (its scheduler key expires) once no run is going on, and waits until the run is done.</summary>
-		static void RunJob(TestProgram program, string host)
+		internal static void RunJob(TestProgram program, string host, string jobId = JobId)
 		{
 			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost"))
 			{
-				var key = "[" + host + "]Ragtime.Jobs.Job+{0}/" + JobId;
+				var key = "[" + host + "]Ragtime.Jobs.Job+{0}/" + jobId;
 				for (var i = 0; redis.GetDatabase().KeyExists(string.Format(key, "Running")); i++)
 				{
-					Assert.True(i < 300, "the mailer job does not end");
+					Assert.True(i < 300, "the job does not end");
 					Thread.Sleep(200);
 				}
 				redis.GetDatabase().KeyDelete(string.Format(key, "Info"));
 			}
-			Expire(host);
-			for (var i = 0; program.Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId = JobId })["Completed"]?.Value<bool>() != true; i++)
+			Expire(host, jobId);
+			for (var i = 0; program.Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId })["Completed"]?.Value<bool>() != true; i++)
 			{
-				Assert.True(i < 300, "the mailer job did not end: " + program.Output);
+				Assert.True(i < 300, "the job did not end: " + program.Output);
 				Thread.Sleep(200);
 			}
 		}
 
 		/// <summary>Expires the scheduler's key of the job (set again after each run).</summary>
-		static void Expire(string host)
+		static void Expire(string host, string jobId = JobId)
 		{
 			using var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost");
-			for (var i = 0; !redis.GetDatabase().KeyExpire("[" + host + "]Ragtime.Jobs.Scheduler+Scheduled/" + JobId, TimeSpan.FromMilliseconds(1)); i++)
+			for (var i = 0; !redis.GetDatabase().KeyExpire("[" + host + "]Ragtime.Jobs.Scheduler+Scheduled/" + jobId, TimeSpan.FromMilliseconds(1)); i++)
 			{
-				Assert.True(i < 300, "the mailer job is not scheduled");
+				Assert.True(i < 300, "the job is not scheduled");
 				Thread.Sleep(200);
 			}
 		}
