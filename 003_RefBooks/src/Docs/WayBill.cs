@@ -2360,9 +2360,9 @@ namespace Docs
                 protected override bool HasProperty(Ragtime.Calculation.Property p) => _Index.Contains(p);
 
                 private static Property<Calculation, Int32> _NProperty
-                    = new Property<Calculation, Int32>("N", "MatLines.N", true, r => r._Value.N, null, null);
+                    = new Property<Calculation, Int32>("N", "MatLines.N", true, r => r._Value.N);
                 private static Property<Calculation, Guid> _MatRefProperty
-                    = new Property<Calculation, Guid>("MatRef", "MatLines.MatRef", true, r => r._Value.MatRef, null, null);
+                    = new Property<Calculation, Guid>("MatRef", "MatLines.MatRef", true, r => r._Value.MatRef);
                 private static Property<Calculation, RefBooks.ref_cmn_Mat> _MatProperty
                     = new Property<Calculation, RefBooks.ref_cmn_Mat>("MatRef", "MatLines.MatRef", false, r => r._Value.Mat, null, null, r => new RefBooks.ref_cmn_Mat());
                 private static Property<Calculation, Guid> _OkeiRefProperty
@@ -2370,9 +2370,9 @@ namespace Docs
                 private static Property<Calculation, RefBooks.ref_cmn_OKEI> _OkeiProperty
                     = new Property<Calculation, RefBooks.ref_cmn_OKEI>("OkeiRef", "MatLines.OkeiRef", false, r => r._Value.Okei, (r, v) => { }, r => r._Value.Okei, r => new RefBooks.ref_cmn_OKEI());
                 private static Property<Calculation, Decimal> _QuantityProperty
-                    = new Property<Calculation, Decimal>("Quantity", "MatLines.Quantity", true, r => r._Value.Quantity, null, null);
+                    = new Property<Calculation, Decimal>("Quantity", "MatLines.Quantity", true, r => r._Value.Quantity);
                 private static Property<Calculation, Decimal> _PriceProperty
-                    = new Property<Calculation, Decimal>("Price", "MatLines.Price", true, r => r._Value.Price, null, null);
+                    = new Property<Calculation, Decimal>("Price", "MatLines.Price", true, r => r._Value.Price);
                 /// <summary>
                 /// Summa has calcSum as its formula and a setter that writes the result back to the
                 /// line.
@@ -2618,65 +2618,65 @@ namespace Docs
             protected override Ragtime.Calculation.IProperties Properties => Ragtime.Utils.Cached(ref _Properties, () => new Properties(_Index));
 
             private static Property<Calculation, Guid> _RefProperty
-                = new Property<Calculation, Guid>("Ref", "Ref", true, r => r._Value.Ref, null, null);
+                = new Property<Calculation, Guid>("Ref", "Ref", true, r => r._Value.Ref);
             private static Property<Calculation, Guid> _FamilyRefProperty
-                = new Property<Calculation, Guid>("FamilyRef", "FamilyRef", true, r => r._Value.FamilyRef, null, null);
+                = new Property<Calculation, Guid>("FamilyRef", "FamilyRef", true, r => r._Value.FamilyRef);
             private static Property<Calculation, String> _PresentationProperty
-                = new Property<Calculation, String>("Presentation", "Presentation", true, r => r._Value.Presentation, null, null);
+                = new Property<Calculation, String>("Presentation", "Presentation", true, r => r._Value.Presentation);
             private static Property<Calculation, Boolean> _HiddenProperty
-                = new Property<Calculation, Boolean>("Hidden", "Hidden", true, r => r._Value.Hidden, null, null);
+                = new Property<Calculation, Boolean>("Hidden", "Hidden", true, r => r._Value.Hidden);
             private static Property<Calculation, List<Ragtime.Log>> _LogProperty
-                = new Property<Calculation, List<Ragtime.Log>>("Log", "Log", false, r => r._Value.Log, null, null);
+                = new Property<Calculation, List<Ragtime.Log>>("Log", "Log", false, r => r._Value.Log);
             private static Property<Calculation, List<IRefObject>> _SlavesProperty
-                = new Property<Calculation, List<IRefObject>>("Slaves", "Slaves", false, r => r._Value.Slaves, null, null);
+                = new Property<Calculation, List<IRefObject>>("Slaves", "Slaves", false, r => r._Value.Slaves);
             private static Property<Calculation, Guid> _VerProperty
-                = new Property<Calculation, Guid>("Ver", "Ver", true, r => r._Value.Ver, null, null);
+                = new Property<Calculation, Guid>("Ver", "Ver", true, r => r._Value.Ver);
             private static Property<Calculation, Boolean> _KilledProperty
-                = new Property<Calculation, Boolean>("Killed", "Killed", true, r => r._Value.Killed, null, null);
+                = new Property<Calculation, Boolean>("Killed", "Killed", true, r => r._Value.Killed);
             private static Property<Calculation, Discussion> _LastDiscussionMessageProperty
-                = new Property<Calculation, Discussion>("LastDiscussionMessage", "LastDiscussionMessage", false, r => r._Value.LastDiscussionMessage, null, null);
+                = new Property<Calculation, Discussion>("LastDiscussionMessage", "LastDiscussionMessage", false, r => r._Value.LastDiscussionMessage);
             private static Property<Calculation, Int32> _DiscussionMessageCountProperty
-                = new Property<Calculation, Int32>("DiscussionMessageCount", "DiscussionMessageCount", false, r => r._Value.DiscussionMessageCount, null, null);
+                = new Property<Calculation, Int32>("DiscussionMessageCount", "DiscussionMessageCount", false, r => r._Value.DiscussionMessageCount);
             private static Property<Calculation, Int32> _AttachmentsCountProperty
-                = new Property<Calculation, Int32>("AttachmentsCount", "AttachmentsCount", false, r => r._Value.AttachmentsCount, null, null);
+                = new Property<Calculation, Int32>("AttachmentsCount", "AttachmentsCount", false, r => r._Value.AttachmentsCount);
             private static Property<Calculation, Guid> _LabelThumbprintProperty
-                = new Property<Calculation, Guid>("LabelThumbprint", "LabelThumbprint", true, r => r._Value.LabelThumbprint, null, null);
+                = new Property<Calculation, Guid>("LabelThumbprint", "LabelThumbprint", true, r => r._Value.LabelThumbprint);
             private static Property<Calculation, Int32> _EditionProperty
-                = new Property<Calculation, Int32>("Edition", "Edition", true, r => r._Value.Edition, null, null);
+                = new Property<Calculation, Int32>("Edition", "Edition", true, r => r._Value.Edition);
             private static Property<Calculation, DateTimeOffset> _CreateEditionDateProperty
-                = new Property<Calculation, DateTimeOffset>("CreateEditionDate", "CreateEditionDate", true, r => r._Value.CreateEditionDate, null, null);
+                = new Property<Calculation, DateTimeOffset>("CreateEditionDate", "CreateEditionDate", true, r => r._Value.CreateEditionDate);
             private static Property<Calculation, Guid> _CreateEditionUserRefProperty
-                = new Property<Calculation, Guid>("CreateEditionUserRef", "CreateEditionUserRef", true, r => r._Value.CreateEditionUserRef, null, null);
+                = new Property<Calculation, Guid>("CreateEditionUserRef", "CreateEditionUserRef", true, r => r._Value.CreateEditionUserRef);
             private static Property<Calculation, Ragtime.Security.User> _CreateEditionUserProperty
                 = new Property<Calculation, Ragtime.Security.User>("CreateEditionUserRef", "CreateEditionUserRef", false, r => r._Value.CreateEditionUser, null, null, r => new Ragtime.Security.User());
             private static Property<Calculation, Boolean> _IsOldEditionProperty
-                = new Property<Calculation, Boolean>("IsOldEdition", "IsOldEdition", false, r => r._Value.IsOldEdition, null, null);
+                = new Property<Calculation, Boolean>("IsOldEdition", "IsOldEdition", false, r => r._Value.IsOldEdition);
             private static Property<Calculation, Guid> _DraftRefProperty
-                = new Property<Calculation, Guid>("DraftRef", "DraftRef", true, r => r._Value.DraftRef, null, null);
+                = new Property<Calculation, Guid>("DraftRef", "DraftRef", true, r => r._Value.DraftRef);
             private static Property<Calculation, Boolean> _HasDraftProperty
-                = new Property<Calculation, Boolean>("HasDraft", "HasDraft", true, r => r._Value.HasDraft, null, null);
+                = new Property<Calculation, Boolean>("HasDraft", "HasDraft", true, r => r._Value.HasDraft);
             private static Property<Calculation, WayBillState> __StateProperty
-                = new Property<Calculation, WayBillState>("_State", "_State", true, r => r._Value._State, null, null);
+                = new Property<Calculation, WayBillState>("_State", "_State", true, r => r._Value._State);
             private static Property<Calculation, Guid> _CreateUserRefProperty
-                = new Property<Calculation, Guid>("CreateUserRef", "CreateUserRef", true, r => r._Value.CreateUserRef, null, null);
+                = new Property<Calculation, Guid>("CreateUserRef", "CreateUserRef", true, r => r._Value.CreateUserRef);
             private static Property<Calculation, Ragtime.Security.User> _CreateUserProperty
                 = new Property<Calculation, Ragtime.Security.User>("CreateUserRef", "CreateUserRef", false, r => r._Value.CreateUser, null, null, r => new Ragtime.Security.User());
             private static Property<Calculation, DateTimeOffset> _CreateDateProperty
-                = new Property<Calculation, DateTimeOffset>("CreateDate", "CreateDate", true, r => r._Value.CreateDate, null, null);
+                = new Property<Calculation, DateTimeOffset>("CreateDate", "CreateDate", true, r => r._Value.CreateDate);
             private static Property<Calculation, Guid> _ModifyUserRefProperty
-                = new Property<Calculation, Guid>("ModifyUserRef", "ModifyUserRef", true, r => r._Value.ModifyUserRef, null, null);
+                = new Property<Calculation, Guid>("ModifyUserRef", "ModifyUserRef", true, r => r._Value.ModifyUserRef);
             private static Property<Calculation, Ragtime.Security.User> _ModifyUserProperty
                 = new Property<Calculation, Ragtime.Security.User>("ModifyUserRef", "ModifyUserRef", false, r => r._Value.ModifyUser, null, null, r => new Ragtime.Security.User());
             private static Property<Calculation, DateTimeOffset> _ModifyDateProperty
-                = new Property<Calculation, DateTimeOffset>("ModifyDate", "ModifyDate", true, r => r._Value.ModifyDate, null, null);
+                = new Property<Calculation, DateTimeOffset>("ModifyDate", "ModifyDate", true, r => r._Value.ModifyDate);
             private static Property<Calculation, String> _DocNoProperty
-                = new Property<Calculation, String>("DocNo", "DocNo", true, r => r._Value.DocNo, null, null);
+                = new Property<Calculation, String>("DocNo", "DocNo", true, r => r._Value.DocNo);
             private static Property<Calculation, Guid> _DocNo_NumberRefProperty
-                = new Property<Calculation, Guid>("DocNo_NumberRef", "DocNo_NumberRef", true, r => r._Value.DocNo_NumberRef, null, null);
+                = new Property<Calculation, Guid>("DocNo_NumberRef", "DocNo_NumberRef", true, r => r._Value.DocNo_NumberRef);
             private static Property<Calculation, DateTime> _DocDateProperty
-                = new Property<Calculation, DateTime>("DocDate", "DocDate", true, r => r._Value.DocDate, null, null);
+                = new Property<Calculation, DateTime>("DocDate", "DocDate", true, r => r._Value.DocDate);
             private static Property<Calculation, WayBillType> _TypeProperty
-                = new Property<Calculation, WayBillType>("Type", "Type", true, r => r._Value.Type, null, null);
+                = new Property<Calculation, WayBillType>("Type", "Type", true, r => r._Value.Type);
             private static Property<Calculation, Decimal> _TotalSummaProperty
                 = new Property<Calculation, Decimal>
                 (
