@@ -55,7 +55,7 @@ namespace Ragtime.Tests
 			var early = RunPhase(db, host, m => { Steps(m, "MyFirstApplication.Main", 4); m["Ragtime.BusinessAnalisys"].Remove("dbTransitions"); });
 			Assert.Equal(new[] { "1", "2", "3", "4" }, Query(db, "select \"Order\" from \"Ragtime_Data_DbUpgrade\" where \"Order\" > 0 order by 1"));
 			Assert.Contains(early["Log"], a => (string)a["Text"] == "Переход: Main_1_Gallanex(Schema)");
-			Execute(db, "insert into \"doc_WayBill\"(\"Ref\", \"FamilyRef\", \"Presentation\") values ('" + Guid.NewGuid() + "', '" + Guid.NewGuid() + "', 'Накладная 1')");
+			Execute(db, "insert into \"doc_WayBill\"(\"Ref\", \"FamilyRef\", \"Presentation\") values ($1, $2, $3)", Guid.NewGuid(), Guid.NewGuid(), "Накладная 1");
 
 			// all steps, listed out of order: the next start runs 5..9 and the BA steps in order
 			var info = RunPhase(db, host, m => { foreach (var unit in new[] { "MyFirstApplication.Main", "Ragtime.BusinessAnalisys" }) m[unit]["dbTransitions"] = new JArray(((JArray)m[unit]["dbTransitions"]).Reverse()); });
@@ -186,11 +186,15 @@ namespace Ragtime.Tests
 			.Concat(Query(db, "select \"Ref\"::text || \"Ver\"::text from \"Ragtime_Security_User\" order by 1"))
 			.Concat(Query(db, "select count(*)::text from \"Ragtime_Enum_Record\"")));
 
-		static void Execute(string db, string sql)
+		static void Execute(string db, string sql, params object[] values)
 		{
 			using (var connection = Connect(db))
 			using (var command = new Npgsql.NpgsqlCommand(sql, connection))
+			{
+				foreach (var value in values)
+					command.Parameters.Add(new Npgsql.NpgsqlParameter { Value = value });
 				command.ExecuteNonQuery();
+			}
 		}
 
 		static List<string> Query(string db, string sql)
