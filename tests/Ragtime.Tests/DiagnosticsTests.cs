@@ -72,14 +72,39 @@ namespace Ragtime.Tests
 			var before = ((JArray)_Program.Call("Ragtime.Debug.ProfilingSession", "Query")).Select(a => (Guid)a["Id"]).ToArray();
 			_Program.Call("Ragtime.Application", "GetConfig");
 
-			var session = ((JArray)_Program.Call("Ragtime.Debug.ProfilingSession", "Query")).Select(a => (Guid)a["Id"]).Except(before).First();
+			// The latest new one: that of the first Query call is new too.
+			var session = ((JArray)_Program.Call("Ragtime.Debug.ProfilingSession", "Query")).Where(a => !before.Contains((Guid)a["Id"]))
+				.OrderBy(a => (long)a["Started"]).Select(a => (Guid)a["Id"]).Last();
 			Assert.Contains("Profiling Results", _Program.Get("/$profiler/results?id=" + session));
 
 			var blob = (string)_Program.Call("Ragtime.Debug.ProfilingSession", "GetTrace", new { sessionId = session });
 			using (var http = new HttpClient())
 			using (var xlsx = new ZipArchive(new MemoryStream(http.GetByteArrayAsync(_Program.Url + "/ragtime/blob?id=" + blob).Result)))
 			using (var strings = new StreamReader(xlsx.GetEntry("xl/sharedStrings.xml").Open()))
-				Assert.Contains("MethodName", strings.ReadToEnd());
+			{
+				var text = strings.ReadToEnd();
+				// The header, then the Entry and Exit rows of the traced method GetConfig.
+				foreach (var word in new[] { "MethodName", "Entry", "Exit", "Ragtime.ApplicationHandler", "GetConfig" })
+					Assert.Contains(word, text);
+			}
+		}
+
+		[Fact]
+		public void TracedMethodsLeaveEntryExitAndExceptionRecordsInTheTraceFile()
+		{
+			_Program.Call("Ragtime.Application", "GetConfig");
+			// A filter that is no array makes the traced DynamicFilterConverter.ReadJson throw.
+			Assert.Throws<InvalidOperationException>(() => _Program.Call("Ragtime.Debug.ProfilingSession", "Query", new { filter = "bad" }));
+
+			var file = _Program.Get("/$trace?list").Split(';').Max(StringComparer.Ordinal);
+			using (var http = new HttpClient())
+			using (var db = new LiteDB.LiteDatabase(new MemoryStream(Gunzip(http.GetStreamAsync(_Program.Url + "/$trace?file=" + file).Result))))
+			{
+				var records = Trace.Service.GetCollection(db).FindAll().ToList();
+				Assert.Contains(records, a => a.Type == Trace.RecordType.Entry && a.ClassName == "Ragtime.ApplicationHandler" && a.MethodName == "GetConfig");
+				Assert.Contains(records, a => a.Type == Trace.RecordType.Exit && a.ClassName == "Ragtime.ApplicationHandler" && a.MethodName == "GetConfig");
+				Assert.Contains(records, a => a.Type == Trace.RecordType.Exception && a.MethodName == "ReadJson" && a.Code == "538AEF4FEAE7");
+			}
 		}
 	}
 }
