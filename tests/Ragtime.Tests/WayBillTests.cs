@@ -13,12 +13,13 @@ namespace Ragtime.Tests
 	public class WayBillTests : IClassFixture<WayBillTests.WayBillProgram>
 	{
 		/// <summary>
-		/// The program on its own database and Redis keys (host id), so that the database service's
-		/// jobs that other tests of the collection start don't hold its database in service mode.
+		/// The program on its own database and Redis keys (host id) of this test run, so that the database
+		/// service's jobs that other tests of the collection start don't hold its database in service mode,
+		/// and test runs side by side don't drop or write each other's database.
 		/// </summary>
 		public sealed class WayBillProgram : IDisposable
 		{
-			const string Host = "wbtest", Database = "ragtime_wbtest";
+			static readonly string Host = "wbtest_" + Environment.ProcessId, Database = "ragtime_" + Host;
 			public readonly TestProgram Program;
 
 			public WayBillProgram()
@@ -30,7 +31,11 @@ namespace Ragtime.Tests
 				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Host);
 			}
 
-			public void Dispose() => Program.Dispose();
+			public void Dispose()
+			{
+				Program.Dispose();
+				ProgramFixture.NewDatabase(Database, drop: true);
+			}
 		}
 
 		const string WayBillTypeId = "0a5c7cc1-52c3-400a-b0e8-aed6cabfcdb0";
