@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -118,8 +119,14 @@ namespace Ragtime.Tests
 			Program = new TestProgram(Args);
 		}
 
+		/// <summary>Makes the database anew (or drops it); a new one also gets no Redis keys of the host id of its name
+		/// left by an earlier run of the same process id, such as the database job's saved state.</summary>
 		public static void NewDatabase(string name, bool drop = false)
 		{
+			if (!drop)
+				using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
+					foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + name + "]*").ToArray())
+						redis.GetDatabase().KeyDelete(key);
 			using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
 			{
 				db.Open();

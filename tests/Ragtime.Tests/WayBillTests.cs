@@ -19,16 +19,13 @@ namespace Ragtime.Tests
 		/// </summary>
 		public sealed class WayBillProgram : IDisposable
 		{
-			static readonly string Host = "wbtest_" + Environment.ProcessId, Database = "ragtime_" + Host;
+			static readonly string Database = "ragtime_wbtest_" + Environment.ProcessId;
 			public readonly TestProgram Program;
 
 			public WayBillProgram()
 			{
-				using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
-					foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + Host + "]*").ToArray())
-						redis.GetDatabase().KeyDelete(key);
 				ProgramFixture.NewDatabase(Database);
-				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Host);
+				Program = new TestProgram("--ragtime:data:Db:Main:Database=" + Database, "--ragtime:host:Id=" + Database);
 			}
 
 			public void Dispose()
