@@ -146,9 +146,7 @@ namespace Ragtime.Tests
 			foreach (var m in manifests)
 				File.WriteAllText(Path.Combine(folder, m.Key + ".manifest"), m.Value.ToString());
 			// the job runs when the saved manifest date (kept in Redis under the host id) differs
-			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
-				foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + host + "]*").ToArray())
-					redis.GetDatabase().KeyDelete(key);
+			ProgramFixture.ClearHost(host);
 			try
 			{
 				using (var program = new TestProgram(folder, new[] { "--ragtime:data:Db:Main:Database=" + db, "--ragtime:host:Id=" + host }))

@@ -124,9 +124,7 @@ namespace Ragtime.Tests
 		public static void NewDatabase(string name, bool drop = false)
 		{
 			if (!drop)
-				using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
-					foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + name + "]*").ToArray())
-						redis.GetDatabase().KeyDelete(key);
+				ClearHost(name);
 			using (var db = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Database=postgres;Username=ragtime;Password=ragtime"))
 			{
 				db.Open();
@@ -135,6 +133,14 @@ namespace Ragtime.Tests
 					using (var command = new Npgsql.NpgsqlCommand(sql, db))
 						command.ExecuteNonQuery();
 			}
+		}
+
+		/// <summary>Deletes the program's keys in Redis under the host id given.</summary>
+		public static void ClearHost(string host)
+		{
+			using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect("localhost,allowAdmin=true"))
+				foreach (var key in redis.GetServer(redis.GetEndPoints()[0]).Keys(pattern: "[[]" + host + "]*").ToArray())
+					redis.GetDatabase().KeyDelete(key);
 		}
 
 		public void Dispose()
