@@ -40,7 +40,7 @@ namespace Ragtime.Private {
     [Ragtime.DataService.Method("GetByNodeId_0a5c7cc152c3400ab0e8aed6cabfcdb0")] //13
     public static void GetByNodeId(Ragtime.DataService.Call call) {
       var nodeIds = call.GetParam<System.String[]>("nodeIds");
-      var table = WayBill.Table();
+      var table = WayBill.PermittedRecords(true);
       var result = table.Where(TableViewer.NodeId.GetFilter<WayBill>(nodeIds)).ToArray();
       call.SetResult(result);
     }
