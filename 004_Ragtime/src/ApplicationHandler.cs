@@ -49,15 +49,17 @@ namespace Ragtime
         {
             Application.InitializeUnits();
             // Units are started after the database job completes, so start handlers never run
-            // against a database that is still being checked. A faulted job still leads to the
-            // continuation, because ContinueWith runs on any outcome.
+            // against a database that is still being checked. Start does not wait for the job. A
+            // faulted job leaves units and the scheduler unstarted; its error, like one from
+            // StartUnits, is written to standard error and the trace by Utils.Forget.
             var t = SkipDbInitialization ? Task.FromResult(0) : InitializeDb();
-            t.ContinueWith(_ =>
+            Utils.Forget(t.ContinueWith(_ =>
                 {
+                    _.GetAwaiter().GetResult();
                     Application.StartUnits();
                     Scheduler.Enable();
                 }
-            );
+            ));
         }
 
         public Task Stop()
