@@ -46,7 +46,7 @@ namespace Ragtime
         public Guid Set(Stream value)
         {
             WriteInfo();
-            using (var file = File.OpenWrite(this.GetDataFileName()))
+            using (var file = File.Create(this.GetDataFileName()))
             {
                 value.CopyTo(file);
             }
@@ -57,7 +57,7 @@ namespace Ragtime
         public Guid Set(Action<Stream> writeAction)
         {
             WriteInfo();
-            using (var file = File.OpenWrite(this.GetDataFileName()))
+            using (var file = File.Create(this.GetDataFileName()))
             {
                 writeAction(file);
             }
@@ -95,6 +95,8 @@ namespace Ragtime
         public T Open<T>(Func<Stream, T> action, bool throwException = true)
         {
             T result;
+            if (!throwException && !File.Exists(this.GetDataFileName()))
+                return default(T);
             using (var file = File.OpenRead(this.GetDataFileName()))
             {
                 result = action(file);
