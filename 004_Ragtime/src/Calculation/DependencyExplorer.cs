@@ -23,6 +23,7 @@ namespace Ragtime.Calculation
 
             // Ghost properties are calculated ones never seen as affected while learning, so their
             // values are always included rather than trusted to be up to date.
+            if (_Rules != null)
             foreach (var ghost in _Rules.GetGhosts())
             {
                 foreach (var value in _Root.ListAllValues(ghost))
