@@ -67,20 +67,19 @@ public static class Service
       {
         var key = Key(id);
 
-        // Edits the cached dictionary in place under the per-id lock; an existing item keeps its
-        // old values, and the new values only apply to an item not yet present.
+        // Edits a copy of the cached dictionary under the per-id lock, so trees built from the
+        // previous dictionary are left untouched; the item always gets the new values.
         var items = MemoryCache.Get<IDictionary<Guid, TreeItem>>(key);
         if (items != null)
         {
-          if (!items.TryGetValue(itemRef, out var item))
+          items = new Dictionary<Guid, TreeItem>(items);
+
+          var item = new TreeItem()
           {
-            item = new TreeItem()
-            {
-              ParentRef = parentRef,
-              IsFolder = isFolder,
-              CanHaveChildren = canHaveChildren,
-            };
-          }
+            ParentRef = parentRef,
+            IsFolder = isFolder,
+            CanHaveChildren = canHaveChildren,
+          };
 
           items[itemRef] = item;
         }
