@@ -58,7 +58,7 @@ namespace Ragtime.DataPort.Excel
 					case "System.Char":			fetch = r=>              r.ReadChar   (); break;
 					// Dates outside the years 1900 to 9999 are read as null.
 					case "System.DateTime":		fetch = r=> (object)r._ReadDateTime           (); break;
-					case "System.DateOffset":	fetch = r=> (object)r._ReadDateTimeOffset      (); break;
+					case "System.DateTimeOffset":	fetch = r=> (object)r._ReadDateTimeOffset      (); break;
 					// TimeSpan arrives as a raw Int64. With a time format it is divided by the
 					// number of milliseconds in a day, so 43200000 becomes 0.5.
 					case "System.TimeSpan":		fetch = r=>              r.ReadInt64  (); break;
