@@ -123,6 +123,7 @@ public class Serializer<T>
     public override void Complete(T row)
       {
       _Value = _Getter(row);
+      _Presentation = null;
       if (_Value != null)
         _Presentation = Presentation.Service.Get(_TypeId, _Value);
       }
@@ -236,6 +237,7 @@ public class Serializer<T>
     /// </summary>
     public override void Complete(T row)
       {
+      _Value = null;
       var uid = (Guid?)_Getter(row);
       if (uid.HasValue)
         {
@@ -325,6 +327,7 @@ public class Serializer<T>
     public override void Complete(T row)
       {
       _Ref = (Guid?)_Getter(row);
+      _Presentation = null;
       if (_Ref != null)
         {
         if (_TypeGetter != null)
