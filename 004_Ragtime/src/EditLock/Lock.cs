@@ -47,6 +47,7 @@ namespace Ragtime.EditLock {
         public static Ragtime.EditLock.Lock Obtain(string key, string target) {
             Ragtime.EditLock.Lock lockValue;
             Ragtime.EditLock.Lock foundValue = null;
+            lock (_ByKey) {
             if (_ByKey.TryGetValue(key, out foundValue)) {
                 if (foundValue.Outdated) {
                     Remove(foundValue);
@@ -66,6 +67,7 @@ namespace Ragtime.EditLock {
                     };
                 Add(foundValue);
                 lockValue = foundValue.Clone();
+            }
             }
             return lockValue;
         }
