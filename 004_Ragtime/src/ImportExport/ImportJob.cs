@@ -153,6 +153,8 @@ namespace Ragtime.ImportExport
 
 			var typeValue = (string)content["$type"];
 			var type = Type.GetType(typeValue);
+			if (!typeof(IImportable).IsAssignableFrom(type))
+				throw new InvalidOperationException("Недопустимый тип: " + typeValue);
 
 			var entity = System.Activator.CreateInstance(type) as IImportable;
 
