@@ -218,6 +218,10 @@ namespace Ragtime.RefObject
 				var isCommentParsingOnlyChange = !isNew && getDiff().GetQuery().Ignore(
 					Metadata.Fields
 						.Where(a => a.Name != CommentMetadata.Name)
+						.ToArray()).Modified()
+					&& !getDiff().GetQuery().Ignore(
+					Metadata.Fields
+						.Where(a => new[] { CommentMetadata.Name, VerMetadata.Name, CreateDateMetadata.Name, ModifyUserRefMetadata.Name, ModifyDateMetadata.Name, PresentationMetadata.Name, LookupTextMetadata.Name, OwnerPresentationMetadata.Name, data.Data2 == null ? DataMetadata.Name : null }.Contains(a.Name))
 						.ToArray()).Modified();
 							
 				ApplicationError.ThrowIf(!data.Draft && (isNew || !isCommentParsingOnlyChange), "Вы пытаетесь изменить вложение, не являющееся черновиком. Это невозможно.");
