@@ -106,7 +106,11 @@ namespace Ragtime.RefObject
                         return false;
                     }
 
-                    if (doc is IHasEditions edition && edition.HasDraft) return false;
+                    if (doc is IHasEditions edition && edition.HasDraft)
+                    {
+                        EditLock.Lock.Release(@lock.Id);
+                        return false;
+                    }
 
                     bool transitionIsHidden = false;
                     try
