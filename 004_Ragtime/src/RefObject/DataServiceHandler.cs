@@ -370,6 +370,7 @@ namespace Ragtime.RefObject
 
                 if (entity != null)
                 {
+                    CheckCanView(entity as IRefObject);
                     job.SetTitle(entity.Presentation);
                     job.Run().Forget();
                     job.Add(entity as IExportable);
@@ -379,13 +380,18 @@ namespace Ragtime.RefObject
             {
                 var md = Cataloque.GetItem<IMetadataObject>(typeId);
                 job.SetTitle(md.Ui.CaptionPlural);
-                job.Run().Forget();
 
                 foreach (Guid @ref in refs)
                 {
                     IReferencable entity = Data.TryGet(typeId, @ref);
-                    if (entity != null) job.Add(entity as IExportable);
+                    if (entity != null)
+                    {
+                        CheckCanView(entity as IRefObject);
+                        job.Add(entity as IExportable);
+                    }
                 }
+
+                job.Run().Forget();
             }
 
             job.CompleteAdding();
