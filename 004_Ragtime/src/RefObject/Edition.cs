@@ -70,6 +70,7 @@ namespace Ragtime.RefObject
             var snapshot = Edition
                 .Records()
                 .Where(_ => _.OwnerTypeId == typeId && _.OwnerExternalRef == externalRef)
+                .OrderByDescending(_ => _.N)
                 .Select(_ => _.Snapshot)
                 .FirstOrDefault();
 
