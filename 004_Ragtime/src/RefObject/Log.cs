@@ -215,9 +215,9 @@ namespace Ragtime.RefObject
             /// <param name="op">Operation code (null to get all records)</param>
             public static Ragtime.Log[] GetLog(IRefObject entity, string op = null)
             {
-                // Matches by Ref and returns records ordered by Date, oldest first. A null op
+                // Matches by FamilyRef and returns records ordered by Date, oldest first. A null op
                 // returns every operation.
-                var q = Ragtime.Log.Records().Where(a => a.ObjectRef == entity.Ref);
+                var q = Ragtime.Log.Records().Where(a => a.ObjectRef == entity.FamilyRef);
                 if (op != null)
                     q = q.Where(a => a.Op == op);
                 q = q.OrderBy(a => a.Date);
