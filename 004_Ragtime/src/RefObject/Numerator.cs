@@ -87,10 +87,10 @@ namespace Ragtime.RefObject {
       if(p.Length == 2 && p.Any(a => a != string.Empty)) {
         var pattern = string.Empty;
         if(p[0] != string.Empty)
-          pattern += p[0];
+          pattern += Regex.Escape(p[0]);
         pattern += @"(?<number>\d+)";
         if(p[1] != string.Empty)
-          pattern += p[1];
+          pattern += Regex.Escape(p[1]);
         pattern = "^" + pattern + "$";
         // Regex.Match throws RegexMatchTimeoutException if matching takes longer than 150 ms.
         var match = Regex.Match(fullNumber, pattern, RegexOptions.None, TimeSpan.FromMilliseconds(150));
@@ -370,6 +370,8 @@ namespace Ragtime.RefObject {
             numeratorData = l[0];
             var number = numeratorData.Number;
             var fullNumber = getFullNumber(number);
+            while(_FormatNumber(number) != fullNumber)
+              number++;
             numeratorData.Number = number;
             numeratorData.FullNumber = fullNumber;
             numeratorData.IsFree = false;
@@ -396,6 +398,8 @@ namespace Ragtime.RefObject {
             max = _Metadata.InitialValue;
           var number = max;
           var fullNumber = getFullNumber(number);
+          while(_FormatNumber(number) != fullNumber)
+            number++;
           numeratorData = new NumeratorData {
             NumeratorId = _Metadata.Id,
             Number = number,
