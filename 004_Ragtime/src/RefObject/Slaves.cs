@@ -111,17 +111,20 @@ namespace Ragtime.RefObject
 			/// the hierarchy would recurse without end.
 			/// </summary>
 			public static void AfterStoreSlave(Guid masterTypeId, Guid masterRef, IRefObject slaveEntity)
+				=> AfterStoreSlave(masterTypeId, masterRef, slaveEntity, true);
+			private static void AfterStoreSlave(Guid masterTypeId, Guid masterRef, IRefObject slaveEntity, bool direct)
 			{
 				var type = Cataloque.GetType(masterTypeId, false);
 				if(type == null)
 					return;
 				var evt = StaticReflection.GetStaticFieldValue<Event<StoreSlaveEventHandler<Guid>>>(type, "AfterStoreSlave");
 				evt?.Delegate?.Invoke(masterRef, slaveEntity);
-				Slaves.Hierarchy.Update(slaveEntity.GetMetadata().Id, slaveEntity.Ref, new TypedRef(masterRef, masterTypeId));
+				if(direct)
+					Slaves.Hierarchy.Update(slaveEntity.GetMetadata().Id, slaveEntity.Ref, new TypedRef(masterRef, masterTypeId));
 				var m1 = Slaves.Hierarchy.GetMaster(masterTypeId, masterRef);
 				// An empty TypedRef, cached when no master exists, ends the recursion.
 				if(m1 != null && m1.TypeId != Guid.Empty && m1.Ref != Guid.Empty)
-					AfterStoreSlave(m1.TypeId, m1.Ref, slaveEntity);
+					AfterStoreSlave(m1.TypeId, m1.Ref, slaveEntity, false);
 			}
 			delegate TypedRef dGetMaster(Guid @ref);
 			public static TypedRef GetMaster(Guid typeId, Guid @ref)
