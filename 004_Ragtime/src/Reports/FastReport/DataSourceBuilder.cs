@@ -58,6 +58,9 @@ namespace Ragtime.Reports.FastReport
         /// </summary>
         private void Fill(ITableLike table, Column dataSource)
         {
+            if (!_Path.Add(table))
+                return;
+
             foreach (Column column in dataSource.Columns)
             {
                 Type type = column.PropDescriptor.PropertyType;
@@ -120,6 +123,8 @@ namespace Ragtime.Reports.FastReport
                     Fill(refTable, child, true);
                 }
             }
+
+            _Path.Remove(table);
         }
 
 
@@ -190,5 +195,6 @@ namespace Ragtime.Reports.FastReport
 
         private Dictionary _Dictionary;
         private Dictionary<Type, ITableLike> _Tables;
+        private HashSet<ITableLike> _Path = new HashSet<ITableLike>();
     }
 }
