@@ -340,7 +340,7 @@ namespace Ragtime.Reports.FastReport
                     if (band == null)
                         return depth;
 
-                    if (!bandHierarchy.TryGetValue(band, out var parent))
+                    if (!bandHierarchy.TryGetValue(band, out var parent) || parent == null)
                         return depth;
 
                     depth++;
