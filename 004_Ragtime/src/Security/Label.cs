@@ -82,7 +82,7 @@ namespace Ragtime.Security
 		{
 			protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
 			{
-				return base.CreateProperties(typeof(GuardedEntity), memberSerialization);
+				return base.CreateProperties(typeof(GuardedEntity).IsAssignableFrom(type) ? typeof(GuardedEntity) : type, memberSerialization);
 			}
 		}
 
