@@ -872,6 +872,7 @@ namespace Ragtime.Settings
             bool CompareStoredSettings(StoredSettings a, StoredSettings b)
             {
                 bool result = false;
+                if (a == null || b == null) return _Result.Set(Metadata, a != b);
                 result |= _Result.Set(Metadata.Fields.GetGetter("Ref"), a.Ref != b.Ref);
                 result |= _Result.Set(Metadata.Fields.GetGetter("FamilyRef"), a.FamilyRef != b.FamilyRef);
                 result |= _Result.Set(Metadata.Fields.GetGetter("Presentation"), a.Presentation != b.Presentation);
