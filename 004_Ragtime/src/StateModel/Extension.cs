@@ -216,6 +216,8 @@ namespace Ragtime.StateModel
 		[Ui]
 		public static void Remove(Guid typeId, int state)
 		{
+			new StateModelGuard().CheckPermission(new UpdateAction());
+
 			var extension=Records().Where(_=>_.TypeId==typeId && _.State==state).FirstOrDefault();
 			if(extension!=null)
 			{
