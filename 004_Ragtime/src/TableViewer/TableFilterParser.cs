@@ -286,6 +286,7 @@ namespace Ragtime.TableViewer
             if (parts.Length > 5) second = parts[5];
 
             // Year 0 signals an empty or unparseable value and maps to the type's MinValue.
+            type = Nullable.GetUnderlyingType(type) ?? type;
             if (year == 0)
             {
                 if (type == typeof(DateTimeOffset)) return DateTimeOffset.MinValue;
