@@ -27,6 +27,7 @@ namespace Ragtime.BusinessAnalisys
 
             // Any new element invalidates earlier results, so the next Get* call reruns Analyze.
             Reset();
+            _Actions = null;
             _Elements.Add(value);
         }
         public void AddSeed(IElement element)
@@ -41,8 +42,8 @@ namespace Ragtime.BusinessAnalisys
         {
             if (_InData == null)
                 Analyze();
-            // Throws KeyNotFoundException for an element that is neither added nor an end of an
-            // added element's out flow.
+            // Throws KeyNotFoundException for an element that is neither added nor an out flow of
+            // an added element or an end of one.
             return _InData[element];
         }
         public IReadOnlyList<IDocState> GetResultData(IElement element)
@@ -97,6 +98,7 @@ namespace Ragtime.BusinessAnalisys
                 init(element);
                 foreach (var outFlow in element.OutFlows)
                 {
+                    init(outFlow);
                     init(outFlow.To);
                     init(outFlow.From);
                 }
@@ -232,8 +234,8 @@ namespace Ragtime.BusinessAnalisys
 
             if (_Actions == null)
             {
-                // Actions are loaded once for all element refs on first use and cached for the
-                // lifetime of this instance, including across Reset.
+                // Actions are loaded once for all element refs on first use and cached until the
+                // next AddElement, including across Reset.
                 var refs = _Elements.Select(a => a.Ref).Where(a => a != Guid.Empty).Distinct().ToArray();
                 _Actions =
                     DocAction.Records().Where(_ => refs.Contains(_.OwnerRef))
