@@ -137,9 +137,9 @@ namespace Ragtime.BusinessAnalisys.Bpmn
 
                 var xe = _XElements[dbTerm.Id];
                 var procleRef = (string)xe.Attribute("processRef");
-                // A participant without processRef is stored under a null key, and the dictionary
-                // throws ArgumentNullException.
-                _UnitByProcessId[procleRef] = dbTerm;
+                // A participant without processRef has no process to map its unit to.
+                if (procleRef != null)
+                    _UnitByProcessId[procleRef] = dbTerm;
             }
         }
 
