@@ -184,6 +184,7 @@ namespace Ragtime.BusinessAnalisys
                 // cost grows with the whole register.
                 foreach( var process in Records().ToArray() )
                 {
+                    if( process.Operation == null ) continue;
                     foreach( var terminal in process.Operation.GetTerminals( true, false ) )
                     {
                         if( terminal is Operation operation ) 
@@ -396,7 +397,7 @@ namespace Ragtime.BusinessAnalisys
             // is evicted.
             Operation.AfterStoreSlave += ( @ref, e ) => _Cache.Remove( GetRootOperation_Key( @ref ) );
             Ragtime.RefObject.Edition.AfterWrite += records => { if( records.Any( a => a.OwnerTypeId == Metadata.Id ) ) _Cache.Remove( GetProcessFromOldEditions_Key() ); };
-            Ragtime.RefObject.Edition.AfterDelete += filter => { if( filter.OwnerTypeId.Value == Metadata.Id ) _Cache.Remove( GetProcessFromOldEditions_Key() ); };
+            Ragtime.RefObject.Edition.AfterDelete += filter => { if( !filter.OwnerTypeId.HasValue || filter.OwnerTypeId.Value == Metadata.Id ) _Cache.Remove( GetProcessFromOldEditions_Key() ); };
         }
     }
 }
