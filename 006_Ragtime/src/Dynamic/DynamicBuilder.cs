@@ -79,14 +79,14 @@ namespace Ragtime.Dynamic
 		{
 			// A null value array appends the text unchanged; paramTypes must be null or at least
 			// as long as paramValues.
-			for (int i = 0; i < paramValues?.Length; i++)
+			for (int i = (paramValues?.Length ?? 0) - 1; i >= 0; i--)
 				value = value.Replace("@" + i, AddParameter(paramTypes?[i], paramValues?[i]));
 			_Text.Append(value);
 		}
 
 		public void _AppendLine(string value, Type[] paramTypes, object[] paramValues)
 		{ 
-			for(int i = 0; i < paramValues?.Length; i++)
+			for(int i = (paramValues?.Length ?? 0) - 1; i >= 0; i--)
 				value = value.Replace("@" + i, AddParameter(paramTypes?[i], paramValues?[i]));
 			_Text.AppendLine(value);
 		}
