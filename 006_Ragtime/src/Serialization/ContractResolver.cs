@@ -69,10 +69,10 @@ namespace Ragtime.Serialization
 			foreach(var provider in KnownPropertyProviders)
 				result.AddRange(provider(metadata, _Settings) ?? Enumerable.Empty<JsonProperty>());
 			
-			// Readonly blanks every property here, including those added by providers.
+			// Readonly makes every property here non-writable, including those added by providers.
 			if (_Settings.Readonly)
 				foreach (var a in result)
-					a.Readable = false;
+					a.Writable = false;
 			return result;
 		}
 
