@@ -104,8 +104,7 @@ namespace Ragtime
                 // Fields have no accessor method, so a DynamicMethod that loads the field is
                 // emitted instead.
                 var getter = CreateGetterMethod(field);
-                // The emitted method declares one parameter of the reflected type, while Func<T>
-                // has none.
+                // For a static field the emitted method declares no parameters, matching Func<T>.
                 var accessor = getter.CreateDelegate(delegateType);
                 Func<T> getter2 = () => {
                     dynamic value = ((dynamic)accessor).Invoke();
@@ -153,6 +152,7 @@ namespace Ragtime
         {
             var bindings = BindingFlags.Public | BindingFlags.NonPublic;
             if (@static) bindings |= BindingFlags.Static;
+            else bindings |= BindingFlags.Instance;
 
             IEnumerable<MethodInfo> methods = type.GetMethods(bindings)
                 .Where(a => a.Name == name && a.IsStatic == @static);
@@ -160,12 +160,14 @@ namespace Ragtime
             if (typeArgs == null || typeArgs.Length == 0)
                 methods = methods.Where(a => a.GetGenericArguments().Length == 0);
             else
-                methods = methods.Where(a => a.GetGenericArguments().Length == typeArgs.Length);
+                methods = methods.Where(a => a.GetGenericArguments().Length == typeArgs.Length)
+                    .Select(a => a.MakeGenericMethod(typeArgs));
 
             var delegateParamTypes = delegateType.GetMethod("Invoke")
                 .GetParameters()
                 .Select(a => a.ParameterType)
                 .ToArray();
+            if (!@static) delegateParamTypes = delegateParamTypes.Skip(1).ToArray();
 
             // A parameterless delegate matches only parameterless methods; otherwise parameter
             // types must match exactly, with no variance or conversions.
@@ -217,7 +219,7 @@ namespace Ragtime
         private static MethodInfo CreateGetterMethod(FieldInfo field)
         {
             var name = field.ReflectedType.FullName + ".get_" + field.Name;
-            var method = new DynamicMethod(name, field.FieldType, new Type[] { field.ReflectedType }, restrictedSkipVisibility: true);
+            var method = new DynamicMethod(name, field.FieldType, field.IsStatic ? Type.EmptyTypes : new Type[] { field.ReflectedType }, restrictedSkipVisibility: true);
             ILGenerator gen = method.GetILGenerator();
 
             if (field.IsStatic)
