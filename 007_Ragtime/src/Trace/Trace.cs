@@ -248,7 +248,12 @@ namespace Ragtime.Trace
 			if(record == null)
 				return;
 			
-			_Queue?.Add(record);
+			try
+			{
+				_Queue?.Add(record);
+			}
+			catch(InvalidOperationException)
+			{}
 			_Local.Value?.Add(record);
 		}
 		
@@ -349,9 +354,9 @@ namespace Ragtime.Trace
 
 				_Writer = Task.Run( () =>
 				{
-					// The writer reads _Queue when it starts, so it relies on that field still
-					// holding the new queue at that moment.
-					var q = _Queue;
+					// The writer drains the queue created by this checkpoint, whatever _Queue
+					// holds by the time it starts.
+					var q = newQueue;
 
 					foreach(var record in q.GetConsumingEnumerable())
 					{
