@@ -123,6 +123,8 @@ namespace Ragtime
 
         if(Method.IsStatic)
           flags |= BindingFlags.Static;
+        else
+          flags |= BindingFlags.Instance;
 
         mi = Method.DeclaringType.GetMethod(Method.Name + "Trace", flags);
         // A null result is cached too, so each method is looked up only once.
