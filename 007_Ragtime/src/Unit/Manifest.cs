@@ -207,6 +207,8 @@ namespace Ragtime.Unit {
 				AddArrayPart(taggedClasses, part.TaggedClasses);
 				AddArrayPart(managers, part.SettingsManagers);
 				AddArrayPart(itemFormExtensions, part.ItemFormExtensions);
+				AddArrayPart(sideEffects, part.SideEffects);
+				AddArrayPart(dynamics, part.Dynamics);
 			}
 
 			var result = new Manifest {
