@@ -172,7 +172,7 @@ namespace Ragtime.Data.DbUpgrade
             DD.CreateIndex(table, "ByExternalRef", new[] { field }, unique: false);
 
             // Copies each row's Ref into ExternalRef, so existing rows get a value right away.
-            Database.Execute($"UPDATE {Provider.Ident(table)} SET ExternalRef = CAST(Ref As {Provider.GetColumnType(c).Type})");
+            Database.Execute($"UPDATE {Provider.Ident(table)} SET {Provider.Ident("ExternalRef")} = CAST({Provider.Ident("Ref")} As {Provider.GetColumnType(c).Type})");
         }
 
         public void RemovExternalRef()
