@@ -73,9 +73,9 @@ namespace Ragtime.Dev.AccReg {
             var sums = (from p in query group p by 1 into g select new {{
               __Count = g.Count(),
               {LINES(totalsFields, f => $"{f.Name} = g.Sum(f => f.{f.Name})", ",")}
-            }}).First();
-            result.Count = sums.__Count;
-            {LINES(totalsFields, f => $"result.Sums.Add(new Ragtime.ViewModel.SumItem {{ Name=`{f.Name}`, Value=(double)sums.{f.Name} }});")}
+            }}).FirstOrDefault();
+            result.Count = sums?.__Count ?? 0;
+            {LINES(totalsFields, f => $"result.Sums.Add(new Ragtime.ViewModel.SumItem {{ Name=`{f.Name}`, Value=(double)(sums?.{f.Name} ?? 0) }});")}
         ");
       };
     }
