@@ -64,7 +64,7 @@ namespace Ragtime.Dev
 
         // The null guard is still needed because the null rule may not be Auto.
         if (f.Rules.Trim && type.IsString)
-          WriteLine($"if({targetField} != null) {targetField} = {targetField}.trim();");
+          WriteLine($"if({targetField} != null) {targetField} = {targetField}.Trim();");
 
         if (f.Rules.Granularity != DateGranularity.Max && type.IsDateTime)
           WriteLine($"if({targetField}.IsNotNull()) {targetField} = {targetField}.Truncate(Ragtime.DateGranularity.{f.Rules.Granularity});");
