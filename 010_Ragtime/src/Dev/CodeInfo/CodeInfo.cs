@@ -196,6 +196,7 @@ namespace Ragtime.Dev.CodeInfo
         private Type Run(ITypeSymbol symbol, bool nested)
         {
             if (symbol == null) return null;
+            if (nested && (GetInternalName(symbol) == "System.Object" || GetInternalName(symbol) == "System.Array")) return null;
 
             // Results are cached per project by full display name, so recursive references to a
             // type already being built reuse the cached entry.
