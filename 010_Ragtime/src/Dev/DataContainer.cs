@@ -13,9 +13,9 @@ namespace Ragtime.Dev
 		/// Newtonsoft calls these ShouldSerialize methods by convention; an empty Data object or
 		/// dependency list is left out of the JSON.
 		/// </summary>
-		public bool ShouldSerializeData() => Data.Count > 0;
+		public bool ShouldSerializeData() => Data?.Count > 0;
 
-		public bool ShouldSerializeDependencies() => Dependencies.Length > 0;
+		public bool ShouldSerializeDependencies() => Dependencies?.Length > 0;
 
 		public class FileReference
 		{
