@@ -132,9 +132,11 @@ partial void DoClose();
               var sums = (from p in query group p by 1 into g select new {{
                 __Count = g.Count(),
                 {LINES(sumFields, f => $"{f.Name} = g.Sum(f => f.{f.Name})", ",")}
-              }}).First();
+              }}).FirstOrDefault();
+              if (sums != null) {{
               result.Count = sums.__Count;
               {LINES(sumFields, f => $"result.Sums.Add(new Ragtime.ViewModel.SumItem {{ Name=`{f.Name}`, Value=(double)sums.{f.Name} }});")}
+              }}
 
             }}
             finally {{
