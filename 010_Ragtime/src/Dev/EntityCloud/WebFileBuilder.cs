@@ -45,9 +45,9 @@ namespace Ragtime.Dev.EntityCloud
         }}
       ");
 
-            // A show function is emitted only for parts whose type is a reference object, yet the
-            // form's part markup always calls show{part.Name}, so the generated script relies on
-            // it existing for each part.
+            // A show function is emitted for every part, since the form's part markup always calls
+            // show{part.Name}; only parts whose type is a reference object open the item, the
+            // others get an empty function.
             foreach (var part in this.@_.Metadata.Parts)
             {
                 var type = this.@_.PartType(part);
@@ -56,6 +56,13 @@ namespace Ragtime.Dev.EntityCloud
                     WriteLine($@"
             export async function show{part.Name}(row: any) {{
               await {Lib.Ragtime.Form.showItem}(`{type.MetadataId}`, row.Ref);
+            }}
+          ");
+                }
+                else
+                {
+                    WriteLine($@"
+            export async function show{part.Name}(row: any) {{
             }}
           ");
                 }
