@@ -87,7 +87,7 @@ namespace Ragtime.Dev.HistoryReg
         /// <summary>Получаем значение на указанную дату, или null</summary>
         public static {@_.Metadata.Name} TryGet({paramsDecl}, DateTime period, DateGranularity granularity = DateGranularity.{@_.Metadata.DefaultGranularity}) {{
           period = global::Ragtime.DateUtils.Truncate(period, granularity);
-          return Table().Where(_ => {eq}).Where(_ => _.Period < period).OrderByDescending(_ => _.Period).FirstOrDefault();
+          return Table().Where(_ => {eq}).Where(_ => _.Period <= period).OrderByDescending(_ => _.Period).FirstOrDefault();
         }}
 
         /// <summary>Получаем значение на указанную дату, или Exception</summary>
