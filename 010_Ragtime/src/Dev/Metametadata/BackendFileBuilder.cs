@@ -45,16 +45,16 @@ namespace Ragtime.Dev.Metametadata
             var basePart = _.Types.Contains(type.BaseType) ? ": " + type.BaseType.Name : "";
 
             var flags = BindingFlags.Public | BindingFlags.Instance;
-            var baseProperties = new HashSet<string>(type.BaseType?.GetProperties(flags).Select(b => b.Name) ?? Array.Empty<string>());
+            var baseProperties = basePart == "" ? new HashSet<string>() : new HashSet<string>(type.BaseType?.GetProperties(flags).Select(b => b.Name) ?? Array.Empty<string>());
 
             GeneratedCodeAttribute();
             using (WriteBlock($@"public partial class {type.Name}{basePart}", " {", "}"))
             {
-                // Only DataMember properties declared on this type and not on the base are
-                // written, so inherited members are not repeated.
+                // Only DataMember properties declared on this type and not on a generated base
+                // are written, so inherited members are not repeated.
                 var properties = type.GetProperties(flags)
                   .Where(b => b.GetCustomAttributes(false).OfType<DataMemberAttribute>().Any())
-                  .Where(b => b.DeclaringType == type)
+                  .Where(b => basePart == "" || b.DeclaringType == type)
                   .Where(b => !baseProperties.Contains(b.Name));
 
                 foreach (var p in properties)
