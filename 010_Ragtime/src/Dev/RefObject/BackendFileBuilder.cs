@@ -152,7 +152,7 @@ namespace Ragtime.Dev.RefObject {
 
     Action DoGetStat(ITableLike entity) => () => {
       // The query groups every row under the constant key 1, so a single group yields the count
-      // and one sum per total field. First throws on an empty result.
+      // and one sum per total field. An empty result yields no group, which reads as zero.
       var totals = entity.Fields.Where(f=>@_.GetTotals(f)).ToArray();
       WriteLine(@$"
             var filter = call.TryGetParam<global::Ragtime.TableViewer.TableFilter<global::{entity.FullName}>>(""filter"");
@@ -166,9 +166,9 @@ namespace Ragtime.Dev.RefObject {
             var sums = (from p in query group p by 1 into g select new {{
               __Count = g.Count(),
               {LINES(totals, f=> $@"{f.Name} = g.Sum(f => f.{f.Name})", ",")}
-            }}).First();
-            result.Count = sums.__Count;
-            {LINES(totals, f => $@"result.Sums.Add(new Ragtime.ViewModel.SumItem {{ Name=`{f.Name}`, Value=(double)sums.{f.Name} }});")}
+            }}).FirstOrDefault();
+            result.Count = sums?.__Count ?? 0;
+            {LINES(totals, f => $@"result.Sums.Add(new Ragtime.ViewModel.SumItem {{ Name=`{f.Name}`, Value=(double)(sums?.{f.Name} ?? 0) }});")}
         ");
     };
 
