@@ -84,8 +84,8 @@ namespace Ragtime.Dev.RefObject  {
     /// Every handler is registered under the tag "Numerator".
     /// </summary>
     private void Init() {
-      // Revive and MakeNew clear only the reference, so the next complete registers a number
-      // again. OnComplete skips killed entities; a user-typed number is registered as is,
+      // Revive clears only the reference and MakeNew clears the reference and the number, so the
+      // next complete registers a number again. OnComplete skips killed entities; a user-typed number is registered as is,
       // otherwise the next one is taken, and it runs only while the reference is empty, so a
       // number is assigned once.
       WriteLine($@"
@@ -113,7 +113,7 @@ namespace Ragtime.Dev.RefObject  {
             ")}
           }}, ""Numerator"");
           OnMakeNew.Add((e, sourceRef) => {{
-            {LINES(_.Metadata.NumeratedFields, field => $"e.{field.Name}_NumberRef = Guid.Empty;")}
+            {LINES(_.Metadata.NumeratedFields, field => $"e.{field.Name}_NumberRef = Guid.Empty; e.{field.Name} = null;")}
           }}, ""Numerator"");
         }}
       ");
