@@ -123,16 +123,16 @@ namespace Ragtime.Dev.RmPd {
         }
 
         /// <summary>
-        /// Appends one ".Parent" per ownership step from the field's table up to entity. Example: a
+        /// Appends one ".Parent" per ownership step from entity up to the field's table. Example: a
         /// field of the root read from a second-level table gives "_.Parent.Parent.Name".
         /// </summary>
         string FieldPath(FieldBase field, string context, ITableLike entity) {
             var result = context;
             {
-                var tbl = field.GetTable() as Item;
-                // The loop relies on entity being an owner of the field's table; otherwise
+                var tbl = entity as Item;
+                // The loop relies on the field's table being an owner of entity; otherwise
                 // GetOwner eventually leaves the chain without reaching it.
-                while (!ReferenceEquals(tbl, entity)) {
+                while (!ReferenceEquals(tbl, field.GetTable())) {
                     result += ".Parent";
                     tbl = tbl.GetOwner();
                 }
