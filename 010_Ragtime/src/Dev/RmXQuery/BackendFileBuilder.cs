@@ -15,11 +15,12 @@ namespace Ragtime.Dev.RmXQuery
             using (MainNamespace())
             using (MainClass())
             {
-                // The Methods hook runs only inside the top-level class, so Records is written
+                // The Methods hook runs for every entity class, so Records is written
                 // once, in the root class.
                 Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata, _ => {
                     _.Methods = e => {
-                        Records();
+                        if (ReferenceEquals(e, this._.Metadata))
+                            Records();
                     };
                 }).Run();
                 new Linkable.BackendBuilder<DevObject>(this, (@_.Metadata)).Run();
