@@ -75,10 +75,9 @@ namespace Ragtime.Dev.RuleSet
                         WriteLine($"public Ragtime.ViewModel.FieldGroupState {group.Name};");
                     foreach (var rec in entity.Children)
                         WriteLine($"public Ragtime.ViewModel.TableFieldState<{rec.Name}.RuleSet> {rec.Name} = new Ragtime.ViewModel.TableFieldState<{rec.Name}.RuleSet>(new {rec.Name}.RuleSet()) {{ ReadOnly=false,Hidden=false,Required=false,Recommended=false,Disabled=false, }};");
-                    // This checks the root Entity's flag for every nested class, while
-                    // ClassMethods checks each entity's own flag. The Traits field and its use in
-                    // ForEach can therefore disagree.
-                    if (Entity.UseTraits)
+                    // Every class of an entity whose root uses traits has the Traits field; a class
+                    // whose own flag is set has it too, since its ForEach (ClassMethods) reads it.
+                    if (Entity.UseTraits || entity.UseTraits)
                         WriteLine(
                             $"public readonly Dictionary<Guid, global::Ragtime.ViewModel.IRuleSet> Traits = new Dictionary<Guid, global::Ragtime.ViewModel.IRuleSet>();");
                     // Методы:
