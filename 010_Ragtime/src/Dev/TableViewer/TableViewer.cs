@@ -69,7 +69,7 @@ namespace Ragtime.Dev.TableViewer {
       BlankLine(1);
       using(WriteBlock($@"export class TableViewer extends {tvBase}", " {", "}")) {
         // Feature switches left null are not written, leaving the viewer's own defaults in force;
-        // set ones are emitted as template strings of "True" or "False".
+        // set ones are emitted as the boolean literals true or false.
         WriteLine($@"
 readonly typeId = `{@_.Metadata.Id}`;
 constructor(options?: {Lib.Ragtime.Types.Observables}<TableViewerOptions>, children?: any[], optionsType?: Function) {{
