@@ -156,7 +156,7 @@ namespace Ragtime.Dev.ViewModel
               WriteLine($"{f.Name}: this.{f.Name}.value(),");
               WriteLine($"{f.ColName}Presentation: this.{f.Name}.text(),");
             }
-            else if (f.IsActiveLink || f.IsReference)
+            else if (f.IsActiveLink || f.IsReference || f.TypeId)
             {
               WriteLine($"{f.Name}: this.{f.ColName}.value(),");
               WriteLine($"{f.ColName}Presentation: this.{f.ColName}.text(),");
