@@ -447,9 +447,9 @@ namespace Ragtime.Metadata
           w.WriteAttributeString("Name", value.Name);
         if (value[_ => _.Stored].Explicit)
           w.WriteAttributeString("Stored", XmlConvert.ToString(value.Stored));
-        // Value is read here without a null check. Writing this attribute therefore relies on an
-        // explicit DefaultCanBeNull always having a non-null value.
-        if (value[_ => _.DefaultCanBeNull].Explicit)
+        // An explicit DefaultCanBeNull is written only when it holds a value, since null has no
+        // attribute form.
+        if (value[_ => _.DefaultCanBeNull].Explicit && value.DefaultCanBeNull.HasValue)
           w.WriteAttributeString("DefaultCanBeNull", XmlConvert.ToString(value.DefaultCanBeNull.Value));
         if (value[_ => _.Intrinsic].Explicit)
           w.WriteAttributeString("Intrinsic", XmlConvert.ToString(value.Intrinsic));
