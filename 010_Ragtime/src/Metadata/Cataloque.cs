@@ -34,6 +34,7 @@ namespace Ragtime.Metadata
         /// </summary>
         private static Dictionary<Guid, HashSet<RefObject>> _Slaves;
         private static object _SlavesSync = new object();
+        private static volatile bool _SlavesReady;
 
         public static IEnumerable GetItems() => _ItemsByType.Values;
 
@@ -157,7 +158,7 @@ namespace Ragtime.Metadata
         /// </summary>
         public static IEnumerable<RefObject> GetSlaves(Guid masterTypeId)
         {
-            if (_Slaves == null)
+            if (!_SlavesReady)
             {
                 // Double-checked creation so only one thread fills the map; later readers skip the
                 // lock.
@@ -198,6 +199,8 @@ namespace Ragtime.Metadata
                             }
                         }
                     }
+
+                    _SlavesReady = true;
                 }
             }
 
