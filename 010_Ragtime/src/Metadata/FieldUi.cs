@@ -501,7 +501,7 @@ namespace Ragtime.Metadata
                 // culture, so the parser can read them back.
                 if (value[_ => _.ReadOnly].Explicit) w.WriteAttributeString("ReadOnly", XmlConvert.ToString(value.ReadOnly));
                 if (value[_ => _.Format].Explicit) w.WriteAttributeString("Format", value.Format.ToString());
-                if (value[_ => _.Precision].Explicit) w.WriteAttributeString("Precision", XmlConvert.ToString(value.Precision.Value));
+                if (value[_ => _.Precision].Explicit && value.Precision.HasValue) w.WriteAttributeString("Precision", XmlConvert.ToString(value.Precision.Value));
                 if (value[_ => _.Order].Explicit) w.WriteAttributeString("Order", XmlConvert.ToString(value.Order));
                 if (value[_ => _.Width].Explicit) w.WriteAttributeString("Width", XmlConvert.ToString(value.Width));
                 if (value[_ => _.Multiline].Explicit) w.WriteAttributeString("Multiline", XmlConvert.ToString(value.Multiline));
