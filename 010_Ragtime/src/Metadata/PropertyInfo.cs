@@ -46,14 +46,9 @@ public class PropertyInfo
         };
     }
 
-    /// <summary>
-    /// Shared across instances and keyed by expression reference, so only the same selector object
-    /// is found again.
-    /// </summary>
-    static ConcurrentDictionary<Expression, string> _MemberNames = new ConcurrentDictionary<Expression, string>();
     string GetMemberName<T>(Expression<Func<T, object>> selector)
     {
-        return _MemberNames.GetOrAdd(selector, e => ExpressionUtils.GetMemberName(selector));
+        return ExpressionUtils.GetMemberName(selector);
     }
 
     class Answer : IPropertyInfo
