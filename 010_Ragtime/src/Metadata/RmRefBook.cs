@@ -40,7 +40,7 @@ namespace Ragtime.Metadata
         /// <summary>
         ///     Это справочник с возможностью вернуться к прошлым данным?
         /// </summary>
-        public bool IsDateDependent => Utils.Cached(ref _IsDateDependent, () => Fields.Any(f => f.IsDate));
+        public bool IsDateDependent => Utils.Cached(ref _IsDateDependent, () => Fields.Any(f => f.DependsOnDate));
         
         /// <summary>Используется для реализации метаданных как объектов со свойствами</summary>
         protected PropertyInfo ΞInfo = new PropertyInfo();
