@@ -332,9 +332,11 @@ namespace Ragtime.Metadata
 			// whose Ui values come from BackUi.
 			foreach (var b in Transitions.ExplicitValues.Where(b => Ragtime.Utils.IsNotNullOrEmpty(b.BackName.Value)).ToArray())
 			{
-				// The copy keeps From and To as they were in the source transition; only the name
-				// and the Ui change.
+				// The copy swaps From and To of the source transition; the name and the Ui change
+				// as well.
 				var backTran = b.Clone(this);
+				backTran.From.Value = b.To.Value;
+				backTran.To.Value = b.From.Value;
 				backTran.Name.Value = b.BackName.Value;
 				// The BackName is cleared so that the back transition does not produce a back
 				// transition of its own.
