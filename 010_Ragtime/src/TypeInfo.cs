@@ -411,8 +411,8 @@ namespace Ragtime
 						{
 							var builder = new Metadata.EnumMember.Builder(null);
 							var valueName = System.Enum.GetName(Type, value);
-							// Unboxing to Int32 throws for enums whose underlying type is not int.
-							builder.Value.Value = (Int32)value;
+							// Converted to Int32 whatever the enum's underlying type is.
+							builder.Value.Value = Convert.ToInt32(value);
 							builder.Name.Value = valueName;
 							builder.Caption.Value = valueName;
 							result.Add(builder.Build(null, null, int.MinValue));
