@@ -140,8 +140,10 @@ namespace Ragtime.Mailing
 			private bool CompareRoleConfig(RoleConfig a, RoleConfig b)
 			{
 				var result = false;
-				result |= Result.Set(RoleConfig.Metadata.Fields.GetGetter("OwnerRef"), a.OwnerRef != b.OwnerRef);
-				result |= Result.Set(RoleConfig.Metadata.Fields.GetGetter("WhatsNew"), a.WhatsNew != b.WhatsNew);
+				if(ReferenceEquals(a, b)) return result;
+				var missing = a == null || b == null;
+				result |= Result.Set(RoleConfig.Metadata.Fields.GetGetter("OwnerRef"), missing || a.OwnerRef != b.OwnerRef);
+				result |= Result.Set(RoleConfig.Metadata.Fields.GetGetter("WhatsNew"), missing || a.WhatsNew != b.WhatsNew);
 				return result;
 			}
 			
