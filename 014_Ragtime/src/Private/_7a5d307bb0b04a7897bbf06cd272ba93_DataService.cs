@@ -50,7 +50,7 @@ namespace Ragtime.Private
             var itemIds = call.GetParam<string[]>("nodeIds");
 
             var items =
-                MailerLog.Table()
+                MailerLog.PermittedRecords()
                     .Where(NodeId.GetFilter<MailerLog>(itemIds));
 
             call.SetResult(items.ToArray(), false);
