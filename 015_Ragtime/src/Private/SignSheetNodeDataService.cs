@@ -60,7 +60,7 @@ namespace Ragtime.Private
 		{
 			var nodeIds = call.GetParam<string[]>("nodeIds");
 			
-			var result = Ragtime.SignSheet.SignSheet.Node.Table()
+			var result = Ragtime.SignSheet.SignSheet.Node.PermittedRecords(true)
 				.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignSheet.Node>(nodeIds))
 				.ToArray();
 			
