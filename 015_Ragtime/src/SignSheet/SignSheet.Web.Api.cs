@@ -97,6 +97,8 @@ namespace Ragtime.SignSheet
             var nodes = sheet.Nodes;
             var z = nodes.Count;
             var ctrl = SignParticipant.Get(oldParticipantRef);
+            if (ctrl.UserRef != global::Ragtime.Security.User.Current.Ref)
+                new SignGatheringGuard().CheckPermission(new Ragtime.Security.DelegateAction());
             for (var i = 0; i < z; i++)
             {
                 var item = nodes[i];
@@ -154,7 +156,7 @@ namespace Ragtime.SignSheet
             node.Status = SignStatus.Accept;
             node.Notes = notes;
 
-            var nextNode = sheet.Nodes.SkipWhile(a => a != node).Skip(1).FirstOrDefault();
+            var nextNode = sheet.Nodes.SkipWhile(a => a != node).Skip(1).FirstOrDefault(a => a.Action == SignAction.PreliminaryControl && a.Status == SignStatus.None);
             //установить статус в следующем на ожидание согласования
             if (nextNode != null) nextNode.Status = SignStatus.Await;
 
@@ -268,7 +270,7 @@ namespace Ragtime.SignSheet
             //установить статус в документе - утвержден.
             node.Status = SignStatus.Accept;
             node.Notes = notes;
-            var nextNode = sheet.Nodes.SkipWhile(a => a != node).Skip(1).FirstOrDefault();
+            var nextNode = sheet.Nodes.SkipWhile(a => a != node).Skip(1).FirstOrDefault(a => a.Action == SignAction.Approve && a.Status == SignStatus.None);
             //установить статус в следующем на ожидание утверждения
             if (nextNode != null) nextNode.Status = SignStatus.Await;
             else sheet.DateApprovalActual = DateTime.Now.Date;
