@@ -215,5 +215,21 @@ namespace Ragtime.Tests
 			Assert.Contains((JArray)tree["Nodes"], n => (string)n["PermissionObject"] == "RefObjectGuard/ref_cmn_OKEI"
 				&& (bool?)n["Actions"].First(a => (string)a["Id"] == ViewAction)["Enabled"] == true);
 		}
+
+		[Fact]
+		public void UserMovedIntoAFolderIsCountedUnderIt()
+		{
+			var admin = Login(_Program, Admin, "");
+			var suffix = Guid.NewGuid().ToString("N");
+			var folder = (string)Write(UserType, new { Name = "folder-" + suffix, IsFolder = true, CanHaveChildren = true }, admin)["Ref"];
+			var user = (JObject)Write(UserType, new { Name = "moved-" + suffix, Active = false }, admin);
+			int Size() => (int)_Program.Call("Ragtime.Hierarchy.Service", "GetTreeSize", new { typeId = UserType, roots = new[] { folder } }, admin);
+			Assert.Equal(1, Size());
+
+			// the cached tree follows the move at once
+			user["ParentRef"] = folder;
+			Write(UserType, user, admin);
+			Assert.Equal(2, Size());
+		}
 	}
 }
