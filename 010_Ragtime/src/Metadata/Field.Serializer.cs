@@ -21,8 +21,8 @@ namespace Ragtime.Metadata
 
             /// <summary>
             /// Only explicitly set values are written, so defaults are derived again when the XML
-            /// is read back. Totals, Grouping and Pivoting read .Value, so an explicit setting
-            /// there is assumed to be non-null.
+            /// is read back. Totals, Grouping and Pivoting are written only when they hold a value,
+            /// since null has no attribute form.
             /// </summary>
             protected void SerializeAttributes(Field value, XmlWriter w)
             {
@@ -37,11 +37,11 @@ namespace Ragtime.Metadata
                     w.WriteAttributeString("RowId", XmlConvert.ToString(value.RowId));
                 if(value[_ => _.FilterType].Explicit)
                     w.WriteAttributeString("FilterType", value.FilterType);
-                if(value[_ => _.Totals].Explicit)
+                if(value[_ => _.Totals].Explicit && value.Totals.HasValue)
                     w.WriteAttributeString("Totals", XmlConvert.ToString(value.Totals.Value));
-                if(value[_ => _.Grouping].Explicit)
+                if(value[_ => _.Grouping].Explicit && value.Grouping.HasValue)
                     w.WriteAttributeString("Grouping", XmlConvert.ToString(value.Grouping.Value));
-                if(value[_ => _.Pivoting].Explicit)
+                if(value[_ => _.Pivoting].Explicit && value.Pivoting.HasValue)
                     w.WriteAttributeString("Pivoting", XmlConvert.ToString(value.Pivoting.Value));
                 if(value[_ => _.AggFunctions].Explicit)
                     w.WriteAttributeString("AggFunctions", value.AggFunctions);

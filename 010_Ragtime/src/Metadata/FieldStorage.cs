@@ -412,9 +412,9 @@ namespace Ragtime.Metadata
 					w.WriteAttributeString("Param", value.Param);
 				if (value[_ => _.Param2].Explicit)
 					w.WriteAttributeString("Param2", value.Param2);
-				// CanBeNull is read through .Value, which relies on an explicit CanBeNull always
-				// carrying a value; an explicit null would throw here.
-				if (value[_ => _.CanBeNull].Explicit)
+				// An explicit CanBeNull is written only when it holds a value, since null has no
+				// attribute form.
+				if (value[_ => _.CanBeNull].Explicit && value.CanBeNull.HasValue)
 					w.WriteAttributeString("CanBeNull", XmlConvert.ToString(value.CanBeNull.Value));
 				if (value[_ => _.DefaultValue].Explicit)
 					w.WriteAttributeString("DefaultValue", value.DefaultValue);
