@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Microsoft.CodeAnalysis;
 using Xunit;
 
@@ -54,6 +55,36 @@ namespace Ragtime.Tests
 			{
 				var output = DevHost.Host.Generate(file);
 				Assert.Contains("public partial class RefObject: Item {", output.Backend);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void BackNameAddsTheTransitionBackToTheSourceState()
+		{
+			var order = Ragtime.Metadata.Factory.LoadFromXml<Ragtime.Metadata.RefObject>(XElement.Parse(
+				"<RefObject Id=\"6d1f2b3a-7c4e-4a59-8b21-0e3f5a6c7d81\" Namespace=\"Catalog\" Name=\"Order\"><StateModel>" +
+				"<State Name=\"Draft\" Value=\"0\" /><State Name=\"Sent\" Value=\"10\" />" +
+				"<Transition Name=\"Send\" From=\"Draft\" To=\"Sent\" BackName=\"Recall\" /></StateModel></RefObject>"));
+
+			var recall = order.StateModel.Transitions.Single(b => b.Name == "Recall");
+			Assert.Equal(("Sent", "Draft"), (recall.From, recall.To));
+		}
+
+		[Fact]
+		public void DateDependentFieldGivesTheRefBookItsHistoryTable()
+		{
+			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".metadata");
+			File.WriteAllText(file, "<RmRefBook Id=\"1b7e0c52-4d3f-4e86-a2c9-5f0d8e6b3a14\" Namespace=\"Catalog\" Name=\"Rate\" NamePlural=\"Rates\" ShortName=\"rate\">" +
+				"<RmField Name=\"Code\" Type=\"string\" Storage.Size=\"10\" /><RmField Name=\"Value\" Type=\"decimal\" DependsOnDate=\"true\" />" +
+				"<Key><Field Name=\"Code\" /></Key></RmRefBook>");
+			try
+			{
+				var output = DevHost.Host.Generate(file);
+				Assert.Contains("public static IQueryable<DateDep> Records(DateTime date)", output.Backend);
 			}
 			finally
 			{
