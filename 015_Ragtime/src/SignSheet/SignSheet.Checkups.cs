@@ -45,6 +45,7 @@ namespace Ragtime.SignSheet
             OnMakeNew.Add((e, sourceRef) =>
             {
                 e.DocNo_NumberRef = Guid.Empty;
+                e.DocNo = null;
             }, "Numerator", global::System.Array.Empty<string>());
         }
         #endregion Numerator
