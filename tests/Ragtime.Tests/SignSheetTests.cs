@@ -201,5 +201,14 @@ namespace Ragtime.Tests
 			Act("Approve", sheet, 1);
 			Assert.Equal(20, State(WayBillType, bill)); // Signed
 		}
+
+		[Fact]
+		public void ACopiedSheetGetsANumberOfItsOwn()
+		{
+			var source = _F.Write(SheetType, new { DocDate = DateTime.Today, DocumentTypeId = WayBillType, DocumentTypeCaption = "Накладная", TransitionName = "Sign", TransitionCaption = "Подписать", DocumentRef = WayBill() });
+			var copy = _F.Program.Call("Ragtime.RefObject", "Create", new { typeId = SheetType, sourceRef = (string)source["Ref"] }, _F.Admin);
+			var written = _F.Write(SheetType, copy);
+			Assert.NotEqual((string)source["DocNo"], (string)written["DocNo"]);
+		}
 	}
 }
