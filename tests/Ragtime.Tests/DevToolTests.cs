@@ -93,6 +93,23 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void TrimRuleCompiles()
+		{
+			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".metadata");
+			File.WriteAllText(file, "<RefObject Id=\"5e0c7a41-3d2b-4f8e-9a61-2c4b7d9e1f07\" Namespace=\"Catalog\" Name=\"Trimmed\"><Field Name=\"Code\" Type=\"string\" Storage.Size=\"10\" Rules.Trim=\"true\" /></RefObject>");
+			try
+			{
+				var host = new DevHost.Host(Path.GetTempPath(), "DevHost.Sample");
+				host.Compile(new[] { DevHost.Host.Generate(file).Backend });
+				Assert.Empty(host.Compilation.GetDiagnostics().Where(b => b.Severity == DiagnosticSeverity.Error));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
 		public void UnknownRootElementIsRefused()
 		{
 			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".metadata");
