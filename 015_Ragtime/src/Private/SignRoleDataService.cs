@@ -60,7 +60,7 @@ namespace Ragtime.Private
 		{
 			var nodeIds = call.GetParam<string[]>("nodeIds");
 			
-			var result = Ragtime.SignSheet.SignRole.Table()
+			var result = Ragtime.SignSheet.SignRole.PermittedRecords(true)
 				.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignRole>(nodeIds))
 				.ToArray();
 			

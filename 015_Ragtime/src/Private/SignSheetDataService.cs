@@ -60,7 +60,7 @@ namespace Ragtime.Private
 		{
 			var nodeIds = call.GetParam<string[]>("nodeIds");
 			
-			var result = Ragtime.SignSheet.SignSheet.Table()
+			var result = Ragtime.SignSheet.SignSheet.PermittedRecords(true)
 				.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignSheet>(nodeIds))
 				.ToArray();
 			

@@ -40,7 +40,7 @@ namespace Ragtime.Private {
     [Ragtime.DataService.Method("GetByNodeId_b183f792a4e84b08907b267725d86457")] //13
     public static void GetByNodeId(Ragtime.DataService.Call call) {
       var nodeIds = call.GetParam<System.String[]>("nodeIds");
-      var table = ref_cmn_Mat.Table();
+      var table = ref_cmn_Mat.PermittedRecords(true);
       var result = table.Where(TableViewer.NodeId.GetFilter<ref_cmn_Mat>(nodeIds)).ToArray();
       call.SetResult(result);
     }

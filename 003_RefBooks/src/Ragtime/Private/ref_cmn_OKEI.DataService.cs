@@ -40,7 +40,7 @@ namespace Ragtime.Private {
     [Ragtime.DataService.Method("GetByNodeId_3b879463f03c4940a229adfb0dfc3b97")] //13
     public static void GetByNodeId(Ragtime.DataService.Call call) {
       var nodeIds = call.GetParam<System.String[]>("nodeIds");
-      var table = ref_cmn_OKEI.Table();
+      var table = ref_cmn_OKEI.PermittedRecords(true);
       var result = table.Where(TableViewer.NodeId.GetFilter<ref_cmn_OKEI>(nodeIds)).ToArray();
       call.SetResult(result);
     }
