@@ -61,6 +61,7 @@ namespace Ragtime.Data.DbUpgrade
 
         public void Remove()
         {
+            if (!Metadata.Storage.Stored || Metadata.Storage.Intrinsic) return;
             DD.RemoveTable(RDbName);
             DD.RemoveTable(LDbName);
         }

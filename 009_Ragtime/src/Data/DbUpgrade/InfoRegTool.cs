@@ -36,7 +36,11 @@ namespace Ragtime.Data.DbUpgrade
                 AddIndex(i);
         }
 
-        public void Remove() => DD.RemoveTable(Metadata.Storage.Name);
+        public void Remove()
+        {
+            if (!Metadata.Storage.Stored || Metadata.Storage.Intrinsic) return;
+            DD.RemoveTable(Metadata.Storage.Name);
+        }
 
         /// <summary>
         /// Each index is dropped before it is re-added, so an existing index with the same name

@@ -47,6 +47,7 @@ namespace Ragtime.Data.DbUpgrade
         /// </summary>
         public void Remove()
         {
+            if (!Metadata.Storage.Stored || Metadata.Storage.Intrinsic) return;
             foreach (var i in Metadata.TableParts)
                 RemoveTablePart(i);
 

@@ -43,6 +43,7 @@ namespace Ragtime.Data.DbUpgrade
         /// </summary>
         public void Remove()
         {
+            if (!Metadata.Storage.Stored || Metadata.Storage.Intrinsic) return;
             foreach (var i in Metadata.Indexes)
                 RemoveIndex(i.Name);
 
