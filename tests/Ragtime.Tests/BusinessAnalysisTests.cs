@@ -138,6 +138,26 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void AProcessConvertsToAnOperationWhileTheRegisterHasAFolder()
+		{
+			Write(ProcessType, new { Name = "Folder " + Guid.NewGuid().ToString("N"), IsFolder = true });
+			var (process, op) = NewProcess("Beside a folder");
+			var sub = WriteSubProcess(op);
+
+			var called = (string)WaitJob((string)Call(Process, "StartConvertToBusinessProcess", new { operationRef = sub }));
+			Assert.Equal(process, (string)WaitJob((string)Call(Process, "StartConvertToOperation", new { processRef = called })));
+		}
+
+		[Fact]
+		public void APoolWithoutProcessIsLeftOutOfTheAnalysis()
+		{
+			var (_, op) = NewProcess("Black box", Diagram.Replace("<bpmn:process id=\"P1\">",
+				"<bpmn:collaboration id=\"C\"><bpmn:participant id=\"Pool\" name=\"Customer\" /></bpmn:collaboration>\n  <bpmn:process id=\"P1\">"));
+
+			Assert.Equal(new[] { "Task_A", "Sub_1", "Task_B" }, Call(Operation, "GetPresentations", new { @ref = op }).Select(a => (string)a["Id"]).OrderBy(Order));
+		}
+
+		[Fact]
 		public void UnloadThenLoadCopiesAnOperationAndRefusesAnotherApplication()
 		{
 			var (_, op) = NewProcess("Copied");

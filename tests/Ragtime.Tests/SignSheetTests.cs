@@ -186,6 +186,31 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void ASignerWithoutTheDelegationRightDelegatesOnlyHisOwnSteps()
+		{
+			var sheet = Start(WayBill(), (Approve, 0));
+			object Delegation(int from, int to) => new { sheetRef = sheet, roleRef = _F.Role, participantRef = _F.Participants[to], position = "Зам.", oldParticipantRef = _F.Participants[from] };
+			Assert.Contains("Недостаточно прав", Assert.Throws<InvalidOperationException>(() => _F.Program.Call(Sheet, "DelegatedParticipant", Delegation(0, 1), _F.Users[1])).Message);
+			_F.Program.Call(Sheet, "DelegatedParticipant", Delegation(0, 1), _F.Users[0]);
+			Mailed(1);
+			Transition(SheetType, sheet, "Revoke");
+		}
+
+		[Fact]
+		public void AnApprovalPassesOverADelegatedStepToItsDelegate()
+		{
+			var bill = WayBill();
+			var sheet = Start(bill, (Approve, 0), (Approve, 1));
+			_F.Program.Call(Sheet, "DelegatedParticipant", new { sheetRef = sheet, roleRef = _F.Role, participantRef = _F.Participants[0], position = "Зам.", oldParticipantRef = _F.Participants[1] }, _F.Admin);
+			Mailed(0);
+			Act("Approve", sheet, 0);
+			Mailed(0); // the delegate, not signer1 whose step is delegated
+			Assert.Equal(0, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[1]));
+			Act("Approve", sheet, 0);
+			Assert.Equal(20, State(WayBillType, bill)); // Signed
+		}
+
+		[Fact]
 		public void ADelegateGetsTheMailAndApprovesInsteadOfTheSigner()
 		{
 			Assert.True((bool)_F.Program.Call(Sheet, "CheckDelegationPermissions", null, _F.Admin));

@@ -196,6 +196,20 @@ namespace Ragtime.Tests
 			Assert.Equal(before.Select(Key).OrderBy(a => a), after.Select(Key).OrderBy(a => a));
 		}
 
+		[Fact]
+		public void NodeIdLookupGivesOnlyPermittedWayBills()
+		{
+			var s = Scenario2031.Value;
+			var name = "nobody-" + Guid.NewGuid().ToString("N");
+			var user = (string)Write(SecurityTests.UserType, new JObject { ["Name"] = name, ["Active"] = true })["Ref"];
+			Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" }, User);
+			var nobody = (string)Call("Ragtime.Security.User", "Login", new { loginName = name, password = "pw" });
+
+			var lookup = new { nodeIds = new[] { (string)s.Buy["Ref"] } };
+			Assert.Single(Call("Docs.WayBill", "GetByNodeId_0a5c7cc152c3400ab0e8aed6cabfcdb0", lookup, User));
+			Assert.Empty(Call("Docs.WayBill", "GetByNodeId_0a5c7cc152c3400ab0e8aed6cabfcdb0", lookup, nobody));
+		}
+
 		// --- a new user's way: the administrator grants himself the way bills and reference books,
 		// then writes a unit, a material and two way bills, and takes them to Executed
 
