@@ -83,6 +83,7 @@ namespace Ragtime.Dev.AccReg {
     void TableViewerSupport() {
       var builder = Helper.NewTableViewerBuilder(this, _.Metadata);
       builder.DoGetRecords = DoGetRecords(_.Metadata.FullName);
+      builder.DoGetNodeRecords = builder.DoGetRecords;
       builder.DoGetStat = DoGetStat();
       builder.Run();
     }

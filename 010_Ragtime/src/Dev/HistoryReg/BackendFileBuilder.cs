@@ -53,6 +53,7 @@ namespace Ragtime.Dev.HistoryReg
     {
       var tb = Helper.NewTableViewerBuilder(this, @_.Metadata);
       tb.DoGetRecords = DoGetRecords(@_.Metadata.FullName);
+      tb.DoGetNodeRecords = tb.DoGetRecords;
       tb.Run();
     }
 

@@ -26,6 +26,7 @@ namespace Ragtime.Dev.InfoReg {
     void TableViewerSupport() {
       var b = Helper.NewTableViewerBuilder(this, @_.Metadata);
       b.DoGetRecords = DoGetRecords(@_.Metadata.FullName);
+      b.DoGetNodeRecords = b.DoGetRecords;
       b.Run();
     }
 

@@ -183,6 +183,7 @@ namespace Ragtime.Dev.RefObject {
         var builder = Helper.NewTableViewerBuilder(this, entity);
         builder.Parameters = parameters;
         builder.DoGetRecords = DoGetRecords(entity, parameters);
+        builder.DoGetNodeRecords = DoGetRecords(entity, null);
         if(withStat) builder.DoGetStat = DoGetStat(entity);
         builder.Run();
       }

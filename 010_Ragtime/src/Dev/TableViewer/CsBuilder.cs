@@ -21,6 +21,11 @@ namespace Ragtime.Dev.TableViewer {
     /// </summary>
     public Action DoGetRecords;
     /// <summary>
+    /// Must write code declaring the local records for GetByNodeId, where no args exist; when unset
+    /// the whole table is read.
+    /// </summary>
+    public Action DoGetNodeRecords;
+    /// <summary>
     /// Must write code declaring a local named instanceId, which is returned to the caller.
     /// </summary>
     public Action DoOpenInstance;
@@ -131,9 +136,10 @@ namespace Ragtime.Dev.TableViewer {
           WriteLine($"call.SetResult(new {Entity.FullName}[0]);");
         } else {
           WriteLine($"var nodeIds = call.GetParam<string[]>(\"nodeIds\");");
-          // Reads straight from the table, bypassing DoGetRecords and any parameter-driven record
-          // source.
-          WriteLine($"var records = global::{Entity.FullName}.Table();");
+          // Reads the records DoGetNodeRecords gives, else straight from the table; parameters
+          // are not applied.
+          if (DoGetNodeRecords != null) DoGetNodeRecords();
+          else WriteLine($"var records = global::{Entity.FullName}.Table();");
           WriteLine($"var query = records.Where(global::Ragtime.TableViewer.NodeId.GetFilter<global::{Entity.FullName}>(nodeIds));");
           WriteLine($"call.SetResult(query.ToArray());");
         }
