@@ -1045,6 +1045,7 @@ namespace Ragtime.Assignments
             private bool CompareAssignment(Assignment left, Assignment right)
             {
                 bool changed = false;
+                if (left == null || right == null) return _Result.Set(Assignment.Metadata, left != right);
                 changed |= _Result.Set(Assignment.Metadata.Fields.GetGetter("Ref"), left.Ref != right.Ref);
                 changed |= _Result.Set(Assignment.Metadata.Fields.GetGetter("FamilyRef"), left.FamilyRef != right.FamilyRef);
                 changed |= _Result.Set(Assignment.Metadata.Fields.GetGetter("Presentation"), left.Presentation != right.Presentation);

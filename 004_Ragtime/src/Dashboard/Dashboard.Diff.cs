@@ -25,6 +25,7 @@ namespace Ragtime.Dashboard
 			private bool CompareDashboard(Dashboard old, Dashboard current)
 			{
 				bool changed = false;
+				if (old == null || current == null) return _Result.Set(Dashboard.Metadata, old != current);
 				changed |= _Result.Set(Dashboard.Metadata.Fields.GetGetter("Ref"), old.Ref != current.Ref);
 				changed |= _Result.Set(Dashboard.Metadata.Fields.GetGetter("FamilyRef"), old.FamilyRef != current.FamilyRef);
 				changed |= _Result.Set(Dashboard.Metadata.Fields.GetGetter("Presentation"), old.Presentation != current.Presentation);

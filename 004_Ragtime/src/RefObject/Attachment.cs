@@ -1455,6 +1455,7 @@ namespace Ragtime.RefObject
 			bool CompareAttachment(Attachment a, Attachment b)
 			{
 				bool modified = false;
+				if (a == null || b == null) return _Result.Set(Attachment.Metadata, a != b);
 
 				modified |= _Result.Set(Attachment.Metadata.Fields.GetGetter(nameof(Attachment.Ref)), a.Ref != b.Ref);
 				modified |= _Result.Set(Attachment.Metadata.Fields.GetGetter(nameof(Attachment.FamilyRef)), a.FamilyRef != b.FamilyRef);

@@ -1206,6 +1206,7 @@ public class Parameters : Ragtime.Data.Parameters
 		private bool CompareAttachmentType(AttachmentType a, AttachmentType b)
 		{
 			bool r = false;
+			if (a == null || b == null) return _Result.Set(AttachmentType.Metadata, a != b);
 			
 			r |= _Result.Set(AttachmentType.Metadata.Fields.GetGetter("Ref"), a.Ref != b.Ref);
 			r |= _Result.Set(AttachmentType.Metadata.Fields.GetGetter("FamilyRef"), a.FamilyRef != b.FamilyRef);

@@ -24,6 +24,7 @@ namespace Ragtime.RefObject
 				// The |= never short-circuits, so every field is recorded in the builder even
 				// after a difference is found.
 				var result = false;
+				if( a==null || b==null ) return _Result.Set( Discussion.Metadata , a!=b );
 				result |= _Result.Set( Discussion.Metadata.Fields.GetGetter( "Ref" ) , a.Ref!=b.Ref );
 				result |= _Result.Set( Discussion.Metadata.Fields.GetGetter( "FamilyRef" ) , a.FamilyRef!=b.FamilyRef );
 				result |= _Result.Set( Discussion.Metadata.Fields.GetGetter( "Presentation" ) , a.Presentation!=b.Presentation );

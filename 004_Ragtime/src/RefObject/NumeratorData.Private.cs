@@ -31,7 +31,7 @@ namespace Ragtime.RefObject
 		{
 			EntityDiff.Builder _Result = new EntityDiff.Builder();
 			/// <summary>
-			/// Both records must be non-null, because their fields are read without null checks.
+			/// A null record (no stored old one) differs as a whole from a non-null one.
 			/// </summary>
 			public EntityDiff Get(NumeratorData a, NumeratorData b)
 			{
@@ -45,6 +45,7 @@ namespace Ragtime.RefObject
 				// Uses |= rather than || so every field's flag is set even after the first
 				// difference. Log and Slaves are not compared.
 				bool op = false;
+				if (a == null || b == null) return _Result.Set(NumeratorData.Metadata, a != b);
 				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Ref"), a.Ref != b.Ref);
 				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("FamilyRef"), a.FamilyRef != b.FamilyRef);
 				// Strings compare by value with !=, so null against "" counts as a change.

@@ -1347,6 +1347,7 @@ namespace Ragtime.Security
       bool CompareRole (Role a, Role b)
       {
         bool _CompareResult = false;
+        if (a == null || b == null) return _Result.Set(Role.Metadata, a != b);
         _CompareResult |= _Result.Set(Role.Metadata.Fields.GetGetter("Ref"),              a.Ref              != b.Ref             );
         _CompareResult |= _Result.Set(Role.Metadata.Fields.GetGetter("FamilyRef"),        a.FamilyRef        != b.FamilyRef       );
         _CompareResult |= _Result.Set(Role.Metadata.Fields.GetGetter("Presentation"),     a.Presentation     != b.Presentation    );

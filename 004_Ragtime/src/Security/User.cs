@@ -1489,6 +1489,7 @@ namespace Ragtime.Security
 			{
 				var fields = User.Metadata.Fields;
 				bool changed = false;
+				if (a == null || b == null) return _Result.Set(User.Metadata, a != b);
 				changed |= _Result.Set(fields.GetGetter("Ref"), a.Ref != b.Ref);
 				changed |= _Result.Set(fields.GetGetter("FamilyRef"), a.FamilyRef != b.FamilyRef);
 				changed |= _Result.Set(fields.GetGetter("Presentation"), a.Presentation != b.Presentation);
