@@ -167,6 +167,43 @@ namespace Ragtime.Tests
 			Assert.Contains("не являющееся черновиком", error.Message);
 		}
 
+		[Fact]
+		public void NonDraftAttachmentTakesACommentChangeButNotNewData()
+		{
+			var material = NewMaterial("Signed steel");
+			var kind = Write(AttachmentKindType, new JObject { ["Name"] = "Certificate", ["Code"] = NewCode() });
+			var attachment = Write(AttachmentType, new JObject
+			{
+				["OwnerRef"] = material["Ref"],
+				["OwnerTypeId"] = MaterialType,
+				["TypeRef"] = kind["Ref"],
+				["FileName"] = "c.txt",
+				["MimeType"] = "text/plain",
+				["Draft"] = true,
+				["Data2"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("first")),
+			});
+			// the owner left its draft state (as a transition of a document with a state model does)
+			using (var db = new Npgsql.NpgsqlConnection($"Host=127.0.0.1;Database={ProgramFixture.Database};Username=ragtime;Password=ragtime"))
+			{
+				db.Open();
+				using var command = new Npgsql.NpgsqlCommand("update \"Ragtime_Attachment\" set \"Draft\" = false where \"Ref\" = @ref", db);
+				command.Parameters.AddWithValue("ref", Guid.Parse((string)attachment["Ref"]));
+				Assert.Equal(1, command.ExecuteNonQuery());
+			}
+			JObject Read() => (JObject)Call("Ragtime.RefObject", "Get", new { typeId = AttachmentType, @ref = attachment["Ref"] });
+
+			var changed = Read();
+			changed["Comment"] = "checked";
+			changed["Data2"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("second"));
+			var error = Assert.Throws<InvalidOperationException>(() => Write(AttachmentType, changed));
+			Assert.Contains("не являющееся черновиком", error.Message);
+
+			// the record as read (without its file data) with only the comment changed
+			var commented = Read();
+			commented["Comment"] = "checked";
+			Assert.Equal("checked", (string)Write(AttachmentType, commented)["Comment"]);
+		}
+
 		JArray Discussion(JToken objectRef) => (JArray)Call("Ragtime.RefObject.Discussion", ListDiscussions, new { filter = new object[] { "ObjectRef", "==", objectRef } });
 
 		[Fact]

@@ -231,5 +231,30 @@ namespace Ragtime.Tests
 			Write(UserType, user, admin);
 			Assert.Equal(2, Size());
 		}
+
+		[Fact]
+		public void ExportNeedsTheViewPermission()
+		{
+			var admin = LoginWithReferenceBooks(_Program);
+			var suffix = Guid.NewGuid().ToString("N");
+			var first = Write(OkeiType, new { Code = "997", Name = "a" + suffix.Substring(0, 6) }, admin)["Ref"];
+			var second = Write(OkeiType, new { Code = "998", Name = "b" + suffix.Substring(0, 6) }, admin)["Ref"];
+			NewUser(admin, "vera-" + suffix, "pw");
+			var vera = Login(_Program, "vera-" + suffix, "pw");
+
+			foreach (var refs in new[] { new[] { first }, new[] { first, second } })
+				Assert.Equal("Недостаточно прав, чтобы выполнить действие 'Просмотреть'",
+					Refused(() => _Program.Call("Ragtime.RefObject", "Export", new { typeId = OkeiType, refs }, vera)));
+		}
+
+		[Fact]
+		public void StateModelExtensionRemovalNeedsTheUpdatePermission()
+		{
+			var admin = Login(_Program, Admin, "");
+			var suffix = Guid.NewGuid().ToString("N");
+			NewUser(admin, "gleb-" + suffix, "pw");
+			var gleb = Login(_Program, "gleb-" + suffix, "pw");
+			Assert.StartsWith("Недостаточно прав", Refused(() => _Program.Call("Ragtime.StateModel.Extension", "Remove", new { typeId = OkeiType, state = 1 }, gleb)));
+		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Ragtime.Tests
 		/// </summary>
 		public sealed class WayBillProgram : IDisposable
 		{
-			static readonly string Database = "ragtime_wbtest_" + Environment.ProcessId;
+			public static readonly string Database = "ragtime_wbtest_" + Environment.ProcessId;
 			public readonly TestProgram Program;
 
 			public WayBillProgram()
@@ -208,6 +208,36 @@ namespace Ragtime.Tests
 			var lookup = new { nodeIds = new[] { (string)s.Buy["Ref"] } };
 			Assert.Single(Call("Docs.WayBill", "GetByNodeId_0a5c7cc152c3400ab0e8aed6cabfcdb0", lookup, User));
 			Assert.Empty(Call("Docs.WayBill", "GetByNodeId_0a5c7cc152c3400ab0e8aed6cabfcdb0", lookup, nobody));
+		}
+
+		[Fact]
+		public void BatchTransitionReleasesTheLockOfAWayBillThatHasADraftEdition()
+		{
+			var bill = NewWayBill(0, "2035-02-10", Line(NewMaterial(), 1, 1.00m));
+			// a draft of its next edition exists (no state of a way bill lets the service make one)
+			using (var db = new Npgsql.NpgsqlConnection($"Host=127.0.0.1;Database={WayBillProgram.Database};Username=ragtime;Password=ragtime"))
+			{
+				db.Open();
+				using var command = new Npgsql.NpgsqlCommand("update \"doc_WayBill\" set \"HasDraft\" = true where \"Ref\" = @ref", db);
+				command.Parameters.AddWithValue("ref", Guid.Parse((string)bill["Ref"]));
+				Assert.Equal(1, command.ExecuteNonQuery());
+			}
+			// the calls of one client (the batch job's lock is that client's)
+			var client = Guid.NewGuid().ToString();
+			JToken Client(string service, string method, object parameters) =>
+				_Program.Post(new { user = User, appInstanceId = client, calls = new[] { new { service, method, @params = parameters } } })["results"][0]["result"];
+
+			var jobId = Client("Ragtime.RefObject.BatchTransition", "Start", new { typeId = WayBillTypeId, refs = new[] { bill["Ref"] }, transition = "CheckMat" });
+			for (var i = 0; !(bool)Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId }, User)["Completed"]; i++)
+			{
+				Assert.True(i < 600, "the batch transition did not end");
+				Thread.Sleep(100);
+			}
+			// skipped, as its draft edition is to be edited instead, and left unlocked
+			Assert.Equal(0, (int)Get(bill)["_State"]);
+			var @lock = Client("Ragtime.RefObject", "ObtainLock", new { typeId = WayBillTypeId, @ref = (string)bill["Ref"], ver = (string)Get(bill)["Ver"] });
+			Assert.Equal(0, (int)@lock["Status"]);
+			Client("Ragtime.RefObject", "ReleaseLock", new { id = (string)@lock["Id"] });
 		}
 
 		// --- a new user's way: the administrator grants himself the way bills and reference books,
