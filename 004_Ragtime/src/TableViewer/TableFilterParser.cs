@@ -53,36 +53,36 @@ namespace Ragtime.TableViewer
         private void ParseNumberFilter(String fieldName, JObject value)
         {
             var type = _Metadata.Fields.Get(fieldName).ValueType.Type;
-            var young = this.ToObject(value["filter"], fieldName);
+            var filter = this.ToObject(value["filter"], fieldName);
             switch ((String)value["type"])
             {
                 case "equals":
-                    this.Result.Add("@_." + fieldName + " == @0", type, young);
+                    this.Result.Add("@_." + fieldName + " == @0", type, filter);
                     break;
 
                 case "notEqual":
-                    this.Result.Add("@_." + fieldName + " != @0", type, young);
+                    this.Result.Add("@_." + fieldName + " != @0", type, filter);
                     break;
 
                 case "lessThan":
-                    this.Result.Add("@_." + fieldName + " < @0", type, young);
+                    this.Result.Add("@_." + fieldName + " < @0", type, filter);
                     break;
 
                 case "lessThanOrEqual":
-                    this.Result.Add("@_." + fieldName + " <= @0", type, young);
+                    this.Result.Add("@_." + fieldName + " <= @0", type, filter);
                     break;
 
                 case "greaterThan":
-                    this.Result.Add("@_." + fieldName + " > @0", type, young);
+                    this.Result.Add("@_." + fieldName + " > @0", type, filter);
                     break;
 
                 case "greaterThanOrEqual":
-                    this.Result.Add("@_." + fieldName + " >= @0", type, young);
+                    this.Result.Add("@_." + fieldName + " >= @0", type, filter);
                     break;
 
                 // A range becomes two items that are ANDed together; both ends are inclusive.
                 case "inRange":
-                    this.Result.Add("@_." + fieldName + " >= @0", type, young);
+                    this.Result.Add("@_." + fieldName + " >= @0", type, filter);
                     this.Result.Add("@_." + fieldName + " <= @0", type, this.ToObject(value["filterTo"], fieldName));
                     break;
             }
@@ -131,18 +131,18 @@ namespace Ragtime.TableViewer
         private void ParseTimeFilter(String fieldName, JObject value)
         {
             var type = _Metadata.Fields.Get(fieldName).ValueType.Type;
-            var young = this.ToObject(value["filter"], fieldName);
+            var filter = this.ToObject(value["filter"], fieldName);
 
             switch ((String)value["type"])
             {
-                case "equals": this.Result.Add("@_." + fieldName + " == @0", type, young); break;
-                case "notEqual": this.Result.Add("@_." + fieldName + " != @0", type, young); break;
-                case "lessThan": this.Result.Add("@_." + fieldName + " < @0", type, young); break;
-                case "lessThanOrEqual": this.Result.Add("@_." + fieldName + " <= @0", type, young); break;
-                case "greaterThan": this.Result.Add("@_." + fieldName + " > @0", type, young); break;
-                case "greaterThanOrEqual": this.Result.Add("@_." + fieldName + " >= @0", type, young); break;
+                case "equals": this.Result.Add("@_." + fieldName + " == @0", type, filter); break;
+                case "notEqual": this.Result.Add("@_." + fieldName + " != @0", type, filter); break;
+                case "lessThan": this.Result.Add("@_." + fieldName + " < @0", type, filter); break;
+                case "lessThanOrEqual": this.Result.Add("@_." + fieldName + " <= @0", type, filter); break;
+                case "greaterThan": this.Result.Add("@_." + fieldName + " > @0", type, filter); break;
+                case "greaterThanOrEqual": this.Result.Add("@_." + fieldName + " >= @0", type, filter); break;
                 case "inRange":
-                    this.Result.Add("@_." + fieldName + " >= @0", type, young);
+                    this.Result.Add("@_." + fieldName + " >= @0", type, filter);
                     this.Result.Add("@_." + fieldName + " <= @0", type, this.ToObject(value["filterTo"], fieldName));
                     break;
             }
