@@ -179,11 +179,11 @@ namespace Ragtime.DbService
 		public static void Complete ( IEnumerable<JobInfo> records ) { if ( records != null ) ApplyRules ( records ); }
 		public static void ApplyRules ( IEnumerable<JobInfo> records )
 		{
-			if ( records != null ) foreach ( var список in records )
+			if ( records != null ) foreach ( var record in records )
 			{
-				if ( список.Date.IsNullOrEmpty () ) список.Date = DateUtils.ClientNow;
-				if ( список.Title != null && список.Title.Length > 200 ) список.Title = список.Title.Substring ( 0, 200 );
-				список.LabelThumbprint = Guard.CreateLabel ( список );
+				if ( record.Date.IsNullOrEmpty () ) record.Date = DateUtils.ClientNow;
+				if ( record.Title != null && record.Title.Length > 200 ) record.Title = record.Title.Substring ( 0, 200 );
+				record.LabelThumbprint = Guard.CreateLabel ( record );
 			}
 		}
 		public static void Validate ( IEnumerable<JobInfo> records ) {
