@@ -256,9 +256,9 @@ namespace Ragtime.RefObject
 				Notify(getOld().OwnerRef);
 			};
 
-			AfterKill += delegate (Attachment disc)
+			AfterKill += delegate (Attachment attachment)
 			{
-				Notify(disc.OwnerRef);
+				Notify(attachment.OwnerRef);
 			};
 		}
 
