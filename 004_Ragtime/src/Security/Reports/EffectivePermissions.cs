@@ -240,11 +240,11 @@ namespace Ragtime.Security.Reports
      var records = new List<Record>();
      var guards = Guards.All.Where(guard => guard.GetObjects().Count(a => a.FullName == GetParameters().ObjectName) > 0).ToArray();
 
-     foreach (var thumb in User.Records().ToArray())
-          records.AddRange(GetRecords(Principal.FromUser(thumb)));
+     foreach (var user in User.Records().ToArray())
+          records.AddRange(GetRecords(Principal.FromUser(user)));
 
-     foreach (var thumb in Role.Records().ToArray())
-          records.AddRange(GetRecords(Principal.FromRole(thumb)));
+     foreach (var role in Role.Records().ToArray())
+          records.AddRange(GetRecords(Principal.FromRole(role)));
 
      GetParameters().ActionCaption = action.Caption;
 
