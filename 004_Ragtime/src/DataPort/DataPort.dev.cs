@@ -252,8 +252,8 @@ namespace Ragtime.DataPort
 			if(!withCalcFields)
 				return ((LinqToDB.Data.DataConnection)Database.Current).GetTable<T>().TableName(tableName);
 
-			var slot = typeof(T);
-			var mi = slot.GetMethod("Table", System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Static, null, new Type[]{typeof(bool)}, new System.Reflection.ParameterModifier[0]);
+			var type = typeof(T);
+			var mi = type.GetMethod("Table", System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.Static, null, new Type[]{typeof(bool)}, new System.Reflection.ParameterModifier[0]);
 			var calc = mi.Invoke(null, new object[]{true}) as ITable<T>;
 			return calc.TableName(tableName);
 		}
