@@ -54,7 +54,7 @@ namespace Ragtime.RefObject
 				Numerator.ClearExtensionCache(filter.NumeratorId.Value);
 		}
 
-		static void DoAfterWrite2(IEnumerable<NumeratorExtension> records)
+		static void DoAfterWrite(IEnumerable<NumeratorExtension> records)
 		{
 			if (records != null)
 			{
@@ -482,7 +482,7 @@ namespace Ragtime.RefObject
 
 		static void DoInitializeDatabase()
 		{
-			AfterWrite += DoAfterWrite2;
+			AfterWrite += DoAfterWrite;
 			AfterDelete += DoAfterDelete;
 		}
 
