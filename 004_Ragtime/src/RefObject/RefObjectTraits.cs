@@ -490,10 +490,10 @@ namespace Ragtime.RefObject
                     {
                         // TypeId must parse as a GUID and resolve to a type, or reading fails;
                         // Data is deserialised as that type.
-                        var tag = Guid.Parse((string)c.Property(nameof(TraitItem.TypeId)));
-                        var type = Cataloque.GetType(tag, true);
+                        var typeId = Guid.Parse((string)c.Property(nameof(TraitItem.TypeId)));
+                        var type = Cataloque.GetType(typeId, true);
                         var data = c.Property(nameof(TraitItem.Data)).Value.ToObject(type, serializer);
-                        q.Add(new TraitItem { TypeId = tag, Data = data });
+                        q.Add(new TraitItem { TypeId = typeId, Data = data });
                     }
                     return q.ToArray();
                 }
