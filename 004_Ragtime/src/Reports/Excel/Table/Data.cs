@@ -107,8 +107,8 @@ namespace Ragtime.Reports.Excel.Table
 
 		void SiphonData(Ragtime.Excel.Package package, IQueryable<R> data, IReadOnlyList<Column<R>> columns)
 		{
-			string subset = "Данные";
-			using (var writer = package.AddSheet(subset).Open())
+			string sheetName = "Данные";
+			using (var writer = package.AddSheet(sheetName).Open())
 			{
 				using (writer.WriteData())
 				{
