@@ -44,25 +44,25 @@ namespace Ragtime.RefObject
 			{
 				// Uses |= rather than || so every field's flag is set even after the first
 				// difference. Log and Slaves are not compared.
-				bool op = false;
+				bool changed = false;
 				if (a == null || b == null) return _Result.Set(NumeratorData.Metadata, a != b);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Ref"), a.Ref != b.Ref);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("FamilyRef"), a.FamilyRef != b.FamilyRef);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Ref"), a.Ref != b.Ref);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("FamilyRef"), a.FamilyRef != b.FamilyRef);
 				// Strings compare by value with !=, so null against "" counts as a change.
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Presentation"), a.Presentation != b.Presentation);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Hidden"), a.Hidden != b.Hidden);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Ver"), a.Ver != b.Ver);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Killed"), a.Killed != b.Killed);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("LookupText"), a.LookupText != b.LookupText);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("NumeratorId"), a.NumeratorId != b.NumeratorId);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Number"), a.Number != b.Number);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("FullNumber"), a.FullNumber != b.FullNumber);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("IsFree"), a.IsFree != b.IsFree);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("IsUser"), a.IsUser != b.IsUser);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("ParseFailed"), a.ParseFailed != b.ParseFailed);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("DimensionsHash"), a.DimensionsHash != b.DimensionsHash);
-				op |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("DimensionsData"), a.DimensionsData != b.DimensionsData);
-				return op;
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Presentation"), a.Presentation != b.Presentation);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Hidden"), a.Hidden != b.Hidden);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Ver"), a.Ver != b.Ver);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Killed"), a.Killed != b.Killed);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("LookupText"), a.LookupText != b.LookupText);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("NumeratorId"), a.NumeratorId != b.NumeratorId);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("Number"), a.Number != b.Number);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("FullNumber"), a.FullNumber != b.FullNumber);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("IsFree"), a.IsFree != b.IsFree);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("IsUser"), a.IsUser != b.IsUser);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("ParseFailed"), a.ParseFailed != b.ParseFailed);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("DimensionsHash"), a.DimensionsHash != b.DimensionsHash);
+				changed |= _Result.Set(NumeratorData.Metadata.Fields.GetGetter("DimensionsData"), a.DimensionsData != b.DimensionsData);
+				return changed;
 			}
 
 			/// <summary>
@@ -72,22 +72,22 @@ namespace Ragtime.RefObject
 			/// </summary>
 			bool CompareNumeratorData(IReadOnlyList<NumeratorData> a, IReadOnlyList<NumeratorData> b)
 			{
-				bool op = false;
-				if ((object)a == (object)b) op = false;
-				else if (a == null || b == null) op = true;
-				else if (a.Count != b.Count) op = true;
+				bool changed = false;
+				if ((object)a == (object)b) changed = false;
+				else if (a == null || b == null) changed = true;
+				else if (a.Count != b.Count) changed = true;
 				else
 				{
 					for (int i = 0; i < a.Count; i++)
                     {
 						if(CompareNumeratorData(a[i], b[i]))
                         {
-							op = true;
+							changed = true;
 							break;
                         }
                     }
 				}
-				return _Result.Set(NumeratorData.Metadata, op);
+				return _Result.Set(NumeratorData.Metadata, changed);
 			}
 			#endregion
         }
