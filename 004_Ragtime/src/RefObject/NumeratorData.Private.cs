@@ -73,7 +73,7 @@ namespace Ragtime.RefObject
 			bool CompareNumeratorData(IReadOnlyList<NumeratorData> a, IReadOnlyList<NumeratorData> b)
 			{
 				bool changed = false;
-				if ((object)a == (object)b) changed = false;
+				if (a == b) changed = false;
 				else if (a == null || b == null) changed = true;
 				else if (a.Count != b.Count) changed = true;
 				else
