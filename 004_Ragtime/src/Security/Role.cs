@@ -1304,11 +1304,11 @@ namespace Ragtime.Security
     #region Импорт и экспорт
     IMetadataObject IExportable.Metadata => Metadata;
     string IExportable.GetKey () => $"{Metadata.FullName}[{Ref}]";
-    string IExportable.Title => ((MetadataUi)Metadata.Ui).Caption + " - " + Presentation;
+    string IExportable.Title => Metadata.Ui.Caption + " - " + Presentation;
     void IExportable.Validate () => Ragtime.RefObject.ImportExport.CodeHelper.ExportValidate(this);
     IEnumerable<IExportable> IExportable.GetSlaves () => Slaves.Cast<IExportable>();
     string IImportable.GetKey () => $"{Metadata.FullName}[{Ref}]";
-    string IImportable.Title => ((MetadataUi)Metadata.Ui).Caption + " - " + Presentation;
+    string IImportable.Title => Metadata.Ui.Caption + " - " + Presentation;
     bool IImportable.Prepare (JObject data) => Ragtime.RefObject.ImportExport.CodeHelper.ImportPrepare(this, data);
     void IImportable.Write () => Write();
     void IImportable.Delete (JObject data) => Ragtime.RefObject.ImportExport.CodeHelper.ImportDelete(this, data);
