@@ -164,7 +164,7 @@ namespace Ragtime.TableViewer
             // either, so the column stays unfiltered.
             if (values != null)
             {
-                foreach (var x in ((JToken)values).Children().Select((JToken a) => a.ToObject(type, _Serializer)))
+                foreach (var x in values.Children().Select((JToken a) => a.ToObject(type, _Serializer)))
                 {
                     if (x == null) hasNull = true;
                     else
@@ -198,7 +198,7 @@ namespace Ragtime.TableViewer
 
             if (values != null)
             {
-                foreach (var x in ((JToken)values).Children().Select((JToken a) => a.ToObject(type, _Serializer)))
+                foreach (var x in values.Children().Select((JToken a) => a.ToObject(type, _Serializer)))
                     if (x == null) hasNull = true;
                     else list.Add(x);
 
@@ -218,7 +218,7 @@ namespace Ragtime.TableViewer
             var values = (JArray)model["values"];
             if (values != null)
             {
-                foreach (var x in ((JToken)values).Children())
+                foreach (var x in values.Children())
                     if (x.Type == JTokenType.Null) continue;
                     else if ((Boolean)x) hasTrue = true;
                     else hasFalse = true;
@@ -242,7 +242,7 @@ namespace Ragtime.TableViewer
             bool hasNulls = false;
             if (values != null)
             {
-                foreach (var x in ((JToken)values).Children().Select((JToken a) => (String)a))
+                foreach (var x in values.Children().Select((JToken a) => (String)a))
                     if (x == null)
                     {
                         // Guid.Empty is also added for null so the list is non-empty and null
