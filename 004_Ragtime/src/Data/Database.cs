@@ -406,7 +406,7 @@ namespace Ragtime.Data
                 var provider = sqlServer
                     ? SqlServerTools.GetDataProvider(SqlServerVersion.v2012, LinqToDB.DataProvider.SqlServer.SqlServerProvider.MicrosoftDataSqlClient)
                     : LinqToDB.DataProvider.PostgreSQL.PostgreSQLTools.GetDataProvider(connectionString: settings.ConnectionString);
-                var conn = provider.CreateConnection(settings.ConnectionString) as System.Data.Common.DbConnection;
+                var conn = provider.CreateConnection(settings.ConnectionString);
                 var profiledConn = new ProfiledDbConnection(conn, MiniProfiler.Current);
                 var dataConnection = new Database(provider, profiledConn) { IsMarsEnabled = sqlServer };
                 // These conversions unwrap the profiled wrappers so linq2db reaches the provider's
