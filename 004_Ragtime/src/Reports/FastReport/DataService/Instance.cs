@@ -354,7 +354,7 @@ namespace Ragtime.Reports.FastReport.DataService
 
 			// The key is a hash of the JSON of the data parameter values only, so a change to any
 			// other parameter keeps the key, and Reload just refreshes.
-			var dataItems = _DataParameters.ToDictionary (a => a.Name, a => (object) parameters.GetValue (a.Name));
+			var dataItems = _DataParameters.ToDictionary (a => a.Name, a => parameters.GetValue (a.Name));
 			return Utils.MurmurGuid (Utils.AsUtf8 (JsonConvert.SerializeObject (dataItems)));
 		}
 
