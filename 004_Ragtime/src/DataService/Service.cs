@@ -83,14 +83,13 @@ namespace Ragtime.DataService
                     if (attribute == null || method.IsGenericMethodDefinition)
                         continue;
 
-                    var m = method;
                     Register(new MethodEntry
                     {
                         Service = type.FullName.Replace('+', '.'),
                         Name = method.Name,
                         UseDb = attribute.UseDb,
                         Info = method,
-                        Invoke = call => InvokeUi(m, call)
+                        Invoke = call => InvokeUi(method, call)
                     });
                 }
             }
