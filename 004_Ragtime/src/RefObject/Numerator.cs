@@ -174,8 +174,7 @@ namespace Ragtime.RefObject {
     /// Removes context from cache
     /// </summary>
     public static void RemoveContextFromCache(MD.RefObject refObjectMetadata, MD.Numerator numeratorMetadata) {
-      Type contextType;
-      _NumeratorContextCache.TryRemove(GetContextCacheKey(refObjectMetadata, numeratorMetadata), out contextType);
+      _NumeratorContextCache.TryRemove(GetContextCacheKey(refObjectMetadata, numeratorMetadata), out _);
     }
 
     /// <summary>
