@@ -1452,7 +1452,6 @@ namespace Ragtime.Assignments
                 var stateModel = GetStateModel(instance);
                 var transition = new Ragtime.StateModel.TransitionInstance(stateModel.GetTransition(transitionName, false));
                 var motions = new Motions(instance, moment, userRef, transition, written);
-                var doWrite = false;
                 switch (transitionName)
                 {
                     case "Create":
