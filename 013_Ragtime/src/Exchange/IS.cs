@@ -1013,11 +1013,11 @@ namespace Ragtime.Exchange
 		
 		public void GenerateLookupText()
 		{
-			FullTextBuilder lat = new FullTextBuilder();
+			FullTextBuilder builder = new FullTextBuilder();
 			
-			lat.Add(Presentation, false);
+			builder.Add(Presentation, false);
 			
-			LookupText = lat.Build();
+			LookupText = builder.Build();
 		}
 		
 		[Init]
