@@ -124,10 +124,10 @@ namespace Ragtime.Exchange
             ValidDataThumbprint = Guid.Empty;
             if (NullOrEmpty.IsNullOrEmpty(Data)) return errors.ToArray();
 
-            var mes = Ragtime.Exchange.IS.Get(ISRef);
-            if (mes == null) return errors.ToArray();
+            var @is = Ragtime.Exchange.IS.Get(ISRef);
+            if (@is == null) return errors.ToArray();
             
-            if (Schemas == null) mes.CompleteMessage(this);
+            if (Schemas == null) @is.CompleteMessage(this);
             if (Schemas == null) Schemas = new XmlSchemaSet();
             
             var settings = new XmlReaderSettings() {
