@@ -32,22 +32,22 @@ namespace Ragtime.Private
 		[Method("GetTableData_40bf66960be447fdb0f597699f993a00")]
 		public static void GetTableData(Call call)
 		{
-			var o = new GetTableDataHandler<Exchange.IS>();
+			var handler = new GetTableDataHandler<Exchange.IS>();
 			var args = call.GetParam<GetTableDataArgs<Exchange.IS, Exchange.IS.Parameters>>("args");
-			var q = Exchange.IS.PermittedRecords(true);
-			q = Exchange.IS.ApplyParameters(q, args.Parameters);
-			o.Run(args, q);
-			call.SetResult(o.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
+			var query = Exchange.IS.PermittedRecords(true);
+			query = Exchange.IS.ApplyParameters(query, args.Parameters);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetFilterValues_40bf66960be447fdb0f597699f993a00")]
 		public static void GetFilterValues(Call call)
 		{
-			var o = new GetFilterValuesHandler<Exchange.IS>();
+			var handler = new GetFilterValuesHandler<Exchange.IS>();
 			var args = call.GetParam<GetFilterValuesArgs<Exchange.IS, Exchange.IS.Parameters>>("args");
-			var q = Exchange.IS.PermittedRecords(true);
-			q = Exchange.IS.ApplyParameters(q, args.Parameters);
-			object[] result = o.Run(args, q);
+			var query = Exchange.IS.PermittedRecords(true);
+			query = Exchange.IS.ApplyParameters(query, args.Parameters);
+			object[] result = handler.Run(args, query);
 			call.SetResult(result, true);
 		}
 		
@@ -55,10 +55,10 @@ namespace Ragtime.Private
 		public static void SelectAll(Call call)
 		{
 			var args = call.GetParam<SelectAllArgs<Exchange.IS, Exchange.IS.Parameters>>("args");
-			var q = Exchange.IS.PermittedRecords(true);
-			q = Exchange.IS.ApplyParameters(q, args.Parameters);
+			var query = Exchange.IS.PermittedRecords(true);
+			query = Exchange.IS.ApplyParameters(query, args.Parameters);
 			var result =
-				q.Where(args.SubsetFilter).Where(args.UserFilter)
+				query.Where(args.SubsetFilter).Where(args.UserFilter)
 				.Select(NodeId.GetSelector<Exchange.IS>());
 			
 			call.SetResult(result.ToArray(), false);
@@ -68,8 +68,8 @@ namespace Ragtime.Private
 		public static void GetByNodeId(Call call)
 		{
 			string[] nodeIds = call.GetParam<string[]>("nodeIds");
-			var q = Exchange.IS.PermittedRecords(true);
-			var result = q.Where(NodeId.GetFilter<Exchange.IS>(nodeIds));
+			var query = Exchange.IS.PermittedRecords(true);
+			var result = query.Where(NodeId.GetFilter<Exchange.IS>(nodeIds));
 			
 			call.SetResult(result.ToArray(), false);
 		}
@@ -95,23 +95,23 @@ namespace Ragtime.Private
 		[Method("GetTotals_40bf66960be447fdb0f597699f993a00")]
 		public static void GetTotals(Call call)
 		{
-			var o = new GetTotalsHandler<Exchange.IS>();
+			var handler = new GetTotalsHandler<Exchange.IS>();
 			var args = call.GetParam<GetTotalsArgs<Exchange.IS, Exchange.IS.Parameters>>("args");
-			var q = Exchange.IS.PermittedRecords(true);
-			q = Exchange.IS.ApplyParameters(q, args.Parameters);
-			o.Run(args, q);
-			call.SetResult(o.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
+			var query = Exchange.IS.PermittedRecords(true);
+			query = Exchange.IS.ApplyParameters(query, args.Parameters);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetRowCount_40bf66960be447fdb0f597699f993a00")]
 		public static void GetRowCount(Call call)
 		{
-			var o = new GetRowCountHandler<Exchange.IS>();
+			var handler = new GetRowCountHandler<Exchange.IS>();
 			var args = call.GetParam<GetRowCountArgs<Exchange.IS, Exchange.IS.Parameters>>("args");
-			var q = Exchange.IS.PermittedRecords(true);
-			q = Exchange.IS.ApplyParameters(q, args.Parameters);
-			o.Run(args, q);
-			call.SetResult(o.Result, false);
+			var query = Exchange.IS.PermittedRecords(true);
+			query = Exchange.IS.ApplyParameters(query, args.Parameters);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, false);
 		}
 	}
 	
@@ -122,20 +122,20 @@ namespace Ragtime.Private
 		[Method("GetTableData_978ce158f7cf7af619b3bdb2842ee438")]
 		public static void GetTableData(Call call)
 		{
-			var o = new GetTableDataHandler<Exchange.IS.Param>();
+			var handler = new GetTableDataHandler<Exchange.IS.Param>();
 			var args = call.GetParam<GetTableDataArgs<Exchange.IS.Param, object>>("args");
-			var q = Exchange.IS.Param.PermittedRecords(true);
-			o.Run(args, q);
-			call.SetResult(o.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
+			var query = Exchange.IS.Param.PermittedRecords(true);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetFilterValues_978ce158f7cf7af619b3bdb2842ee438")]
 		public static void GetFilterValues(Call call)
 		{
-			var o = new GetFilterValuesHandler<Exchange.IS.Param>();
+			var handler = new GetFilterValuesHandler<Exchange.IS.Param>();
 			var args = call.GetParam<GetFilterValuesArgs<Exchange.IS.Param, object>>("args");
-			var q = Exchange.IS.Param.PermittedRecords(true);
-			object[] result = o.Run(args, q);
+			var query = Exchange.IS.Param.PermittedRecords(true);
+			object[] result = handler.Run(args, query);
 			call.SetResult(result, true);
 		}
 		
@@ -143,9 +143,9 @@ namespace Ragtime.Private
 		public static void SelectAll(Call call)
 		{
 			var args = call.GetParam<SelectAllArgs<Exchange.IS.Param, object>>("args");
-			var q = Exchange.IS.Param.PermittedRecords(true);
+			var query = Exchange.IS.Param.PermittedRecords(true);
 			var result =
-				q.Where(args.SubsetFilter).Where(args.UserFilter)
+				query.Where(args.SubsetFilter).Where(args.UserFilter)
 				.Select(NodeId.GetSelector<Exchange.IS.Param>());
 			
 			call.SetResult(result.ToArray(), false);
@@ -155,8 +155,8 @@ namespace Ragtime.Private
 		public static void GetByNodeId(Call call)
 		{
 			string[] nodeIds = call.GetParam<string[]>("nodeIds");
-			var q = Exchange.IS.Param.PermittedRecords(true);
-			var result = q.Where(NodeId.GetFilter<Exchange.IS.Param>(nodeIds));
+			var query = Exchange.IS.Param.PermittedRecords(true);
+			var result = query.Where(NodeId.GetFilter<Exchange.IS.Param>(nodeIds));
 			
 			call.SetResult(result.ToArray(), false);
 		}
@@ -182,21 +182,21 @@ namespace Ragtime.Private
 		[Method("GetTotals_978ce158f7cf7af619b3bdb2842ee438")]
 		public static void GetTotals(Call call)
 		{
-			var o = new GetTotalsHandler<Exchange.IS.Param>();
+			var handler = new GetTotalsHandler<Exchange.IS.Param>();
 			var args = call.GetParam<GetTotalsArgs<Exchange.IS.Param, object>>("args");
-			var q = Exchange.IS.Param.PermittedRecords(true);
-			o.Run(args, q);
-			call.SetResult(o.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
+			var query = Exchange.IS.Param.PermittedRecords(true);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetRowCount_978ce158f7cf7af619b3bdb2842ee438")]
 		public static void GetRowCount(Call call)
 		{
-			var o = new GetRowCountHandler<Exchange.IS.Param>();
+			var handler = new GetRowCountHandler<Exchange.IS.Param>();
 			var args = call.GetParam<GetRowCountArgs<Exchange.IS.Param, object>>("args");
-			var q = Exchange.IS.Param.PermittedRecords(true);
-			o.Run(args, q);
-			call.SetResult(o.Result, false);
+			var query = Exchange.IS.Param.PermittedRecords(true);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, false);
 		}
 	}
 }

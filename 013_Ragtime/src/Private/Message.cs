@@ -32,22 +32,22 @@ namespace Ragtime.Private
 		[Method("GetTableData_3afb193593c24e74b9724fcd95470cc6")]
 		public static void GetTableData(Call call)
 		{
-			var o = new GetTableDataHandler<Exchange.Message>();
+			var handler = new GetTableDataHandler<Exchange.Message>();
 			var args = call.GetParam<GetTableDataArgs<Exchange.Message, Exchange.Message.Parameters>>("args");
-			var q = Exchange.Message.PermittedRecords(true);
-			q = Exchange.Message.ApplyParameters(q, args.Parameters);
-			o.Run(args, q);
-			call.SetResult(o.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
+			var query = Exchange.Message.PermittedRecords(true);
+			query = Exchange.Message.ApplyParameters(query, args.Parameters);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetFilterValues_3afb193593c24e74b9724fcd95470cc6")]
 		public static void GetFilterValues(Call call)
 		{
-			var o = new GetFilterValuesHandler<Exchange.Message>();
+			var handler = new GetFilterValuesHandler<Exchange.Message>();
 			var args = call.GetParam<GetFilterValuesArgs<Exchange.Message, Exchange.Message.Parameters>>("args");
-			var q = Exchange.Message.PermittedRecords(true);
-			q = Exchange.Message.ApplyParameters(q, args.Parameters);
-			object[] result = o.Run(args, q);
+			var query = Exchange.Message.PermittedRecords(true);
+			query = Exchange.Message.ApplyParameters(query, args.Parameters);
+			object[] result = handler.Run(args, query);
 			call.SetResult(result, true);
 		}
 		
@@ -55,10 +55,10 @@ namespace Ragtime.Private
 		public static void SelectAll(Call call)
 		{
 			var args = call.GetParam<SelectAllArgs<Exchange.Message, Exchange.Message.Parameters>>("args");
-			var q = Exchange.Message.PermittedRecords(true);
-			q = Exchange.Message.ApplyParameters(q, args.Parameters);
+			var query = Exchange.Message.PermittedRecords(true);
+			query = Exchange.Message.ApplyParameters(query, args.Parameters);
 			var result =
-				q.Where(args.SubsetFilter).Where(args.UserFilter)
+				query.Where(args.SubsetFilter).Where(args.UserFilter)
 				.Select(NodeId.GetSelector<Exchange.Message>());
 			
 			call.SetResult(result.ToArray(), false);
@@ -68,8 +68,8 @@ namespace Ragtime.Private
 		public static void GetByNodeId(Call call)
 		{
 			string[] nodeIds = call.GetParam<string[]>("nodeIds");
-			var q = Exchange.Message.PermittedRecords(true);
-			var result = q.Where(NodeId.GetFilter<Exchange.Message>(nodeIds));
+			var query = Exchange.Message.PermittedRecords(true);
+			var result = query.Where(NodeId.GetFilter<Exchange.Message>(nodeIds));
 			
 			call.SetResult(result.ToArray(), false);
 		}
@@ -95,23 +95,23 @@ namespace Ragtime.Private
 		[Method("GetTotals_3afb193593c24e74b9724fcd95470cc6")]
 		public static void GetTotals(Call call)
 		{
-			var o = new GetTotalsHandler<Exchange.Message>();
+			var handler = new GetTotalsHandler<Exchange.Message>();
 			var args = call.GetParam<GetTotalsArgs<Exchange.Message, Exchange.Message.Parameters>>("args");
-			var q = Exchange.Message.PermittedRecords(true);
-			q = Exchange.Message.ApplyParameters(q, args.Parameters);
-			o.Run(args, q);
-			call.SetResult(o.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
+			var query = Exchange.Message.PermittedRecords(true);
+			query = Exchange.Message.ApplyParameters(query, args.Parameters);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, new SerializerSettings(false, true, default(SerializationDepth), false, false, true, false, TypeNameHandling.None, null, NullValueHandling.Include, null));
 		}
 		
 		[Method("GetRowCount_3afb193593c24e74b9724fcd95470cc6")]
 		public static void GetRowCount(Call call)
 		{
-			var o = new GetRowCountHandler<Exchange.Message>();
+			var handler = new GetRowCountHandler<Exchange.Message>();
 			var args = call.GetParam<GetRowCountArgs<Exchange.Message, Exchange.Message.Parameters>>("args");
-			var q = Exchange.Message.PermittedRecords(true);
-			q = Exchange.Message.ApplyParameters(q, args.Parameters);
-			o.Run(args, q);
-			call.SetResult(o.Result, false);
+			var query = Exchange.Message.PermittedRecords(true);
+			query = Exchange.Message.ApplyParameters(query, args.Parameters);
+			handler.Run(args, query);
+			call.SetResult(handler.Result, false);
 		}
 	}
 }
