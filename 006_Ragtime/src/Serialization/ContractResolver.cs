@@ -80,7 +80,7 @@ namespace Ragtime.Serialization
 		{
 			if (field.Secret) yield break;
 			if (field.Internal && !_Settings.Internal) yield break;
-			if (field is Field wvf && wvf.IsAuxiliary)
+			if (field is Field tableField && tableField.IsAuxiliary)
 			{
 				if(_Settings.Depth == SerializationDepth.Object) 
 					yield break;
