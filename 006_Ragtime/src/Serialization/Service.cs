@@ -22,9 +22,8 @@ namespace Ragtime.Serialization
             // The exploring pass runs first so presentations are loaded before the real pass
             // writes them.
             Explore(value, settings);
-            // The "as" cast is a no-op for a JsonSerializer result; the null check only guards a
-            // missing serializer.
-            var s = GetSerializer(settings, Phase.Serialize) as JsonSerializer;
+            // The null check only guards a missing serializer.
+            var s = GetSerializer(settings, Phase.Serialize);
             s?.Serialize(writer, value);
         }
 
