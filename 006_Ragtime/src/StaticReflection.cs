@@ -59,8 +59,8 @@ namespace Ragtime
 
         public static void SetValue<T>(object target, string memberName, T value)
         {
-            var getAccessor = (Action<object, T>)GetInstancePropertySetter<T>(target.GetType(), memberName);
-            getAccessor(target, value);
+            var setAccessor = (Action<object, T>)GetInstancePropertySetter<T>(target.GetType(), memberName);
+            setAccessor(target, value);
         }
 
         /// <summary>
