@@ -69,7 +69,7 @@ public class Provider : IProvider
             Book = page.Book,
             Title = page.Title,
             HierarchyId = GetBranch(page?.Id).FirstOrDefault()?.Id,
-            TableOfContents = content.TableOfContent?.Select(q).ToArray(),
+            TableOfContents = content.TableOfContent?.Select(convert).ToArray(),
             Content = content.Content == null ? "" : Ragtime.Utils.FromUtf8(content.Content, true),
             Isolate = page.HasExternalContent,
             CommitDate = page.CommitDate,
@@ -82,12 +82,12 @@ public class Provider : IProvider
         return (ok, dto);
 
         // Converts the table of contents recursively; null children stay null.
-        static Tree<HeaderRefDto> q(PageTocEntry e)
+        static Tree<HeaderRefDto> convert(PageTocEntry e)
         {
             var item = new Tree<HeaderRefDto>
             {
                 Value = new HeaderRefDto { Id = e.Id, Presentation = e.Title },
-                Children = e.Children?.Select(q).ToArray(),
+                Children = e.Children?.Select(convert).ToArray(),
             };
             return item;
         }
