@@ -61,7 +61,6 @@ public class Provider : IProvider
             content = new PageContent();
         var attachments = Container.GetPageAttachments(pageId);
 
-        var ok = true;
         var dto = new PageDto
         {
             Ref = CreateRefFromPageId(page.Id),
@@ -79,7 +78,7 @@ public class Provider : IProvider
             Attachments = attachments.Select(e => new AttachmentDto { Name = e.Name, Title = e.Title, MimeType = e.MimeType, FileName = e.FileName }).ToArray(),
         };
 
-        return (ok, dto);
+        return (true, dto);
 
         // Converts the table of contents recursively; null children stay null.
         static Tree<HeaderRefDto> convert(PageTocEntry e)
@@ -143,14 +142,13 @@ public class Provider : IProvider
                 result.Children = sublist.OrderBy(e => e.Order).ThenBy(e => e.Title).Select(convert).Where(e => e != null).ToArray();
             return result;
         }
-        var ok = true;
         var dto = new HierarchyDto
         {
             Tree = new[] { convert(node) },
             Book = book,
             Editable = false,
         };
-        return (ok, dto);
+        return (true, dto);
     }
 
     /// <summary>
