@@ -43,7 +43,7 @@ namespace Ragtime.Doc.Server
         public PageDto FetchPage(string pageId, bool editorMode)
         {
             var pageDto = default(PageDto);
-            var reason = default(string);
+            var providerId = default(string);
             var success = true;
             if (string.IsNullOrWhiteSpace(pageId))
             {
@@ -78,7 +78,7 @@ namespace Ragtime.Doc.Server
                 }
             }
             Services.Get<ILogger>(false)?.PageFetched(
-                pageId: pageId, pageTitle: pageDto.Title, providerId: reason, success: success);
+                pageId: pageId, pageTitle: pageDto.Title, providerId: providerId, success: success);
             return pageDto;
         }
 
