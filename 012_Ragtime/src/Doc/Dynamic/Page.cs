@@ -2437,9 +2437,9 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 	{
 		using (Database.Use("Main"))
 		{
-			var x = GetStateModel();
-			Ragtime.Enum.Record.Update(x.StateEnum);
-			Ragtime.Enum.Record.Update(x.TransitionEnum);
+			var stateModel = GetStateModel();
+			Ragtime.Enum.Record.Update(stateModel.StateEnum);
+			Ragtime.Enum.Record.Update(stateModel.TransitionEnum);
 		}
 	}
 	#endregion
