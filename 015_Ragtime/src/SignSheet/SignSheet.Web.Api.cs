@@ -95,14 +95,14 @@ namespace Ragtime.SignSheet
         {
             var sheet = Get(sheetRef, true);
             var nodes = sheet.Nodes;
-            var z = nodes.Count;
-            var ctrl = SignParticipant.Get(oldParticipantRef);
-            if (ctrl.UserRef != global::Ragtime.Security.User.Current.Ref)
+            var count = nodes.Count;
+            var oldParticipant = SignParticipant.Get(oldParticipantRef);
+            if (oldParticipant.UserRef != global::Ragtime.Security.User.Current.Ref)
                 new SignGatheringGuard().CheckPermission(new Ragtime.Security.DelegateAction());
-            for (var i = 0; i < z; i++)
+            for (var i = 0; i < count; i++)
             {
                 var item = nodes[i];
-                if (item.Participant.UserRef == ctrl.UserRef && CheckStatus(item))
+                if (item.Participant.UserRef == oldParticipant.UserRef && CheckStatus(item))
                 {
                     var newNode = new Node
                     {
@@ -117,7 +117,7 @@ namespace Ragtime.SignSheet
                     nodes.Add(newNode);
                     item.DelegateRef = participantRef;
                     item.Status = SignStatus.Delegated;
-                    if (ctrl.UserRef != global::Ragtime.Security.User.Current.Ref)
+                    if (oldParticipant.UserRef != global::Ragtime.Security.User.Current.Ref)
                     {
                         item.Notes = "Делегировано пользователем " + global::Ragtime.Security.User.Current.FullName;
                     }
