@@ -34,7 +34,7 @@ namespace Ragtime.Exchange
 			catch (Exception ex)
 			{
 				var l = new Log();
-				l.Op = "Обмен: очистка";
+				l.Op = Service.CLEAR;
 				l.TimeToLive = Log.Lifetime.Days;
 				l.TypeRef = IS.Metadata.Id;
 				l.Description = "Ошибка: " + ex.Message;
@@ -82,7 +82,7 @@ namespace Ragtime.Exchange
 			if (c > 0)
 			{
 				var l = new Log();
-				l.Op = "Обмен: очистка";
+				l.Op = Service.CLEAR;
 				l.TimeToLive = Log.Lifetime.Days;
 				l.TypeRef = IS.Metadata.Id;
 				l.ObjectRef = @is.Ref;
