@@ -28,8 +28,8 @@ namespace Ragtime
                 expressions[i] = castedAccessor;
             }
 
-            var control = Expression.New(ctor, expressions);
-            var lambda = Expression.Lambda(typeof(Constructor<T>), control, args);
+            var newExpression = Expression.New(ctor, expressions);
+            var lambda = Expression.Lambda(typeof(Constructor<T>), newExpression, args);
             var activator = (Constructor<T>)lambda.Compile();
             return activator;
         }
