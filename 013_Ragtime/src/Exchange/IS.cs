@@ -737,25 +737,25 @@ namespace Ragtime.Exchange
 				return diff;
 			});
 			
-			RuleSet e = GetRuleSet(this);
+			RuleSet ruleSet = GetRuleSet(this);
 			string location = "Документ"+ (Presentation == null ? "" : ".\n("+ Presentation +")");
-			ApplicationError.ThrowIf(e.Ref.Required == true && Ref.IsNullOrEmpty(), () => "Поле 'Ссылка': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.FamilyRef.Required == true && FamilyRef.IsNullOrEmpty(), () => "Поле 'FamilyRef': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.Presentation.Required == true && (Presentation?.Trim() ?? "") == "", () => "Поле 'Заголовок': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.Hidden.Required == true && Hidden.IsNullOrEmpty(), () => "Поле 'Признак скрытой записи': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.Ver.Required == true && Ver.IsNullOrEmpty(), () => "Поле 'Ver': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.Killed.Required == true && Killed.IsNullOrEmpty(), () => "Поле 'Удалено': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.LabelThumbprint.Required == true && LabelThumbprint.IsNullOrEmpty(), () => "Поле 'Отпечаток ярлыка безопасности': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.LookupText.Required == true && (LookupText?.Trim() ?? "") == "", () => "Поле 'LookupText': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.Name.Required == true && (Name?.Trim() ?? "") == "", () => "Поле 'Наименование': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.Comment.Required == true && (Comment?.Trim() ?? "") == "", () => "Поле 'Комментарий': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.HistoryLifetime.Required == true && HistoryLifetime.IsNullOrEmpty(), () => "Поле 'Хранить историю, дней': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.SendOut.Required == true && SendOut.IsNullOrEmpty(), () => "Поле 'Отправлять исходящие сообщения': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.ProcessIn.Required == true && ProcessIn.IsNullOrEmpty(), () => "Поле 'Обрабатывать входящие сообщения': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.Period.Required == true && Period.IsNullOrEmpty(), () => "Поле 'Частота обработки': значение не указано. Расположение: "+ location);
-			ApplicationError.ThrowIf(e.RetryCount.Required == true && RetryCount.IsNullOrEmpty(), () => "Поле 'Число попыток': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Ref.Required == true && Ref.IsNullOrEmpty(), () => "Поле 'Ссылка': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.FamilyRef.Required == true && FamilyRef.IsNullOrEmpty(), () => "Поле 'FamilyRef': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Presentation.Required == true && (Presentation?.Trim() ?? "") == "", () => "Поле 'Заголовок': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Hidden.Required == true && Hidden.IsNullOrEmpty(), () => "Поле 'Признак скрытой записи': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Ver.Required == true && Ver.IsNullOrEmpty(), () => "Поле 'Ver': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Killed.Required == true && Killed.IsNullOrEmpty(), () => "Поле 'Удалено': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.LabelThumbprint.Required == true && LabelThumbprint.IsNullOrEmpty(), () => "Поле 'Отпечаток ярлыка безопасности': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.LookupText.Required == true && (LookupText?.Trim() ?? "") == "", () => "Поле 'LookupText': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Name.Required == true && (Name?.Trim() ?? "") == "", () => "Поле 'Наименование': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Comment.Required == true && (Comment?.Trim() ?? "") == "", () => "Поле 'Комментарий': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.HistoryLifetime.Required == true && HistoryLifetime.IsNullOrEmpty(), () => "Поле 'Хранить историю, дней': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.SendOut.Required == true && SendOut.IsNullOrEmpty(), () => "Поле 'Отправлять исходящие сообщения': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.ProcessIn.Required == true && ProcessIn.IsNullOrEmpty(), () => "Поле 'Обрабатывать входящие сообщения': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.Period.Required == true && Period.IsNullOrEmpty(), () => "Поле 'Частота обработки': значение не указано. Расположение: "+ location);
+			ApplicationError.ThrowIf(ruleSet.RetryCount.Required == true && RetryCount.IsNullOrEmpty(), () => "Поле 'Число попыток': значение не указано. Расположение: "+ location);
 			
-			Param.Validate(ΞParams, e.Param.Columns);
+			Param.Validate(ΞParams, ruleSet.Param.Columns);
 			
 			OnValidate.Delegate?.Invoke(this, getOld, getDiff);
 		}
