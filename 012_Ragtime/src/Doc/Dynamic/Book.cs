@@ -61,7 +61,7 @@ namespace Ragtime.Doc.Dynamic
 			if (key != null)
 				_Cache.Remove(GetBookIdKey(bookRef));
 		}
-		public static Ragtime.Metadata.RefObject Metadata { get => (Ragtime.Metadata.RefObject)Ragtime.Metadata.Cataloque.GetItem<Ragtime.Metadata.RefObject>(typeof(Book), true); }
+		public static Ragtime.Metadata.RefObject Metadata { get => Ragtime.Metadata.Cataloque.GetItem<Ragtime.Metadata.RefObject>(typeof(Book), true); }
 		public Ragtime.Metadata.RefObject GetMetadata() => Metadata;
 		private Guid ΞRef;
 		[LinqToDB.Mapping.Column(CanBeNull = false, IsPrimaryKey = true, PrimaryKeyOrder = 0, DataType = DataType.Guid, Name = "Ref")]
@@ -82,7 +82,7 @@ namespace Ragtime.Doc.Dynamic
 		{
 			LinkTableParts(false);
 		}
-		public static Ragtime.Metadata.Field RefMetadata { get => (Field)Metadata.Fields.Get("Ref"); }
+		public static Ragtime.Metadata.Field RefMetadata { get => Metadata.Fields.Get("Ref"); }
 		private Guid ΞFamilyRef;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Guid, Name = "FamilyRef")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Guid, Name = "FamilyRef")]
@@ -97,7 +97,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞFamilyRef = value;
 			}
 		}
-		public static Ragtime.Metadata.Field FamilyRefMetadata { get => (Field)Metadata.Fields.Get("FamilyRef"); }
+		public static Ragtime.Metadata.Field FamilyRefMetadata { get => Metadata.Fields.Get("FamilyRef"); }
 		private String ΞPresentation;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "Presentation")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "Presentation", Length = 255, Null = true)]
@@ -112,7 +112,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞPresentation = value;
 			}
 		}
-		public static Ragtime.Metadata.Field PresentationMetadata { get => (Field)Metadata.Fields.Get("Presentation"); }
+		public static Ragtime.Metadata.Field PresentationMetadata { get => Metadata.Fields.Get("Presentation"); }
 		private bool ΞHidden;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Boolean, Name = "Hidden")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Boolean, Name = "Hidden")]
@@ -127,7 +127,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞHidden = value;
 			}
 		}
-		public static Ragtime.Metadata.Field HiddenMetadata { get => (Field)Metadata.Fields.Get("Hidden"); }
+		public static Ragtime.Metadata.Field HiddenMetadata { get => Metadata.Fields.Get("Hidden"); }
 		private System.Collections.Generic.List<Ragtime.Log> ΞLog;
 		public System.Collections.Generic.List<Ragtime.Log> Log
 		{
@@ -146,7 +146,7 @@ namespace Ragtime.Doc.Dynamic
 				SetHasValue(0, true);
 			}
 		}
-		public static Ragtime.Metadata.Field LogMetadata { get => (Field)Metadata.Fields.Get("Log"); }
+		public static Ragtime.Metadata.Field LogMetadata { get => Metadata.Fields.Get("Log"); }
 		private System.Collections.Generic.List<Ragtime.RefObject.IRefObject> ΞSlaves;
 		public System.Collections.Generic.List<Ragtime.RefObject.IRefObject> Slaves
 		{
@@ -170,7 +170,7 @@ namespace Ragtime.Doc.Dynamic
 		{
 			value = Ragtime.RefObject.Slaves.CodeHelper.GetSlaves(Metadata.Id, this.Ref).ToList();
 		}
-		public static Ragtime.Metadata.Field SlavesMetadata { get => (Field)Metadata.Fields.Get("Slaves"); }
+		public static Ragtime.Metadata.Field SlavesMetadata { get => Metadata.Fields.Get("Slaves"); }
 		private Guid ΞVer;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Guid, Name = "Ver")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Guid, Name = "Ver")]
@@ -185,7 +185,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞVer = value;
 			}
 		}
-		public static Ragtime.Metadata.Field VerMetadata { get => (Field)Metadata.Fields.Get("Ver"); }
+		public static Ragtime.Metadata.Field VerMetadata { get => Metadata.Fields.Get("Ver"); }
 		private bool ΞKilled;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Boolean, Name = "Killed")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Boolean, Name = "Killed")]
@@ -200,7 +200,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞKilled = value;
 			}
 		}
-		public static Ragtime.Metadata.Field KilledMetadata { get => (Field)Metadata.Fields.Get("Killed"); }
+		public static Ragtime.Metadata.Field KilledMetadata { get => Metadata.Fields.Get("Killed"); }
 		private Guid ΞLabelThumbprint;
 		[LinqToDB.Mapping.Column(CanBeNull = false, DataType = DataType.Guid, Name = "LabelThumbprint")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.Guid, Name = "LabelThumbprint")]
@@ -215,7 +215,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞLabelThumbprint = value;
 			}
 		}
-		public static Ragtime.Metadata.Field LabelThumbprintMetadata { get => (Field)Metadata.Fields.Get("LabelThumbprint"); }
+		public static Ragtime.Metadata.Field LabelThumbprintMetadata { get => Metadata.Fields.Get("LabelThumbprint"); }
 		private String ΞLookupText;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "LookupText")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "LookupText", Length = 1000, Null = true)]
@@ -230,7 +230,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞLookupText = value;
 			}
 		}
-		public static Ragtime.Metadata.Field LookupTextMetadata { get => (Field)Metadata.Fields.Get("LookupText"); }
+		public static Ragtime.Metadata.Field LookupTextMetadata { get => Metadata.Fields.Get("LookupText"); }
 		private String ΞId;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "Id")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "Id", Length = 50, Null = true)]
@@ -245,7 +245,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞId = value;
 			}
 		}
-		public static Ragtime.Metadata.Field IdMetadata { get => (Field)Metadata.Fields.Get("Id"); }
+		public static Ragtime.Metadata.Field IdMetadata { get => Metadata.Fields.Get("Id"); }
 		private String ΞDescription;
 		[LinqToDB.Mapping.Column(CanBeNull = true, DataType = DataType.NVarChar, Name = "Description")]
 		[Ragtime.Data.ColumnDeclaration(DataType = DataType.NVarChar, Name = "Description", Length = 255, Null = true)]
@@ -260,7 +260,7 @@ namespace Ragtime.Doc.Dynamic
 				ΞDescription = value;
 			}
 		}
-		public static Ragtime.Metadata.Field DescriptionMetadata { get => (Field)Metadata.Fields.Get("Description"); }
+		public static Ragtime.Metadata.Field DescriptionMetadata { get => Metadata.Fields.Get("Description"); }
 		private System.Collections.Specialized.BitVector32 ΞHasValue = new System.Collections.Specialized.BitVector32();
 		private bool GetHasValue(int flag)
 		{
@@ -299,9 +299,9 @@ namespace Ragtime.Doc.Dynamic
 		[Ragtime.Metadata.Metadata(typeof(Book), "Parameters", true)]
 		public class Parameters : Ragtime.Data.Parameters
 		{
-			public static Ragtime.Metadata.Parameter.Collection Metadata { get => (Parameter.Collection)Book.Metadata.Parameters; }
+			public static Ragtime.Metadata.Parameter.Collection Metadata { get => Book.Metadata.Parameters; }
 			public Boolean WithKilled { get; set; }
-			public static Ragtime.Metadata.Parameter WithKilledMetadata { get => (Parameter)Metadata.Get("WithKilled"); }
+			public static Ragtime.Metadata.Parameter WithKilledMetadata { get => Metadata.Get("WithKilled"); }
 			public override void Complete()
 			{
 				if (!HasValue("WithKilled")) WithKilled = false;
