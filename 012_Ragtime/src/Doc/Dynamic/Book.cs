@@ -831,7 +831,7 @@ namespace Ragtime.Doc.Dynamic
 			}
 			private bool CompareBook(Book left, Book right)
 			{
-				var fields = (Ragtime.Metadata.Collection<Field>)Book.Metadata.Fields;
+				var fields = Book.Metadata.Fields;
 				var changed = false;
 				changed |= _Result.Set(fields.GetGetter("Ref"), left.Ref != right.Ref);
 				changed |= _Result.Set(fields.GetGetter("FamilyRef"), left.FamilyRef != right.FamilyRef);
