@@ -136,10 +136,10 @@ namespace Ragtime.BusinessAnalisys.Bpmn
                 _Terminals[entry.Key] = dbTerm;
 
                 var xe = _XElements[dbTerm.Id];
-                var procleRef = (string)xe.Attribute("processRef");
+                var processRef = (string)xe.Attribute("processRef");
                 // A participant without processRef has no process to map its unit to.
-                if (procleRef != null)
-                    _UnitByProcessId[procleRef] = dbTerm;
+                if (processRef != null)
+                    _UnitByProcessId[processRef] = dbTerm;
             }
         }
 
@@ -175,8 +175,8 @@ namespace Ragtime.BusinessAnalisys.Bpmn
 
                 dbTerm.OwnerRef = _Ref;
 
-                var vProcleId = GetProcessId(_XElements[dbTerm.Id]);
-                if (vProcleId != null && _UnitByProcessId.TryGetValue(vProcleId, out var unit))
+                var processId = GetProcessId(_XElements[dbTerm.Id]);
+                if (processId != null && _UnitByProcessId.TryGetValue(processId, out var unit))
                     dbTerm.OrgUnit = unit;
 
                 _Terminals[entry.Key] = dbTerm;
