@@ -13,7 +13,7 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// Blobs, attachments, discussions, assignments, export/import and the job manager (issue 8),
+	/// Blobs, attachments, discussions, assignments, export/import and the job manager,
 	/// through the data service of the running program, as the predefined administrator.
 	/// </summary>
 	[Collection("program")]

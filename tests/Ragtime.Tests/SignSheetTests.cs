@@ -6,7 +6,7 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// Sign sheets (issue 14) through the data service of a program of their own, mailing to a local SMTP sink.
+	/// Sign sheets through the data service of a program of their own, mailing to a local SMTP sink.
 	/// </summary>
 	public class SignSheetTests : IClassFixture<SignSheetTests.Fixture>
 	{
