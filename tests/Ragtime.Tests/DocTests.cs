@@ -253,8 +253,7 @@ namespace Ragtime.Tests
 		{
 			var suffix = Guid.NewGuid().ToString("N");
 			var role = (string)Call("Ragtime.RefObject", "Write", new { typeId = RoleType, data = new { Name = "Читатель " + suffix } })["Ref"];
-			var user = (string)Call("Ragtime.RefObject", "Write", new { typeId = SecurityTests.UserType, data = new { Name = "reader-" + suffix, Active = true, RoleRefs = new[] { role } } })["Ref"];
-			Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" });
+			var user = SecurityTests.NewUser(_Doc.Program, _Doc.User, "reader-" + suffix, "pw", role);
 			// The role may not view the static book; the user's own grant overrides it.
 			SetBookView(role, false);
 			var reader = SecurityTests.Login(_Doc.Program, "reader-" + suffix, "pw");

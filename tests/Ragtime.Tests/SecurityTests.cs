@@ -58,10 +58,10 @@ namespace Ragtime.Tests
 		JToken Write(string typeId, object data, string token) => _Program.Call("Ragtime.RefObject", "Write", new { typeId, data }, token);
 
 		/// <summary>A new active user with the given password (set by the admin) and roles.</summary>
-		string NewUser(string admin, string name, string password, params string[] roleRefs)
+		public static string NewUser(TestProgram program, string admin, string name, string password, params string[] roleRefs)
 		{
-			var user = (string)Write(UserType, new { Name = name, Active = true, RoleRefs = roleRefs }, admin)["Ref"];
-			_Program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = password }, admin);
+			var user = (string)program.Call("Ragtime.RefObject", "Write", new { typeId = UserType, data = new { Name = name, Active = true, RoleRefs = roleRefs } }, admin)["Ref"];
+			program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = password }, admin);
 			return user;
 		}
 
@@ -101,7 +101,7 @@ namespace Ragtime.Tests
 		{
 			var admin = Login(_Program, Admin, "");
 			var name = "ivan-" + Guid.NewGuid().ToString("N");
-			NewUser(admin, name, "first");
+			NewUser(_Program, admin, name, "first");
 			var ivan = Login(_Program, name, "first");
 
 			const string service = "Ragtime.Security.User";
@@ -124,7 +124,7 @@ namespace Ragtime.Tests
 		{
 			var admin = Login(_Program, Admin, "");
 			var suffix = Guid.NewGuid().ToString("N");
-			var user = NewUser(admin, "olga-" + suffix, "pw");
+			var user = NewUser(_Program, admin, "olga-" + suffix, "pw");
 			var olga = Login(_Program, "olga-" + suffix, "pw");
 			// A book may be viewed unless denied.
 			Assert.Contains("Ragtime.Doc.Dynamic.Book." + NewBook(admin, "old" + suffix.Substring(0, 8)), Permitted(olga));
@@ -145,7 +145,7 @@ namespace Ragtime.Tests
 			var suffix = Guid.NewGuid().ToString("N");
 			var first = "Ragtime.Doc.Dynamic.Book." + NewBook(admin, "a" + suffix.Substring(0, 8));
 			var second = NewBook(admin, "b" + suffix.Substring(0, 8));
-			var user = NewUser(admin, "gleb-" + suffix, "pw");
+			var user = NewUser(_Program, admin, "gleb-" + suffix, "pw");
 			var gleb = Login(_Program, "gleb-" + suffix, "pw");
 			Assert.Contains("Ragtime.Doc.Dynamic.Book." + second, Permitted(gleb));
 
@@ -165,7 +165,7 @@ namespace Ragtime.Tests
 			var admin = Login(_Program, Admin, "");
 			var suffix = Guid.NewGuid().ToString("N");
 			var role = (string)Write(RoleType, new { Name = "Учетчик " + suffix }, admin)["Ref"];
-			NewUser(admin, "anna-" + suffix, "pw", role);
+			NewUser(_Program, admin, "anna-" + suffix, "pw", role);
 			Grant(admin, role, "RefObjectGuard/ref_cmn_OKEI", ViewAction);
 
 			var parameters = new { ObjectName = "RefObjectGuard/ref_cmn_OKEI", ObjectCaption = "Единицы измерения", ActionId = ViewAction, ActionCaption = "Просмотреть" };
@@ -184,7 +184,7 @@ namespace Ragtime.Tests
 			var admin = Login(_Program, Admin, "");
 			var suffix = Guid.NewGuid().ToString("N");
 			var role = (string)Write(RoleType, new { Name = "Редактор " + suffix }, admin)["Ref"];
-			var user = NewUser(admin, "oleg-" + suffix, "pw");
+			var user = NewUser(_Program, admin, "oleg-" + suffix, "pw");
 			var oleg = Login(_Program, "oleg-" + suffix, "pw");
 			Assert.Empty(_Program.Call("Ragtime.Security.Role", "GetEditableRoles", null, oleg));
 			// The update permission on security management makes every role editable.
@@ -198,7 +198,7 @@ namespace Ragtime.Tests
 			var admin = Login(_Program, Admin, "");
 			var suffix = Guid.NewGuid().ToString("N");
 			var role = (string)Write(RoleType, new { Name = "Кладовщик " + suffix }, admin)["Ref"];
-			var user = NewUser(admin, "petr-" + suffix, "pw", role);
+			var user = NewUser(_Program, admin, "petr-" + suffix, "pw", role);
 			// The user may create units of measure but his role may not view them.
 			Grant(admin, user, "RefObjectGuard/ref_cmn_OKEI", CreateAction);
 			var petr = Login(_Program, "petr-" + suffix, "pw");
@@ -239,7 +239,7 @@ namespace Ragtime.Tests
 			var suffix = Guid.NewGuid().ToString("N");
 			var first = Write(OkeiType, new { Code = "997", Name = "a" + suffix.Substring(0, 6) }, admin)["Ref"];
 			var second = Write(OkeiType, new { Code = "998", Name = "b" + suffix.Substring(0, 6) }, admin)["Ref"];
-			NewUser(admin, "vera-" + suffix, "pw");
+			NewUser(_Program, admin, "vera-" + suffix, "pw");
 			var vera = Login(_Program, "vera-" + suffix, "pw");
 
 			foreach (var refs in new[] { new[] { first }, new[] { first, second } })
@@ -252,7 +252,7 @@ namespace Ragtime.Tests
 		{
 			var admin = Login(_Program, Admin, "");
 			var suffix = Guid.NewGuid().ToString("N");
-			NewUser(admin, "gleb-" + suffix, "pw");
+			NewUser(_Program, admin, "gleb-" + suffix, "pw");
 			var gleb = Login(_Program, "gleb-" + suffix, "pw");
 			Assert.StartsWith("Недостаточно прав", Refused(() => _Program.Call("Ragtime.StateModel.Extension", "Remove", new { typeId = OkeiType, state = 1 }, gleb)));
 		}

@@ -201,9 +201,8 @@ namespace Ragtime.Tests
 		{
 			var s = Scenario2031.Value;
 			var name = "nobody-" + Guid.NewGuid().ToString("N");
-			var user = (string)Write(SecurityTests.UserType, new JObject { ["Name"] = name, ["Active"] = true })["Ref"];
-			Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = user, value = "pw" }, User);
-			var nobody = (string)Call("Ragtime.Security.User", "Login", new { loginName = name, password = "pw" });
+			SecurityTests.NewUser(_Program, User, name, "pw");
+			var nobody = SecurityTests.Login(_Program, name, "pw");
 
 			var lookup = new { nodeIds = new[] { (string)s.Buy["Ref"] } };
 			Assert.Single(Call("Docs.WayBill", "GetByNodeId_0a5c7cc152c3400ab0e8aed6cabfcdb0", lookup, User));
