@@ -62,7 +62,7 @@ namespace Ragtime.Tests
 				Assert.True(i < 1200, "the database stays under maintenance");
 				Thread.Sleep(100);
 			}
-			_User = (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+			_User = SecurityTests.Login(_Program, SecurityTests.Admin, "");
 			GrantProcessGuard();
 		}
 

@@ -18,7 +18,6 @@ namespace Ragtime.Tests
 	{
 		const string StartScreenConfig = "b5dd17af-e94c-4373-b71a-ec03d27de411";
 		const string RoleType = "2867dba4-923e-4538-a571-952676418c96";
-		const string UserType = "59326d0b-1eb1-4c24-944c-cd24c2206de4";
 		const string ViewAction = "a4d23d1f-7d1a-43c2-8802-82bf7df1b6b0";
 		const string UpdateAction = "8b171389-013f-4440-920a-7cf431901cc8";
 		// Ragtime.Config.Scope; enums travel as numbers.
@@ -32,7 +31,7 @@ namespace Ragtime.Tests
 			SecurityTests.WaitForDatabase(_Program);
 		}
 
-		string Admin() => (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+		string Admin() => SecurityTests.Login(_Program, SecurityTests.Admin, "");
 
 		/// <summary>A role with the given start screen, allowed to view and change the start screen settings.</summary>
 		Guid NewRole(string admin, string startScreen)
@@ -49,9 +48,9 @@ namespace Ragtime.Tests
 		string NewUser(string admin, params Guid[] roles)
 		{
 			var name = "user-" + Guid.NewGuid().ToString("N");
-			var user = _Program.Call("Ragtime.RefObject", "Write", new { typeId = UserType, data = new { Name = name, FullName = name, Active = true, RoleRefs = roles } }, admin);
+			var user = _Program.Call("Ragtime.RefObject", "Write", new { typeId = SecurityTests.UserType, data = new { Name = name, FullName = name, Active = true, RoleRefs = roles } }, admin);
 			_Program.Call("Ragtime.Security.User", "SetPasswordFromUI", new { userRef = (Guid)user["Ref"], value = "secret" }, admin);
-			return (string)_Program.Call("Ragtime.Security.User", "Login", new { loginName = name, password = "secret" });
+			return SecurityTests.Login(_Program, name, "secret");
 		}
 
 		void Write(string user, int scope, string url)

@@ -276,9 +276,9 @@ namespace Ragtime.Tests
 				lock (typeof(WayBillTests))
 				{
 					if (_User != null) return _User;
-					var user = (string)Call("Ragtime.Security.User", "Login", new { loginName = "Администратор", password = "" });
+					var user = SecurityTests.Login(_Program, SecurityTests.Admin, "");
 					var me = Call("Ragtime.Security.User", "GetCurrent", null, user);
-					var role = (string)Call("Ragtime.RefObject", "Get", new { typeId = "59326d0b-1eb1-4c24-944c-cd24c2206de4", @ref = (string)me["Ref"] }, user)["RoleRefs"][0];
+					var role = (string)Call("Ragtime.RefObject", "Get", new { typeId = SecurityTests.UserType, @ref = (string)me["Ref"] }, user)["RoleRefs"][0];
 					var nodes = Call("Ragtime.Security.PermissionObjectTree", "GetValues", new { ownerRef = role }, user)["Nodes"]
 						.Where(a => (string)a["PermissionObject"] == "RefObjectGuard/all" || (string)a["PermissionObject"] == "Docs_Doc_Guard/WayBill").ToArray();
 					foreach (var action in nodes.SelectMany(a => a["Actions"]))
