@@ -140,7 +140,7 @@ namespace Ragtime.Tests
 			var folder = Path.Combine(Path.GetTempPath(), host);
 			if (Directory.Exists(folder))
 				Directory.Delete(folder, true);
-			Copy(TestProgram.Folder, folder);
+			TestProgram.CopyTo(folder);
 			var manifests = Directory.GetFiles(folder, "*.manifest").ToDictionary(a => Path.GetFileNameWithoutExtension(a), a => JObject.Parse(File.ReadAllText(a)));
 			edit(manifests);
 			foreach (var m in manifests)
@@ -168,15 +168,6 @@ namespace Ragtime.Tests
 
 		static void Steps(Dictionary<string, JObject> manifests, string unit, int count)
 			=> manifests[unit]["dbTransitions"] = new JArray(manifests[unit]["dbTransitions"].Take(count));
-
-		static void Copy(string from, string to)
-		{
-			Directory.CreateDirectory(to);
-			foreach (var file in Directory.GetFiles(from))
-				File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-			foreach (var dir in Directory.GetDirectories(from))
-				Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
-		}
 
 		static string Snapshot(string db) => string.Join("\n",
 			Query(db, "select table_name || '.' || column_name from information_schema.columns where table_schema = 'public' order by 1")
