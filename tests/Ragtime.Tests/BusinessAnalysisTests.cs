@@ -7,7 +7,7 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// The business analysis unit (005, 008) through the data service, as the administrator with the
+	/// The business analysis unit through the data service, as the administrator with the
 	/// rights of the business-process guard.
 	/// </summary>
 	[Collection("program")]

@@ -30,7 +30,7 @@ namespace Ragtime.Tests
 	}
 
 	/// <summary>
-	/// Exchange with information systems (013): the built-in empty IS and its message queue,
+	/// Exchange with information systems: the built-in empty IS and its message queue,
 	/// through the data service of the running program, as the predefined administrator.
 	/// </summary>
 	[Collection("program")]

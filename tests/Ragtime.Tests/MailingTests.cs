@@ -7,7 +7,7 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// The what's-new mailing (014): the MailerJob periodical of a program of its own (database, host id, SMTP sink),
+	/// The what's-new mailing: the MailerJob periodical of a program of its own (database, host id, SMTP sink),
 	/// run now by expiring its scheduler key in Redis, as the scheduler does each 10 minutes.
 	/// </summary>
 	[Collection("program")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// The reference books of 003 (units of measure and materials) through the generic ref-object
+	/// The reference books (units of measure and materials) through the generic ref-object
 	/// service and the table viewer, as the administrator who first gives himself the rights on all
 	/// reference books.
 	/// </summary>

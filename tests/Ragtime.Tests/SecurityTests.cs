@@ -6,7 +6,7 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// Log in, tokens, passwords and guards (004 Security) through the data service of the running program.
+	/// Log in, tokens, passwords and guards through the data service of the running program.
 	/// </summary>
 	[Collection("program")]
 	public class SecurityTests

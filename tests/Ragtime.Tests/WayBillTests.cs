@@ -7,7 +7,7 @@ using Xunit;
 namespace Ragtime.Tests
 {
 	/// <summary>
-	/// The application's way bills and reports (003) through the running program.
+	/// The application's way bills and reports through the running program.
 	/// </summary>
 	[Collection("program")]
 	public class WayBillTests : IClassFixture<WayBillTests.WayBillProgram>
