@@ -239,7 +239,7 @@ public class ModuleWeaver : BaseModuleWeaver
 			il.Add(Instruction.Create(OpCodes.Ldloc, attribute));
 			il.Add(Instruction.Create(OpCodes.Ldftn, d.OnTaskContinuation));
 			il.Add(Instruction.Create(OpCodes.Newobj, _ActionOfTask));
-			il.Add(Instruction.Create(OpCodes.Ldc_I4, 0x80000)); // TaskContinuationOptions.ExecuteSynchronously
+			il.Add(Instruction.Create(OpCodes.Ldc_I4, (int)System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously));
 			il.Add(Instruction.Create(OpCodes.Callvirt, _ContinueWith));
 			il.Add(Instruction.Create(OpCodes.Pop));
 			il.Add(done);
