@@ -466,9 +466,9 @@ namespace Ragtime.Metadata
 					// defaults that Populate then reads.
 					Setup();
 					ΞResult = new FieldBase(owner, collection, GetKey(), index);
-					((FieldBase)ΞResult)._Position = _Position;
-					Populate((FieldBase)ΞResult);
-					Validate((FieldBase)ΞResult);
+					ΞResult._Position = _Position;
+					Populate(ΞResult);
+					Validate(ΞResult);
 				}
 				return ΞResult;
 			}
@@ -600,7 +600,7 @@ namespace Ragtime.Metadata
 			#region <DoPopulate> DoPopulate
 			private void DoPopulate(FieldBase value)
 			{
-				((FieldBase)value).Id = GetId();
+				value.Id = GetId();
 			}
 			#endregion <DoPopulate>
 
@@ -876,11 +876,11 @@ namespace Ragtime.Metadata
 				// Only explicitly set scalars are written as attributes, which keeps defaults and
 				// derived values out of the output. A Type derived lazily from ValueType is
 				// therefore not written.
-				if (value[_ => _.Name].Explicit) w.WriteAttributeString("Name", ((FieldBase)value).Name);
-				if (value[_ => _.Type].Explicit) w.WriteAttributeString("Type", ((FieldBase)value).Type);
-				if (value[_ => _.TypeId].Explicit) w.WriteAttributeString("TypeId", XmlConvert.ToString(((FieldBase)value).TypeId));
-				if (value[_ => _.Internal].Explicit) w.WriteAttributeString("Internal", XmlConvert.ToString(((FieldBase)value).Internal));
-				if (value[_ => _.Secret].Explicit) w.WriteAttributeString("Secret", XmlConvert.ToString(((FieldBase)value).Secret));
+				if (value[_ => _.Name].Explicit) w.WriteAttributeString("Name", value.Name);
+				if (value[_ => _.Type].Explicit) w.WriteAttributeString("Type", value.Type);
+				if (value[_ => _.TypeId].Explicit) w.WriteAttributeString("TypeId", XmlConvert.ToString(value.TypeId));
+				if (value[_ => _.Internal].Explicit) w.WriteAttributeString("Internal", XmlConvert.ToString(value.Internal));
+				if (value[_ => _.Secret].Explicit) w.WriteAttributeString("Secret", XmlConvert.ToString(value.Secret));
 			}
 			#endregion <SerializeAttributes>
 
