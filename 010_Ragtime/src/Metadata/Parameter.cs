@@ -80,7 +80,7 @@ namespace Ragtime.Metadata
         public void CopyTo(Parameter.Builder value)
         {
             // Base fields are copied first, then the six parameter settings.
-            base.CopyTo((Ragtime.Metadata.FieldBase.Builder)value);
+            base.CopyTo(value);
             value.Required.Value = this.Required;
 value.Important.Value = this.Important;
 value.Oblivious.Value = this.Oblivious;
@@ -213,7 +213,7 @@ base.Validate(value);
             
             public void CopyTo(Parameter.Builder to)
             {
-                base.CopyTo((FieldBase.Builder)to);
+                base.CopyTo(to);
                 this.Required.CopyTo(to.Required);
 this.Important.CopyTo(to.Important);
 this.Oblivious.CopyTo(to.Oblivious);
@@ -227,7 +227,7 @@ this.Group.CopyTo(to.Group);
             /// </summary>
             public void Refine(Parameter.Builder by)
 {
-base.Refine((FieldBase.Builder)by);
+base.Refine(by);
                 this.Required.Refine(by.Required);
 this.Important.Refine(by.Important);
 this.Oblivious.Refine(by.Oblivious);

@@ -50,7 +50,7 @@ namespace Ragtime.Metadata
         
         public void CopyTo(RefObjectUi.Builder value)
         {
-            base.CopyTo((Ragtime.Metadata.MetadataUi.Builder)value);
+            base.CopyTo(value);
             value.DeleteSemantics.Value = this.DeleteSemantics;
         }
 
@@ -148,7 +148,7 @@ base.Validate(value);
             
             public void CopyTo(RefObjectUi.Builder to)
             {
-                base.CopyTo((MetadataUi.Builder)to);
+                base.CopyTo(to);
                 this.DeleteSemantics.CopyTo(to.DeleteSemantics);
             }
 
@@ -157,7 +157,7 @@ base.Validate(value);
             /// </summary>
             public void Refine(RefObjectUi.Builder by)
             {
-base.Refine((MetadataUi.Builder)by);
+base.Refine(by);
                 this.DeleteSemantics.Refine(by.DeleteSemantics);
             }
 
