@@ -47,7 +47,7 @@ namespace Ragtime.Metadata
                 {
                     // A nested parser writes into the existing Fields builder, so the field list
                     // is not replaced.
-                    new Ragtime.Metadata.FieldNames.Parser(_Target.Fields, (ItemBuilder) _Target).Parse(e);
+                    new Ragtime.Metadata.FieldNames.Parser(_Target.Fields, _Target).Parse(e);
                     return true;
                 }
                 else if (e.Name == ns + "AggFunction")
@@ -107,7 +107,7 @@ namespace Ragtime.Metadata
                 {
                     // The path is handed to the FieldNames parser; it is null for a plain "Fields"
                     // attribute.
-                    new FieldNames.Parser(_Target.Fields, (ItemBuilder) _Target).ParseAttribute(path, value);
+                    new FieldNames.Parser(_Target.Fields, _Target).ParseAttribute(path, value);
                     return true;
                 }
                 else

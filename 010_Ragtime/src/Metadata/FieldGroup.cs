@@ -401,12 +401,12 @@ namespace Ragtime.Metadata
                 {
                     // Each nested element gets a fresh parser owned by the current target, which
                     // is how the builder tree mirrors the XML nesting.
-                    this._Target.FieldGroups.Add(new FieldGroup.Parser(null, (ItemBuilder)this._Target).Parse(e));
+                    this._Target.FieldGroups.Add(new FieldGroup.Parser(null, this._Target).Parse(e));
                     return true;
                 }
                 else if (e.Name == ns + "Field")
                 {
-                    this._Target.Fields.Add(new Field.Parser(null, (ItemBuilder)this._Target).Parse(e));
+                    this._Target.Fields.Add(new Field.Parser(null, this._Target).Parse(e));
                     return true;
                 }
                 else

@@ -63,7 +63,7 @@ namespace Ragtime.Dev.DataClass {
 
       // The client works on local data: the table viewer and lookup form are told not to fetch
       // rows from the server.
-      Helper.NewTableLikeBuilder(this, (ITableLike) _.Metadata, builder => {
+      Helper.NewTableLikeBuilder(this, _.Metadata, builder => {
         builder.TableViewer = entity => Helper.NewTableViewerBuilder(this, b => {
           b.Entity = entity;
           b.Data.ServerSide = false;
