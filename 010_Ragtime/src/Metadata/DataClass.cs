@@ -882,7 +882,7 @@ namespace Ragtime.Metadata
 
 		public class Parser : Ragtime.Metadata.Parser<DataClass.Builder>
 		{
-			public Parser() : this((DataClass.Builder)null, null)
+			public Parser() : this(null, null)
 			{
 			}
 

@@ -333,7 +333,7 @@ namespace Ragtime.Metadata
         public class Designer: Metadata.Design.DesignerBase
         {
             private static Guid ΞIconId = Guid.Parse("437e48c2-20e9-48e3-8433-1f3116fd88ed");
-            public Designer(): this((string)null) {}
+            public Designer(): this(null) {}
             public Designer(string caption) 
             { 
                 _Caption = caption;

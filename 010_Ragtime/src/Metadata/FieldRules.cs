@@ -345,7 +345,7 @@ namespace Ragtime.Metadata
         public class Designer: Metadata.Design.DesignerBase
         {
             private static Guid ΞIconId = Guid.Parse("6bcc98e3-691b-47b1-9d18-df15fc09e1ad");
-            public Designer(): this((string)null) {}
+            public Designer(): this(null) {}
             public Designer(string caption) 
             { 
                 _Caption = caption;

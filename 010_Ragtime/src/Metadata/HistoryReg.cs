@@ -1169,7 +1169,7 @@ public class HistoryReg : Item
 		/// <summary>
 		/// With no target, the parser creates a new builder that has no owner.
 		/// </summary>
-		public Parser() : this((Builder)null, null) { }
+		public Parser() : this(null, null) { }
 
 		public Parser(Builder target, ItemBuilder owner)
 			: base(target ?? new Builder(owner)) { }

@@ -76,7 +76,7 @@ namespace Ragtime.Metadata
 
             foreach (var item in all.Values)
             {
-                builder.Add(item.Clone((ItemBuilder)null));
+                builder.Add(item.Clone(null));
             }
 
             return builder.Build(this);
