@@ -194,7 +194,7 @@ namespace Ragtime.Metadata
 
                 foreach (var sup in main.GetSupplementaryItems())
                 {
-                    nestedBuilder = (B)(ItemBuilder)sup;
+                    nestedBuilder = (B)sup;
                     if (keys.Add(nestedBuilder.GetKey()))
                     {
                         nestedBuilder.Setup();

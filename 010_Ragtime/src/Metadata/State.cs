@@ -343,7 +343,7 @@ namespace Ragtime.Metadata
 				{
 					// Codes are compared in full, user bits included, so 3 and 0x0203 are
 					// different codes. Only the first duplicate appears in the error message.
-					var dupValues = value.GroupBy(b => (Int32)b.Value).Where(b => b.Count() > 1).Select(b => b.Key).ToArray();
+					var dupValues = value.GroupBy(b => b.Value).Where(b => b.Count() > 1).Select(b => b.Key).ToArray();
 					ErrorIf(dupValues.Length > 0, () => $"Неуникальное значение {dupValues[0]}");
 				}
 
