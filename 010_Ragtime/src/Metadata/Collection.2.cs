@@ -88,9 +88,9 @@ namespace Ragtime.Metadata
             return result;
         }
 
-        public override Item GetItem(string key) => (Item)Get(key);
+        public override Item GetItem(string key) => Get(key);
 
-        public override Item TryGetItem(string key) => (Item)TryGet(key);
+        public override Item TryGetItem(string key) => TryGet(key);
 
         public I Get(Enum key) => Get(key.ToString());
 
