@@ -32,8 +32,8 @@ namespace Ragtime.Dev
 			// _Done is static, so an object id analyzed once is skipped by every later analyzer in
 			// the process.
 			if (!ShouldAnalyze(Metadata.Id)) return;
-			foreach (var (typeName, id, loader) in DevObject.GetTables())
-				AnalyzeTable(typeName, id, loader);
+			foreach (var (typeName, id, meta) in DevObject.GetTables())
+				AnalyzeTable(typeName, id, meta);
 			AnalyzeRoot();
 			// A single-field run handles only part of the object and so must not mark it done, or
 			// a later full run would skip it.
