@@ -319,16 +319,16 @@ namespace Ragtime.Metadata
             if (type != null && metadataSomething is IHasType has)
                 has.SetType(TypeInfo.Create(type));
 
-            var refObject = metadataSomething as Item;
+            var item = metadataSomething as Item;
 
-            var id = (refObject as IHasId)?.Id;
+            var id = (item as IHasId)?.Id;
 
             if (id != null)
             {
                 // An item that carries an id must have it assigned before registration.
                 OperationError.ThrowIf(id == Guid.Empty, "E92C565F7ADE", () => "Id метаданных не присвоен. type: " + type.FullName);
 
-                _ItemsById[id.Value] = refObject;
+                _ItemsById[id.Value] = item;
 
                 if (type != null)
                 {
@@ -424,13 +424,13 @@ namespace Ragtime.Metadata
 
         private static void InitializeForms(object metadata)
         {
-            if (!(metadata is IMetadataObject senum))
+            if (!(metadata is IMetadataObject metadataObject))
                 return;
 
-            if (!(senum.Ui is IHasForms has))
+            if (!(metadataObject.Ui is IHasForms has))
                 return;
 
-            has.SetForms(_Forms[senum.Id]);
+            has.SetForms(_Forms[metadataObject.Id]);
         }
     }
 }
