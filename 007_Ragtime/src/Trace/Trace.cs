@@ -356,9 +356,7 @@ namespace Ragtime.Trace
 				{
 					// The writer drains the queue created by this checkpoint, whatever _Queue
 					// holds by the time it starts.
-					var q = newQueue;
-
-					foreach(var record in q.GetConsumingEnumerable())
+					foreach(var record in newQueue.GetConsumingEnumerable())
 					{
 						collection.Insert(record);
 					}
