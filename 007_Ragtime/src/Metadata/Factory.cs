@@ -220,23 +220,23 @@ namespace Ragtime.Metadata
 			
 			var stub = new MetadataObjectStub
 			{
-				Id = new Guid(cl(root, "Id", Guid.Empty.ToString(), ns)),
-				Namespace = cl(root, "Namespace", "", ns),
-				Class = cl(root, "Class", "", ns),
-				Name = cl(root, "Name", "", ns),
-				Group = cl(root, "Group", "", ns),
+				Id = new Guid(GetValue(root, "Id", Guid.Empty.ToString(), ns)),
+				Namespace = GetValue(root, "Namespace", "", ns),
+				Class = GetValue(root, "Class", "", ns),
+				Name = GetValue(root, "Name", "", ns),
+				Group = GetValue(root, "Group", "", ns),
 				FileName = filePath,
 				MetadataTypeName = root.Name.LocalName,
 				
 				Doc =
 				{
-					Summary = cl(docEl, "Summary", null, ns) ?? (string)docEl ?? "",
-					Remarks = cl(docEl, "Remarks", "", ns),
+					Summary = GetValue(docEl, "Summary", null, ns) ?? (string)docEl ?? "",
+					Remarks = GetValue(docEl, "Remarks", "", ns),
 				},
 				
 				Ui =
 				{
-					Caption = cl(uiEl, "Caption", "", ns),
+					Caption = GetValue(uiEl, "Caption", "", ns),
 				},
 			};
 			
@@ -248,7 +248,7 @@ namespace Ragtime.Metadata
 		}
 
 
-		static string cl (XElement e, string name, string defaultValue, XNamespace ns)
+		static string GetValue (XElement e, string name, string defaultValue, XNamespace ns)
 		{
 			if(e == null)
 				return defaultValue;
