@@ -21,6 +21,6 @@ namespace Ragtime.Dev
 
         Unit.Manifest GenerateManifest(JObject codeInfoData);
 
-        (string db, IEnumerable<string> json) GenerateDbTool(string rootNamespace);
+        (string db, IEnumerable<string> json) GenerateDbTool(string tranId);
     }
 }
