@@ -129,17 +129,16 @@ namespace Ragtime.Dev.Templating
             if (items == null || !items.Any()
                 || template == null)
                 return;
-            // Despite the name, empty becomes true once something has been written; it selects
-            // leading blank lines for the first item and the separator plus newline for later
-            // ones.
-            var empty = false;
+            // written becomes true once something has been written; it selects leading blank lines
+            // for the first item and the separator plus newline for later ones.
+            var written = false;
             int i = 0;
             foreach (var item in items)
             {
                 var value = template(item, i);
                 if (value != null)
                 {
-                    if (!empty)
+                    if (!written)
                         BlankLine(blankLines);
                     else
                     {
@@ -148,11 +147,11 @@ namespace Ragtime.Dev.Templating
                         WriteNl();
                     }
                     Write(value);
-                    empty = true;
+                    written = true;
                 }
                 i++;
             }
-            if (finalNl && empty)
+            if (finalNl && written)
                 WriteNl();
         }
 
@@ -169,14 +168,14 @@ namespace Ragtime.Dev.Templating
             if (items == null || !items.Any()
                 || action == null)
                 return;
-            var empty = false;
+            var written = false;
             int i = 0;
             foreach (var item in items)
             {
                 // If the action writes nothing, the text is rolled back to here, which also drops
                 // the separator or blank lines written for this item.
                 var bookmark = GetBookmark();
-                if (!empty)
+                if (!written)
                     BlankLine(blankLines);
                 else
                 {
@@ -190,10 +189,10 @@ namespace Ragtime.Dev.Templating
                 if (nothing)
                     GotoBookmark(bookmark);
                 else
-                    empty = true;
+                    written = true;
                 i++;
             }
-            if (finalNl && empty)
+            if (finalNl && written)
                 WriteNl();
         }
 
@@ -203,15 +202,15 @@ namespace Ragtime.Dev.Templating
         /// </summary>
         public void WriteItems<T>(IEnumerable<T> items, Func<T, FormattableString> template, string separator = ", ")
         {
-            bool empty = false;
+            bool written = false;
             foreach (var item in items)
             {
                 var value = template(item);
                 if (value == null)
                     continue;
-                if (empty)
+                if (written)
                     WriteText(separator);
-                empty = true;
+                written = true;
                 Write(value);
             }
         }
