@@ -165,8 +165,8 @@ namespace Ragtime.Dev
 					var assemblyName = (string)attribute.ConstructorArguments[0].Value;
 					// Argument 0 is the assembly name and argument 3 the file path, by position in
 					// the attribute's constructor.
-					var type2 = (string)attribute.ConstructorArguments[3].Value;
-					var dep = GetFileReference(type2);
+					var sourcePath = (string)attribute.ConstructorArguments[3].Value;
+					var dep = GetFileReference(sourcePath);
 					if (dep == null && assemblyName != null)
 						dep = GetFileReference(Project.GetAssemblyPath(assemblyName));
 					if (dep != null)
