@@ -13,93 +13,93 @@ using Ragtime.RefObject;
 namespace Ragtime.Private
 {
 	[GeneratedCode("Ragtime", "0")]
-	[Service("Ragtime.Log")]
-	class _7830e46c9d814dff9f34ee379dd0bb84_DataService: HandlerBase
+	[Service("Ragtime.RefObject.Attachment")]
+	class _f8bb1fcbe30f4748a4918f38475bcd3c_DataService: HandlerBase
 	{
-		[Method("GetTableData_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("GetTableData_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void GetTableData(Call call)
 		{
-			var handler = new GetTableDataHandler<Log>();
-			var args    = call.GetParam<GetTableDataArgs<Log, object>>("args");
-			var srcs    = Log.PermittedRecords();
+			var handler = new GetTableDataHandler<Attachment>();
+			var args    = call.GetParam<GetTableDataArgs<Attachment, Attachment.Parameters>>("args");
+			var srcs    = Attachment.ApplyParameters(Attachment.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
 			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
-		[Method("GetFilterValues_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("GetFilterValues_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void GetFilterValues(Call call)
 		{
-			var handler = new GetFilterValuesHandler<Log>();
-			var args    = call.GetParam<GetFilterValuesArgs<Log, object>>("args");
-			var srcs    = Log.PermittedRecords();
+			var handler = new GetFilterValuesHandler<Attachment>();
+			var args    = call.GetParam<GetFilterValuesArgs<Attachment, Attachment.Parameters>>("args");
+			var srcs    = Attachment.ApplyParameters(Attachment.PermittedRecords(true), args.Parameters);
 
 			var values = handler.Run(args, srcs);
 			call.SetResult(values, /*async*/true);
 		}
 
-		[Method("SelectAll_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("SelectAll_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void SelectAll(Call call)
 		{
-			var args = call.GetParam<SelectAllArgs<Log, object>>("args");
-			var srcs = Log.PermittedRecords();
+			var args = call.GetParam<SelectAllArgs<Attachment, Attachment.Parameters>>("args");
+			var srcs = Attachment.ApplyParameters(Attachment.PermittedRecords(true), args.Parameters);
 			var result =
 					srcs.
 					Where(args.SubsetFilter).
 					Where(args.UserFilter).
-					Select(NodeId.GetSelector<Log>());
+					Select(NodeId.GetSelector<Attachment>());
 
 			call.SetResult(result.ToArray(), /*async*/false);
 		}
 
-		[Method("GetByNodeId_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("GetByNodeId_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void GetByNodeId(Call call)
 		{
 			var ids = call.GetParam<string[]>("nodeIds");
 
-			var result = Log.PermittedRecords().Where(NodeId.GetFilter<Log>(ids));
+			var result = Attachment.PermittedRecords(true).Where(NodeId.GetFilter<Attachment>(ids));
 
 			call.SetResult(result.ToArray(), /*async*/false);
 		}
 
-		[Method("OpenInstance_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("OpenInstance_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void OpenInstance(Call call)
 		{
 
 		}
 
-		[Method("CloseInstance_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("CloseInstance_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void CloseInstance(Call call)
 		{
 
 		}
 
-		[Method("ExcelExport_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("ExcelExport_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void ExcelExport(Call call)
 		{
 			var handler = new ExcelExportHandler();
-			var args = call.GetParam<ExcelExportArgs<Log>>("args");
+			var args = call.GetParam<ExcelExportArgs<Attachment>>("args");
 			var result = handler.Run(args);
 			call.SetResult(result, false);
 		}
 
-		[Method("GetTotals_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("GetTotals_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void GetTotals(Call call)
 		{
-			var handler = new GetTotalsHandler<Log>();
-			var args    = call.GetParam<GetTotalsArgs<Log, object>>("args");
-			var srcs    = Log.PermittedRecords();
+			var handler = new GetTotalsHandler<Attachment>();
+			var args    = call.GetParam<GetTotalsArgs<Attachment, Attachment.Parameters>>("args");
+			var srcs    = Attachment.ApplyParameters(Attachment.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
 			call.SetResult(handler.Result, new SerializerSettings(depth: SerializationDepth.Object));
 		}
 
-		[Method("GetRowCount_7830e46c9d814dff9f34ee379dd0bb84")]
+		[Method("GetRowCount_f8bb1fcbe30f4748a4918f38475bcd3c")]
 		public static void GetRowCount(Call call)
 		{
-			var handler = new GetRowCountHandler<Log>();
-			var args    = call.GetParam<GetRowCountArgs<Log, object>>("args");
-			var srcs    = Log.PermittedRecords();
+			var handler = new GetRowCountHandler<Attachment>();
+			var args    = call.GetParam<GetRowCountArgs<Attachment, Attachment.Parameters>>("args");
+			var srcs    = Attachment.ApplyParameters(Attachment.PermittedRecords(true), args.Parameters);
 
 			handler.Run(args, srcs);
 			call.SetResult(handler.Result, false);
