@@ -128,7 +128,7 @@ namespace Ragtime.Metadata
                 else
                     Grouping = Totals is not null
                         ? !(bool)Totals
-                        : (bool?)null;
+                        : null;
             if(Pivoting == null)
                 Pivoting = Grouping;
             // Clears the cached parsed list so that GetAggFunctions re-reads AggFunctions after it
