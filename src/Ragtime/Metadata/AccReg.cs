@@ -131,8 +131,7 @@ namespace Ragtime.Metadata
 			// Fields taken over from dimensions are cloned so that they are available in the
 			// generated record.
 			builder.Fields.AddRange(Fields.Where(SourceIsDimension).Select(b => b.Clone(builder)));
-			var result = builder.Build(this, null, 0);
-			return result;
+			return builder.Build(this, null, 0);
 		});
 
 		/// <summary>
@@ -173,8 +172,7 @@ namespace Ragtime.Metadata
 			builder.Fields.AddRange(Measures.GetFields().Select(b => b.Clone(builder)));
 			builder.Fields.AddRange(TurnoverFields);
 			builder.Fields.AddRange(Fields.Where(SourceIsDimension).Select(b => b.Clone(builder)));
-			var result = builder.Build(this, null, 0);
-			return result;
+			return builder.Build(this, null, 0);
 		});
 
 		/// <summary>
@@ -197,8 +195,7 @@ namespace Ragtime.Metadata
 			builder.Fields.AddRange(Dimensions.GetFields().Select(b => b.Clone(builder)));
 			builder.Fields.AddRange(Measures.GetFields().Select(b => b.Clone(builder)));
 			builder.Fields.AddRange(TurnoverFields);
-			var result = builder.Build(this, null, 0);
-			return result;
+			return builder.Build(this, null, 0);
 		});
 
 		/// <summary>
