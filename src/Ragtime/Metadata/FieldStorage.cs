@@ -243,7 +243,7 @@ namespace Ragtime.Metadata
 		protected override Ragtime.Metadata.Item GetChildItem(string name)
 		{
 			Ragtime.Metadata.Item result;
-			string xyz = name; switch (xyz) {
+			switch (name) {
 				default: result = null; break;
 			}
 			
@@ -252,7 +252,7 @@ namespace Ragtime.Metadata
 
 		protected override Ragtime.Metadata.Collection GetChildCollection(string name)
 		{
-			string xyz = name; switch (xyz) {
+			switch (name) {
 				default: return null;
 			}
 		}
