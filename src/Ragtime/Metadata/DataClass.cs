@@ -897,98 +897,98 @@ namespace Ragtime.Metadata
 			/// </summary>
 			public override Boolean ParseElement(XElement value, XElement e)
 			{
-				var N = value.Name.Namespace;
+				var ns = value.Name.Namespace;
 
-				if (e.Name == N + "Id")
+				if (e.Name == ns + "Id")
 				{
 					_Target.Id.Value = ParseGuid(e.Value);
 					return true;
 				}
-				else if (e.Name == N + "DbName")
+				else if (e.Name == ns + "DbName")
 				{
 					_Target.DbName.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == N + "Namespace")
+				else if (e.Name == ns + "Namespace")
 				{
 					_Target.Namespace.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == N + "Class")
+				else if (e.Name == ns + "Class")
 				{
 					_Target.Class.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == N + "Name")
+				else if (e.Name == ns + "Name")
 				{
 					_Target.Name.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == N + "Extends")
+				else if (e.Name == ns + "Extends")
 				{
 					_Target.Extends.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == N + "NamePlural")
+				else if (e.Name == ns + "NamePlural")
 				{
 					_Target.NamePlural.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == N + "Group")
+				else if (e.Name == ns + "Group")
 				{
 					_Target.Group.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == N + "Ui")
+				else if (e.Name == ns + "Ui")
 				{
 					new MetadataUi.Parser(_Target.Ui, _Target).Parse(e);
 
 					return true;
 				}
-				else if (e.Name == N + "Storage")
+				else if (e.Name == ns + "Storage")
 				{
 					new TableStorage.Parser(_Target.Storage, _Target).Parse(e);
 
 					return true;
 				}
-				else if (e.Name == N + "Doc")
+				else if (e.Name == ns + "Doc")
 				{
 					new Documentation.Parser(_Target.Doc, _Target).Parse(e);
 
 					return true;
 				}
-				else if (e.Name == N + "Internal")
+				else if (e.Name == ns + "Internal")
 				{
 					_Target.Internal.Value = ParseBool(e.Value);
 					return true;
 				}
-				else if (e.Name == N + "Security")
+				else if (e.Name == ns + "Security")
 				{
 					new Security.Parser(_Target.Security, _Target).Parse(e);
 
 					return true;
 				}
-				else if (e.Name == N + "Key")
+				else if (e.Name == ns + "Key")
 				{
 					new FieldNames.Parser(_Target.Key, _Target).Parse(e);
 
 					return true;
 				}
-				else if (e.Name == N + "FieldGroup")
+				else if (e.Name == ns + "FieldGroup")
 				{
 					_Target.RootFieldGroups.Add(
 						new FieldGroup.Parser(null, _Target).Parse(e)
 						);
 					return true;
 				}
-				else if (e.Name == N + "Field")
+				else if (e.Name == ns + "Field")
 				{
 					_Target.Fields.Add(
 						new Ragtime.Metadata.Field.Parser(null, _Target).Parse(e)
 						);
 					return true;
 				}
-				else if (e.Name == N + "DataClass")
+				else if (e.Name == ns + "DataClass")
 				{
 					_Target.Children.Add(
 						new DataClass.Parser(null, _Target).Parse(e)

@@ -624,69 +624,69 @@ public
 		{
 			// Element names are matched in the namespace of the enclosing element, so child
 			// elements must share the parent's XML namespace.
-			var parent = value.Name.Namespace;
-			if (e.Name == parent + nameof(Id))
+			var ns = value.Name.Namespace;
+			if (e.Name == ns + nameof(Id))
 			{ _Target.Id.Value = ParseGuid(e.Value);
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(DbName))
+			if (e.Name == ns + nameof(DbName))
 			{ _Target.DbName.Value = e.Value;
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(Namespace))
+			if (e.Name == ns + nameof(Namespace))
 			{ _Target.Namespace.Value = e.Value;
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(Class))
+			if (e.Name == ns + nameof(Class))
 			{ _Target.Class.Value = e.Value;
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(Name))
+			if (e.Name == ns + nameof(Name))
 			{ _Target.Name.Value = e.Value;
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(NamePlural))
+			if (e.Name == ns + nameof(NamePlural))
 			{ _Target.NamePlural.Value = e.Value;
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(Group))
+			if (e.Name == ns + nameof(Group))
 			{ _Target.Group.Value = e.Value;
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(EntityCloud.Ui))
+			if (e.Name == ns + nameof(EntityCloud.Ui))
 			{
 				new MetadataUi.Parser(_Target.Ui, _Target)
 					.Parse(e);
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(EntityCloud.Doc))
+			if (e.Name == ns + nameof(EntityCloud.Doc))
 			{
 				new Documentation.Parser(_Target.Doc, _Target)
 					.Parse(e);
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(Internal))
+			if (e.Name == ns + nameof(Internal))
 			{
 				_Target.Internal.Value = ParseBool(e.Value);
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(SeedType))
+			if (e.Name == ns + nameof(SeedType))
 			{
 				_Target.SeedType.Value = e.Value;
 				return true;
 			}
 				else
-			if (e.Name == parent + nameof(CloudPart))
+			if (e.Name == ns + nameof(CloudPart))
 			{
 				_Target.Parts.Add
 					( new CloudPart.Parser(null, _Target)

@@ -707,56 +707,56 @@ namespace Ragtime.Metadata
 			#region <ParseElement> ParseElement
 			public override bool ParseElement(XElement value, XElement e)
 			{
-				var n = value.Name.Namespace;
-				if (e.Name == n + "Name")
+				var ns = value.Name.Namespace;
+				if (e.Name == ns + "Name")
 				{
 					_Target.Name.Value = e.Value;
 					return true;
 				}
 				else
-				if (e.Name == n + "Type")
+				if (e.Name == ns + "Type")
 				{
 					_Target.Type.Value = e.Value;
 					return true;
 				}
 				else
-				if (e.Name == n + "RefTo")
+				if (e.Name == ns + "RefTo")
 				{
 					new RefTo.Parser(_Target.RefTo, _Target).Parse(e);
 					return true;
 				}
 				else
-				if (e.Name == n + "LinkTo")
+				if (e.Name == ns + "LinkTo")
 				{
 					new LinkTo.Parser(_Target.LinkTo, _Target).Parse(e);
 					return true;
 				}
 				else
-				if (e.Name == n + "TypeId")
+				if (e.Name == ns + "TypeId")
 				{
 					_Target.TypeId.Value = ParseBool(e.Value);
 					return true;
 				}
 				else
-				if (e.Name == n + "Doc")
+				if (e.Name == ns + "Doc")
 				{
 					new Documentation.Parser(_Target.Doc, _Target).Parse(e);
 					return true;
 				}
 				else
-				if (e.Name == n + "Ui")
+				if (e.Name == ns + "Ui")
 				{
 					new FieldUi.Parser(_Target.Ui, _Target).Parse(e);
 					return true;
 				}
 				else
-				if (e.Name == n + "Internal")
+				if (e.Name == ns + "Internal")
 				{
 					_Target.Internal.Value = ParseBool(e.Value);
 					return true;
 				}
 				else
-				if (e.Name == n + "Secret")
+				if (e.Name == ns + "Secret")
 				{
 					_Target.Secret.Value = ParseBool(e.Value);
 					return true;

@@ -275,43 +275,43 @@ namespace Ragtime.Metadata
 			/// </summary>
 			public override bool ParseElement(XElement value, XElement e)
 			{
-				var d = value.Name.Namespace;
-				if (e.Name == d + "Stored")
+				var ns = value.Name.Namespace;
+				if (e.Name == ns + "Stored")
 				{
 					_Target.Stored.Value = ParseBool(e.Value);
 					return true;
 				}
-				else if (e.Name == d + "Name")
+				else if (e.Name == ns + "Name")
 				{
 					_Target.Name.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == d + "Type")
+				else if (e.Name == ns + "Type")
 				{
 					_Target.Type.Value = ParseEnum<LinqToDB.DataType>(e.Value);
 					return true;
 				}
-				else if (e.Name == d + "Param")
+				else if (e.Name == ns + "Param")
 				{
 					_Target.Param.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == d + "Size")
+				else if (e.Name == ns + "Size")
 				{
 					_Target.Param.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == d + "Param2")
+				else if (e.Name == ns + "Param2")
 				{
 					_Target.Param2.Value = e.Value;
 					return true;
 				}
-				else if (e.Name == d + "CanBeNull")
+				else if (e.Name == ns + "CanBeNull")
 				{
 					_Target.CanBeNull.Value = ParseBool(e.Value);
 					return true;
 				}
-				else if (e.Name == d + "DefaultValue")
+				else if (e.Name == ns + "DefaultValue")
 				{
 					_Target.DefaultValue.Value = e.Value;
 					return true;
