@@ -562,12 +562,12 @@ namespace Ragtime.Metadata
 			/// </summary>
 			IMetadataObject IMetadataObjectBuilder.Build(XElement source)
 			{
-				var __ = Build(null, null, Int32.MinValue);
+				var result = Build(null, null, Int32.MinValue);
 
 				if (source != null)
-					__.ΞAsXmlBytes = source.SaveToBytes();
+					result.ΞAsXmlBytes = source.SaveToBytes();
 
-				return __;
+				return result;
 			}
 
 			IMetadataObjectBase IBuilder.Build(XElement source) => ((IMetadataObjectBuilder)this).Build(source);
@@ -839,10 +839,10 @@ namespace Ragtime.Metadata
 			/// </summary>
 			public void CopyTo(Collection.Builder value)
 			{
-				var O = value.GetOwner();
+				var owner = value.GetOwner();
 
 				foreach (var i in this)
-					value.Add(i.Clone(O));
+					value.Add(i.Clone(owner));
 			}
 
 			#region DataClass.Collection.Builder
