@@ -248,16 +248,16 @@ namespace Ragtime.Metadata
 			{
 				get
 				{
-					var op = GetOwner() as IMetadataObjectBuilder;
+					var owner = GetOwner() as IMetadataObjectBuilder;
 					// Matches Enum.FullName but uses the raw builder values.
-					if (op == null)
+					if (owner == null)
 						return Namespace.Value
 							+ (Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ? "." + Class.Value : "")
 							+ "."
 							+ Name.Value
 						;
 					else
-						return op.FullName + "." + Name.Value
+						return owner.FullName + "." + Name.Value
 						;
 				}
 			}

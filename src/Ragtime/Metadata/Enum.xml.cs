@@ -76,10 +76,10 @@ namespace Ragtime.Metadata
 			{
 				// A nested enum takes its owner's full name as prefix; Namespace and Class are
 				// ignored then.
-				var op = GetOwner() as IMetadataObject;
+				var owner = GetOwner() as IMetadataObject;
 				// Top-level example: Namespace "A.B", Class "C", Name "E" gives "A.B.C.E"; with no
 				// Class, "A.B.E".
-				if (op == null)
+				if (owner == null)
 					return Namespace
 						+ Utils.IfAssigned(Class
 							, "." + Class
@@ -89,7 +89,7 @@ namespace Ragtime.Metadata
 						+ Name
 					;
 				else
-					return op.FullName + "." + Name
+					return owner.FullName + "." + Name
 					;
 			}
 		}
@@ -100,10 +100,10 @@ namespace Ragtime.Metadata
 			{
 				// Unlike FullName, a nested type is joined with "+", the runtime form of a nested
 				// type name.
-				var op = GetOwner() as IMetadataObject;
+				var owner = GetOwner() as IMetadataObject;
 				// Example: Namespace "A.B", Class "C", Name "E" gives "A.B.C+E"; with no Class,
 				// "A.B.E".
-				if (op == null)
+				if (owner == null)
 					return Namespace
 						+ Utils.IfAssigned(Class
 							, "." + Class + "+"
@@ -112,7 +112,7 @@ namespace Ragtime.Metadata
 						+ Name
 					;
 				else
-					return op.EntityType + "+" + Name
+					return owner.EntityType + "+" + Name
 					;
 			}
 		}
