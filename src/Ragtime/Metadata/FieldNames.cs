@@ -286,24 +286,24 @@ namespace Ragtime.Metadata
                 } else  return false;
             }
             /// <summary>
-            /// A name such as "Fields.x" is split at the first dot into "Fields" and a prefix "x",
-            /// and any prefix is rejected. A null name is read as Fields, so an unnamed value sets
+            /// A name such as "Fields.x" is split at the first dot into "Fields" and a suffix "x",
+            /// and any suffix is rejected. A null name is read as Fields, so an unnamed value sets
             /// the field list.
             /// </summary>
             public override bool ParseAttribute(string name, string value)
             {
-                string Prefix = null;
+                string suffix = null;
                 var i = name?.IndexOf('.') ?? -1;
                 if(i >= 0) 
                 {
-                    Prefix = name.Substring(i+1);
+                    suffix = name.Substring(i+1);
                     name = name.Substring(0, i);
                 }
-                else Prefix = null;
+                else suffix = null;
 
                 if (name == null)  name = "Fields";
                 if (name == "Fields") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     _Target.Fields.Value = value;
                     return true;
                 }
@@ -353,22 +353,22 @@ namespace Ragtime.Metadata
                 } else  return false;
             }
             /// <summary>
-            /// Follows the same name and prefix rules as Parser.ParseAttribute.
+            /// Follows the same name and suffix rules as Parser.ParseAttribute.
             /// </summary>
             public override bool LoadAttribute(string name, string value)
             {
-                string Prefix = null;
+                string suffix = null;
                 var i = name?.IndexOf('.') ?? -1;
                 if(i >= 0) 
                 {
-                    Prefix = name.Substring(i+1);
+                    suffix = name.Substring(i+1);
                     name = name.Substring(0, i);
                 }
-                else Prefix = null;
+                else suffix = null;
 
                 if (name == null)  name = "Fields";
                 if (name == "Fields") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     Fields = value;
                     return true;
                 }

@@ -263,48 +263,48 @@ namespace Ragtime.Metadata
             }
             /// <summary>
             /// A null name throws here, unlike FieldNames, which reads a null name as Fields. Any
-            /// dotted prefix is rejected, and an unknown name returns false so other handlers can
+            /// dotted suffix is rejected, and an unknown name returns false so other handlers can
             /// try it.
             /// </summary>
             public override bool ParseAttribute(string name, string value)
             {
-                string Prefix = null;
+                string suffix = null;
                 var i = name?.IndexOf('.') ?? -1;
                 if(i >= 0) 
                 {
-                    Prefix = name.Substring(i+1);
+                    suffix = name.Substring(i+1);
                     name = name.Substring(0, i);
                 }
-                else Prefix = null;
+                else suffix = null;
 
                 if (name == null) throw new ArgumentException("name");
                 if (name == "IfNull") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     _Target.IfNull.Value = ParseEnum<FieldNoValueAction>(value);
                     return true;
                 }
                 else if (name == "IfEmpty") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     _Target.IfEmpty.Value = ParseEnum<FieldNoValueAction>(value);
                     return true;
                 }
                 else if (name == "IfTooLong") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     _Target.IfTooLong.Value = ParseEnum<FieldTooLongAction>(value);
                     return true;
                 }
                 else if (name == "Trim") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     _Target.Trim.Value = ParseBool(value);
                     return true;
                 }
                 else if (name == "Granularity") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     _Target.Granularity.Value = ParseEnum<DateGranularity>(value);
                     return true;
                 }
                 else if (name == "FoldersOnly") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     _Target.FoldersOnly.Value = ParseBool(value);
                     return true;
                 }
@@ -391,48 +391,48 @@ namespace Ragtime.Metadata
                 } else  return false;
             }
             /// <summary>
-            /// Uses the same dotted-prefix and null-name rules as Parser.ParseAttribute, so the
+            /// Uses the same dotted-suffix and null-name rules as Parser.ParseAttribute, so the
             /// designer and the parser accept the same attributes.
             /// </summary>
             public override bool LoadAttribute(string name, string value)
             {
-                string Prefix = null;
+                string suffix = null;
                 var i = name?.IndexOf('.') ?? -1;
                 if(i >= 0) 
                 {
-                    Prefix = name.Substring(i+1);
+                    suffix = name.Substring(i+1);
                     name = name.Substring(0, i);
                 }
-                else Prefix = null;
+                else suffix = null;
 
                 if (name == null) throw new ArgumentException("name");
                 if (name == "IfNull") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     IfNull = Parser.ParseEnum<FieldNoValueAction>(value);
                     return true;
                 }
                 else if (name == "IfEmpty") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     IfEmpty = Parser.ParseEnum<FieldNoValueAction>(value);
                     return true;
                 }
                 else if (name == "IfTooLong") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     IfTooLong = Parser.ParseEnum<FieldTooLongAction>(value);
                     return true;
                 }
                 else if (name == "Trim") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     Trim = Parser.ParseBool(value);
                     return true;
                 }
                 else if (name == "Granularity") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     Granularity = Parser.ParseEnum<DateGranularity>(value);
                     return true;
                 }
                 else if (name == "FoldersOnly") {
-                    if (Prefix != null) throw new ArgumentException("Bad name: {0}", name);
+                    if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
                     FoldersOnly = Parser.ParseBool(value);
                     return true;
                 }
