@@ -415,18 +415,18 @@ namespace Ragtime.Metadata
 
             public override bool ParseAttribute(string name, string value)
             {
-                string valueId = null;
-                // A dotted name such as "Name.x" is split into a base name and a value id. None of
-                // these properties accepts a value id, so a dotted form of a known name throws.
-                var valueIdIndex = name?.IndexOf('.') ?? -1;
+                string suffix = null;
+                // A dotted name such as "Name.x" is split into a base name and a suffix. None of
+                // these properties accepts a suffix, so a dotted form of a known name throws.
+                var dot = name?.IndexOf('.') ?? -1;
 
-                if (valueIdIndex >= 0)
+                if (dot >= 0)
                 {
-                    valueId = name.Substring(valueIdIndex + 1);
-                    name = name.Substring(0, valueIdIndex);
+                    suffix = name.Substring(dot + 1);
+                    name = name.Substring(0, dot);
                 }
                 else
-                    valueId = null;
+                    suffix = null;
 
                 // A null attribute name is rejected, so it is never treated as simply unknown.
                 if (name == null)
@@ -434,21 +434,21 @@ namespace Ragtime.Metadata
 
                 if (name == "Name")
                 {
-                    if (valueId != null)
+                    if (suffix != null)
                         throw new ArgumentException("Bad name: {0}", name);
                     this._Target.Name.Value = value;
                     return true;
                 }
                 else if (name == "Caption")
                 {
-                    if (valueId != null)
+                    if (suffix != null)
                         throw new ArgumentException("Bad name: {0}", name);
                     this._Target.Caption.Value = value;
                     return true;
                 }
                 else if (name == "Order")
                 {
-                    if (valueId != null)
+                    if (suffix != null)
                         throw new ArgumentException("Bad name: {0}", name);
                     this._Target.Order.Value = ParseInt(value);
                     return true;
@@ -571,37 +571,37 @@ namespace Ragtime.Metadata
 
             public override bool LoadAttribute(string name, string value)
             {
-                string valueId = null;
-                var valueIdIndex = name?.IndexOf('.') ?? -1;
+                string suffix = null;
+                var dot = name?.IndexOf('.') ?? -1;
 
-                if (valueIdIndex >= 0)
+                if (dot >= 0)
                 {
-                    valueId = name.Substring(valueIdIndex + 1);
-                    name = name.Substring(0, valueIdIndex);
+                    suffix = name.Substring(dot + 1);
+                    name = name.Substring(0, dot);
                 }
                 else
-                    valueId = null;
+                    suffix = null;
 
                 if (name == null)
                     throw new ArgumentException("name");
 
                 if (name == "Name")
                 {
-                    if (valueId != null)
+                    if (suffix != null)
                         throw new ArgumentException("Bad name: {0}", name);
                     this.Name = value;
                     return true;
                 }
                 else if (name == "Caption")
                 {
-                    if (valueId != null)
+                    if (suffix != null)
                         throw new ArgumentException("Bad name: {0}", name);
                     this.Caption = value;
                     return true;
                 }
                 else if (name == "Order")
                 {
-                    if (valueId != null)
+                    if (suffix != null)
                         throw new ArgumentException("Bad name: {0}", name);
                     this.Order = Ragtime.Metadata.Parser<FieldGroup.Builder>.ParseInt(value);
                     return true;
