@@ -198,14 +198,14 @@ namespace Ragtime.Metadata
             /// <summary>
             /// Expands the list: each named field, then its supplementary fields not already
             /// present. Given "A,B", where A brings in X and B brings in X and Y, the result is [A,
-            /// B, Y]; X is skipped for B because A's turn already added it to rr.
+            /// B, Y]; X is skipped for B because A's turn already added it to seen.
             /// </summary>
             private void DoPopulate(FieldNames value)
             {
                 // Seeded with every explicitly listed name, so a supplementary field that is also
                 // named explicitly is not added a second time.
-                var rr = GetFieldNames().ToHashSet();
-                if(rr.Count == 0)
+                var seen = GetFieldNames().ToHashSet();
+                if(seen.Count == 0)
                 {
                     value._Names = new string[0];
                 }
@@ -229,7 +229,7 @@ namespace Ragtime.Metadata
                         foreach(var a in fields[r].GetSupplementaryItems())
                         {
                             var n = ((FieldBase.Builder)a).Name.Value;
-                            if(rr.Add(n))
+                            if(seen.Add(n))
                                 list.Add(n);
                         }
                     }
