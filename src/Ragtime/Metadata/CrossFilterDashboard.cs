@@ -10,9 +10,6 @@ using System.ComponentModel;
 using Newtonsoft.Json;
 
 using Ragtime.Metadata;
-using Xo=System.Xml.XmlConvert;
-using Ds=Ragtime.Utils;
-using Rp=Ragtime.Metadata.Parser<Ragtime.Metadata.CrossFilterDashboard.Builder>;
 
 
 
@@ -294,7 +291,7 @@ namespace Ragtime.Metadata
             /// Namespace "A", Class "B", Name "C" gives "A.B.C", and without a Class it gives
             /// "A.C".
             /// </summary>
-            string IMetadataObjectBuilder.FullName => GetOwner() is IMetadataObjectBuilder owner ? owner.FullName + "." + Name.Value : $"{Namespace.Value}{(Ds.IsNotNullOrEmpty(Class.Value) ?  "." + Class.Value : "")}.{Name.Value}";
+            string IMetadataObjectBuilder.FullName => GetOwner() is IMetadataObjectBuilder owner ? owner.FullName + "." + Name.Value : $"{Namespace.Value}{(Ragtime.Utils.IsNotNullOrEmpty(Class.Value) ?  "." + Class.Value : "")}.{Name.Value}";
             IMetadataUiBuilder IMetadataObjectBuilder.Ui => this.Ui;
 
 
@@ -434,7 +431,7 @@ namespace Ragtime.Metadata
 			/// </summary>
 			protected void SerializeAttributes(CrossFilterDashboard value, XmlWriter w)
 			{
-				if (value[_ => _.Id].Explicit) w.WriteAttributeString("Id", Xo.ToString(value.Id));
+				if (value[_ => _.Id].Explicit) w.WriteAttributeString("Id", XmlConvert.ToString(value.Id));
                 if (value[_ => _.DbName].Explicit) w.WriteAttributeString("DbName", value.DbName);
                 if (value[_ => _.Namespace].Explicit) w.WriteAttributeString("Namespace", value.Namespace);
                 if (value[_ => _.Class].Explicit) w.WriteAttributeString("Class", value.Class);
@@ -526,7 +523,7 @@ namespace Ragtime.Metadata
             /// </summary>
             public override bool LoadElement(IXmlElement value, IXmlElement e)
             {
-                if (e.Name == "Id") { Id = Rp.ParseGuid(e.Value); return true; }
+                if (e.Name == "Id") { Id = Parser.ParseGuid(e.Value); return true; }
                 else if (e.Name == "DbName") { DbName = e.Value; return true; }
                 else if (e.Name == "Namespace") { Namespace = e.Value; return true; }
                 else if (e.Name == "Class") { Class = e.Value; return true; }
@@ -554,7 +551,7 @@ namespace Ragtime.Metadata
                 else pname = null;
                 if (name == null) throw new ArgumentException("name");
 
-                if (name == "Id") { if (pname != null) throw new ArgumentException("Bad name: {0}", name);  Id = Rp.ParseGuid(value); return true; }
+                if (name == "Id") { if (pname != null) throw new ArgumentException("Bad name: {0}", name);  Id = Parser.ParseGuid(value); return true; }
                 else if (name == "DbName") { if (pname != null) throw new ArgumentException("Bad name: {0}", name);  DbName = value; return true; }
                 else if (name == "Namespace") { if (pname != null) throw new ArgumentException("Bad name: {0}", name);  Namespace = value; return true; }
                 else if (name == "Class") { if (pname != null) throw new ArgumentException("Bad name: {0}", name);  Class = value; return true; }
@@ -664,7 +661,7 @@ namespace Ragtime.Metadata
 
         #region ' Свойства '
         public bool Draft => MetadataObject.IsDraft(this);
-        public bool HasClass => Ds.IsNotNullOrEmpty(Class);
+        public bool HasClass => Ragtime.Utils.IsNotNullOrEmpty(Class);
 
         /// <summary>
         /// Throws an OperationError until a type has been set through IHasType.SetType.
