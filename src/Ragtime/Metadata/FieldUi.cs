@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using System.ComponentModel;
-using R = Ragtime.Metadata.Design.Icon;
 
 #region template Code
 using System;
@@ -530,7 +529,7 @@ namespace Ragtime.Metadata
                 _Caption = caption;
             }
 
-            protected override R GetIcon() => new R(
+            protected override Icon GetIcon() => new Icon(
                 ΞIconId,
 () => Convert.FromBase64String(@"iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAYAAAAf8/9hAAAAcElEQVR4XqWTwQqAIBBER9nP81J9Z3Xx27xuEIXiBkO77zIgOPM8mFprigACAKUUeKi1QvBw7Cf+sG7LnRlBZG7tdLN+bm3l48JYSJ8n4BADAjUga9yALFGDPC2ZZGSzZJIVBJFR34O8n8JLUlVEuADU2zFBPCpgEQAAAABJRU5ErkJggg=="));
 
