@@ -10,8 +10,6 @@ using System.Xml.Linq;
 using Ragtime;
 using Microsoft.Language.Xml;
 
-using pos = Microsoft.Language.Xml.TextSpan;
-
 namespace Ragtime.Metadata
 {
   [DataContract]
