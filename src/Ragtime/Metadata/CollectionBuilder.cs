@@ -244,10 +244,10 @@ namespace Ragtime.Metadata
 
         public string GetFullTitle()
         {
-            var owner = GetOwner()?.GetFullTitle();
+            var ownerTitle = GetOwner()?.GetFullTitle();
 
-            if (owner != null)
-                return owner + "/" + GetName();
+            if (ownerTitle != null)
+                return ownerTitle + "/" + GetName();
 
             return GetName();
         }
