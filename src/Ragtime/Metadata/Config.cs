@@ -102,8 +102,8 @@ namespace Ragtime.Metadata
 			foreach(var field in ((ITableLike)this).Fields) yield return field;
 			if(children)
 			{
-				foreach(var owner in ((ITableLike)this).Children)
-					foreach(var field in owner.GetFields(@base, children, false)) yield return field;
+				foreach(var child in ((ITableLike)this).Children)
+					foreach(var field in child.GetFields(@base, children, false)) yield return field;
 			}
 		}
 
