@@ -27,7 +27,7 @@ namespace Ragtime.Metadata
         bool? _IsDateDependent;
         byte[] ΞAsXmlBytes;
         
-        ICollection<ITableLike> ITableLike.Children => IsDateDependent ? new SingleItemCollection<ITableLike>(this, DateDep) : (ICollection<ITableLike>)new EmptyCollection<ITableLike>(this);
+        ICollection<ITableLike> ITableLike.Children => IsDateDependent ? new SingleItemCollection<ITableLike>(this, DateDep) : new EmptyCollection<ITableLike>(this);
         IReadOnlyList<FieldGroup> ITableLike.FieldGroups => EmptyFieldGroups;
         bool ILinkable.Assigned => !Key.IsEmpty;
         
