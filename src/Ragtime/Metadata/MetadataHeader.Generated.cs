@@ -506,7 +506,7 @@ namespace Ragtime.Metadata
 			private Metadata.Documentation.Designer ΞDoc = new Metadata.Documentation.Designer( "Doc" );
 			private Metadata.MetadataUi.Designer ΞUi = new Metadata.MetadataUi.Designer( "Ui" );
 			public Designer()
-				: this((string)null)
+				: this(null)
 			{
             }
 			public Designer(string caption)
