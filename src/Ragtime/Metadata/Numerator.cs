@@ -497,18 +497,18 @@ namespace Ragtime.Metadata
 
 			public override bool ParseAttribute(string name, string value)
 			{
-				string? prefix = null;
+				string? suffix = null;
 				// A dotted name such as "Format.x" is split at the first dot into the base name
-				// and a prefix; none of these properties accept a prefix, so any dotted form of a
-				// known name throws, while an unknown name returns false even with a prefix.
+				// and a suffix; none of these properties accept a suffix, so any dotted form of a
+				// known name throws, while an unknown name returns false even with a suffix.
 				var ix = name?.IndexOf('.') ?? -1;
 				if (ix >= 0)
 				{
-					prefix = name.Substring(ix + 1);
+					suffix = name.Substring(ix + 1);
 					name = name.Substring(0, ix);
 				}
 				else
-					prefix = null;
+					suffix = null;
 
 				// A null name reaches this check because the null-conditional above yields -1 and
 				// skips the split.
@@ -517,49 +517,49 @@ namespace Ragtime.Metadata
 				bool cnt=false;
 				if (name == "Id")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.Id.Value = ParseGuid(value);
 					return true;
 				}
 				if (name == "InitialValue")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.InitialValue.Value = ParseInt(value);
 					return true;
 				}
 				if (name == "AllowReuse")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.AllowReuse.Value = ParseBool(value);
 					return true;
 				}
 				if (name == "AllowUserNums")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.AllowUserNums.Value = ParseBool(value);
 					return true;
 				}
 				if (name == "ContinueUserNum")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.ContinueUserNum.Value = ParseBool(value);
 					return true;
 				}
 				if (name == "AllowDup")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.AllowDup.Value = ParseBool(value);
 					return true;
 				}
 				if (name == "Dimensions")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.Dimensions.Value = value;
 					return true;
 				}
 				if (name == "Format")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.Format.Value = value;
 					return true;
 				}
@@ -721,66 +721,66 @@ namespace Ragtime.Metadata
 
 			public override bool LoadAttribute(string name, string value)
 			{
-				string? prefix = null;
+				string? suffix = null;
 				// Same split as in the parser: the part before the first dot is the property name,
-				// the rest is a prefix that every known property rejects.
+				// the rest is a suffix that every known property rejects.
 				var ix = name?.IndexOf('.') ?? -1;
 				if (ix >= 0)
 				{
-					prefix = name!.Substring(ix + 1);
+					suffix = name!.Substring(ix + 1);
 					name = name.Substring(0, ix);
 				}
 				else
-					prefix = null;
+					suffix = null;
 
 				if (name == null) throw new ArgumentException("name");
             
 				bool cnt=false;
 				if (name == "Id")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					Id = Parser<Builder>.ParseGuid(value);
 					return true;
 				}
 				if (name == "InitialValue")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					InitialValue = Parser<Builder>.ParseInt(value);
 					return true;
 				}
 				if (name == "AllowReuse")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					AllowReuse = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				if (name == "AllowUserNums")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					AllowUserNums = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				if (name == "ContinueUserNum")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					ContinueUserNum = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				if (name == "AllowDup")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					AllowDup = Parser<Builder>.ParseBool(value);
 					return true;
 				}
 				if (name == "Dimensions")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					Dimensions = value;
 					return true;
 				}
 				if (name == "Format")
 				{
-					if (prefix != null) throw new ArgumentException("Bad name: {0}", name);
+					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					Format = value;
 					return true;
 				}
