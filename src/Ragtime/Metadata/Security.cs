@@ -280,11 +280,11 @@ namespace Ragtime.Metadata
             /// </summary>
             public override bool ParseAttribute(string name, string value)
             {
-                var k = default(string);
+                var suffix = default(string);
                 var i = name?.IndexOf('.') ?? -1;
                 if (i >= 0)
                 {
-                    k = name.Substring(i + 1);
+                    suffix = name.Substring(i + 1);
                     name = name.Substring(0, i);
                 }
                 // name can only be null here when the caller passed null, because a split always
@@ -295,12 +295,12 @@ namespace Ragtime.Metadata
                 switch (name)
                 {
                     case "Guard":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         _Target.Guard.Value = value;
                         return true;
                     case "Disabled":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         _Target.Disabled.Value = ParseBool(value);
                         return true;
@@ -386,11 +386,11 @@ namespace Ragtime.Metadata
             /// </summary>
             public override bool LoadAttribute(string name, string value)
             {
-                var k = default(string);
+                var suffix = default(string);
                 var i = name?.IndexOf('.') ?? -1;
                 if (i >= 0)
                 {
-                    k = name.Substring(i + 1);
+                    suffix = name.Substring(i + 1);
                     name = name.Substring(0, i);
                 }
                 if (name == null)
@@ -399,12 +399,12 @@ namespace Ragtime.Metadata
                 switch (name)
                 {
                     case "Guard":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         Guard = value;
                         return true;
                     case "Disabled":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         Disabled = Parser<Builder>.ParseBool(value);
                         return true;

@@ -95,36 +95,36 @@ namespace Ragtime.Metadata
 
 			public override bool LoadAttribute(String name, String value)
 			{
-				String n = null;
+				String suffix = null;
 				// Uses the same dotted-name rule as Parser.ParseAttribute: a suffix is allowed
 				// only for Doc.
 				int i = name == null ? -1 : name.IndexOf('.');
 				if(i >= 0)
 				{
-					n = name.Substring(i + 1);
+					suffix = name.Substring(i + 1);
 					name = name.Substring(0, i);
 				}
 				else
-				n = null;
+				suffix = null;
 
 				if(name == null) throw new ArgumentException("name");
 
 				if(name == "Type")
 				{
-					if(n != null) throw new ArgumentException("Bad name: {0}", name);
+					if(suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					Type = Parser.ParseEnum<StateModelType>(value);
 					return true;
 				}
 				else
 				if(name == "Doc")
 				{
-					ΞDoc.LoadAttribute(n, value);
+					ΞDoc.LoadAttribute(suffix, value);
 					return true;
 				}
 				else
 				if(name == "UseSignGathering")
 				{
-					if(n != null) throw new ArgumentException("Bad name: {0}", name);
+					if(suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					UseSignGathering = Parser.ParseBool(value);
 					return true;
 				}

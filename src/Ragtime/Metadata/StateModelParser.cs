@@ -59,36 +59,36 @@ namespace Ragtime.Metadata
 			/// <returns></returns>
 			public override bool ParseAttribute(String name, String value)
 			{
-				String n = null;
+				String suffix = null;
 				// In a dotted attribute name such as "Doc.Summary", the part after the first dot
 				// is sent to the child parser; Type and UseSignGathering reject any suffix.
 				int i = name == null ? -1 : name.IndexOf('.');
 				if(i >= 0)
 				{
-					n = name.Substring(i + 1);
+					suffix = name.Substring(i + 1);
 					name = name.Substring(0, i);
 				}
 				else
-					n = null;
+					suffix = null;
 
 				if(name == null) throw new ArgumentException("name");
 
 				if(name == "Type")
 				{
-					if(n != null) throw new ArgumentException("Bad name: {0}", name);
+					if(suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.Type.Value = ParseEnum<StateModelType>(value);
 					return true;
 				}
 				else
 				if(name == "Doc")
 				{
-					new Documentation.Parser(_Target.Doc, _Target).ParseAttribute(n, value);
+					new Documentation.Parser(_Target.Doc, _Target).ParseAttribute(suffix, value);
 					return true;
 				}
 				else
 				if(name == "UseSignGathering")
 				{
-					if(n != null) throw new ArgumentException("Bad name: {0}", name);
+					if(suffix != null) throw new ArgumentException("Bad name: {0}", name);
 					_Target.UseSignGathering.Value = ParseBool(value);
 					return true;
 				}

@@ -320,11 +320,11 @@ namespace Ragtime.Metadata
             /// </summary>
             public override bool ParseAttribute(string name, string value)
             {
-                var k = default(string);
+                var suffix = default(string);
                 var i = name?.IndexOf('.') ?? -1;
                 if (i >= 0)
                 {
-                    k = name.Substring(i + 1);
+                    suffix = name.Substring(i + 1);
                     name = name.Substring(0, i);
                 }
                 if (name == null)
@@ -333,22 +333,22 @@ namespace Ragtime.Metadata
                 switch (name)
                 {
                     case "Caption":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         _Target.Caption.Value = value;
                         return true;
                     case "Description":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         _Target.Description.Value = value;
                         return true;
                     case "Forward":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         _Target.Forward.Value = value;
                         return true;
                     case "Backward":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         _Target.Backward.Value = value;
                         return true;
@@ -454,11 +454,11 @@ namespace Ragtime.Metadata
             /// </summary>
             public override bool LoadAttribute(string name, string value)
             {
-                var k = default(string);
+                var suffix = default(string);
                 var i = name?.IndexOf('.') ?? -1;
                 if (i >= 0)
                 {
-                    k = name.Substring(i + 1);
+                    suffix = name.Substring(i + 1);
                     name = name.Substring(0, i);
                 }
                 if (name == null)
@@ -467,22 +467,22 @@ namespace Ragtime.Metadata
                 switch (name)
                 {
                     case "Caption":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         Caption = value;
                         return true;
                     case "Description":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         Description = value;
                         return true;
                     case "Forward":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         Forward = value;
                         return true;
                     case "Backward":
-                        if (k != null)
+                        if (suffix != null)
                             throw new ArgumentException(string.Format("Bad name: {0}", name));
                         Backward = value;
                         return true;

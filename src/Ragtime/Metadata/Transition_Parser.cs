@@ -51,34 +51,34 @@ namespace Ragtime.Metadata
 
 			public override bool ParseAttribute(string name, string value)
 			{
-				string a = null;
+				string suffix = null;
 				// A dotted attribute such as "Ui.Caption" is split: the head picks the property
 				// and the tail goes to the child parser.
 				var j = (name != null) ? name.IndexOf('.') : -1;
 				if (j >= 0)
 				{
-					a = name.Substring(j + 1);
+					suffix = name.Substring(j + 1);
 					name = name.Substring(0, j);
 				}
 				else
-					a = null;
+					suffix = null;
 
 				if (name == null) throw new ArgumentException("name");
 
 				// Scalar properties take no sub-name, so "Id.X" is rejected with an exception.
-				if (name == "Id") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.Id.Value = ParseGuid(value); return true; }
-				if (name == "Name") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.Name.Value = value; return true; }
-				if (name == "BackName") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.BackName.Value = value; return true; }
-				if (name == "From") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.From.Value = value; return true; }
-				if (name == "To") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.To.Value = value; return true; }
-				if (name == "Internal") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.Internal.Value = ParseBool(value); return true; }
+				if (name == "Id") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.Id.Value = ParseGuid(value); return true; }
+				if (name == "Name") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.Name.Value = value; return true; }
+				if (name == "BackName") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.BackName.Value = value; return true; }
+				if (name == "From") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.From.Value = value; return true; }
+				if (name == "To") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.To.Value = value; return true; }
+				if (name == "Internal") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.Internal.Value = ParseBool(value); return true; }
 				// For child items the sub-name is passed on as is and may be null when there is no
 				// dot.
-				if (name == "Ui") { new TransitionUi.Parser(_Target.Ui, _Target).ParseAttribute(a, value); return true; }
-				if (name == "BackUi") { new TransitionUi.Parser(_Target.BackUi, _Target).ParseAttribute(a, value); return true; }
-				if (name == "Doc") { new Documentation.Parser(_Target.Doc, _Target).ParseAttribute(a, value); return true; }
-				if (name == "IsUser") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.IsUser.Value = ParseBool(value); return true; }
-				if (name == "SignGathering") { if (a != null) throw new ArgumentException("Bad name: {0}", name); _Target.SignGathering.Value = value; return true; }
+				if (name == "Ui") { new TransitionUi.Parser(_Target.Ui, _Target).ParseAttribute(suffix, value); return true; }
+				if (name == "BackUi") { new TransitionUi.Parser(_Target.BackUi, _Target).ParseAttribute(suffix, value); return true; }
+				if (name == "Doc") { new Documentation.Parser(_Target.Doc, _Target).ParseAttribute(suffix, value); return true; }
+				if (name == "IsUser") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.IsUser.Value = ParseBool(value); return true; }
+				if (name == "SignGathering") { if (suffix != null) throw new ArgumentException("Bad name: {0}", name); _Target.SignGathering.Value = value; return true; }
 				return false;
 			}
 		}
