@@ -564,9 +564,9 @@ namespace Ragtime.Metadata
 				// empty.
 				if (value.Id.IsNullOrEmpty())
 				{
-					IMetadataObject EditionVersionItem = value.GetOwner<IMetadataObject>();
-					if (EditionVersionItem != null)
-						value.Id = GetId(EditionVersionItem.FullName, value.Name);
+					IMetadataObject owner = value.GetOwner<IMetadataObject>();
+					if (owner != null)
+						value.Id = GetId(owner.FullName, value.Name);
 				}
 			}
 

@@ -240,9 +240,9 @@ namespace Ragtime.Metadata
 				// builder owner supplied one during setup.
 				if (Ragtime.Utils.IsNullOrEmpty(value.Id))
 				{
-					var v = value.GetOwner<IMetadataObject>();
-					if (v != null)
-						value.Id=GetId(v.FullName, value.Name);
+					var owner = value.GetOwner<IMetadataObject>();
+					if (owner != null)
+						value.Id=GetId(owner.FullName, value.Name);
 				}
 			}
 
