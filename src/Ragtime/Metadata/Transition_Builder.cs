@@ -254,10 +254,10 @@ namespace Ragtime.Metadata
 				MustBeAssigned(value.To, To);
 				// Assumes the transition builder sits inside a StateModel builder; both state
 				// names must be declared there explicitly, not only inherited.
-				var c = GetOwner<StateModel.Builder>().States;
+				var states = GetOwner<StateModel.Builder>().States;
 
-				ErrorIf(!c.HasExplicit(value.From), $"Состояние не найдено: {value.From}");
-				ErrorIf(!c.HasExplicit(value.To), $"Состояние не найдено: {value.To}");
+				ErrorIf(!states.HasExplicit(value.From), $"Состояние не найдено: {value.From}");
+				ErrorIf(!states.HasExplicit(value.To), $"Состояние не найдено: {value.To}");
 			}
 		}
 	}
