@@ -26,9 +26,9 @@ namespace Ragtime.Metadata
 			{
 				// Clones are created under the target builder's owner, so copied transitions
 				// attach to the destination tree and not to the source.
-				var build = value.GetOwner();
+				var owner = value.GetOwner();
 				foreach (var e in this)
-					value.Add(e.Clone(build));
+					value.Add(e.Clone(owner));
 			}
 
 		}
