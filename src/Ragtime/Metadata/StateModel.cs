@@ -103,16 +103,16 @@ namespace Ragtime.Metadata
 		/// built-in base of the source state and enters the same target. A target that is a user
 		/// state, or a source base missing from the model, gives null.
 		/// </summary>
-		public Transition GetBuiltInTransition(Transition trantision)
+		public Transition GetBuiltInTransition(Transition transition)
 		{
-			if (trantision == null)
+			if (transition == null)
 				return null;
 
-			var to = trantision.ToState;
+			var to = transition.ToState;
 			if (to.IsUser)
 				return null;
 
-			var from = GetState(trantision.FromState.BaseValue, false);
+			var from = GetState(transition.FromState.BaseValue, false);
 			if (from == null)
 				return null;
 
