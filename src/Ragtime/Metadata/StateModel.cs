@@ -131,55 +131,55 @@ namespace Ragtime.Metadata
 		/// </summary>
 		public StateModel Extend(IMetadataObject owner, Int32 state, StateModel extension)
 		{
-			var sb = Clone();
+			var builder = Clone();
 			// A transition hidden in the extension stays hidden here; a transition shown in the
 			// extension never unhides one.
-			foreach(var tb in sb.Transitions.ExplicitValues)
+			foreach(var transitionBuilder in builder.Transitions.ExplicitValues)
 			{
-				var thisTranName = tb.Name.Value;
+				var thisTranName = transitionBuilder.Name.Value;
 				var ext = extension.Transitions.FirstOrDefault(b => b.Name == thisTranName);
 				if (ext != null)
 				{
 					if (ext.Ui.Hidden)
-						tb.Ui.Hidden.Value = true;
+						transitionBuilder.Ui.Hidden.Value = true;
 				}
 			}
 
 			// Target states of transitions with sign gathering keep their own edition flags
 			// instead of inheriting them from the base state.
-			var targets = sb.Transitions.ExplicitValues.Where(b => Ragtime.Utils.IsNotNullOrEmpty(b.SignGathering.Value)).Select(b => b.To.Value).ToHashSet();
+			var targets = builder.Transitions.ExplicitValues.Where(b => Ragtime.Utils.IsNotNullOrEmpty(b.SignGathering.Value)).Select(b => b.To.Value).ToHashSet();
 
-			foreach(var ss in extension.States.Where(b => b.IsUser))
+			foreach(var userState in extension.States.Where(b => b.IsUser))
 			{
 				// A name already present in this model is skipped, so the extension cannot
 				// redefine a built-in state.
-				if (States.Has(ss.Name))
+				if (States.Has(userState.Name))
 					continue;
 
-				var sb1 = ss.Clone(sb);
+				var stateBuilder = userState.Clone(builder);
 				// A user state inherits Draft and ReadOnly from the state its BaseValue points to;
 				// a BaseValue missing from the model throws here.
-				var ts = GetState(ss.BaseValue);
-				sb1.Draft.Value = ts.Draft;
-				sb1.ReadOnly.Value = ts.ReadOnly;
-				if (!targets.Contains(ss.Name))
+				var baseState = GetState(userState.BaseValue);
+				stateBuilder.Draft.Value = baseState.Draft;
+				stateBuilder.ReadOnly.Value = baseState.ReadOnly;
+				if (!targets.Contains(userState.Name))
 				{
-					sb1.NewEditionAllowed.Value = ts.NewEditionAllowed;
-					sb1.DeleteEditionAllowed.Value = ts.DeleteEditionAllowed;
+					stateBuilder.NewEditionAllowed.Value = baseState.NewEditionAllowed;
+					stateBuilder.DeleteEditionAllowed.Value = baseState.DeleteEditionAllowed;
 				}
-				sb.States.Add(sb1);
+				builder.States.Add(stateBuilder);
 			}
 
-			foreach(var tt in extension.Transitions.Where(b => b.IsUser))
+			foreach(var userTransition in extension.Transitions.Where(b => b.IsUser))
 			{
-				if (Transitions.Has(tt.Name))
+				if (Transitions.Has(userTransition.Name))
 					continue;
 
-				var tb = tt.Clone(sb);
-				sb.Transitions.Add(tb);
+				var transitionBuilder = userTransition.Clone(builder);
+				builder.Transitions.Add(transitionBuilder);
 			}
 
-			foreach(var thisState in sb.States.ExplicitValues)
+			foreach(var thisState in builder.States.ExplicitValues)
 			{
 				var thisStateName = thisState.Name.Value;
 				var extState = extension.States.FirstOrDefault(b => b.Name == thisStateName);
@@ -192,15 +192,15 @@ namespace Ragtime.Metadata
 
 				// A forward or backward transition is taken only when it names a transition
 				// explicitly present in the merged model.
-				if (Ragtime.Utils.IsNotNullOrEmpty(extState.Ui.Forward) && sb.Transitions.TryGetExplicit(extState.Ui.Forward) != null)
+				if (Ragtime.Utils.IsNotNullOrEmpty(extState.Ui.Forward) && builder.Transitions.TryGetExplicit(extState.Ui.Forward) != null)
 					thisState.Ui.Forward.Value = extState.Ui.Forward;
 
-				if (Ragtime.Utils.IsNotNullOrEmpty(extState.Ui.Backward) && sb.Transitions.TryGetExplicit(extState.Ui.Backward) != null)
+				if (Ragtime.Utils.IsNotNullOrEmpty(extState.Ui.Backward) && builder.Transitions.TryGetExplicit(extState.Ui.Backward) != null)
 					thisState.Ui.Backward.Value = extState.Ui.Backward;
 
 			}
 			// The owner must be an Item; any other owner is passed on as null.
-			var result = sb.Build(owner as Item, null, 0);
+			var result = builder.Build(owner as Item, null, 0);
 			return result;
 		}
 
