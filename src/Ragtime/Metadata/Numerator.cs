@@ -185,7 +185,6 @@ namespace Ragtime.Metadata
 		/// </summary>
 		protected override Item GetChildItem(string name)
 		{
-			Item? i = null;
 			var n = name;
 			switch (n)
 			{
@@ -514,7 +513,6 @@ namespace Ragtime.Metadata
 				// skips the split.
 				if (name == null) throw new ArgumentException("name");
 
-				bool cnt=false;
 				if (name == "Id")
 				{
 					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);
@@ -735,7 +733,6 @@ namespace Ragtime.Metadata
 
 				if (name == null) throw new ArgumentException("name");
             
-				bool cnt=false;
 				if (name == "Id")
 				{
 					if (suffix != null) throw new ArgumentException("Bad name: {0}", name);

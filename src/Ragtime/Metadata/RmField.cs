@@ -496,7 +496,6 @@ namespace Ragtime.Metadata
 				subname = null;}
 				// Reached only after the base parser has declined the name.
 				if (name == null) throw new ArgumentException("name");
-				var quoted = false;
 				if (name == "DependsOnDate") {
 					// These flags are plain values, so any dotted form of their names is rejected
 					// rather than ignored.
@@ -673,7 +672,6 @@ namespace Ragtime.Metadata
 				else
 				subname = null;}
 				if (name == null) throw new ArgumentException("name");
-				var quoted = false;
 				if (name == "DependsOnDate") {
 					if (subname != null) throw new ArgumentException("Bad name: {0}", name);
 					DependsOnDate = Parser<Builder>.ParseBool(value);
