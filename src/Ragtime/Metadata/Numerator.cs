@@ -185,8 +185,7 @@ namespace Ragtime.Metadata
 		/// </summary>
 		protected override Item GetChildItem(string name)
 		{
-			var n = name;
-			switch (n)
+			switch (name)
 			{
 			}
 			return null;
@@ -197,8 +196,7 @@ namespace Ragtime.Metadata
 		/// </summary>
 		protected override Ragtime.Metadata.Collection GetChildCollection(string name)
 		{
-			var n = name;
-			switch (n)
+			switch (name)
 			{
 			}
 			return null;

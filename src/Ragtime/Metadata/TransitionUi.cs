@@ -144,8 +144,7 @@ namespace Ragtime.Metadata
 		protected override Item GetChildItem(string name)
 		{
 			Item result;
-			var localKeyVar = name;
-			switch (localKeyVar)
+			switch (name)
 			{
 				default:
 					result = null;
@@ -157,8 +156,7 @@ namespace Ragtime.Metadata
 
 		protected override Collection GetChildCollection(string name)
 		{
-			string localKeyVar = name;
-			switch (localKeyVar)
+			switch (name)
 			{
 				default:
 					return null;
