@@ -56,8 +56,7 @@ namespace Ragtime.Metadata
         {
             var thisType = Cataloque.GetType(this);
             var baseType = thisType.BaseType;
-            var result = Cataloque.GetItem<ITableLike>(baseType, false);
-            return result;
+            return Cataloque.GetItem<ITableLike>(baseType, false);
         });
 
         public bool IsTopLevel => GetOwner() == null;

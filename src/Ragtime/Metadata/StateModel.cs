@@ -200,8 +200,7 @@ namespace Ragtime.Metadata
 
 			}
 			// The owner must be an Item; any other owner is passed on as null.
-			var result = builder.Build(owner as Item, null, 0);
-			return result;
+			return builder.Build(owner as Item, null, 0);
 		}
 
 		#endregion
