@@ -645,8 +645,8 @@ namespace Ragtime.Metadata
 			/// The key is always the single Ref field, whatever Folder or the indexes say.
 			/// </summary>
 			private void DoPopulate(RefObject value) {
-				var p=new FieldNames.Builder(this){Fields={Value="Ref"}};
-				value.Key=p.Build(value, null, 0);
+				var key=new FieldNames.Builder(this){Fields={Value="Ref"}};
+				value.Key=key.Build(value, null, 0);
 			}
 
 			/// <summary>

@@ -29,10 +29,10 @@ namespace Ragtime.Metadata
 		public string FullName {
 			get {
 				var  owner = GetOwner();
-				var s = owner as ITableLike;
-				if (s != null) return s.FullName + '.' + Name;
-				var o = owner as IMetadataObject;
-				if (o != null) return o.FullName + '.' + Name;
+				var ownerTable = owner as ITableLike;
+				if (ownerTable != null) return ownerTable.FullName + '.' + Name;
+				var ownerObject = owner as IMetadataObject;
+				if (ownerObject != null) return ownerObject.FullName + '.' + Name;
 				throw new System.Exception("Bad owner");
 			}
 		}

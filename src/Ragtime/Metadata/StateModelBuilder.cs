@@ -242,15 +242,15 @@ namespace Ragtime.Metadata
 		/// <summary>
 		/// The field type name is formed from the owner's full name plus "State", and the value is
 		/// stored as Int16; state values must fit in that range. The parent must implement
-		/// IMetadataObjectBuilder, or p is null and the call throws.
+		/// IMetadataObjectBuilder, or ownerObject is null and the call throws.
 		/// </summary>
 		public static Field.Builder NewStateField(ItemBuilder parent)
 		{
-			var p = parent as IMetadataObjectBuilder;
+			var ownerObject = parent as IMetadataObjectBuilder;
 			var field = new Field.Builder(parent);
 			field.BuiltIn.Value = true;
 			field.Name.Value = STATE;
-			field.Type.Value = p.FullName + "State";
+			field.Type.Value = ownerObject.FullName + "State";
 			field.Storage.Name.Value = "State";
 			field.Storage.Type.Value = LinqToDB.DataType.Int16;
 			field.Ui.ReadOnly.Value = true;
