@@ -198,7 +198,7 @@ namespace Ragtime.TableViewer
 
             var descending = _Args.Sort?.Items.Any(a => a.Descending && a.Expression == "@_." + _Args.GroupByPresentation) == true;
             var start = Math.Max(_Args.StartRow ?? 0, 0);
-            int? take = _Args.EndRow == null ? (int?)null : Math.Max(_Args.EndRow.Value - start, 0);
+            int? take = _Args.EndRow == null ? null : Math.Max(_Args.EndRow.Value - start, 0);
 
             var groups = Aggregate(data, keys, _Aggregates, order, descending, start, take);
 

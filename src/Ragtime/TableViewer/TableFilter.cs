@@ -67,7 +67,7 @@ namespace Ragtime.TableViewer
         /// <summary>
         /// Hides the generic base method only so callers get the typed overload.
         /// </summary>
-        public IQueryable<T> Apply(IQueryable<T> data) => (IQueryable<T>)base.Apply(data);
+        public IQueryable<T> Apply(IQueryable<T> data) => base.Apply(data);
     }
 
     public static class TableFilterExtensions
