@@ -51,7 +51,7 @@ namespace Ragtime.Dev.DataPort
         {
             // Reference comparison: only the record table viewer gets getOwnerRef, not nested
             // tables.
-            if ((object)entity != (object)this.@_.Metadata.Record)
+            if (entity != this.@_.Metadata.Record)
                 return;
             var field = @_.Metadata.Ui.OwnerRefField;
             if (field != null)

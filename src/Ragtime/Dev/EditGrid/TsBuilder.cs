@@ -37,7 +37,7 @@ namespace Ragtime.Dev.EditGrid
 readonly typeId = `{this.@_.Metadata.Id}`;
 constructor(options?: {Lib.Ragtime.Types.Observables}<EditGridOptions>, children?: any[], optionsType?: Function) {{
   super(options, children, optionsType || EditGridOptions);
-  {IF(((object)this.Entity as Ragtime.Metadata.IReferencable)?.Referencable == true, () => $"this.addNewRowHandler(args => {{ if(args.data && args.isClone) args.data.Ref = undefined; return true; }});", null)}
+  {IF((this.Entity as Ragtime.Metadata.IReferencable)?.Referencable == true, () => $"this.addNewRowHandler(args => {{ if(args.data && args.isClone) args.data.Ref = undefined; return true; }});", null)}
 }}
 get options(): {Lib.Ragtime.Ui.IOptions}<EditGridOptions> {{ return super.options as {Lib.Ragtime.Ui.IOptions}<EditGridOptions> }}
 ");
