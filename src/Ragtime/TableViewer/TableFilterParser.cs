@@ -170,8 +170,8 @@ namespace Ragtime.TableViewer
                     else
                     {
                         list.Add(x);
-                        var z = Ragtime.Utils.Default(x.GetType());
-                        if (z != null && z.Equals(x)) hasNull = true;
+                        var defaultValue = Ragtime.Utils.Default(x.GetType());
+                        if (defaultValue != null && defaultValue.Equals(x)) hasNull = true;
                     }
                 }
 
