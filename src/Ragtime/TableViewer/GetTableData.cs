@@ -200,9 +200,9 @@ namespace Ragtime.TableViewer
             JsonSerializer _Serializer;
             GetTableDataArgs _Result;
 
-            public Parser(JsonSerializer serialzier, Type entityType, GetTableDataArgs result)
+            public Parser(JsonSerializer serializer, Type entityType, GetTableDataArgs result)
             {
-                _Serializer = serialzier;
+                _Serializer = serializer;
                 _Metadata = Cataloque.GetTableLike(entityType, true);
                 _Result = result;
             }
