@@ -305,7 +305,7 @@ namespace Ragtime.TableViewer
                     var fieldName = (string)rowGroupCols[i]["field"];
                     bool orNull;
                     Type vt;
-                    var value = ToObject2(rowKeys[i], fieldName, out vt, out orNull);
+                    var value = ToObject(rowKeys[i], fieldName, out vt, out orNull);
                     string s = "@_." + fieldName + " == @0";
                     // A key equal to the type's default also matches null. For example, int key 0
                     // gives "@_.X == @0 || @_.X == null", so rows with 0 and rows with null fall
@@ -371,7 +371,7 @@ namespace Ragtime.TableViewer
                 return value.ToObject(_Metadata.Fields.Get(fieldName).ValueType.Type, _Serializer);
             }
 
-            private object ToObject2(JToken value, string fieldName, out Type type, out bool orNull)
+            private object ToObject(JToken value, string fieldName, out Type type, out bool orNull)
             {
                 type = _Metadata.Fields.Get(fieldName).ValueType.Type;
                 var result = value.ToObject(type, _Serializer);
