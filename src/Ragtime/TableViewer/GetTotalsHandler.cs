@@ -64,15 +64,15 @@ namespace Ragtime.TableViewer
             selector
                 .AppendLine($@"}}).FirstOrDefault();");
 
-            string type1 = DynamicBuilder.TypeName(typeof(GetTotalsResult<RecordType>));
-            string type2 = DynamicBuilder.TypeName(typeof(RecordType));
+            string resultTypeName = DynamicBuilder.TypeName(typeof(GetTotalsResult<RecordType>));
+            string recordTypeName = DynamicBuilder.TypeName(typeof(RecordType));
 
             selector
-                ._AppendLine($@"return new {type1} {{");
+                ._AppendLine($@"return new {resultTypeName} {{");
                 selector
                     .AppendLine($@"Count=t1?.__Count ?? 0,");
                 selector
-                    .AppendLine($@"Values = new {type2} {{");
+                    .AppendLine($@"Values = new {recordTypeName} {{");
 
                 foreach (Field field in fields)
                     selector
