@@ -23,8 +23,7 @@ namespace Ragtime.TableViewer
         public static Expression<Func<RecordType, String>> GetSelector<RecordType>()
         {
             var cache = GetOrCreate<RecordType>();
-            var func = (Expression<Func<RecordType, String>>)cache.Expression;
-            return func;
+            return (Expression<Func<RecordType, String>>)cache.Expression;
         }
 
         /// <summary>
