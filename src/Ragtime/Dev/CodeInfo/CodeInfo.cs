@@ -218,12 +218,12 @@ namespace Ragtime.Dev.CodeInfo
                     result.Arguments = named.TypeArguments.Select(t => Run(t, true)).ToArray();
                 if (symbol is IArrayTypeSymbol t2)
                     result.Element = Run(t2.ElementType, true);
-                result.Metadata = BuildtMetadata(symbol);
+                result.Metadata = BuildMetadata(symbol);
                 return result;
             });
         }
 
-        private Metadata BuildtMetadata(ITypeSymbol symbol)
+        private Metadata BuildMetadata(ITypeSymbol symbol)
         {
             if (symbol == null) return null;
             var aMetadata = symbol.GetAttributes().FirstOrDefault(b => b.AttributeClass.ToString() == typeof(MetadataItemAttribute).FullName);
