@@ -216,8 +216,8 @@ namespace Ragtime.Dev.CodeInfo
                 result.Base = Run(symbol.BaseType, true);
                 if (symbol is INamedTypeSymbol named && named.IsGenericType)
                     result.Arguments = named.TypeArguments.Select(t => Run(t, true)).ToArray();
-                if (symbol is IArrayTypeSymbol t2)
-                    result.Element = Run(t2.ElementType, true);
+                if (symbol is IArrayTypeSymbol array)
+                    result.Element = Run(array.ElementType, true);
                 result.Metadata = BuildMetadata(symbol);
                 return result;
             });
