@@ -125,10 +125,10 @@ namespace Ragtime.Dev
 
 		void AnalyzeAliases()
 		{
-			foreach (var (name, sb) in DevObject.GetAliases())
+			foreach (var (name, symbol) in DevObject.GetAliases())
 			{
-				var type = new CodeInfo.TypeBuilder(Project).Run(sb);
-				AddType(type, sb);
+				var type = new CodeInfo.TypeBuilder(Project).Run(symbol);
+				AddType(type, symbol);
 				_Aliases[name] = type.Name;
 			}
 		}
