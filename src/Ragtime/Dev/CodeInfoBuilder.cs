@@ -109,16 +109,16 @@ namespace Ragtime.Dev
 		{
 			// Each method's declaring files are dependencies, so editing a method body marks the
 			// data as changed.
-			foreach (var (b, tag) in DevObject.GetMethods())
+			foreach (var (method, tag) in DevObject.GetMethods())
 			{
 				_Methods.Add(new CodeInfo.Method
 				{
 					Tag = tag,
-					Name = b.Name,
-					ReturnType = b.ReturnType?.ToString(),
-					Parameters = b.Parameters.Select(p => new CodeInfo.Parameter { Name = p.Name, Type = p.Type.ToString() }).ToArray()
+					Name = method.Name,
+					ReturnType = method.ReturnType?.ToString(),
+					Parameters = method.Parameters.Select(p => new CodeInfo.Parameter { Name = p.Name, Type = p.Type.ToString() }).ToArray()
 				});
-				foreach (var c in b.DeclaringSyntaxReferences)
+				foreach (var c in method.DeclaringSyntaxReferences)
 					AddDependency(GetFileReference(c.SyntaxTree.FilePath));
 			}
 		}
