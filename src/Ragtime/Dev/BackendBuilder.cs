@@ -205,32 +205,32 @@ namespace Ragtime.Dev
       // Walks from the item up to its root, collecting segments, then reverses them. For a field
       // keyed "Amount" inside collection Lines of root Sales.Order the result is
       // Sales.Order.Metadata.Lines.Get("Amount").
-      var parent = new List<string>();
+      var segments = new List<string>();
 
       while (item != null)
       {
         var collection = item.GetCollection();
         if (collection != null)
         {
-          parent.Add(collection.Name + ".Get(\"" + item.GetKey() + "\")");
+          segments.Add(collection.Name + ".Get(\"" + item.GetKey() + "\")");
           item = item.GetOwner();
         }
         else if (item.GetOwner() == null)
         {
           // The root item is assumed to be a metadata object; its FullName starts the path.
-          parent.Add((item as IMetadataObject).FullName + ".Metadata");
+          segments.Add((item as IMetadataObject).FullName + ".Metadata");
           item = null;
         }
         else
         {
-          parent.Add(item.GetKey());
+          segments.Add(item.GetKey());
           item = item.GetOwner();
         }
       }
 
-      parent.Reverse();
+      segments.Reverse();
 
-      return parent.Join(".");
+      return segments.Join(".");
     }
 
     // ----------------------------------------------------------------------
