@@ -157,17 +157,17 @@ namespace Ragtime.Dev
       // names.
       var typeName = ( OuterNamespace == null ? "global::" : OuterNamespace + ".") + item.GetType().FullName;
       // Derived items hide the base Metadata member with new.
-      var overrides = item.HasBase ? "new" : "";
+      var newModifier = item.HasBase ? "new" : "";
 
       BlankLine(2);
 
       WriteLine("/// <summary>Метаданные</summary>");
       if (isTopLevel)
-        WriteLine($"public static {overrides} {typeName} Metadata => global::Ragtime.Metadata.Cataloque.GetItem<{typeName}>(typeof({GetFullName(item.GetMetadataObject())}));");
+        WriteLine($"public static {newModifier} {typeName} Metadata => global::Ragtime.Metadata.Cataloque.GetItem<{typeName}>(typeof({GetFullName(item.GetMetadataObject())}));");
       else
-        WriteLine($"public static {overrides} {typeName} Metadata => {GetMetadataPath(item)};");
+        WriteLine($"public static {newModifier} {typeName} Metadata => {GetMetadataPath(item)};");
 
-      WriteLine($"public {overrides} {typeName} GetMetadata() => Metadata;");
+      WriteLine($"public {newModifier} {typeName} GetMetadata() => Metadata;");
     }
 
     // ----------------------------------------------------------------------
