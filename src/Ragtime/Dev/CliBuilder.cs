@@ -65,14 +65,14 @@ namespace Ragtime.Dev
       if (_TypeNamesLocal.TryGetValue(type, out typeName))
         return typeName;
 
-      var sp = BuildTypeName(type);
+      var built = BuildTypeName(type);
 
-      if (sp.suitableForGlobalCaching) 
-        _TypeNamesGlobal[type] = sp.typeName; 
+      if (built.suitableForGlobalCaching) 
+        _TypeNamesGlobal[type] = built.typeName; 
       else
-        _TypeNamesLocal[type] = sp.typeName;
+        _TypeNamesLocal[type] = built.typeName;
 
-      return sp.typeName;
+      return built.typeName;
     }
 
     /// <summary>
@@ -157,14 +157,14 @@ namespace Ragtime.Dev
       if (_ComTypeNamesLocal.TryGetValue(type, out typeName))
         return typeName;
 
-      var sp = BuildComTypeName(type);
+      var built = BuildComTypeName(type);
 
-      if (sp.suitableForGlobalCaching)
-        _ComTypeNamesGlobal[type] = sp.typeName;
+      if (built.suitableForGlobalCaching)
+        _ComTypeNamesGlobal[type] = built.typeName;
       else
-        _ComTypeNamesLocal[type] = sp.typeName;
+        _ComTypeNamesLocal[type] = built.typeName;
 
-      return sp.typeName;
+      return built.typeName;
     }
 
     private Dictionary<TypeInfo, string> _ComTypeNamesLocal => this.Field("_ComTypeNamesLocal", () => new Dictionary<TypeInfo, string>());
