@@ -90,11 +90,7 @@ namespace Ragtime.Dev
       // cacheability.
       if (type.IsMetadataItem)
       {
-        string name;
-
-        name = type.FullName;
-
-        return (name, false);
+        return (type.FullName, false);
       }
       else
       if (type.IsCollection)
