@@ -215,11 +215,11 @@ namespace Ragtime.Dev.Templating
             }
         }
 
-        public Scope WriteScope(bool condision, Action begin, Action end, bool indent = true)
+        public Scope WriteScope(bool condition, Action begin, Action end, bool indent = true)
         {
             // A Scope built with null runs nothing on dispose, so the false branch writes neither
             // begin nor end.
-            return condision ? WriteScope(begin, end, indent) : new Scope(null);
+            return condition ? WriteScope(begin, end, indent) : new Scope(null);
         }
 
         public Scope WriteScope(Action begin, Action end, bool indent = true)
