@@ -444,19 +444,19 @@ namespace Ragtime.Dev.Templating
                 keys.Add(match.Groups[1].Value);
             // Processors see all keys in use before any value is read, so they can fill in or
             // adjust symbol values first.
-            foreach (var e in _Data.SymbolProcessors.Values)
-                e(keys);
+            foreach (var processor in _Data.SymbolProcessors.Values)
+                processor(keys);
             var sb = new StringBuilder();
             var start = 0;
             foreach (Match match in matches)
             {
                 var key = match.Groups[1].Value;
                 // Throws if a marker in the text has no registered symbol.
-                var s = Symbols[key];
+                var symbol = Symbols[key];
                 // Matches come in text order, so start only moves forward and copies the text
                 // between markers unchanged.
                 sb.Append(text.Substring(start, match.Index - start));
-                sb.Append(s.Value);
+                sb.Append(symbol.Value);
                 start = match.Index + match.Length;
             }
             sb.Append(text.Substring(start, text.Length - start));
