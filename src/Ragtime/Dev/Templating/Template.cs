@@ -116,10 +116,10 @@ namespace Ragtime.Dev.Templating
 
         public void WriteLines<T>(IEnumerable<T> items, Func<T, FormattableString> template, string separator = null, int blankLines = 0, bool finalNl = true)
         {
-            Func<T, int, FormattableString> t = null;
+            Func<T, int, FormattableString> indexedTemplate = null;
             if (template != null)
-                t = (T s, int i) => template(s);
-            WriteLines(items, t, separator, blankLines, finalNl);
+                indexedTemplate = (T s, int i) => template(s);
+            WriteLines(items, indexedTemplate, separator, blankLines, finalNl);
         }
 
         public void WriteLines<T>(IEnumerable<T> items, Func<T, int, FormattableString> template, string separator = null, int blankLines = 0, bool finalNl = true)
@@ -157,10 +157,10 @@ namespace Ragtime.Dev.Templating
 
         public void WriteEach<T>(IEnumerable<T> items, Action<T> action, string separator = null, int blankLines = 0, bool finalNl = true)
         {
-            Action<T, int> s = null;
+            Action<T, int> indexedAction = null;
             if (action != null)
-                s = (T item, int i) => action(item);
-            WriteEach(items, s, separator, blankLines, finalNl);
+                indexedAction = (T item, int i) => action(item);
+            WriteEach(items, indexedAction, separator, blankLines, finalNl);
         }
 
         public void WriteEach<T>(IEnumerable<T> items, Action<T, int> action, string separator = null, int blankLines = 0, bool finalNl = true)
