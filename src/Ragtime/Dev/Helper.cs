@@ -140,15 +140,13 @@ public static class Helper
     public static DbToolBuilder<T> NewDbToolBuilder<T>(this T devObject, ITableLike entity, string tranId)
         where T : DevObject
     {
-        var builder = new DbToolBuilder<T>(devObject, entity, tranId);
-        return builder;
+        return new DbToolBuilder<T>(devObject, entity, tranId);
     }
 
     public static Ragtime.Dev.TableLike.WebBuilder<T> NewTableLikeBuilder<T>(this WebBuilder<T> owner, ITableLike entity)
         where T : DevObject
     {
-        var builder = new Ragtime.Dev.TableLike.WebBuilder<T>(owner, entity);
-        return builder;
+        return new Ragtime.Dev.TableLike.WebBuilder<T>(owner, entity);
     }
 
     public static Ragtime.Dev.TableLike.WebBuilder<T> NewTableLikeBuilder<T>(this WebBuilder<T> owner, ITableLike entity, Action<Ragtime.Dev.TableLike.WebBuilder<T>> init)
@@ -162,8 +160,7 @@ public static class Helper
     public static Ragtime.Dev.TableLike.CliBuilder<T> NewTableLikeBuilder<T>(this CliBuilder<T> owner, ITableLike entity)
         where T : DevObject
     {
-        var builder = new Ragtime.Dev.TableLike.CliBuilder<T>(owner, entity);
-        return builder;
+        return new Ragtime.Dev.TableLike.CliBuilder<T>(owner, entity);
     }
 
     public static Ragtime.Dev.TableLike.CliBuilder<T> NewTableLikeBuilder<T>(this CliBuilder<T> owner, ITableLike entity, Action<Ragtime.Dev.TableLike.CliBuilder<T>> init)
