@@ -55,8 +55,7 @@ namespace Ragtime.Dev
 
     DataContainer IDevObject.GetCodeInfo()
     {
-      var result = new CodeInfoBuilder(this).Run();
-      return result;
+      return new CodeInfoBuilder(this).Run();
     }
 
     public string GenerateBackend(JObject _codeInfo)
@@ -118,7 +117,7 @@ namespace Ragtime.Dev
     }
     public virtual Manifest GenerateManifest()
     {
-      var result = new Manifest {
+      return new Manifest {
         MetadataObjects = new[] {
         new Ragtime.Unit.MetadataObject() {
           Id = Metadata.Id,
@@ -128,7 +127,6 @@ namespace Ragtime.Dev
           Date = Metadata.FileName == null ? 0 : Ragtime.Utils.GetFileDate(Metadata.FileName),
         }}
       };
-      return result;
     }
     public abstract string PrepareCodeAnalisys();
     protected abstract string GenerateBackend();
