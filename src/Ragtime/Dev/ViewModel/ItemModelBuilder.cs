@@ -413,31 +413,31 @@ namespace Ragtime.Dev.ViewModel
       {
         // Only date-like, integer, float and boolean values get encoders. Other types emit none,
         // leaving the grid defaults in place.
-        string encoder = null, decoder = null, avg = null;
+        string encoder = null, decoder = null, pivotEncoder = null;
         if (field.ValueType.IsDateLike || field.ValueType.IsInteger)
         {
           encoder = $"v => v + ''";
           decoder = $"s => parseInt(s)";
-          avg = $"v => v + ''";
+          pivotEncoder = $"v => v + ''";
         }
         else if (field.ValueType.IsFloat)
         {
           encoder = $"v => v + ''";
           decoder = $"s => parseFloat(s)";
-          avg = $"v => v + ''";
+          pivotEncoder = $"v => v + ''";
         }
         else if (field.ValueType.IsBoolean)
         {
           encoder = $"v => v + ''";
           decoder = $"s => s === 'true'";
-          avg = $"v => v + ''";
+          pivotEncoder = $"v => v + ''";
         }
         if (encoder != null)
           WriteLine($"encodeCellValue: {encoder},");
         if (decoder != null)
           WriteLine($"decodeCellValue: {decoder},");
-        if (avg != null)
-          WriteLine($"encodePivotValue: {avg},");
+        if (pivotEncoder != null)
+          WriteLine($"encodePivotValue: {pivotEncoder},");
       }
 
       if (emitEditor)
