@@ -554,14 +554,14 @@ namespace Ragtime.Dev.RefObject {
       using (Region("Api: DataService")) {
         WriteLine(@$"[Ragtime.DataService.Service(`{_.Metadata.FullName}`)]");
         using (WriteBlock($"internal partial class ΞDataServiceΞ")) {
-          sr(_.Metadata);
-          foreach(var l in _.Metadata.TableParts) sr(l);
+          WriteQueryMethod(_.Metadata);
+          foreach(var tablePart in _.Metadata.TableParts) WriteQueryMethod(tablePart);
         }
       }
       // Each query method is named by the entity Id in "N" format, which is 32 hex digits without
       // hyphens. The owner and each table part therefore get distinct method names. Results are
       // limited to PermittedRecords and serialized at minimum depth.
-      void sr(ITableLike entity) {
+      void WriteQueryMethod(ITableLike entity) {
         WriteLine(@$"
           [Ragtime.DataService.Method]
           public static void Query{entity.Id.ToString("N")}(Ragtime.DataService.Call call) {{
