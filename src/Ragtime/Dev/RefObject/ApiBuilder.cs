@@ -501,8 +501,8 @@ namespace Ragtime.Dev.RefObject {
         // Null collections are skipped.
         using (WriteBlock($"public void RemoveEmptyLinesFromTableParts()")) {
           foreach (var tablePart in _.Metadata.TableParts) {
-            var cached = tablePart.NamePlural;
-            WriteLine($"if({cached} != null) for(int i={cached}.Count-1; i>=0; i--) if({cached}[i].IsEmpty) {cached}.RemoveAt(i);");
+            var namePlural = tablePart.NamePlural;
+            WriteLine($"if({namePlural} != null) for(int i={namePlural}.Count-1; i>=0; i--) if({namePlural}[i].IsEmpty) {namePlural}.RemoveAt(i);");
           }
         }
         using (WriteBlock($"public void LoadTableParts()")) {
