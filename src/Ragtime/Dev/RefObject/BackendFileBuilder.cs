@@ -174,12 +174,12 @@ namespace Ragtime.Dev.RefObject {
 
     void TableViewerSupport() {
       // Only the record itself gets statistics; table parts get a viewer without totals.
-      ss(@_.Metadata, @_.Metadata.Parameters, true);
+      WriteTableViewer(@_.Metadata, @_.Metadata.Parameters, true);
 
       foreach(var tablePart in @_.Metadata.TableParts)
-        ss(tablePart, null, false);
+        WriteTableViewer(tablePart, null, false);
 
-      void ss(ITableLike entity, Ragtime.Metadata.Parameter.Collection parameters, bool withStat) {
+      void WriteTableViewer(ITableLike entity, Ragtime.Metadata.Parameter.Collection parameters, bool withStat) {
         var builder = Helper.NewTableViewerBuilder(this, entity);
         builder.Parameters = parameters;
         builder.DoGetRecords = DoGetRecords(entity, parameters);
