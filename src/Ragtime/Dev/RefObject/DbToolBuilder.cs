@@ -11,9 +11,9 @@ namespace Ragtime.Dev.RefObject {
         if(e is Ragtime.Metadata.RefObject) {
           BlankLine();
           using(WriteBlock($"public enum {@_.Metadata.Name}State")) {
-            foreach(var loop in @_.Metadata.StateModel.StateEnum.Members) {
-              XmlDoc(loop.Doc);
-              WriteLine($"{loop.Name} = {loop.Value},");
+            foreach(var member in @_.Metadata.StateModel.StateEnum.Members) {
+              XmlDoc(member.Doc);
+              WriteLine($"{member.Name} = {member.Value},");
             }
           }
           Dependencies.Remove(@_.Metadata.FullName+"State");
