@@ -13,8 +13,8 @@ namespace Ragtime.Dev.RefObject {
     public override void Run() {
       // The table-like helper writes the shared members; GetMethods adds the object-specific
       // remote calls to both the C# and COM output.
-      var h = Helper.NewTableLikeBuilder(this, _.Metadata);
-      h.GetMethods = GetMethods;
+      var builder = Helper.NewTableLikeBuilder(this, _.Metadata);
+      builder.GetMethods = GetMethods;
 
       Preamble();
       BlankLine();
@@ -23,7 +23,7 @@ namespace Ragtime.Dev.RefObject {
       // methods by name.
       using (MainNamespace()) {
         using (MainClass()) {
-          h.RunCs();
+          builder.RunCs();
 
           CsStateEnum();
           CsTransitionEnum();
@@ -33,7 +33,7 @@ namespace Ragtime.Dev.RefObject {
       BlankLine();
 
       using (ComNamespace()) {
-        h.RunCom();
+        builder.RunCom();
 
         ComStateEnum();
         ComTransitionEnum();
