@@ -112,16 +112,16 @@ namespace Ragtime.Dev.RefObject {
     /// </summary>
     IEnumerable<CliMethod> GetMethods(ITableLike entity) {
       if (entity == _.Metadata) {
-        var mfullName = entity.FullName;
+        var fullName = entity.FullName;
 
         string comDtoName = $"{ComNamespaceName}.I_{ComFlatten(entity.FullName)}";
         // The C# Create takes a source ref so one server call serves both create and copy; the COM
         // Create passes Guid.Empty, which leaves no source.
         yield return new CliMethod {
           Description = "Создаем запись",
-          CsDefinition = $"public Task<{mfullName}> Create(Guid sourceRef, {mfullName} init = null) => global::Ragtime.DataService.Client.Current.Call<{mfullName}>(\"Ragtime.RefObject\", \"Create\", new {{ typeId=TypeId, sourceRef=sourceRef, init = init }});",
+          CsDefinition = $"public Task<{fullName}> Create(Guid sourceRef, {fullName} init = null) => global::Ragtime.DataService.Client.Current.Call<{fullName}>(\"Ragtime.RefObject\", \"Create\", new {{ typeId=TypeId, sourceRef=sourceRef, init = init }});",
           ComDeclaration = i => $"{comDtoName} {i}Create({comDtoName} init)",
-          ComBody = $"=> Create(Guid.Empty, init as {mfullName}).GetAwaiter().GetResult() as {comDtoName};"
+          ComBody = $"=> Create(Guid.Empty, init as {fullName}).GetAwaiter().GetResult() as {comDtoName};"
         };
 
         // CsDefinition is null because Copy exists only on the COM side, where it reuses Create
@@ -137,16 +137,16 @@ namespace Ragtime.Dev.RefObject {
         // must supply all three arguments.
         yield return new CliMethod {
           Description = "Получаем запись",
-          CsDefinition = $"public Task<{mfullName}> Get(Guid @ref, bool withTableParts = false, int edition = 0) => global::Ragtime.DataService.Client.Current.Call<{mfullName}>(\"Ragtime.RefObject\", \"Get\", new {{ typeId=TypeId, @ref=@ref, withTableParts=withTableParts, edition=edition }});",
+          CsDefinition = $"public Task<{fullName}> Get(Guid @ref, bool withTableParts = false, int edition = 0) => global::Ragtime.DataService.Client.Current.Call<{fullName}>(\"Ragtime.RefObject\", \"Get\", new {{ typeId=TypeId, @ref=@ref, withTableParts=withTableParts, edition=edition }});",
           ComDeclaration = i => $"{comDtoName} {i}Get(Guid @ref, bool withTableParts, int edition)",
           ComBody = $"=> Get(@ref, withTableParts, edition).GetAwaiter().GetResult() as {comDtoName};"
         };
 
         yield return new CliMethod {
           Description = "Получаем запись",
-          CsDefinition = $"public Task<{mfullName}> Write({mfullName} dto, Guid? lockId = null) => global::Ragtime.DataService.Client.Current.Call<{mfullName}>(\"Ragtime.RefObject\", \"Write\", new {{ typeId=TypeId, data=dto, lockId=lockId }});",
+          CsDefinition = $"public Task<{fullName}> Write({fullName} dto, Guid? lockId = null) => global::Ragtime.DataService.Client.Current.Call<{fullName}>(\"Ragtime.RefObject\", \"Write\", new {{ typeId=TypeId, data=dto, lockId=lockId }});",
           ComDeclaration = i => $"{comDtoName} {i}Write({comDtoName} dto, Guid? lockId)",
-          ComBody = $"=> Write(dto as {mfullName}, lockId).GetAwaiter().GetResult() as {comDtoName};"
+          ComBody = $"=> Write(dto as {fullName}, lockId).GetAwaiter().GetResult() as {comDtoName};"
         };
 
         // Delete, Kill and Revive work on batches and return one result per item rather than
@@ -190,14 +190,14 @@ namespace Ragtime.Dev.RefObject {
 
         yield return new CliMethod {
           Description = "Создаем новую редакцию",
-          CsDefinition = $"public Task<{mfullName}> NewEdition(Guid @ref) => global::Ragtime.DataService.Client.Current.Call<{mfullName}>(\"Ragtime.RefObject\", \"NewEdition\", new {{ typeId=TypeId, @ref=@ref }});",
+          CsDefinition = $"public Task<{fullName}> NewEdition(Guid @ref) => global::Ragtime.DataService.Client.Current.Call<{fullName}>(\"Ragtime.RefObject\", \"NewEdition\", new {{ typeId=TypeId, @ref=@ref }});",
           ComDeclaration = i => $"{comDtoName} {i}NewEdition(Guid @ref)",
           ComBody = $"=> NewEdition(@ref).GetAwaiter().GetResult() as {comDtoName};"
         };
 
         yield return new CliMethod {
           Description = "Удаляем редакцию",
-          CsDefinition = $"public Task<{mfullName}> DeleteEdition(Guid @ref) => global::Ragtime.DataService.Client.Current.Call<{mfullName}>(\"Ragtime.RefObject\", \"DeleteEdition\", new {{ typeId=TypeId, @ref=@ref }});",
+          CsDefinition = $"public Task<{fullName}> DeleteEdition(Guid @ref) => global::Ragtime.DataService.Client.Current.Call<{fullName}>(\"Ragtime.RefObject\", \"DeleteEdition\", new {{ typeId=TypeId, @ref=@ref }});",
           ComDeclaration = i => $"{comDtoName} {i}DeleteEdition(Guid @ref)",
           ComBody = $"=> DeleteEdition(@ref).GetAwaiter().GetResult() as {comDtoName};"
         };
