@@ -22,8 +22,8 @@ namespace Ragtime.Dev.Config {
     /// Configs get database tooling like data classes, but unlike the dashboard.
     /// </summary>
     public override (string, IEnumerable<string>) GenerateDbTool(string tranId) {
-      var b = Helper.NewDbToolBuilder(this, Metadata, tranId);
-      return (b.Text, b.Dependencies);
+      var builder = Helper.NewDbToolBuilder(this, Metadata, tranId);
+      return (builder.Text, builder.Dependencies);
     }
   }
 }

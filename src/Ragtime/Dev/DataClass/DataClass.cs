@@ -24,8 +24,8 @@ namespace Ragtime.Dev.DataClass {
     public override string GenerateCli() => new CliFileBuilder(this).Text;
 
     public override (string, IEnumerable<string>) GenerateDbTool(string tranId) {
-      var b = Helper.NewDbToolBuilder(this, Metadata, tranId);
-      return (b.Text, b.Dependencies);
+      var builder = Helper.NewDbToolBuilder(this, Metadata, tranId);
+      return (builder.Text, builder.Dependencies);
     }
 
     /// <summary>

@@ -56,8 +56,8 @@ namespace Ragtime.Dev.RefObject {
 		protected override string GenerateWeb() => new WebFileBuilder(this).Text;
 		public override string GenerateCli() => new CliFileBuilder(this).Text;
 		public override (string, IEnumerable<string>) GenerateDbTool(string tranId) {
-			var result = new DbToolBuilder(this, tranId);
-			return (result.Text, result.Dependencies);
+			var builder = new DbToolBuilder(this, tranId);
+			return (builder.Text, builder.Dependencies);
 		}
 
 		/// <summary>
