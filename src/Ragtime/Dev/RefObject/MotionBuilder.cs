@@ -68,10 +68,10 @@ namespace Ragtime.Dev.RefObject {
     }
 
     private void IMotionInterface() {
-      var isNormal = _.Metadata.StateModel.Type == Ragtime.Metadata.StateModelType.TransitionFirst;
+      var isTransitionFirst = _.Metadata.StateModel.Type == Ragtime.Metadata.StateModelType.TransitionFirst;
       // TransitionFirst models expose Motion, others BasicMotion; the same choice must be made in
       // MotionsClass so IMotions and Motions agree.
-      var motionClass = isNormal ? "Ragtime.RefObject.Motion" : "Ragtime.RefObject.BasicMotion";
+      var motionClass = isTransitionFirst ? "Ragtime.RefObject.Motion" : "Ragtime.RefObject.BasicMotion";
       
       BlankLine();
       WriteLine($@"
@@ -90,8 +90,8 @@ namespace Ragtime.Dev.RefObject {
     /// Emits the Motions class; its Write mutates every register in OrderedMotions order.
     /// </summary>
     private void MotionsClass() {
-      var isNormal = _.Metadata.StateModel.Type == Ragtime.Metadata.StateModelType.TransitionFirst;
-      var motionClass = isNormal ? "Ragtime.RefObject.Motion" : "Ragtime.RefObject.BasicMotion";
+      var isTransitionFirst = _.Metadata.StateModel.Type == Ragtime.Metadata.StateModelType.TransitionFirst;
+      var motionClass = isTransitionFirst ? "Ragtime.RefObject.Motion" : "Ragtime.RefObject.BasicMotion";
       
       BlankLine();
       WriteLine($@"
@@ -104,10 +104,10 @@ namespace Ragtime.Dev.RefObject {
             Owner = owner;
             Moment = Ragtime.DataService.Context.GetMoment();
             UserRef = Ragtime.Security.User.Current.Ref;
-            {IF(isNormal, () => $"{LINES(OrderedMotions, m => $"{MemberName(m)}.Load = (predicate) => {MemberName(m)}.Records = {TypeName(m)}.GetMotion(owner, predicate);")}", null)}
+            {IF(isTransitionFirst, () => $"{LINES(OrderedMotions, m => $"{MemberName(m)}.Load = (predicate) => {MemberName(m)}.Records = {TypeName(m)}.GetMotion(owner, predicate);")}", null)}
           }}
 
-          {IF(isNormal, () => $@"
+          {IF(isTransitionFirst, () => $@"
             /// <summary>Конструктор для перепроведения</summary>
             public Motions({_.Metadata.Name} instance, DateTimeOffset moment, Guid userRef, Ragtime.StateModel.TransitionInstance transition, IEnumerable<Motions> written) {{
               Owner = instance;
@@ -130,7 +130,7 @@ namespace Ragtime.Dev.RefObject {
           ")}
 
           public void Write() {{
-            {IF(isNormal,
+            {IF(isTransitionFirst,
               () => $@"{LINES(OrderedMotions, m => $"{TypeName(m)}.Mutate(new {m.Type}.Mutation() {{ Owner=Owner, Records={MemberName(m)}.Records, Delete={MemberName(m)}.DeletePredicates, Moment=Moment, UserRef=UserRef, Transition=Transition}});")}",
               () => $@"{LINES(OrderedMotions, m => $"{TypeName(m)}.Mutate(new {m.Type}.Mutation() {{ Owner=Owner, Records={MemberName(m)}.Records, Moment=Moment, UserRef=UserRef, Transition=Transition}});")}"
             )}
