@@ -76,10 +76,10 @@ namespace Ragtime.Dev.Trait {
           // Only referencable table parts have their own Ref and FamilyRef. Clearing them means
           // lines copied from the source get new identities and are not written over the source's
           // rows.
-          foreach (var f in _.Metadata.TableParts.Where(b => b.Referencable)) {
+          foreach (var tablePart in _.Metadata.TableParts.Where(b => b.Referencable)) {
             WriteLine($@"
-            if(Ξ{f.NamePlural} != null) {{
-              foreach(var line in Ξ{f.NamePlural}) {{
+            if(Ξ{tablePart.NamePlural} != null) {{
+              foreach(var line in Ξ{tablePart.NamePlural}) {{
                 line.Ref = Guid.Empty;
                 line.FamilyRef = Guid.Empty;
               }}
