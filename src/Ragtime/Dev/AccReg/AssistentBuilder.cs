@@ -19,24 +19,24 @@ namespace Ragtime.Dev.AccReg {
           // dimensions would fail when this code is generated.
           WriteLine($@"
             public IEnumerable<{_.Metadata.Name}> OrderByDimensions(IEnumerable<{_.Metadata.Name}> records) {{
-              return records.OrderBy(_ => _.{vl().First()})
-              {LINES(vl().Skip(1), d => $".ThenBy(_ => _.{d})")}
+              return records.OrderBy(_ => _.{DimensionNames().First()})
+              {LINES(DimensionNames().Skip(1), d => $".ThenBy(_ => _.{d})")}
               ;
             }}
             public IQueryable<{_.Metadata.Name}> OrderByDimensions(IQueryable<{_.Metadata.Name}> records) {{
-              return records.OrderBy(_ => _.{vl().First()})
-              {LINES(vl().Skip(1), d => $".ThenBy(_ => _.{d})")}
+              return records.OrderBy(_ => _.{DimensionNames().First()})
+              {LINES(DimensionNames().Skip(1), d => $".ThenBy(_ => _.{d})")}
               ;
             }}
             public IQueryable<TotalsRecord> GetTotals({_.Metadata.Name} dimensions) {{
               return Database.GetTable<TotalsRecord>()
-              {LINES(vl(), d => $".Where(_ => _.{d} == dimensions.{d})")}
+              {LINES(DimensionNames(), d => $".Where(_ => _.{d} == dimensions.{d})")}
               ;
             }}
             public TotalsRecord NewTotal(DateTime period, {_.Metadata.Name} dimensions) {{
               return new TotalsRecord {{
                 Period = period,
-                {LINES(vl(), d => $"{d} = dimensions.{d},")}
+                {LINES(DimensionNames(), d => $"{d} = dimensions.{d},")}
               }};
             }}
             public TotalsRecord CloneTotal(DateTime period, TotalsRecord source, bool cloneTurnover) {{
@@ -49,28 +49,28 @@ namespace Ragtime.Dev.AccReg {
             }}
             public {_.Metadata.Name} CloneMotion({_.Metadata.Name} source) => source.Clone();
             public void AddExpence(TotalsRecord target, {_.Metadata.Name} source) {{
-              {LINES(vm(), m => $"target.{m}Expence += source.{m};")}
+              {LINES(MeasureNames(), m => $"target.{m}Expence += source.{m};")}
             }}
             public void AddReceipt(TotalsRecord target, {_.Metadata.Name} source) {{
-              {LINES(vm(), m => $"target.{m}Receipt += source.{m};")}
+              {LINES(MeasureNames(), m => $"target.{m}Receipt += source.{m};")}
             }}
             public void AddTurnover(TotalsRecord target, TotalsRecord source) {{
-              {LINES(vm(), m => $@"
+              {LINES(MeasureNames(), m => $@"
                 target.{m}Expence += source.{m}Expence;
                 target.{m}Receipt += source.{m}Receipt;
               ")}
             }}
             public void AddBalance(TotalsRecord target, {_.Metadata.Name} source, int sign) {{
-              {LINES(vm(), m => $"target.{m} += source.{m} * sign;")}
+              {LINES(MeasureNames(), m => $"target.{m} += source.{m} * sign;")}
             }}
             public void AddBalance(TotalsRecord target, TotalsRecord source) {{
-              {LINES(vm(), m => $"target.{m} += source.{m};")}
+              {LINES(MeasureNames(), m => $"target.{m} += source.{m};")}
             }}
             public void AddMeasure({_.Metadata.Name} target, {_.Metadata.Name} source) {{
-              {LINES(vm(), m => $"target.{m} += source.{m};")}
+              {LINES(MeasureNames(), m => $"target.{m} += source.{m};")}
             }}
             public void Invert({_.Metadata.Name} target) {{
-              {LINES(vm(), m => $"target.{m} *= -1;")}
+              {LINES(MeasureNames(), m => $"target.{m} *= -1;")}
             }}
             public byte[] GetAggKey({_.Metadata.Name} m) {{
               return new BinaryKeyBuilder()
@@ -95,12 +95,12 @@ namespace Ragtime.Dev.AccReg {
             }}
             public bool SameDimensions({_.Metadata.Name} a, {_.Metadata.Name} b) {{
               return true
-              {LINES(vl(), d => $"&& a.{d} == b.{d}")}
+              {LINES(DimensionNames(), d => $"&& a.{d} == b.{d}")}
               ;
             }}
             public bool IsEmpty({_.Metadata.Name} m) {{
               return true 
-              {LINES(vm(), m => $"&& m.{m} == 0")}
+              {LINES(MeasureNames(), m => $"&& m.{m} == 0")}
               ;
             }}
           ");
@@ -109,10 +109,10 @@ namespace Ragtime.Dev.AccReg {
     }
 
     /// <summary>
-    /// vl gives the dimension names and vm the measure names, in metadata order; key, ordering and
-    /// comparison code all follow that order.
+    /// DimensionNames gives the dimension names and MeasureNames the measure names, in metadata
+    /// order; key, ordering and comparison code all follow that order.
     /// </summary>
-    IEnumerable<string> vl() => _.Metadata.Dimensions.GetFields().Select(b => b.Name);
-    IEnumerable<string> vm() => _.Metadata.Measures.GetFields().Select(b => b.Name);
+    IEnumerable<string> DimensionNames() => _.Metadata.Dimensions.GetFields().Select(b => b.Name);
+    IEnumerable<string> MeasureNames() => _.Metadata.Measures.GetFields().Select(b => b.Name);
   }
 }
