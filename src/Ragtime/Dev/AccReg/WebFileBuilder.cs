@@ -53,15 +53,13 @@ namespace Ragtime.Dev.AccReg
     {
       // Turnover and balance records use the default table builders with no viewer or form
       // overrides.
-      var tba = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata.TurnoverRecord);
-      tba.Run();
+      Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata.TurnoverRecord).Run();
     }
 
     //Остатки
     void TableLike_Balance()
     {
-      var bba = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata.BalanceRecord);
-      bba.Run();
+      Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata.BalanceRecord).Run();
     }
 
     /// <summary>

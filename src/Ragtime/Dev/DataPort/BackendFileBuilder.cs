@@ -49,8 +49,7 @@ namespace Ragtime.Dev.DataPort
 
         void Parameters()
         {
-            var b = this.NewParametersBuilder(@_.Metadata.Parameters);
-            b.Run();
+            this.NewParametersBuilder(@_.Metadata.Parameters).Run();
 
         }
 
