@@ -12,8 +12,8 @@ namespace Ragtime.Dev.AccReg
 
     public override void Run()
     {
-      var mba = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata);
-      var bba = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata.BalanceRecord);
+      var mainBuilder = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata);
+      var balanceBuilder = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata.BalanceRecord);
       Preamble();
       BlankLine();
       // Both builders have to run inside the main class block so their code is nested in it.
@@ -21,14 +21,14 @@ namespace Ragtime.Dev.AccReg
       using(MainClass())
       {
         //Builders
-        mba.RunCs();
-        bba.RunCs();
+        mainBuilder.RunCs();
+        balanceBuilder.RunCs();
       }    
       BlankLine();
       using(ComNamespace())
       {
-        mba.RunCom();
-        bba.RunCom();
+        mainBuilder.RunCom();
+        balanceBuilder.RunCom();
       }
     }
   }

@@ -25,10 +25,10 @@ namespace Ragtime.Dev.AccReg
     //Общие компоненты
     void TableLike_Main()
     {
-      var mba = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata);
+      var builder = Helper.NewTableLikeBuilder<DevObject>(this, @_.Metadata);
       // The main list uses the accumulation-register viewer and enables every panel feature:
       // columns, filters, grouping, export and totals.
-      mba.TableViewer = entity => Helper.NewTableViewerBuilder<DevObject>(this, b =>
+      builder.TableViewer = entity => Helper.NewTableViewerBuilder<DevObject>(this, b =>
       {
         b.Entity = entity;
         b.OptionsBase = Symbol(Lib.Ragtime.AccReg.TableViewer.Options) + "<Dto>";
@@ -40,12 +40,12 @@ namespace Ragtime.Dev.AccReg
         b.Features.EnableExport = true;
         b.Features.EnableTotals = true;
       });
-      mba.ListForm = entity => Helper.NewListFormBuilder<DevObject>(this, b =>
+      builder.ListForm = entity => Helper.NewListFormBuilder<DevObject>(this, b =>
       {
         b.Entity = entity;
         b.Base = Symbol(Lib.Ragtime.AccReg.ListForm.ListForm_) + "<Dto, TypeId>";
       });
-      mba.Run();
+      builder.Run();
     }
 
     //Обороты
