@@ -62,11 +62,11 @@ namespace Ragtime.Dev.HistoryReg
       result.Append("{");
       var fields = new List<string>();
 
-      IEnumerable<string> source1 = @_.Metadata.Dimensions.GetFieldNames();
-      if(period) source1 = source1.Append("Period");
-      if(measures) source1 = source1.Concat(@_.Metadata.Measures.GetFieldNames());
+      IEnumerable<string> names = @_.Metadata.Dimensions.GetFieldNames();
+      if(period) names = names.Append("Period");
+      if(measures) names = names.Concat(@_.Metadata.Measures.GetFieldNames());
 
-      foreach(var field in source1)
+      foreach(var field in names)
         if(source == null)
           fields.Add($"{field}");
         else
