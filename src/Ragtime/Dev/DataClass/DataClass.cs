@@ -99,8 +99,8 @@ namespace Ragtime.Dev.CrossFilterDashboard {
     /// Yields the parameters object under "FullName+ParametersName" with an empty Guid, then every
     /// table that the record's analyzer reports under "FullName+RecordName".
     /// </summary>
-    public static IEnumerable<(string, Guid, object)> GetTable(Metadata.CrossFilterDashboard metadata, DevObject b) {
-      yield return (metadata.FullName + "+" + metadata.Parameters.Name, Guid.Empty, b.Metadata.Parameters);
+    public static IEnumerable<(string, Guid, object)> GetTable(Metadata.CrossFilterDashboard metadata, DevObject devObject) {
+      yield return (metadata.FullName + "+" + metadata.Parameters.Name, Guid.Empty, devObject.Metadata.Parameters);
 
       var record = metadata.Record;
       foreach(var x in TableLike.CodeAnalyzer.GetTables(metadata.FullName + "+" + record.Name, record.Id, record))

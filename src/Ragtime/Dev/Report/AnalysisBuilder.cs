@@ -45,12 +45,12 @@ namespace Ragtime.Dev.Report
     }
 
     // ****
-    public static IEnumerable<(string, Guid, object)> GetTable(Ragtime.Metadata.Report metadata, DevObject b)
+    public static IEnumerable<(string, Guid, object)> GetTable(Ragtime.Metadata.Report metadata, DevObject devObject)
     {
       // The parameters entry always comes first and carries Guid.Empty as its type id; record
       // entries follow in metadata order, each expanded by CodeAnalyzer.GetTables.
-      yield return (metadata.FullName + "+" + metadata.Parameters.Name, Guid.Empty, b.Metadata.Parameters);
-      foreach(var i in b.Metadata.Records)
+      yield return (metadata.FullName + "+" + metadata.Parameters.Name, Guid.Empty, devObject.Metadata.Parameters);
+      foreach(var i in devObject.Metadata.Records)
         foreach(var j in CodeAnalyzer.GetTables(metadata.FullName + "+" + i.Name, i.Id, i))
           yield return j;
     }
