@@ -118,20 +118,20 @@ namespace Ragtime.Dev.Parameters
                 // Array-valued parameters get string[] presentations from GetMany; scalars get a
                 // single string from Get.
                 var type = p.ValueType.IsArray ? "string[]" : "string";
-                var mehod = p.ValueType.IsArray ? "GetMany" : "Get";
+                var method = p.ValueType.IsArray ? "GetMany" : "Get";
                 // Branch order matters: a static reference uses the target's fixed Id, a variable
                 // reference reads its type id field, and the last case falls back to the value
                 // type's metadata id.
                 if (p.IsStaticReference)
-                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{mehod}(`{p.RefTo.TargetObject.Id}`, this.{p.Name});");
+                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{method}(`{p.RefTo.TargetObject.Id}`, this.{p.Name});");
                 else if (p.IsVarReference)
-                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{mehod}(this.{p.TypeIdFieldName}, this.{p.Name});");
+                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{method}(this.{p.TypeIdFieldName}, this.{p.Name});");
                 else if (p.IsActiveLink)
-                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{mehod}(`{p.LinkTo.TargetObject.Id}`, {p.LinkTo.Name}_GetKey());");
+                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{method}(`{p.LinkTo.TargetObject.Id}`, {p.LinkTo.Name}_GetKey());");
                 else if (p.TypeId)
-                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{mehod}(global::Ragtime.Metadata.PresentationProvider.TypeId, this.{p.Name});");
+                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{method}(global::Ragtime.Metadata.PresentationProvider.TypeId, this.{p.Name});");
                 else
-                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{mehod}(`{p.ValueType.MetadataId}`, this.{p.Name});");
+                    WriteLine($@"public {type} {p.ColName}Presentation => global::Ragtime.Presentation.Service.{method}(`{p.ValueType.MetadataId}`, this.{p.Name});");
             }
 
             if (p.IsReference)
