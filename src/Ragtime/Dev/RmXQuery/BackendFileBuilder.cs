@@ -45,11 +45,11 @@ namespace Ragtime.Dev.RmXQuery
         }
         private void TableViewerSupport()
         {
-            var action = Helper.NewTableViewerBuilder<DevObject>(this, @_.Metadata);
+            var builder = Helper.NewTableViewerBuilder<DevObject>(this, @_.Metadata);
             // The table viewer gets its records from the generated static Records(), so any
             // DoGetRecords override also applies there.
-            action.DoGetRecords = DoGetRecords(@_.Metadata.FullName);
-            action.Run();
+            builder.DoGetRecords = DoGetRecords(@_.Metadata.FullName);
+            builder.Run();
         }
         private Action DoGetRecords(string fullName) {
             return () => {
