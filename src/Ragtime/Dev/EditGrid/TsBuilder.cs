@@ -27,9 +27,9 @@ namespace Ragtime.Dev.EditGrid
 
             // The default base is generic over Dto, so the surrounding script is expected to
             // declare Dto and ItemModel.
-            string baseCapture = this.EditGridBase ?? Symbol(Lib.Ragtime.Ui.EditGrid.EditGrid_) + "<Dto>";
+            string editGridBase = this.EditGridBase ?? Symbol(Lib.Ragtime.Ui.EditGrid.EditGrid_) + "<Dto>";
             BlankLine();
-            using (WriteBlock($@"export class EditGrid extends {baseCapture}", " {", "}"))
+            using (WriteBlock($@"export class EditGrid extends {editGridBase}", " {", "}"))
             {
                 // For referencable entities a cloned new row has its Ref cleared, so the copy does
                 // not carry the source row's reference.
