@@ -25,9 +25,9 @@ namespace Ragtime.Dev.Enum {
       using (ComNamespace()) {
         BlankLine();
         XmlDoc(_.Metadata.Doc);
-        var tag = ComFlatten(_.Metadata.FullName);
-        ComEnumAttributes(tag);
-        using (WriteBlock($@"public enum {tag}", " {", "}")) {
+        var enumName = ComFlatten(_.Metadata.FullName);
+        ComEnumAttributes(enumName);
+        using (WriteBlock($@"public enum {enumName}", " {", "}")) {
           foreach (var field in _.Metadata.Members) {
             BlankLine();
             XmlDoc(field.Doc);
