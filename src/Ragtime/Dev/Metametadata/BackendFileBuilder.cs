@@ -73,8 +73,8 @@ namespace Ragtime.Dev.Metametadata
             GeneratedCodeAttribute();
             using (WriteBlock($@"public enum {type.Name}", " {", "}"))
             {
-                foreach (var name in type.GetEnumValues())
-                    WriteLine($@"@{name} = {(int)name},");
+                foreach (var value in type.GetEnumValues())
+                    WriteLine($@"@{value} = {(int)value},");
             }
         }
 
