@@ -29,8 +29,8 @@ namespace Ragtime.Dev.DataPort
 
             this.NewParametersBuilder(@_.Metadata.Parameters).Run();
 
-            var d = this.NewTableLikeBuilder(@_.Metadata.Record);
-            d.TableViewer = entity => this.NewTableViewerBuilder(b =>
+            var builder = this.NewTableLikeBuilder(@_.Metadata.Record);
+            builder.TableViewer = entity => this.NewTableViewerBuilder(b =>
             {
                 b.Entity = entity;
                 b.OptionsBase = Symbol(Lib.Ragtime.DataPort.Options) + "<Dto>";
@@ -38,13 +38,13 @@ namespace Ragtime.Dev.DataPort
                 b.Body = () => TableViewerBody(entity);
                 b.Data.RequiresInstance = true;
             });
-            d.ListForm = entity => this.NewListFormBuilder(b => {
+            builder.ListForm = entity => this.NewListFormBuilder(b => {
                 b.Entity = entity;
                 b.Base = Symbol(Lib.Ragtime.DataPort.ListForm) + "<Dto, TypeId>";
                 b.SettingsManagerId = $"{@_.Metadata.Id}/List";
                 b.SettingsManagerBase = Lib.Ragtime.DataPort.Settings.Manager;
             });
-            d.Run();
+            builder.Run();
         }
 
         void TableViewerBody(ITableLike entity)
