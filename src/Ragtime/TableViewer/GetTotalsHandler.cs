@@ -40,8 +40,8 @@ namespace Ragtime.TableViewer
         {
             var metadata = Metadata.Cataloque.GetTableLike(typeof(RecordType));
 
-            var selector = new DynamicFunction("GetTotalsHandler");
-            var param = selector.AddParameter(typeof(IQueryable<RecordType>), data);
+            var function = new DynamicFunction("GetTotalsHandler");
+            var param = function.AddParameter(typeof(IQueryable<RecordType>), data);
 
             // Only fields marked with Totals get summed, and each such field needs a type Sum
             // accepts and a field of the same name on RecordType.
@@ -49,41 +49,41 @@ namespace Ragtime.TableViewer
 
             // Grouping by the constant 1 puts every row into one group, so Count and all Sums come
             // from a single query.
-            selector
+            function
                 .AppendLine($@"var t1 = (from r in {param} group r by 1 into p select new {{");
             
-            selector
+            function
                 .AppendLine($@"__Count = p.Count(),");
 
             foreach (Field field in fields)
-                selector
+                function
                     .AppendLine($@"{field.Name} = p.Sum(_ => _.{field.Name}),");
 
             // FirstOrDefault yields null when no rows match, and the null-conditional accesses
             // below turn that into Count 0 and zero sums.
-            selector
+            function
                 .AppendLine($@"}}).FirstOrDefault();");
 
             string resultTypeName = DynamicBuilder.TypeName(typeof(GetTotalsResult<RecordType>));
             string recordTypeName = DynamicBuilder.TypeName(typeof(RecordType));
 
-            selector
+            function
                 ._AppendLine($@"return new {resultTypeName} {{");
-                selector
+                function
                     .AppendLine($@"Count=t1?.__Count ?? 0,");
-                selector
+                function
                     .AppendLine($@"Values = new {recordTypeName} {{");
 
                 foreach (Field field in fields)
-                    selector
+                    function
                         .AppendLine($@"{field.Name}=t1?.{field.Name} ?? 0,");
 
-                selector
+                function
                     .AppendLine($@"}}");
-            selector
+            function
                 ._AppendLine($@"}};");
 
-            return selector.Invoke<GetTotalsResult<RecordType>>();
+            return function.Invoke<GetTotalsResult<RecordType>>();
         }
 
         private IQueryable<RecordType> ApplyBasicFilter(GetTotalsArgs<RecordType> args, IQueryable<RecordType> data)
