@@ -90,14 +90,14 @@ namespace Ragtime.Dev.TableLike
 
     private void DoDbTool(ITableLike entity)
     {
-      string mtn;
+      string metadataTypeName;
       // Items that are neither metadata objects nor table parts get no DbTool class.
-      if (entity is IMetadataObject) mtn = ((IMetadataObject)entity).MetadataTypeName;
-      else if (entity is Ragtime.Metadata.TablePart) mtn = "TablePart";
+      if (entity is IMetadataObject) metadataTypeName = ((IMetadataObject)entity).MetadataTypeName;
+      else if (entity is Ragtime.Metadata.TablePart) metadataTypeName = "TablePart";
       else return;
 
       BlankLine();
-      using (WriteBlock($"public class DbTool: global::Ragtime.Data.DbUpgrade.{mtn}Tool<{entity.Name}>"))
+      using (WriteBlock($"public class DbTool: global::Ragtime.Data.DbUpgrade.{metadataTypeName}Tool<{entity.Name}>"))
       {
         ToolMethods(entity);
 
