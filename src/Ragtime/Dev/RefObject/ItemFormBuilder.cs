@@ -44,8 +44,8 @@ namespace Ragtime.Dev.RefObject {
 				// One entry per movement record, each showing that register's own table viewer,
 				// resolved through GetReg.
 				using (WriteBlock($"motions: {Lib.Ragtime.RefObject.ItemForm.Motion}[] = ", "[", "];")) {
-					foreach (var x in _.Metadata.Motions) {
-						var reg = _.GetReg(x);
+					foreach (var motion in _.Metadata.Motions) {
+						var reg = _.GetReg(motion);
 						WriteLine($"{{ typeId: `{reg.Id}`, caption: `{reg.Ui.Caption}`, createViewer: () => new {new ImportSymbol(reg.FullName, "*")}.TableViewer() }},");
 					}
 				}
