@@ -42,8 +42,8 @@ namespace Ragtime.Dev.RefObject {
           new ImportExportBuilder(this).Run();
 
           // Each table part gets its own builder and inherits the record's security setting.
-          foreach(var f in @_.Metadata.TableParts)
-            Helper.NewTablePartBuilder(this, f, @_.Metadata.Security).Run();
+          foreach(var tablePart in @_.Metadata.TableParts)
+            Helper.NewTablePartBuilder(this, tablePart, @_.Metadata.Security).Run();
         }
       }
       // Runs after the namespace and class blocks have closed, so viewer classes are emitted

@@ -17,9 +17,9 @@ namespace Ragtime.Dev.RefObject {
           if(this.@_.Metadata.UseFulltextLookup) {
             GenerateLookupText(this.@_.Metadata.Fields);
           }
-          foreach(var b in this.@_.Metadata.TableParts.Where(b=>b.UseFulltextLookup)) {
-            using (WriteBlock($"partial class {b.Name}: Ragtime.RefObject.IHasFulltextLookup")) {
-              GenerateLookupText(b.Fields);
+          foreach(var tablePart in this.@_.Metadata.TableParts.Where(b=>b.UseFulltextLookup)) {
+            using (WriteBlock($"partial class {tablePart.Name}: Ragtime.RefObject.IHasFulltextLookup")) {
+              GenerateLookupText(tablePart.Fields);
             }
           }
           Init();
