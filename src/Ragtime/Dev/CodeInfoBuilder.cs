@@ -69,23 +69,23 @@ namespace Ragtime.Dev
 
 		void AnalyzeFields()
 		{
-			foreach (var b in Metadata.GetFields(false, true, true))
+			foreach (var fieldBase in Metadata.GetFields(false, true, true))
 			{
-				AddType(b.ValueType);
-				if (b.IsReference)
-					AddType(b.RefTo.TargetType);
-				else if (b.IsActiveLink)
-					AddType(b.LinkTo.TargetType);
+				AddType(fieldBase.ValueType);
+				if (fieldBase.IsReference)
+					AddType(fieldBase.RefTo.TargetType);
+				else if (fieldBase.IsActiveLink)
+					AddType(fieldBase.LinkTo.TargetType);
 
 
-				var field = b as Metadata.Field;
+				var field = fieldBase as Metadata.Field;
 				var f = new CodeInfo.Field
 				{
-					Id = b.Id,
-					Comment = (b.GetOwner<Ragtime.Metadata.IHasName>()?.Name ?? "?") + "." + b.Name,
-					Type = b.ValueType.FullName,
-					RefToType = b.IsReference ? b.RefTo.TargetType.FullName : null,
-					LinkToType = b.IsActiveLink ? b.LinkTo.TargetType.FullName : null,
+					Id = fieldBase.Id,
+					Comment = (fieldBase.GetOwner<Ragtime.Metadata.IHasName>()?.Name ?? "?") + "." + fieldBase.Name,
+					Type = fieldBase.ValueType.FullName,
+					RefToType = fieldBase.IsReference ? fieldBase.RefTo.TargetType.FullName : null,
+					LinkToType = fieldBase.IsActiveLink ? fieldBase.LinkTo.TargetType.FullName : null,
 					VirtualPath = field?.VirtualPath,
 					VirtualPathSource = field?.VirtualPathSource
 				};
@@ -93,12 +93,12 @@ namespace Ragtime.Dev
 				{
 					f.Ui = new CodeInfo.FieldUi
 					{
-						Caption = b.Ui.Caption,
-						Description = b.Ui.Description,
-						Format = b.Ui.Format,
-						Hidden = b.Ui.Hidden,
-						Precision = b.Ui.Precision,
-						ReadOnly = b.Ui.ReadOnly
+						Caption = fieldBase.Ui.Caption,
+						Description = fieldBase.Ui.Description,
+						Format = fieldBase.Ui.Format,
+						Hidden = fieldBase.Ui.Hidden,
+						Precision = fieldBase.Ui.Precision,
+						ReadOnly = fieldBase.Ui.ReadOnly
 					};
 				}
 				_Fields.Add(f);
