@@ -39,7 +39,7 @@ namespace Ragtime.RefObject
                 // Consecutive separators pass a null builder, which adds nothing.
                 if (w.Length > MaxWordLength)
                     w.Length = MaxWordLength;
-                if (w.Length < 1)
+                if (w.Length < MinWordLength)
                     return;
                 var s = w.ToString();
                 if (s != null)
