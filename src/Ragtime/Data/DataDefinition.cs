@@ -28,7 +28,7 @@ namespace Ragtime.Data
 			// Public instance fields and properties are considered; members for which the builder
 			// returns null are not columns and are skipped.
 			var members = entityType.GetFields(BindingFlags.Instance | BindingFlags.Public).Cast<MemberInfo>().Concat(entityType.GetProperties(BindingFlags.Instance | BindingFlags.Public));
-			return members.Select(a => (IColumnDeclaration)new ColumnDeclarationBuilder(a, false).Build()).Where(a => a != null);
+			return members.Select(a => new ColumnDeclarationBuilder(a, false).Build()).Where(a => a != null);
 		}
 
 		public static IColumnDeclaration GetTableColumn(Type entityType, string fieldName)

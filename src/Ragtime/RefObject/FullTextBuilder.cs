@@ -31,7 +31,7 @@ namespace Ragtime.RefObject
             if (value == null)
                 return this;
 
-            var addWord = (Action<StringBuilder>)delegate (StringBuilder w)
+            var addWord = delegate (StringBuilder w)
             {
                 if (w == null)
                     return;
