@@ -495,11 +495,11 @@ namespace Ragtime.RefObject
 		#region ImportExport
 		IMetadataObject IExportable.Metadata { get => Metadata; }
 		string IExportable.GetKey() => $"{Metadata.FullName}[{Ref}]";
-		string IExportable.Title { get => ((MetadataUi)Metadata.Ui).Caption + " - " + Presentation; }
+		string IExportable.Title { get => Metadata.Ui.Caption + " - " + Presentation; }
 		void IExportable.Validate() => ImportExport.CodeHelper.ExportValidate(this);
 		IEnumerable<IExportable> IExportable.GetSlaves() => Slaves.Cast<IExportable>();
 		string IImportable.GetKey() => $"{Metadata.FullName}[{Ref}]";
-		string IImportable.Title { get => ((MetadataUi)Metadata.Ui).Caption + " - " + Presentation; }
+		string IImportable.Title { get => Metadata.Ui.Caption + " - " + Presentation; }
 		bool IImportable.Prepare(JObject data) => ImportExport.CodeHelper.ImportPrepare(this, data);
 		void IImportable.Write() => Write();
 		void IImportable.Delete(JObject data) => ImportExport.CodeHelper.ImportDelete(this, data);
