@@ -53,8 +53,8 @@ namespace Ragtime.RefObject
 	
 	
 	private System.Guid ΞRef;
-	[LinqToDB.Mapping.ColumnAttribute("Ref", CanBeNull = false, DataType = (LinqToDB.DataType)12, IsPrimaryKey = true, PrimaryKeyOrder = 0)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)12, Name = "Ref")]
+	[LinqToDB.Mapping.ColumnAttribute("Ref", CanBeNull = false, DataType = LinqToDB.DataType.Guid, IsPrimaryKey = true, PrimaryKeyOrder = 0)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.Guid, Name = "Ref")]
 	
 	public System.Guid Ref
 	
@@ -75,8 +75,8 @@ namespace Ragtime.RefObject
 	
 	
 	private System.Guid ΞFamilyRef;
-	[LinqToDB.Mapping.ColumnAttribute("FamilyRef", CanBeNull = false, DataType = (LinqToDB.DataType)12)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)12, Name = "FamilyRef")]
+	[LinqToDB.Mapping.ColumnAttribute("FamilyRef", CanBeNull = false, DataType = LinqToDB.DataType.Guid)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.Guid, Name = "FamilyRef")]
 	
 	public System.Guid FamilyRef
 	
@@ -95,8 +95,8 @@ namespace Ragtime.RefObject
 	
 	
 	private string ΞPresentation;
-	[LinqToDB.Mapping.ColumnAttribute("Presentation", CanBeNull = true, DataType = (LinqToDB.DataType)5)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)5, Length = 305, Name = "Presentation", Null = true)]
+	[LinqToDB.Mapping.ColumnAttribute("Presentation", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.NVarChar, Length = 305, Name = "Presentation", Null = true)]
 	
 	public string Presentation
 	
@@ -115,8 +115,8 @@ namespace Ragtime.RefObject
 	
 	
 	private bool ΞHidden;
-	[LinqToDB.Mapping.ColumnAttribute("Hidden", CanBeNull = false, DataType = (LinqToDB.DataType)11)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)11, Name = "Hidden")]
+	[LinqToDB.Mapping.ColumnAttribute("Hidden", CanBeNull = false, DataType = LinqToDB.DataType.Boolean)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.Boolean, Name = "Hidden")]
 	
 	public bool Hidden
 	
@@ -189,8 +189,8 @@ namespace Ragtime.RefObject
 	
 	
 	private System.Guid ΞVer;
-	[LinqToDB.Mapping.ColumnAttribute("Ver", CanBeNull = false, DataType = (LinqToDB.DataType)12)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)12, Name = "Ver")]
+	[LinqToDB.Mapping.ColumnAttribute("Ver", CanBeNull = false, DataType = LinqToDB.DataType.Guid)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.Guid, Name = "Ver")]
 	
 	public System.Guid Ver
 	
@@ -209,8 +209,8 @@ namespace Ragtime.RefObject
 	
 	
 	private bool ΞKilled;
-	[LinqToDB.Mapping.ColumnAttribute("Killed", CanBeNull = false, DataType = (LinqToDB.DataType)11)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)11, Name = "Killed")]
+	[LinqToDB.Mapping.ColumnAttribute("Killed", CanBeNull = false, DataType = LinqToDB.DataType.Boolean)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.Boolean, Name = "Killed")]
 	
 	public bool Killed
 	
@@ -229,8 +229,8 @@ namespace Ragtime.RefObject
 	
 	
 	private System.Guid ΞLabelThumbprint;
-	[LinqToDB.Mapping.ColumnAttribute("LabelThumbprint", CanBeNull = false, DataType = (LinqToDB.DataType)12)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)12, Name = "LabelThumbprint")]
+	[LinqToDB.Mapping.ColumnAttribute("LabelThumbprint", CanBeNull = false, DataType = LinqToDB.DataType.Guid)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.Guid, Name = "LabelThumbprint")]
 	
 	public System.Guid LabelThumbprint
 	
@@ -249,8 +249,8 @@ namespace Ragtime.RefObject
 	
 	
 	private string ΞLookupText;
-	[LinqToDB.Mapping.ColumnAttribute("LookupText", CanBeNull = true, DataType = (LinqToDB.DataType)5)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)5, Length = 1000, Name = "LookupText", Null = true)]
+	[LinqToDB.Mapping.ColumnAttribute("LookupText", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.NVarChar, Length = 1000, Name = "LookupText", Null = true)]
 	
 	public string LookupText
 	
@@ -269,8 +269,8 @@ namespace Ragtime.RefObject
 	
 	
 	private string ΞCode;
-	[LinqToDB.Mapping.ColumnAttribute("Code", CanBeNull = true, DataType = (LinqToDB.DataType)5)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)5, Length = 50, Name = "Code", Null = true)]
+	[LinqToDB.Mapping.ColumnAttribute("Code", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.NVarChar, Length = 50, Name = "Code", Null = true)]
 	
 	public string Code
 	
@@ -289,8 +289,8 @@ namespace Ragtime.RefObject
 	
 	
 	private string ΞName;
-	[LinqToDB.Mapping.ColumnAttribute("Name", CanBeNull = true, DataType = (LinqToDB.DataType)5)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)5, Length = 255, Name = "Name", Null = true)]
+	[LinqToDB.Mapping.ColumnAttribute("Name", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.NVarChar, Length = 255, Name = "Name", Null = true)]
 	
 	public string Name
 	
@@ -309,8 +309,8 @@ namespace Ragtime.RefObject
 	
 	
 	private string ΞComment;
-	[LinqToDB.Mapping.ColumnAttribute("Comment", CanBeNull = true, DataType = (LinqToDB.DataType)5)]
-	[Ragtime.Data.ColumnDeclarationAttribute(DataType = (LinqToDB.DataType)5, Length = 1000, Name = "Comment", Null = true)]
+	[LinqToDB.Mapping.ColumnAttribute("Comment", CanBeNull = true, DataType = LinqToDB.DataType.NVarChar)]
+	[Ragtime.Data.ColumnDeclarationAttribute(DataType = LinqToDB.DataType.NVarChar, Length = 1000, Name = "Comment", Null = true)]
 	
 	public string Comment
 	
