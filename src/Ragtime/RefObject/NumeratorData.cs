@@ -319,18 +319,18 @@ namespace Ragtime.RefObject
 			// entity is null when the argument is null or of another type. The rule set then keeps
 			// its defaults with no trait rules.
 			var entity = _entity as NumeratorData;
-			var rulset = new RuleSet();
+			var ruleSet = new RuleSet();
 			if (entity != null)
             {
-				foreach (var trait in entity.ΞTraits.GetActive(entity)) rulset.Traits[trait.TypeId] = trait.GetRuleSet();
+				foreach (var trait in entity.ΞTraits.GetActive(entity)) ruleSet.Traits[trait.TypeId] = trait.GetRuleSet();
             }
 			// Trait rule sets are added first so that this promotion, and ReadOnly below, reach
 			// their fields too. With the default states, NumeratorId and FullNumber become
 			// required here.
-			rulset.TurnRecommendedIntoRequired();
+			ruleSet.TurnRecommendedIntoRequired();
 			// Runs after every other rule change, so a killed record ends up wholly read-only.
-			if (entity?.Killed ?? false) rulset.ReadOnly();
-			return rulset;
+			if (entity?.Killed ?? false) ruleSet.ReadOnly();
+			return ruleSet;
 		}
 
 		void IRefObject._Delete() => _Delete(Ref);
