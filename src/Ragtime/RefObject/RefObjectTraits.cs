@@ -67,33 +67,33 @@ namespace Ragtime.RefObject
         {
             // Only non-null traits are returned, in the order of the registered trait types for
             // the owner's runtime type.
-            var q = new List<ITrait>();
+            var result = new List<ITrait>();
             // No trait types registered: returns empty without opening the database scope.
-            var ts = Trait.GetTypes(owner.GetType());
-            if (ts.Length != 0)
+            var traitTypes = Trait.GetTypes(owner.GetType());
+            if (traitTypes.Length != 0)
                 using (Database.UseMarsClone())
-                    foreach (var t in ts)
+                    foreach (var traitType in traitTypes)
                     {
                         // Cached nulls count as known-absent and are skipped without a new query.
-                        ITrait x;
+                        ITrait trait;
                         // Проверяем наличие кешированного экземпляра
-                        if (_Cached != null && _Cached.TryGetValue(t, out x))
+                        if (_Cached != null && _Cached.TryGetValue(traitType, out trait))
                         {
-                            if (x != null) q.Add(x);
+                            if (trait != null) result.Add(trait);
                         }
                         else
                         {
-                            x = Trait.TryGetOne(t, owner.Ref, withTableParts);
+                            trait = Trait.TryGetOne(traitType, owner.Ref, withTableParts);
                             // The registered handler is a fallback, consulted only when storage
                             // returns null.
-                            if (x == null && _QueryTraitHandlers.TryGetValue((owner.GetType(), t), out var fetchTrait))
-                                x = fetchTrait(owner);
+                            if (trait == null && _QueryTraitHandlers.TryGetValue((owner.GetType(), traitType), out var fetchTrait))
+                                trait = fetchTrait(owner);
                             // The result is cached even when null, so a handler returning null is
                             // not retried on the next call.
-                            Cached[t] = x; if (x != null) q.Add(x);
+                            Cached[traitType] = trait; if (trait != null) result.Add(trait);
                         }
                     }
-            return q;
+            return result;
         }
 
         /// <summary>
