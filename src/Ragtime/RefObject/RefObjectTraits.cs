@@ -484,7 +484,7 @@ namespace Ragtime.RefObject
                     // Undefined or null input gives null, which SetValue then ignores.
                     var j = JToken.ReadFrom(reader);
                     if (j.Type.In(JTokenType.Undefined, JTokenType.Null)) return null;
-                    var q = new List<TraitItem>();
+                    var items = new List<TraitItem>();
                     var a = j as JArray;
                     foreach (var c in a.Children().Cast<JObject>())
                     {
@@ -493,9 +493,9 @@ namespace Ragtime.RefObject
                         var typeId = Guid.Parse((string)c.Property(nameof(TraitItem.TypeId)));
                         var type = Cataloque.GetType(typeId, true);
                         var data = c.Property(nameof(TraitItem.Data)).Value.ToObject(type, serializer);
-                        q.Add(new TraitItem { TypeId = typeId, Data = data });
+                        items.Add(new TraitItem { TypeId = typeId, Data = data });
                     }
-                    return q.ToArray();
+                    return items.ToArray();
                 }
 
                 public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -541,14 +541,14 @@ namespace Ragtime.RefObject
         /// </summary>
         /// <param name="ownerType">Тип объекта - владельца свойств</param>
         public static bool Exists(Type ownerType)
-            => _ByOwnerType.TryGetValue(ownerType, out var q) && q != null && q.Length != 0;
+            => _ByOwnerType.TryGetValue(ownerType, out var types) && types != null && types.Length != 0;
 
         /// <summary>
         /// Список свойств указанного типа объектов
         /// </summary>
         /// <param name="ownerType">Тип объекта - владельца свойств</param>
         public static Type[] GetTypes(Type ownerType)
-            => _ByOwnerType.TryGetValue(ownerType, out var q) ? q : new Type[0];
+            => _ByOwnerType.TryGetValue(ownerType, out var types) ? types : new Type[0];
 
         /// <summary>
         /// Загрузка свойств по ссылке владельца
