@@ -121,16 +121,16 @@ namespace Ragtime.RefObject
 				evt?.Delegate?.Invoke(masterRef, slaveEntity);
 				if(direct)
 					Slaves.Hierarchy.Update(slaveEntity.GetMetadata().Id, slaveEntity.Ref, new TypedRef(masterRef, masterTypeId));
-				var m1 = Slaves.Hierarchy.GetMaster(masterTypeId, masterRef);
+				var master = Slaves.Hierarchy.GetMaster(masterTypeId, masterRef);
 				// An empty TypedRef, cached when no master exists, ends the recursion.
-				if(m1 != null && m1.TypeId != Guid.Empty && m1.Ref != Guid.Empty)
-					AfterStoreSlave(m1.TypeId, m1.Ref, slaveEntity, false);
+				if(master != null && master.TypeId != Guid.Empty && master.Ref != Guid.Empty)
+					AfterStoreSlave(master.TypeId, master.Ref, slaveEntity, false);
 			}
 			delegate TypedRef dGetMaster(Guid @ref);
 			public static TypedRef GetMaster(Guid typeId, Guid @ref)
 			{
-				var t = StaticReflection.GetDelegate<dGetMaster>(GetType(typeId), "GetMaster");
-				return t(@ref);
+				var getMaster = StaticReflection.GetDelegate<dGetMaster>(GetType(typeId), "GetMaster");
+				return getMaster(@ref);
 			}
 			static Type GetType(Guid typeId) => Cataloque.GetType(typeId, true);
 		}
@@ -150,13 +150,13 @@ namespace Ragtime.RefObject
 			/// </summary>
 			public static TypedRef GetMaster(Guid typeId, Guid @ref)
 			{
-				var ttr = MemoryCache.Get<TypedRef>(Key(typeId, @ref));
-				if(ttr == null)
+				var master = MemoryCache.Get<TypedRef>(Key(typeId, @ref));
+				if(master == null)
 				{
-					ttr = Slaves.CodeHelper.GetMaster(typeId, @ref) ?? new TypedRef();
-					Update(typeId, @ref, ttr);
+					master = Slaves.CodeHelper.GetMaster(typeId, @ref) ?? new TypedRef();
+					Update(typeId, @ref, master);
 				}
-				return ttr;
+				return master;
 			}
 			/// <summary>
 			/// The fixed prefix keeps these entries apart from other keys in the shared memory
