@@ -147,9 +147,9 @@ namespace Ragtime.RefObject
 
                 // Copies each buffered text onto the row with the same Ref. Table names are quoted
                 // by the current provider.
-                Database.Execute($@"UPDATE {vp(_TableName)} SET
+                Database.Execute($@"UPDATE {Ident(_TableName)} SET
     LookupText = B.LookupText
-FROM {vp(_TableName)} AS T JOIN {vp(name)} AS B ON B.Ref=T.Ref");
+FROM {Ident(_TableName)} AS T JOIN {Ident(name)} AS B ON B.Ref=T.Ref");
                 _Buffer.Clear();
 
                 Database.DropTempTable(tableTemp);
@@ -159,6 +159,6 @@ FROM {vp(_TableName)} AS T JOIN {vp(name)} AS B ON B.Ref=T.Ref");
         /// <summary>
         /// Quotes an identifier using the current database provider.
         /// </summary>
-        internal static string vp(string value) => Database.Current.Provider.Ident(value);
+        internal static string Ident(string value) => Database.Current.Provider.Ident(value);
     }
 }
