@@ -82,11 +82,11 @@ namespace Ragtime.RefObject
                 var dd = new DataDefinition(scope.Database.Provider);
                 dd.DropFulltextIndex(_TableName);
 
-                foreach (var t in _Records)
+                foreach (var record in _Records)
                 {
-                    t.GenerateLookupText();
-                    if (t.LookupText.IsNotNullOrEmpty())
-                        _Buffer.Add(new Buffer { Ref = t.Ref, LookupText = t.LookupText });
+                    record.GenerateLookupText();
+                    if (record.LookupText.IsNotNullOrEmpty())
+                        _Buffer.Add(new Buffer { Ref = record.Ref, LookupText = record.LookupText });
 
                     // A batch is flushed once it holds more than 1000 entries, so each batch has
                     // at most 1001 rows.
