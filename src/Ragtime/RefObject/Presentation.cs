@@ -29,9 +29,9 @@ namespace Ragtime.RefObject
 		{
 			using (Database.UseMarsClone())
 			{
-				var t1 = Record.Table().Where(_ => _.TypeId == typeId && data.Contains(_.Ref)).Select(_ => new { _.Ref, _.Presentation }).ToArray();
+				var records = Record.Table().Where(_ => _.TypeId == typeId && data.Contains(_.Ref)).Select(_ => new { _.Ref, _.Presentation }).ToArray();
 				// The appended pair makes the empty reference resolve to empty text.
-				return t1.Select(a => (a.Ref, a.Presentation)).Append((Guid.Empty, ""));
+				return records.Select(a => (a.Ref, a.Presentation)).Append((Guid.Empty, ""));
 			}
 		}
 
