@@ -113,59 +113,59 @@ namespace Ragtime.RefObject
 		[UiAttribute]
 		public static String GetData(Guid @ref)
 		{
-			Attachment m = PermittedRecords()
+			Attachment attachment = PermittedRecords()
 				.Where(@_ => @_.Ref == @ref)
 				.FirstOrDefault();
 			
-			ApplicationError.ThrowIf(m == null, "Файл не найден или у Вас нет прав на его чтение");
+			ApplicationError.ThrowIf(attachment == null, "Файл не найден или у Вас нет прав на его чтение");
 			
-			if (m.Data == null)
+			if (attachment.Data == null)
 				return null;
 			else
 			{
 				return new Blob()
 				{
-					MimeType = m.MimeType,
-					FileName = m.FileName,
+					MimeType = attachment.MimeType,
+					FileName = attachment.FileName,
 					Durable = false
-				}.Set(m.Data).ToString();
+				}.Set(attachment.Data).ToString();
 			}
 		}
 
 		[UiAttribute]
 		public static String GetPreviewBlob(Guid @ref)
 		{
-			var m = PermittedRecords()
+			var attachment = PermittedRecords()
 				.Where(@_ => @_.Ref == @ref)
 				.FirstOrDefault();
 			
-			ApplicationError.ThrowIf(m == null, "Файл не найден или у Вас нет прав на его чтение");
+			ApplicationError.ThrowIf(attachment == null, "Файл не найден или у Вас нет прав на его чтение");
 			
-			if (m.Data == null)
+			if (attachment.Data == null)
 				return null;
 			else
 			{
 				Guid blobRef = Guid.Empty;
 			
-				if (m.MimeType == "application/vnd.openxmlformats-officedocument.wordprocessingml.document")
+				if (attachment.MimeType == "application/vnd.openxmlformats-officedocument.wordprocessingml.document")
 				{
-					DocxPresenter prenseter = new DocxPresenter();
-					var body = prenseter.Run(m.FileName, m.Data);
+					DocxPresenter presenter = new DocxPresenter();
+					var body = presenter.Run(attachment.FileName, attachment.Data);
 					blobRef = new Blob()
 					{
 						MimeType = "text/html",
-						FileName = Path.ChangeExtension(m.FileName, ".html"),
+						FileName = Path.ChangeExtension(attachment.FileName, ".html"),
 						Durable = false
 					}.Set(body);
 				}
-				else if (m.MimeType == "application/pdf" || m.MimeType == "text/plain" || m.MimeType.StartsWith("image/"))
+				else if (attachment.MimeType == "application/pdf" || attachment.MimeType == "text/plain" || attachment.MimeType.StartsWith("image/"))
 				{
 					blobRef = new Blob()
 					{
-						MimeType = m.MimeType,
-						FileName = m.FileName,
+						MimeType = attachment.MimeType,
+						FileName = attachment.FileName,
 						Durable = false
-					}.Set(m.Data);
+					}.Set(attachment.Data);
 				}
 			
 				return blobRef == Guid.Empty ? null : blobRef.ToString();
@@ -175,18 +175,18 @@ namespace Ragtime.RefObject
 		[UiAttribute]
 		public static String GetPreviewData(Guid @ref)
 		{
-			Attachment m = PermittedRecords()
+			Attachment attachment = PermittedRecords()
 				.Where(@_ => @_.Ref == @ref)
 				.FirstOrDefault();
 			
-			ApplicationError.ThrowIf(m == null, "Файл не найден или у Вас нет прав на его чтение");
+			ApplicationError.ThrowIf(attachment == null, "Файл не найден или у Вас нет прав на его чтение");
 			
-			if (m.Data == null)
+			if (attachment.Data == null)
 				return null;
-			else if (m.MimeType == "application/vnd.openxmlformats-officedocument.wordprocessingml.document")
-				return System.Convert.ToBase64String(new Ragtime.Word.DocxPresenter().Run(m.FileName, m.Data));
-			else if (m.MimeType == "application/pdf" || m.MimeType == "text/plain" || m.MimeType.StartsWith("image/"))
-				return System.Convert.ToBase64String(m.Data);
+			else if (attachment.MimeType == "application/vnd.openxmlformats-officedocument.wordprocessingml.document")
+				return System.Convert.ToBase64String(new Ragtime.Word.DocxPresenter().Run(attachment.FileName, attachment.Data));
+			else if (attachment.MimeType == "application/pdf" || attachment.MimeType == "text/plain" || attachment.MimeType.StartsWith("image/"))
+				return System.Convert.ToBase64String(attachment.Data);
 			else
 				return null;
 		}
