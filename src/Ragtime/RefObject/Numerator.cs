@@ -80,17 +80,17 @@ namespace Ragtime.RefObject {
       // Formats int.MaxValue as a probe so the template text around the number can be found: a
       // format producing "INV-" + n + "/A" gives "INV-2147483647/A", which splits into "INV-" and
       // "/A".
-      var s = _FormatNumber(int.MaxValue);
-      var p = s.Split(new string[] { int.MaxValue.ToString() }, StringSplitOptions.None);
+      var probe = _FormatNumber(int.MaxValue);
+      var parts = probe.Split(new string[] { int.MaxValue.ToString() }, StringSplitOptions.None);
       // The regex path is used only when the probe digits occur exactly once and some fixed text
       // surrounds them; otherwise the whole string is parsed as a plain integer.
-      if(p.Length == 2 && p.Any(a => a != string.Empty)) {
+      if(parts.Length == 2 && parts.Any(a => a != string.Empty)) {
         var pattern = string.Empty;
-        if(p[0] != string.Empty)
-          pattern += Regex.Escape(p[0]);
+        if(parts[0] != string.Empty)
+          pattern += Regex.Escape(parts[0]);
         pattern += @"(?<number>\d+)";
-        if(p[1] != string.Empty)
-          pattern += Regex.Escape(p[1]);
+        if(parts[1] != string.Empty)
+          pattern += Regex.Escape(parts[1]);
         pattern = "^" + pattern + "$";
         // Regex.Match throws RegexMatchTimeoutException if matching takes longer than 150 ms.
         var match = Regex.Match(fullNumber, pattern, RegexOptions.None, TimeSpan.FromMilliseconds(150));
