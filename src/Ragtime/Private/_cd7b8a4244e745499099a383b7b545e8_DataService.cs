@@ -12,27 +12,27 @@ namespace Ragtime.Private
         static void Start(Ragtime.DataService.Call call)
         {
             // The caller may supply an instance id.
-            var op = call.GetParam<Ragtime.Reports.FastReport.DataService.StartArgs<EffectivePermissions.Parameters> >("args");
-            var instance = new EffectivePermissions(op.Parameters);
-            var instanceId = Ragtime.Reports.FastReport.DataService.Instance.Start(op.InstanceId, instance);
+            var args = call.GetParam<Ragtime.Reports.FastReport.DataService.StartArgs<EffectivePermissions.Parameters> >("args");
+            var instance = new EffectivePermissions(args.Parameters);
+            var instanceId = Ragtime.Reports.FastReport.DataService.Instance.Start(args.InstanceId, instance);
             call.SetResult(instanceId, false);
         }
         
         [Ragtime.DataService.Method]
         static void Reload(Ragtime.DataService.Call call)
         {
-            var op = call.GetParam<Ragtime.Reports.FastReport.DataService.ReloadArgs<EffectivePermissions.Parameters> >("args");
+            var args = call.GetParam<Ragtime.Reports.FastReport.DataService.ReloadArgs<EffectivePermissions.Parameters> >("args");
             // Looks up the running instance by the id issued in Start, so Reload depends on an
             // earlier Start call.
-            var dataset = Ragtime.Reports.FastReport.DataService.Instance.Get(op.Start.InstanceId, true);
+            var dataset = Ragtime.Reports.FastReport.DataService.Instance.Get(args.Start.InstanceId, true);
             // Builds a fresh report from the original start parameters.
-            var instance = new EffectivePermissions(op.Start.Parameters);
+            var instance = new EffectivePermissions(args.Start.Parameters);
             var result = new Ragtime.Reports.FastReport.DataService.ReloadResponse();
            
             // The response carries data only when Reload returns false; when it returns true, Get
             // stays unset.
             if (!dataset.Reload(instance))
-                result.Get = dataset.Get(op.Get);
+                result.Get = dataset.Get(args.Get);
                
             call.SetResult(result, false);
         }
