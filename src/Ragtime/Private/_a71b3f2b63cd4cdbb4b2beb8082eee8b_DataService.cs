@@ -20,11 +20,11 @@ namespace Ragtime.Private
             // GetParam receives nothing to bind.
             var parameters = call.GetParam<Ragtime.Test.Test.Parameters>("parameters");
 
-            var data = new Ragtime.Test.Test();
+            var dashboard = new Ragtime.Test.Test();
             // Built fresh on every call, so no data is shared between requests.
-            var test = data.GetData(parameters);
+            var data = dashboard.GetData(parameters);
 
-            call.SetResult(test, false);
+            call.SetResult(data, false);
         }
     }
 }
