@@ -27,9 +27,9 @@ namespace Ragtime.Data
 		private ITableLike _Metadata;
 		private DynamicPredicate _Predicate = new DynamicPredicate();
 		
-		public DynamicFilterParser(JsonSerializer serialzier, ITableLike metadata)
+		public DynamicFilterParser(JsonSerializer serializer, ITableLike metadata)
 		{
-			_Serializer = serialzier;
+			_Serializer = serializer;
 			_Metadata = metadata;
 		}
 		
@@ -49,7 +49,7 @@ namespace Ragtime.Data
 
 			// If the group adds nothing after "(", "true" is written, so an empty array [] yields
 			// "(true)".
-			var lenght0 = _Predicate.Length;
+			var startLength = _Predicate.Length;
 
 			// A leading string marks a condition: three items are field, operator and value; two
 			// items mean equality.
@@ -110,7 +110,7 @@ namespace Ragtime.Data
 				}
 			}
 			// Если не сформировалось выражение, значит выводим true
-			if (lenght0 == _Predicate.Length)
+			if (startLength == _Predicate.Length)
 				_Predicate.Append("true");
             _Predicate.Append(")");
 		}
@@ -161,8 +161,8 @@ namespace Ragtime.Data
 					list.Add(v);
             }
 
-			string v2 = bNeedNull ? "|| @_." + fieldName + " == null" : "";
-			_Predicate.Append(_Predicate.AddParameter(listType, list) + ".Contains(@_." + fieldName + ") " + v2);
+			string nullAlternative = bNeedNull ? "|| @_." + fieldName + " == null" : "";
+			_Predicate.Append(_Predicate.AddParameter(listType, list) + ".Contains(@_." + fieldName + ") " + nullAlternative);
         }
 
 		private void ParseBinary(string fieldName, string op, JToken value, Type type)
