@@ -237,11 +237,11 @@ public static class Service
     {
       // Roots come first, then each root's subtree depth-first; a node reachable from two given
       // roots is listed twice.
-      var size = new List<Guid>(roots);
+      var nodes = new List<Guid>(roots);
       foreach (var r in roots)
-        size.AddRange(GetAllTreeNodes(tree, tree.GetChildren(r)));
+        nodes.AddRange(GetAllTreeNodes(tree, tree.GetChildren(r)));
 
-      return size;
+      return nodes;
     }
 
 
