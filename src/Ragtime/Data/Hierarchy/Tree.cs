@@ -116,7 +116,7 @@ namespace Ragtime.Data.Hierarchy
 		/// </summary>
 		public Guid[] GetParents(Guid @ref)
 		{
-			var a = new List<Guid>();
+			var parents = new List<Guid>();
 			while(true)
 			{
 				if(!_Hierarchy.TryGetValue(@ref, out var item))
@@ -125,12 +125,12 @@ namespace Ragtime.Data.Hierarchy
 				if(item.ParentRef==Guid.Empty)
 					break;
 
-				a.Add(item.ParentRef);
+				parents.Add(item.ParentRef);
 				@ref = item.ParentRef;
 			}
 
-			a.Reverse();
-			return a.ToArray();
+			parents.Reverse();
+			return parents.ToArray();
 		}
 
 		/// <summary>
@@ -151,9 +151,9 @@ namespace Ragtime.Data.Hierarchy
 				if(_ChildRefs==null)
 					_ChildRefs = _Hierarchy.Keys.ToArray();
 
-				foreach(var i in _ChildRefs)
+				foreach(var startRef in _ChildRefs)
 				{
-					var @ref = i;
+					var @ref = startRef;
 					// Each start point keeps its own visited set, so a parent cycle in the data
 					// ends the walk instead of looping forever.
 					var previous = new HashSet<Guid>();
@@ -167,12 +167,12 @@ namespace Ragtime.Data.Hierarchy
 
 						// Every item on the path to the top is registered under its parent, so
 						// ancestors of the start points get child entries too.
-						if(!_Children.TryGetValue(item.ParentRef, out var a))
+						if(!_Children.TryGetValue(item.ParentRef, out var children))
 						{
-							a = new HashSet<Guid>();
-							_Children[item.ParentRef] = a;
+							children = new HashSet<Guid>();
+							_Children[item.ParentRef] = children;
 						}
-						a.Add(@ref);
+						children.Add(@ref);
 						@ref = item.ParentRef;
 					}
 				}
