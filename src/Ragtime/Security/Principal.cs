@@ -141,8 +141,7 @@ namespace Ragtime.Security
             if(roleRefs!=null)
             foreach (var roleRef in roleRefs.OrderBy(a => a))
                 builder.Append(roleRef);
-            Guid thumbprint = Utils.MurmurGuid(builder.Build());
-            return thumbprint;
+            return Utils.MurmurGuid(builder.Build());
         }
 
         /// <summary>
