@@ -38,10 +38,10 @@ public class PermissionObject
 	public PermissionObject(string fullName)
 	{
 		// A bare name (guards name their object so) has an empty param.
-		int num = fullName.IndexOf('/') is var i && i >= 0 ? i : fullName.Length;
-		OperationError.ThrowIf(num <= 0, "B6092B2AE44A", () => "Bad name: " + fullName);
-		this.Name = fullName.Substring(0, num);
-		this.Param = num < fullName.Length ? fullName.Substring(num + 1) : "";
+		int nameLength = fullName.IndexOf('/') is var i && i >= 0 ? i : fullName.Length;
+		OperationError.ThrowIf(nameLength <= 0, "B6092B2AE44A", () => "Bad name: " + fullName);
+		this.Name = fullName.Substring(0, nameLength);
+		this.Param = nameLength < fullName.Length ? fullName.Substring(nameLength + 1) : "";
 	}
 
 	public PermissionObject(string name, string param)
