@@ -56,7 +56,7 @@ namespace Ragtime.HistoryReg
         /// </summary>
         static IEnumerable<Job> _Sort(IEnumerable<Job> jobs)
         {
-            var repost_jobs = new List<Job>();
+            var recalc_jobs = new List<Job>();
             var other_jobs = new List<Job>();
 
             var position = -1;
@@ -65,7 +65,7 @@ namespace Ragtime.HistoryReg
             {
                 if (job is RecalcLastValuesJob)
                 {
-                    repost_jobs.Add(job);
+                    recalc_jobs.Add(job);
                 }
                 else
                 {
@@ -77,10 +77,10 @@ namespace Ragtime.HistoryReg
             }
 
             // With no repost job or no recalculation job the original order is returned unchanged.
-            if (position == -1 || repost_jobs.Count == 0)
+            if (position == -1 || recalc_jobs.Count == 0)
                 return jobs;
 
-            other_jobs.InsertRange(position + 1, repost_jobs);
+            other_jobs.InsertRange(position + 1, recalc_jobs);
 
             return other_jobs;
         }
