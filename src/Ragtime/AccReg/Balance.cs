@@ -238,23 +238,23 @@ namespace Ragtime.AccReg
         /// </summary>
         static IEnumerable<DbService.Job> _Sort(IEnumerable<DbService.Job> jobs)
         {
-            var temp = new List<DbService.Job>();
-            var buffer = new List<DbService.Job>();
+            var recalcJobs = new List<DbService.Job>();
+            var otherJobs = new List<DbService.Job>();
 
-            var recalcIndex = -1;
+            var lastRepostIndex = -1;
             foreach (var job in jobs)
             {
-                if (IsRecalcJob(job)) temp.Add(job);
+                if (IsRecalcJob(job)) recalcJobs.Add(job);
                 else
                 {
-                    buffer.Add(job);
-                    if (IsRepostJob(job)) recalcIndex = buffer.Count - 1;
+                    otherJobs.Add(job);
+                    if (IsRepostJob(job)) lastRepostIndex = otherJobs.Count - 1;
                 }
             }
 
-            if(recalcIndex == -1 || temp.Count == 0) return jobs;
-            buffer.InsertRange(recalcIndex + 1, temp);
-            return buffer;
+            if(lastRepostIndex == -1 || recalcJobs.Count == 0) return jobs;
+            otherJobs.InsertRange(lastRepostIndex + 1, recalcJobs);
+            return otherJobs;
         }
 
         internal static bool IsRepostJob(DbService.Job job) => job is RepostJob;
