@@ -22,11 +22,11 @@ namespace Ragtime.Reports.FastReport {
 		public static Ragtime.Reports.FastReport.DataService.ClickResponse DoClick (Ragtime.Reports.FastReport.DataService.Instance instance, global::FastReport.ReportComponentBase component, Ragtime.Reports.FastReport.DataService.RenderOptions renderOptions) {
 			// Null when the hyperlink is empty or not valid JSON for this shape; the click is then
 			// ignored.
-			var o = HDecode<HValue>(component.Hyperlink.Value);
-			if (o == null) 
+			var hValue = HDecode<HValue>(component.Hyperlink.Value);
+			if (hValue == null) 
                 return null;
 			// Passes the method name and parameters back unchanged for the client to call.
-			return new ClickResponse { Action = DataService.ClickAction.CallMethod.ToString(), MethodName = o.MethodName, Parameters = o.Parameters };
+			return new ClickResponse { Action = DataService.ClickAction.CallMethod.ToString(), MethodName = hValue.MethodName, Parameters = hValue.Parameters };
 		}
 
 		internal class HValue: FastReport.HValue {

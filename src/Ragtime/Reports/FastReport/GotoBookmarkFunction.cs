@@ -22,12 +22,12 @@ namespace Ragtime.Reports.FastReport {
 
 		public static DataService.ClickResponse DoClick (DataService.Instance instance, ReportComponentBase component, DataService.RenderOptions renderOptions) {
 			// Hyperlink text that does not decode gives no response.
-			var o = HDecode<HValue>(component.Hyperlink.Value);
-			if (o == null) 
+			var hValue = HDecode<HValue>(component.Hyperlink.Value);
+			if (hValue == null) 
                 return null;
             var res = new ClickResponse { Action = ClickAction.GotoBookmark.ToString() };
 			// A negative page means the bookmark was not found; then no response is returned.
-			var page = instance.GetReportBookmarkPage(o.Name);
+			var page = instance.GetReportBookmarkPage(hValue.Name);
 			if (page >= 0) {
 				// Sends the rendered bookmark page with the response so the client can show it
 				// without a second request.

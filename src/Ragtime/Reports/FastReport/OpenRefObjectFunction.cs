@@ -23,14 +23,14 @@ namespace Ragtime.Reports.FastReport {
 		}
 
 		public static Ragtime.Reports.FastReport.DataService.ClickResponse DoClick (Ragtime.Reports.FastReport.DataService.Instance instance, global::FastReport.ReportComponentBase component, Ragtime.Reports.FastReport.DataService.RenderOptions renderOptions) {
-			var o = HDecode<HValue>(component.Hyperlink.Value);
-			if (o == null) return null;
+			var hValue = HDecode<HValue>(component.Hyperlink.Value);
+			if (hValue == null) return null;
 			// Both lookups use true, so an unknown object name is not silently passed as an empty
 			// type.
-			var t = Ragtime.Metadata.Cataloque.GetType(o.ObjectName, true);
+			var t = Ragtime.Metadata.Cataloque.GetType(hValue.ObjectName, true);
 			var id = Ragtime.Metadata.Cataloque.GetId(t, true);
             // The client gets the catalogue type id and the record reference, not the object name.
-            return new ClickResponse { Action = DataService.ClickAction.OpenRefObject.ToString(), TypeId = id, Ref = o.Ref };
+            return new ClickResponse { Action = DataService.ClickAction.OpenRefObject.ToString(), TypeId = id, Ref = hValue.Ref };
 		}
 
 
