@@ -26,11 +26,11 @@ namespace Ragtime.StateModel
                             var self = Ragtime.Metadata.Cataloque.GetItem<Ragtime.Metadata.RefObject>(typeId, true);
                             // Extensions apply one after another, each on the previous result. A
                             // parse failure throws before caching, so the next call retries.
-                            foreach (var x in Extension.Records().Where(_ => _.TypeId == typeId).ToArray())
+                            foreach (var extension in Extension.Records().Where(_ => _.TypeId == typeId).ToArray())
                             {
-                                var declaration = XElement.Parse(x.Data);
+                                var declaration = XElement.Parse(extension.Data);
                                 var model = new Ragtime.Metadata.StateModel.Parser().Parse(declaration).Build(self, null, 0);
-                                result = result.Extend(self, x.State, model);
+                                result = result.Extend(self, extension.State, model);
                             }
                         }
                         MemoryCache.Set(key, e =>
