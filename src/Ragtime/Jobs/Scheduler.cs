@@ -49,20 +49,20 @@ namespace Ragtime.Jobs
 
 			var key = GetKey(jobId);
 
-			var n   = new JobInfo { JobId = jobId, Factory = factory, Interval = interval, Delay = delay.Value };
-			var o   = (JobInfo)null;
+			var entry    = new JobInfo { JobId = jobId, Factory = factory, Interval = interval, Delay = delay.Value };
+			var replaced = (JobInfo)null;
 			
-			_Registry.AddOrUpdate(key, n, (_, _old) =>
+			_Registry.AddOrUpdate(key, entry, (_, _old) =>
 			{
-				o = _old;
-				return n;
+				replaced = _old;
+				return entry;
 			});
 
 			if(Enabled)
 			{
 				// Rescheduling only happens for new entries or a changed interval, so
 				// re-registration does not reset a pending timer.
-				if (o == null || o.Interval != n.Interval) Schedule(n.JobId, n.Delay);
+				if (replaced == null || replaced.Interval != entry.Interval) Schedule(entry.JobId, entry.Delay);
 			}
 		}
 
