@@ -122,8 +122,8 @@ namespace Ragtime.Jobs
 			var key = GetKey(jobId);
 			// The expiring key is the timer; if another process already set it, only its expiry is
 			// moved.
-			var e = Redis.Db.StringSet(key, "", delay, When.NotExists);
-			if (!e) Redis.Db.KeyExpire(key, delay);
+			var created = Redis.Db.StringSet(key, "", delay, When.NotExists);
+			if (!created) Redis.Db.KeyExpire(key, delay);
 		}
 
 		private static async Task Run(string key)
