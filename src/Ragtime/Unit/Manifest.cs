@@ -245,8 +245,8 @@ namespace Ragtime.Unit {
 				return null;
 			}
 			try {
-				var result = System.IO.File.ReadAllText(filePath);
-				var manifest = JsonConvert.DeserializeObject<Manifest>(result);
+				var json = System.IO.File.ReadAllText(filePath);
+				var manifest = JsonConvert.DeserializeObject<Manifest>(json);
 				return manifest;
 			} catch {
 				if (throwException) throw;
