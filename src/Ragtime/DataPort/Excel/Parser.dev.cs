@@ -88,15 +88,15 @@ namespace Ragtime.DataPort.Excel
 			static Func<Object, Object> GetTransformer(string typeName, Metadata.Format format)
 			{
 				var key = $"{typeName}/{format}";
-				if(!_Transformers.TryGetValue(key, out var fetch))
+				if(!_Transformers.TryGetValue(key, out var transform))
 				{
 					if(Metadata.Formats.IsTime(format))
-						fetch = value => Convert.ToDouble(value) / TimeSpan.FromDays(1).TotalMilliseconds;
+						transform = value => Convert.ToDouble(value) / TimeSpan.FromDays(1).TotalMilliseconds;
 					else
-						fetch = value => value;
-					_Transformers[key]	= fetch;
+						transform = value => value;
+					_Transformers[key]	= transform;
 				}
-				return fetch;
+				return transform;
 			}
 		}
 
