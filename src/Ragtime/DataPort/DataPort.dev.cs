@@ -98,7 +98,7 @@ namespace Ragtime.DataPort
 
 		public static Instance TryGet(Guid id)
 		{
-			return _Instances.TryGetValue(id, out var _dataSet) ? _dataSet : null;
+			return _Instances.TryGetValue(id, out var instance) ? instance : null;
 		}
 
 		public static T TryGet<T>(Guid id) where T : Instance => TryGet(id) as T;
