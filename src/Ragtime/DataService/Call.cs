@@ -77,7 +77,7 @@ namespace Ragtime.DataService
 
         // ---------- Result
 
-        public void SetResult(object value) => SetResult(value, (SerializerSettings)null);
+        public void SetResult(object value) => SetResult(value, null);
 
         /// <summary>Sets the result; presentations = false leaves out the presentations of the refs in it.</summary>
         public void SetResult(object value, bool presentations) =>

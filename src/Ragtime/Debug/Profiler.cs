@@ -362,10 +362,10 @@ namespace Ragtime.Debug
 				case ProviderType.SqlServer:
 					// The storage has no connection string. It is used only for table names and
 					// creation scripts.
-					storage = new SqlServerStorage((string)null);
+					storage = new SqlServerStorage(null);
 					break;
 				case ProviderType.PostgreSql:
-					storage = new PostgreSqlStorage((string)null);
+					storage = new PostgreSqlStorage(null);
 					break;
 				default:
 					throw new OperationError("51AAE5190B10", "Unknown provider");

@@ -192,7 +192,7 @@ namespace Ragtime.Jobs
 			// A job that failed or returned nothing yields default(R).
 			if (result.IsNull) return default(R);
 
-			return SP.Deserialize<R>((string)result, (SerializerSettings)null);
+			return SP.Deserialize<R>((string)result, null);
 		}
 
 		#endregion
