@@ -142,7 +142,7 @@ namespace Ragtime.Doc.Server
                     permittedBooks.Add(book);
             }
             var filteredBooks = (books == null ? 
-                (IEnumerable<string>)permittedBooks : 
+                permittedBooks : 
                 books.Where(book => permittedBooks.Contains(book)));
             var searcher = new Searcher(this, readerList.ToArray(), filteredBooks);
             var result = searcher.Search(searchString, start, count);

@@ -33,7 +33,7 @@ namespace Ragtime.Reports.FastReport
         {
             // An empty typed array lets the dictionary register the schema without any data; the
             // actual rows are registered at run time.
-            _Dictionary.RegisterBusinessObject((IEnumerable) Array.CreateInstance(metadata.EntityType, 0), name, 1, true);
+            _Dictionary.RegisterBusinessObject(Array.CreateInstance(metadata.EntityType, 0), name, 1, true);
             Fill(metadata, _Dictionary.FindByName(name) as BusinessObjectDataSource);
         }
 
