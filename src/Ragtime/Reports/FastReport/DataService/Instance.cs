@@ -141,10 +141,10 @@ namespace Ragtime.Reports.FastReport.DataService
 										}
 									}
 								}
-								else if ((c as ReportComponentBase).Name == objectName)
+								else if (item.Name == objectName)
 								{
-									if ((c as ReportComponentBase).AbsBounds.Contains (point))
-										return (c as ReportComponentBase);
+									if (item.AbsBounds.Contains (point))
+										return item;
 								}
 							}
 						}
