@@ -191,8 +191,8 @@ namespace Ragtime.Reports.FastReport
             if (needless.TryGetValue(name, out DataComponentBase dataSource) && dataSource is BusinessObjectDataSource)
                 report.Dictionary.DataSources.Remove(dataSource);
 
-            var building = new DataSourceBuilder(report.Dictionary, known);
-            building.Build(name, metadata);
+            var builder = new DataSourceBuilder(report.Dictionary, known);
+            builder.Build(name, metadata);
             needless.Remove(name);
         }
 
