@@ -31,8 +31,7 @@ namespace Ragtime.Enum
 
         public static void Update(Metadata.Enum metadata)
         {
-            var typeRef = metadata.Id;
-            Delete(null, typeRef);
+            Delete(null, metadata.Id);
 
             var records = metadata.Members.Select(a =>
                 new Record
