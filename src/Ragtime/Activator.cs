@@ -14,7 +14,6 @@ namespace Ragtime
         /// </summary>
         public static Constructor<T> Get<T>(ConstructorInfo ctor)
         {
-            var declaringType = ctor.DeclaringType!;
             var parameters = ctor.GetParameters();
             var args = Expression.Parameter(typeof(object[]), "args");
             var expressions = new Expression[parameters.Length];
