@@ -223,7 +223,6 @@ namespace Ragtime.Debug
 					session.Profiler.Stop(filtered);
 				}
 
-				Session _;
 				// The session is always removed, even without a profiler, so a stopped id is no
 				// longer found.
 				_Sessions.TryRemove(session.Id, out _);
