@@ -338,12 +338,12 @@ namespace Ragtime.Debug
 				if(!Config.Enabled)
 					return;
 
-				object o;
+				object session;
 
 				// Если создавалась неявная сессия профилирования, то уничтожим ее
-				if(context.Tags.TryGetValue(PROFILING_SESSION_IMPLICIT, out o))
+				if(context.Tags.TryGetValue(PROFILING_SESSION_IMPLICIT, out session))
 				{
-					StopSession(o as Session);
+					StopSession(session as Session);
 					context.Tags.Remove(PROFILING_SESSION_IMPLICIT);
 				}
 			};
