@@ -10,12 +10,12 @@ namespace Ragtime
     {
         protected override TypedRef GetValue(object rawValue)
         {
-            Guid id, ri;
+            Guid typeId, refId;
 
             if(rawValue == null)
             {
-                id = Guid.Empty;
-                ri = Guid.Empty;
+                typeId = Guid.Empty;
+                refId = Guid.Empty;
             }
             else
             {
@@ -25,20 +25,20 @@ namespace Ragtime
                 // not, becomes an empty reference, the same as null.
                 if(!(type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Ref<>)))
                 {
-                    id = Guid.Empty;
-                    ri = Guid.Empty;
+                    typeId = Guid.Empty;
+                    refId = Guid.Empty;
                 }
                 else
                 {
                     var rt = type.GetGenericArguments()[0];
-                    id = Cataloque.GetId(rt, true);
-                    ri = (rawValue as RefLike).Value;
+                    typeId = Cataloque.GetId(rt, true);
+                    refId = (rawValue as RefLike).Value;
                 }
             }
 
             // Reference identifier comes first, type identifier second; both are Guids, so
             // swapping them still compiles.
-            return new TypedRef(ri, id);
+            return new TypedRef(refId, typeId);
         }
 
         [Init]
