@@ -120,8 +120,7 @@ namespace Ragtime.Excel
 		public uint AddCellFormat(CellFormat f)
 		{
 			f.FormatId = 0U;
-			var r = GetOrAdd(_Stylesheet.CellFormats, f, _ => _NextCellFormatId++);
-			return r;
+			return GetOrAdd(_Stylesheet.CellFormats, f, _ => _NextCellFormatId++);
 		}
 
 		public uint AddCellFormat(string numberFormatCode)
