@@ -195,35 +195,35 @@ namespace Ragtime.Mail
 
             using(Database.Use(null, true))
             {
-                var m = new Ragtime.Log();
+                var log = new Ragtime.Log();
 
-                m.Op = "Email";
-                m.Severity = e == null ? ErrorSeverity.Info : ErrorSeverity.Error;
+                log.Op = "Email";
+                log.Severity = e == null ? ErrorSeverity.Info : ErrorSeverity.Error;
 
-                m.ObjectRef = this.OwnerRef;
-                m.TypeRef = this.OwnerMetadata?.Id ?? Guid.Empty;
-                m.TypePresentation = this.OwnerMetadata?.Ui.Caption;
+                log.ObjectRef = this.OwnerRef;
+                log.TypeRef = this.OwnerMetadata?.Id ?? Guid.Empty;
+                log.TypePresentation = this.OwnerMetadata?.Ui.Caption;
 
                 if(this.OwnerMetadata != null && NullOrEmpty.IsNotNullOrEmpty(OwnerRef))
                 {
-                    m.ObjectPresentation = Presentation.Service.Get(this.OwnerMetadata.Id, this.OwnerRef);
+                    log.ObjectPresentation = Presentation.Service.Get(this.OwnerMetadata.Id, this.OwnerRef);
                 }
 
-                var mf = this.FromUser?.Presentation ?? this.FromEmail;
-                var mt = this.ToUser?.Presentation ?? this.ToEmail;
+                var sender = this.FromUser?.Presentation ?? this.FromEmail;
+                var recipient = this.ToUser?.Presentation ?? this.ToEmail;
 
                 if(e == null)
                 {
-                    m.Description = $"{mf} => {mt}";
-                    m.LongDescription = $"Отправлен email. Отправитель: {mf}; Получатель: {mt}";
+                    log.Description = $"{sender} => {recipient}";
+                    log.LongDescription = $"Отправлен email. Отправитель: {sender}; Получатель: {recipient}";
                 }
                 else
                 {
-                    m.Description = $"Email ({mf} => {mt}) не отправлен. Причина: {e.Message}";
-                    m.LongDescription = $"Не удалось отправить email. Отправитель: {mf}; Получатель: {mt}; Ошибка: {e.Message}";
+                    log.Description = $"Email ({sender} => {recipient}) не отправлен. Причина: {e.Message}";
+                    log.LongDescription = $"Не удалось отправить email. Отправитель: {sender}; Получатель: {recipient}; Ошибка: {e.Message}";
                 }
 
-                m.TryWrite();
+                log.TryWrite();
             }
         }        
 
