@@ -67,8 +67,8 @@ namespace Ragtime.Serialization
                     // Matches the "epoch,offsetMs" form written by WriteJson when the client
                     // offset is not used, for example "0,10800000" is the epoch at +03:00.
                     var args = str.Split(',');
-                    if (args.Length == 2 && Int64.TryParse(args[0], out long epoch3) && Int64.TryParse(args[1], out long o))
-                        SetFromOffset(epoch3, o, ref epoch, ref offset);
+                    if (args.Length == 2 && Int64.TryParse(args[0], out long epoch3) && Int64.TryParse(args[1], out long offsetMs))
+                        SetFromOffset(epoch3, offsetMs, ref epoch, ref offset);
                 }
             }
             else
