@@ -90,12 +90,12 @@ namespace Ragtime.Config
         private static Ragtime.Config.Storage[] GetList(Guid[] typeIds)
         {
             var requested = new HashSet<Guid>(typeIds ?? new Guid[0]);
-            Func<Guid, bool> rf = typeId => requested.Count == 0 || requested.Contains(typeId);
+            Func<Guid, bool> isRequested = typeId => requested.Count == 0 || requested.Contains(typeId);
             var types = Cataloque.GetItems<Ragtime.Metadata.Config>();
             var r = new List<Ragtime.Config.Storage>();
             foreach (var item in types)
             {
-                if (!rf(item.Id))
+                if (!isRequested(item.Id))
                     continue;
                 var storage = new Ragtime.Config.Storage
                 {
@@ -105,8 +105,8 @@ namespace Ragtime.Config
                     Icon = item.Ui.Icon,
                     Folders = Ragtime.Config.Storage.GetFolders(item)
                 };
-                var p = item.CanBeUser || Guard.Permitted(storage, new ViewAction());
-                if (p)
+                var permitted = item.CanBeUser || Guard.Permitted(storage, new ViewAction());
+                if (permitted)
                     r.Add(storage);
             }
             return r.ToArray();
