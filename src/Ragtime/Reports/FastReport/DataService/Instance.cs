@@ -81,8 +81,8 @@ namespace Ragtime.Reports.FastReport.DataService
 				Zoom = zoom,
 			};
 			ClickResponse resp = null;
-			var cus = Function.GetClickHandler (this, item, options);
-			resp = cus?.Invoke ();
+			var handler = Function.GetClickHandler (this, item, options);
+			resp = handler?.Invoke ();
 			if (resp == null)
 				resp = new ClickResponse ();
 			// Page HTML is rendered only if the click changed the report and the custom handler
@@ -273,8 +273,8 @@ namespace Ragtime.Reports.FastReport.DataService
 
 		public static void Close(Guid id)
 		{
-			var b = Get (id, false);
-			b?.Close ();
+			var instance = Get (id, false);
+			instance?.Close ();
 		}
 
 		public void Close()
