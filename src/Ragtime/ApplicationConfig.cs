@@ -10,7 +10,7 @@ namespace Ragtime
         /// <summary>
         /// Read once from the "ragtime:application" configuration section, then cached.
         /// </summary>
-        public static new ApplicationConfig Get() => Utils.Cached(ref _Config, () => Configuration.Current.Get<ApplicationConfig>("ragtime:application"));
+        public static new ApplicationConfig Get() => Utils.Cached(ref _Config, () => Configuration.Current.Get<ApplicationConfig>(Section));
 
         public string Wallpaper { get; set; }
         public string WallpaperStyle { get; set; }
