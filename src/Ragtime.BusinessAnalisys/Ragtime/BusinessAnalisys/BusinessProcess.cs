@@ -704,7 +704,7 @@ namespace Ragtime.BusinessAnalisys
 
         private void DoGetRuleSet( BusinessProcess.RuleSet ruleSet )
         {
-            Boolean readOnly = (int)State() != 0;
+            Boolean readOnly = State() != BusinessProcessState.Draft;
             ruleSet.Operation.ForEach( a => a.ReadOnly = readOnly );
         }
         public BusinessProcess()

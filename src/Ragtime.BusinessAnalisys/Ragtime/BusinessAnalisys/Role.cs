@@ -883,7 +883,7 @@ namespace Ragtime.BusinessAnalisys
 		{
 			BusinessProcess business = Operation.Process;
 
-			if ((int)business.State()!= 0)	
+			if (business.State() != BusinessProcessState.Draft)	
 				ruleSet.ForEach(a => a.ReadOnly = true);
 		}
 		public static RuleSet GetRuleSet (object _entity)
