@@ -12,7 +12,7 @@ namespace Ragtime.BusinessAnalisys.Schema
         // The root element's namespace chooses the handler; only the BPMN 2.0 model namespace gets
         // a real analyzer.
         return xml.Root!.Name.NamespaceName switch{
-            "http://www.omg.org/spec/BPMN/20100524/MODEL" => (IAnalyzer)new Bpmn.Analyzer(@ref, xml, diveInSubprocesses, diveInCalls),
+            "http://www.omg.org/spec/BPMN/20100524/MODEL" => new Bpmn.Analyzer(@ref, xml, diveInSubprocesses, diveInCalls),
             _ =>   new NullAnalyzer() 
         };
     }
@@ -24,7 +24,7 @@ namespace Ragtime.BusinessAnalisys.Schema
             // still returns the diagram.
             var xml = System.Xml.Linq.XDocument.Parse(data);
             return xml.Root!.Name.NamespaceName switch{
-                "http://www.omg.org/spec/BPMN/20100524/MODEL" => (IEditor)new Bpmn.Editor(xml),
+                "http://www.omg.org/spec/BPMN/20100524/MODEL" => new Bpmn.Editor(xml),
                 _ => new NullEditor(xml)
             };
         }
