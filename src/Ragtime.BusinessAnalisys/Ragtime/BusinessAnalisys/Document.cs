@@ -104,10 +104,10 @@ namespace Ragtime.BusinessAnalisys
     }
 
     Guid GetRef(global::Ragtime.Metadata.State state)
-      => Utils.MurmurGuid(((ByteArrayBuilder)new BinaryKeyBuilder()).Append(this.Ref).Append(MetadataId).Append("State").Append(state.Name).Build(true, false));
+      => Utils.MurmurGuid(new BinaryKeyBuilder().Append(this.Ref).Append(MetadataId).Append("State").Append(state.Name).Build(true, false));
 
     Guid GetRef(global::Ragtime.Metadata.Transition transition)
-      => Utils.MurmurGuid(((ByteArrayBuilder)new BinaryKeyBuilder()).Append(this.Ref).Append(MetadataId).Append("Transition").Append(transition.Name).Build(true, false));
+      => Utils.MurmurGuid(new BinaryKeyBuilder().Append(this.Ref).Append(MetadataId).Append("Transition").Append(transition.Name).Build(true, false));
 
     #endregion
 
@@ -397,7 +397,7 @@ namespace Ragtime.BusinessAnalisys
       if (entity != null)
         foreach (var trait in entity.ΞTraits.GetActive(entity))
           result.Traits[trait.TypeId] = trait.GetRuleSet();
-      var state = global::Ragtime.StateModel.ViewModel.GetState(entity, GetStateModel(entity), (int?)entity?._State, (global::Ragtime.Security.IGuard)null, entity?.IsOldEdition ?? false);
+      var state = global::Ragtime.StateModel.ViewModel.GetState(entity, GetStateModel(entity), (int?)entity?._State, null, entity?.IsOldEdition ?? false);
       result._State = state;
       if (state.State?.ReadOnly ?? false)
         result.ReadOnly();
@@ -798,8 +798,8 @@ namespace Ragtime.BusinessAnalisys
 
     public IEnumerable<Object> GetTablePart(string name) => name switch
     {
-      "StateModelState" => (IEnumerable<Object>)StateModelStates,
-      "StateModelTransition" => (IEnumerable<Object>)StateModelTransitions,
+      "StateModelState" => StateModelStates,
+      "StateModelTransition" => StateModelTransitions,
       _ => throw new OperationError("18E98E730B62", $"Табличная часть не найдена: {name}"),
     };
     #endregion
