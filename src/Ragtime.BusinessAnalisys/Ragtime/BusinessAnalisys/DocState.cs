@@ -32,7 +32,7 @@ public struct DocInstanceKey : IEquatable<DocInstanceKey>
 [System.CodeDom.Compiler.GeneratedCode("Ragtime", "0")]
 [Ragtime.Metadata.MetadataAttribute("H4sIAAAAAAAACpVUz27TMBh/Fcv3ZGWbWCo1ndJ2ZTswTVt3QhxM4k2W8qeKE8Ru7UDArTfghAR3JKiItrVb+wr2K/ACvAKfHWXT4sLEpWrq3z//vq/5PV+2tl9FIXpJU86S2MWP7AZGNPaTgMWnLs6zE8vB2+1Wj2SkGxLO0V7g4g2n3+x3nY617nhda9NrbFrN9U7T2nrsNbc2uh2vseNgtE8iyofEpy4+JKcZi6jdyTmLKedeTELGz3gJcnEv8Y8yklHcbh0z1CXDTKcRX8RCjuU5fE7EjbgUBRI/xULM5GtxLQpxA0ffcYU/CPOUhCZLTkzWQkwx6lHup+x/vJCYIjgsxAxgCjoCxBXSX9/Bj8D5AdQLhZFjSywVQL5VD3Ksoq61W31Gw6C6910CjI6ZfXfzz2IJyYFTZsFocDYEAs9SGIypk/jq/JCe1GS+Anm5sjTADhLNzCMaZ4bkXswzEvtUPdVEv8FNL0DpGjLO5USOHkinR2tmMwq/DfW3dbGrtLaWfJoENCz3pm65S/iRT+qlftIFFPIcfCcI2p2pfqv0L5IkNIQGNI1YDBZBTesjUKegNZLvVan/FPF8Rdq/r/DrzQc1mEJc6RamalErFbZiIDsB/F2gAD2AuQ3dL4Bebsnl/Qk8e66tdlkQUHDK0txsCOQOUsqhTLJi/R5yMOT0eEvEk5yVZRn+a7evkfYfPg80MnsEAAA=", true)]
 [MetadataItem(typeof(DocState), "38f9fc8b-28ac-4a04-92b9-76a973cba0e8", ""), MetadataLocation("Ragtime.BusinessAnalisys", "Ragtime.BusinessAnalisys.DocState", "Ragtime.BusinessAnalisys.DocState", @"C:\Work\Ragtime\Ragtime.PG\Main\BusinessAnalisys\Ragtime.BusinessAnalisys\Src\DataFlow\DocState\DocState.metadata")]
-[Table(((string)("DocState")), IsColumnAttributeRequired=(true))]
+[Table("DocState", IsColumnAttributeRequired=(true))]
 public class DocState : IDocState, IDocInstance
 {
 	public DocInstanceKey Key { get => new DocInstanceKey(this); }
@@ -109,7 +109,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field DescriptionMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("Description"); }
+		public static Ragtime.Metadata.Field DescriptionMetadata { get => Metadata.Fields.Get("Description"); }
 
 
 		Guid ΞDocTypeRef;
@@ -127,7 +127,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field DocTypeRefMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("DocTypeRef"); }
+		public static Ragtime.Metadata.Field DocTypeRefMetadata { get => Metadata.Fields.Get("DocTypeRef"); }
 
 
 		Document ΞDocType;
@@ -145,7 +145,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public string DocTypePresentation { get => (string)Service.Get(Guid.Parse("cc3f89d8-40ee-4a43-b2e6-6c35296334a6"), this.DocTypeRef); }
+		public string DocTypePresentation { get => Service.Get(Guid.Parse("cc3f89d8-40ee-4a43-b2e6-6c35296334a6"), this.DocTypeRef); }
 
 
 		string ΞInstanceName;
@@ -163,7 +163,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field InstanceNameMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("InstanceName"); }
+		public static Ragtime.Metadata.Field InstanceNameMetadata { get => Metadata.Fields.Get("InstanceName"); }
 
 
 		Guid ΞStateRef;
@@ -181,7 +181,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field StateRefMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("StateRef"); }
+		public static Ragtime.Metadata.Field StateRefMetadata { get => Metadata.Fields.Get("StateRef"); }
 
 
 		Document.StateModelState ΞState;
@@ -199,7 +199,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public string StatePresentation { get => (string)Service.Get(Guid.Parse("5e3e26fc-da32-b040-e5d4-50e892597917"), this.StateRef); }
+		public string StatePresentation { get => Service.Get(Guid.Parse("5e3e26fc-da32-b040-e5d4-50e892597917"), this.StateRef); }
 
 
 		bool ΞHasScan;
@@ -217,7 +217,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field HasScanMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("HasScan"); }
+		public static Ragtime.Metadata.Field HasScanMetadata { get => Metadata.Fields.Get("HasScan"); }
 
 
 		bool ΞTerminated;
@@ -235,7 +235,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field TerminatedMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("Terminated"); }
+		public static Ragtime.Metadata.Field TerminatedMetadata { get => Metadata.Fields.Get("Terminated"); }
 
 
 		int ΞActionN;
@@ -253,7 +253,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field ActionNMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("ActionN"); }
+		public static Ragtime.Metadata.Field ActionNMetadata { get => Metadata.Fields.Get("ActionN"); }
 
 
 		string[] ΞEds;
@@ -271,7 +271,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field EdsMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("Eds"); }
+		public static Ragtime.Metadata.Field EdsMetadata { get => Metadata.Fields.Get("Eds"); }
 
 
 		string ΞEdsPresentation;
@@ -289,7 +289,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field EdsPresentationMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("EdsPresentation"); }
+		public static Ragtime.Metadata.Field EdsPresentationMetadata { get => Metadata.Fields.Get("EdsPresentation"); }
 
 
 		Guid ΞRef;
@@ -307,7 +307,7 @@ public class DocState : IDocState, IDocInstance
 				}
 		}
 
-		public static Ragtime.Metadata.Field RefMetadata { get => (Ragtime.Metadata.Field)Metadata.Fields.Get("Ref"); }
+		public static Ragtime.Metadata.Field RefMetadata { get => Metadata.Fields.Get("Ref"); }
 
 	[System.CodeDom.Compiler.GeneratedCode("Ragtime", "0")]
 	public class RuleSet : Ragtime.ViewModel.IRuleSet
