@@ -814,14 +814,14 @@ namespace Ragtime.BusinessAnalisys
 		{
 			var result = new HashSet<string>();
 
-			Action<IEnumerable<string>> fix = value =>
+			Action<IEnumerable<string>> setResult = value =>
 			{
 				foreach (var s in value)
 				{
 					result.Add(s);
 				}
 			};
-			OnCalculate.Delegate?.Invoke(this, sources, fix);
+			OnCalculate.Delegate?.Invoke(this, sources, setResult);
 			return result;
 		}
 
