@@ -1463,11 +1463,11 @@ namespace Ragtime.BusinessAnalisys
             [DataService.Method]
             static void Calculate(DataService.Call call)
             {
-                var r = call.GetThis<DocAction>();
+                var entity = call.GetThis<DocAction>();
                 var sources = call.TryGetParam<string[]>("sources");
-                var d = r.Calculate(sources);
-                call.SetResult(d);
-                call.SetThis(r);
+                var result = entity.Calculate(sources);
+                call.SetResult(result);
+                call.SetThis(entity);
             }
         }
     }
