@@ -409,9 +409,9 @@ namespace Ragtime.BusinessAnalisys
 					neq = true;
 				else
 				{
-					for(int ___ = 0; ___ < a.Count; ___++)
+					for(int i = 0; i < a.Count; i++)
 					{
-						if(CompareEvent(a[___], b[___]))
+						if(CompareEvent(a[i], b[i]))
 						{
 							neq = true;
 							break;
