@@ -609,8 +609,8 @@ namespace Ragtime.BusinessAnalisys
 		[Ragtime.Runtime.InitAttribute()]
 		public static void ΞTraitsInitΞ()
 		{
-			var owner = typeof(Ragtime.BusinessAnalisys.OrgUnit);
-			if(!Ragtime.RefObject.Trait.Exists(owner)) return;
+			var type = typeof(Ragtime.BusinessAnalisys.OrgUnit);
+			if(!Ragtime.RefObject.Trait.Exists(type)) return;
 			BeforeMakeNew += e => e.ΞTraits.GetAll(e, true);
 			OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
 			OnComplete += owner => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
@@ -619,8 +619,8 @@ namespace Ragtime.BusinessAnalisys
 			OnApplyRules += owner => Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
 			BeforeStore += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
 			AfterStore += owner => Ragtime.RefObject.Trait.CodeHelper.Store(owner);
-			BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(owner, ownerRef, getOld);
-			AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(owner, ownerRef, getOld);
+			BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
+			AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(type, ownerRef, getOld);
 			BeforeKill += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
 			AfterKill += owner => Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
 			BeforeRevive += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
