@@ -943,7 +943,7 @@ namespace Ragtime.BusinessAnalisys
     {
       using (var trans = Database.Current.EnterTransaction())
       {
-        var write = RefObject.Edition.CodeHelper.Create(this);
+        var getOld = RefObject.Edition.CodeHelper.Create(this);
         Write();
         trans.Commit();
       }
@@ -953,8 +953,8 @@ namespace Ragtime.BusinessAnalisys
     {
       using (var trans = Database.Current.EnterTransaction())
       {
-        var md = RefObject.Edition.CodeHelper.GetPrevEdition(this);
-        var result = RefObject.Edition.CodeHelper.Delete<Document>(this, md);
+        var snapshot = RefObject.Edition.CodeHelper.GetPrevEdition(this);
+        var result = RefObject.Edition.CodeHelper.Delete<Document>(this, snapshot);
         result.Write();
         trans.Commit();
         return result;
