@@ -1161,7 +1161,7 @@ namespace Ragtime.BusinessAnalisys
     [Runtime.InitContent]
     public static void ΞStateModelInitContentΞ()
     {
-      using (var action = Data.Database.Use("Main"))
+      using (Data.Database.Use("Main"))
       {
         global::Ragtime.Enum.Record.Update(GetStateModel().StateEnum);
         global::Ragtime.Enum.Record.Update(GetStateModel().TransitionEnum);
