@@ -1131,8 +1131,7 @@ namespace Ragtime.BusinessAnalisys
 
 		public static IQueryable<Operation> PermittedRecords(bool withKilled)
 		{
-			var result = Records(withKilled);
-			return result;
+			return Records(withKilled);
 		}
 		public static IQueryable<Operation> PermittedRecords()
 		{
