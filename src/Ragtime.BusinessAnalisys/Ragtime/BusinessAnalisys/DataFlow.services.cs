@@ -141,8 +141,7 @@ namespace Ragtime.BusinessAnalisys
                 HashData(_ResultData[element], builder);
                 HashData(_OutData[element], builder);
             }
-            var result = Utils.MurmurGuid(builder.Build());
-            return result;
+            return Utils.MurmurGuid(builder.Build());
 
             void HashData(IEnumerable<DocState> data, BinaryKeyBuilder a)
             {
@@ -168,8 +167,7 @@ namespace Ragtime.BusinessAnalisys
                     result[key] = doc;
             }
 
-            var arr = result.Values.ToArray();
-            return arr;
+            return result.Values.ToArray();
         }
 
         /// <summary>
@@ -274,8 +272,7 @@ namespace Ragtime.BusinessAnalisys
                 }
             }
 
-            var arr = result.Values.ToArray();
-            return arr;
+            return result.Values.ToArray();
         }
         void DoDeclaration(Dictionary<DocInstanceKey, DocState> resultData, DocAction action)
         {
