@@ -143,12 +143,12 @@ namespace Ragtime.BusinessAnalisys
             }
             return Utils.MurmurGuid(builder.Build());
 
-            void HashData(IEnumerable<DocState> data, BinaryKeyBuilder a)
+            void HashData(IEnumerable<DocState> data, BinaryKeyBuilder builder)
             {
                 // Only type and instance name go into the hash, so a change of state, description
                 // or signatures alone does not count as progress.
                 foreach (var e in data.Select(doc => new DocInstanceKey(doc)).OrderBy(e => e.DocTypeRef).ThenBy(n => n.InstanceName))
-                    a.Append(e.DocTypeRef).Append(e.InstanceName);
+                    builder.Append(e.DocTypeRef).Append(e.InstanceName);
             }
         }
         /// <summary>
