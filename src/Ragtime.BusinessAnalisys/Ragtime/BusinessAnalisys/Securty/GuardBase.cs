@@ -110,8 +110,7 @@ namespace Ragtime.BusinessAnalisys.Securty
         private PermissionObject GetDocPermissionObject(){
             // A new object is built on every check, using the same name and parameter that
             // GetObjects publishes.
-            var result = new PermissionObject(DocPermissionObjectName, _RefName!);
-            return result;
+            return new PermissionObject(DocPermissionObjectName, _RefName!);
         }
 
         /// <summary>
