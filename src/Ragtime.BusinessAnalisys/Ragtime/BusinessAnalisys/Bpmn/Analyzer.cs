@@ -345,7 +345,7 @@ namespace Ragtime.BusinessAnalisys.Bpmn
             // already processed stops the climb.
             while (0 < pending.Count)
             {
-                var beginElement = GetHeir(pending.First());
+                var beginElement = GetTopmostPending(pending.First());
                 var current = GetRole(beginElement);
                 pending.Remove(beginElement);
                 roleProccessed[beginElement] = current;
@@ -416,16 +416,16 @@ namespace Ragtime.BusinessAnalisys.Bpmn
                 return xLaneToELane[parentXLane];
             }
 
-            IElement GetHeir(IElement eLane)
+            IElement GetTopmostPending(IElement eLane)
             {
-                var lastHeir = eLane;
+                var topmost = eLane;
                 while (true)
                 {
-                    if (!eParents.TryGetValue(lastHeir, out var eParent))
-                        return lastHeir;
+                    if (!eParents.TryGetValue(topmost, out var eParent))
+                        return topmost;
                     if (!pending.Contains(eParent))
-                        return lastHeir;
-                    lastHeir = eParent;
+                        return topmost;
+                    topmost = eParent;
                 }
             }
             #endregion help
