@@ -1437,7 +1437,7 @@ namespace Ragtime.BusinessAnalisys
 			readonly string _Prefix;
 
 			Dictionary<string, IElement> _Elements;
-			HashSet<string> _Penging;
+			HashSet<string> _Pending;
 			Dictionary<string, int> _Numbers = new Dictionary<string, int>();
 			int _N = 1;
 
@@ -1454,11 +1454,11 @@ namespace Ragtime.BusinessAnalisys
 			public void Run()
 			{
 				_Elements = _Op.GetElements().ToDictionary(a => a.Id);
-				_Penging = new HashSet<string>(_Elements.Keys);
+				_Pending = new HashSet<string>(_Elements.Keys);
 				var S = _Elements.Values.Where(a => a._Type == "startEvent").ToArray();
 				foreach (var s in S)
 					Visit(s);
-				foreach (var a in _Penging.ToArray())
+				foreach (var a in _Pending.ToArray())
 					Visit(_Elements[a]);
 
 				foreach (var o in _Elements.Values.OfType<Operation>())
@@ -1474,7 +1474,7 @@ namespace Ragtime.BusinessAnalisys
 			{
 				if (element == null)
 					return;
-				if (!_Penging.Remove(element.Id))
+				if (!_Pending.Remove(element.Id))
 					return;
 				if (element as Operation is Operation)
 					_Numbers[element.Id] = _N++;
