@@ -1455,8 +1455,8 @@ namespace Ragtime.BusinessAnalisys
 			{
 				_Elements = _Op.GetElements().ToDictionary(a => a.Id);
 				_Pending = new HashSet<string>(_Elements.Keys);
-				var S = _Elements.Values.Where(a => a._Type == "startEvent").ToArray();
-				foreach (var s in S)
+				var startEvents = _Elements.Values.Where(a => a._Type == "startEvent").ToArray();
+				foreach (var s in startEvents)
 					Visit(s);
 				foreach (var a in _Pending.ToArray())
 					Visit(_Elements[a]);
