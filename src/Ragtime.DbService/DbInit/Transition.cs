@@ -170,8 +170,8 @@ namespace Ragtime.DbService.DbInit
 
             // Adds every mapped column, so a table created before a column existed gains it; new
             // columns default to 1.
-            var table = DataDefinition.GetTableColumns(typeof(Transition));
-            foreach (var column in table)
+            var columns = DataDefinition.GetTableColumns(typeof(Transition));
+            foreach (var column in columns)
                 declaration.AddField(TABLE_NAME, column);
 
             // Rows with all three flags false are taken as legacy entries and marked complete so
