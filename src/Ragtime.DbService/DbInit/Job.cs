@@ -277,15 +277,15 @@ namespace Ragtime.DbService.DbInit
             foreach (var transition in knownTransitions.OrderBy(e => e.Order))
             {
                 transition.Job = this;
-                if (!alreadyDone.TryGetValue(transition.Key, out var another))
+                if (!alreadyDone.TryGetValue(transition.Key, out var recorded))
                 {
                     yield return transition;
                     continue;
                 }
 
-                transition.Schema = another.Schema;
-                transition.Data = another.Data;
-                transition.Cleanup = another.Cleanup;
+                transition.Schema = recorded.Schema;
+                transition.Data = recorded.Data;
+                transition.Cleanup = recorded.Cleanup;
                 if (transition.ShouldRun)
                     yield return transition;
             }
