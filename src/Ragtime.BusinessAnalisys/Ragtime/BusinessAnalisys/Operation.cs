@@ -1476,7 +1476,7 @@ namespace Ragtime.BusinessAnalisys
 					return;
 				if (!_Pending.Remove(element.Id))
 					return;
-				if (element as Operation is Operation)
+				if (element is Operation)
 					_Numbers[element.Id] = _N++;
 				foreach (var w in element.OutFlows)
 					Visit(w.To);
