@@ -1089,7 +1089,7 @@ namespace Ragtime.SignSheet
 						}
 					}
 				}
-				return _Result.Set((ITableLike)SignRole.Metadata, changed);
+				return _Result.Set(SignRole.Metadata, changed);
 			}
 		}
 	}
