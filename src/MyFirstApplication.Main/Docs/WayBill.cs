@@ -1689,13 +1689,13 @@ namespace Docs
         /// </summary>
         public void ExecuteTransition(string name, string comment = null, bool checkPermission = false, Func<Ragtime.Metadata.Transition, bool> checkTransition = null)
         {
-            var sm = GetStateModel(this);
-            var st0 = sm.GetState((int)this._State);
-            var transition = sm.GetTransition(name, true);
-            var ti = new TransitionInstance(transition);
-            var st1 = transition.ToState;
-            var tr = new TransitionResult(transition);
-            sm.IsValidTransition(st0, transition, true);
+            var stateModel = GetStateModel(this);
+            var state = stateModel.GetState((int)this._State);
+            var transition = stateModel.GetTransition(name, true);
+            var transitionInstance = new TransitionInstance(transition);
+            var newState = transition.ToState;
+            var result = new TransitionResult(transition);
+            stateModel.IsValidTransition(state, transition, true);
             if (checkPermission) Guard.CheckPermission(this, Ragtime.Security.Action.For(transition));
             // A false result from checkTransition returns with no change and no error.
             if (checkTransition != null && !checkTransition(transition)) return;
@@ -1703,17 +1703,17 @@ namespace Docs
             {
                 // Leaving a draft state closes the draft before postings are built and the record
                 // is written.
-                if (st0.Draft && !st1.Draft)
+                if (state.Draft && !newState.Draft)
                 {
                     global::Ragtime.RefObject.Edition.CodeHelper.LeaveDraft(this);
                 }
                 // Only built-in transitions build a Motions set. Of these, only Execute fills
                 // register records and only Unexecute deletes them.
-                var bit = sm.GetBuiltInTransition(transition);
-                if (bit != null)
+                var builtInTransition = stateModel.GetBuiltInTransition(transition);
+                if (builtInTransition != null)
                 {
-                    var motions = new Motions(this, ti);
-                    switch (bit.Name)
+                    var motions = new Motions(this, transitionInstance);
+                    switch (builtInTransition.Name)
                     {
                         case "CheckMat":
                         break;
@@ -1751,13 +1751,13 @@ namespace Docs
                 // The new state is stored by the Write below, which runs the full Complete,
                 // Calculate and Validate. If validation fails there, the transaction is left
                 // uncommitted together with the postings.
-                this._State = (WayBillState)st1.Value;
-                AddLog(Ragtime.StateModel.Log.SuccessTransition(ti.TransitionRef, transition, bit, User.Current.Ref, comment));
+                this._State = (WayBillState)newState.Value;
+                AddLog(Ragtime.StateModel.Log.SuccessTransition(transitionInstance.TransitionRef, transition, builtInTransition, User.Current.Ref, comment));
 
                 this.Write();
-                if (bit != null)
+                if (builtInTransition != null)
                 {
-                    switch (bit.Name)
+                    switch (builtInTransition.Name)
                     {
                         case "CheckMat":
                         break;
@@ -1785,12 +1785,12 @@ namespace Docs
 
                     // Returning from a non-draft state to a draft state opens a draft only after
                     // the record is written.
-                    if (!st0.Draft && st1.Draft)
+                    if (!state.Draft && newState.Draft)
                     {
                         global::Ragtime.RefObject.Edition.CodeHelper.EnterDraft(this, false);
                     }
                 }
-                if (!tr.Success) throw new TransitionFailedException(tr.ErrorMessage, transition);
+                if (!result.Success) throw new TransitionFailedException(result.ErrorMessage, transition);
                 OnTransition.Delegate?.Invoke(this, transition);
                 transaction.Commit();
             }
