@@ -829,25 +829,25 @@ namespace Docs
             // Rules come from the state model for the current state. The entity may be null; then
             // the state is taken as null and old-edition as false, which gives rules for a blank
             // form.
-            var result1 = Ragtime.StateModel.ViewModel.GetState(entity, GetStateModel(entity), (int?)entity?._State, Guard, entity?.IsOldEdition ?? false);
-            result._State = result1;
+            var stateFieldState = Ragtime.StateModel.ViewModel.GetState(entity, GetStateModel(entity), (int?)entity?._State, Guard, entity?.IsOldEdition ?? false);
+            result._State = stateFieldState;
             // A read-only state locks every field that ForEach visits, including line columns and
             // trait rules.
-            if (result1.State?.ReadOnly == true) result.ReadOnly();
+            if (stateFieldState.State?.ReadOnly == true) result.ReadOnly();
             // The state field stays visible and read-only whatever the state rules say. It changes
             // only through ExecuteTransition.
             result._State.Hidden = false;
             result._State.ReadOnly = true;
             // Outside draft states, fields marked Recommended become Required, so Validate starts
             // to enforce them.
-            if (result1.State?.Draft == false) result.TurnRecommendedIntoRequired();
+            if (stateFieldState.State?.Draft == false) result.TurnRecommendedIntoRequired();
             // Killed documents, old editions and documents that have a draft of the next edition
             // are read-only throughout. For the draft case, OnValidate in ΞEditionInitΞ refuses
             // changes on write as well.
             if (entity?.Killed == true) result.ReadOnly();
             else if (entity?.IsOldEdition == true) result.ReadOnly();
             else if (entity?.HasDraft == true) result.ReadOnly();
-            if (result1.State?.Draft == false) result.TurnRecommendedIntoRequired();
+            if (stateFieldState.State?.Draft == false) result.TurnRecommendedIntoRequired();
             // DocNo is always read-only because the numerator fills it in OnComplete.
             result.DocNo.ReadOnly = true;
             return result;
