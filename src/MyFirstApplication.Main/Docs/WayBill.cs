@@ -1635,8 +1635,8 @@ namespace Docs
                     var old = getOld();
                     if (old.DraftRef.IsNotNullOrEmpty())
                     {
-                        var canChange = getDiff().GetQuery().IgnoreUnstable().Modified();
-                        ApplicationError.ThrowIf(canChange, "У документа имеется черновик следущей редакции, поэтому его изменения запрещены. Документ: " + old.Presentation);
+                        var modified = getDiff().GetQuery().IgnoreUnstable().Modified();
+                        ApplicationError.ThrowIf(modified, "У документа имеется черновик следущей редакции, поэтому его изменения запрещены. Документ: " + old.Presentation);
                     }
                 }
             };
