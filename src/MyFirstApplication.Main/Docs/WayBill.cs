@@ -1570,8 +1570,8 @@ namespace Docs
 		{
 			using (var transaction = Database.Current.EnterTransaction())
 			{
-				var result = global::Ragtime.RefObject.Edition.CodeHelper.GetPrevEdition(this);
-                var record = global::Ragtime.RefObject.Edition.CodeHelper.Delete(this, result);
+				var prevEdition = global::Ragtime.RefObject.Edition.CodeHelper.GetPrevEdition(this);
+                var record = global::Ragtime.RefObject.Edition.CodeHelper.Delete(this, prevEdition);
                 record.Write();
                 transaction.Commit();
                 return record;
