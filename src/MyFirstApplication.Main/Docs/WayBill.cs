@@ -1583,9 +1583,9 @@ namespace Docs
         [Ragtime.Client.Ui]
         public static Guid PrintEdition(Guid @ref, int edition)
         {
-            var llResult = Guid.Empty;
+            var result = Guid.Empty;
             
-            return llResult;
+            return result;
         }
 
         public static WayBill TryGetEdition(Guid @ref, int n) => Ragtime.RefObject.Data.GetEdition(new Guid("0a5c7cc1-52c3-400a-b0e8-aed6cabfcdb0"), @ref, n) as WayBill;
