@@ -1080,36 +1080,36 @@ namespace Docs
                 return diff;
             };
             
-            var r = GetRuleSet(this);
+            var ruleSet = GetRuleSet(this);
             // When Presentation is set, location adds it in parentheses on a new line.
             var location = "Документ" + (Presentation == null ? "" : ".\n(" + Presentation + ")");
 
             // Each header field is checked only when its rule is Required. Those rules depend on
             // the state; see GetRuleSet.
-            if (r.Ref.Required == true) ApplicationError.ThrowIf(Ref.IsNullOrEmpty(), () => "Поле 'Ссылка': значение не указано. Расположение: " + location);
-            if (r.FamilyRef.Required == true) ApplicationError.ThrowIf(FamilyRef.IsNullOrEmpty(), () => "Поле 'FamilyRef': значение не указано. Расположение: " + location);
-            if (r.Presentation.Required == true) ApplicationError.ThrowIf((Presentation?.Trim() ?? "") == "", () => "Поле 'Заголовок': значение не указано. Расположение: " + location);
-            if (r.Hidden.Required == true) ApplicationError.ThrowIf(Hidden.IsNullOrEmpty(), () => "Поле 'Признак скрытой записи': значение не указано. Расположение: " + location);
-            if (r.Ver.Required == true) ApplicationError.ThrowIf(Ver.IsNullOrEmpty(), () => "Поле 'Ver': значение не указано. Расположение: " + location);
-            if (r.Killed.Required == true) ApplicationError.ThrowIf(Killed.IsNullOrEmpty(), () => "Поле 'Удалено': значение не указано. Расположение: " + location);
-            if (r.LabelThumbprint.Required == true) ApplicationError.ThrowIf(LabelThumbprint.IsNullOrEmpty(), () => "Поле 'Отпечаток ярлыка безопасности': значение не указано. Расположение: " + location);
-            if (r.Edition.Required == true) ApplicationError.ThrowIf(Edition.IsNullOrEmpty(), () => "Поле 'Редакция': значение не указано. Расположение: " + location);
-            if (r.CreateEditionDate.Required == true) ApplicationError.ThrowIf(CreateEditionDate.IsNullOrEmpty(), () => "Поле 'Дата создания редакции': значение не указано. Расположение: " + location);
-            if (r.CreateEditionUser.Required == true) ApplicationError.ThrowIf(CreateEditionUserRef.IsNullOrEmpty(), () => "Поле 'Кто создал редакцию': значение не указано. Расположение: " + location);
-            if (r.DraftRef.Required == true) ApplicationError.ThrowIf(DraftRef.IsNullOrEmpty(), () => "Поле 'Ссылка на черновик': значение не указано. Расположение: " + location);
-            if (r.HasDraft.Required == true) ApplicationError.ThrowIf(HasDraft.IsNullOrEmpty(), () => "Поле 'Есть черновик': значение не указано. Расположение: " + location);
-            if (r.CreateUser.Required == true) ApplicationError.ThrowIf(CreateUserRef.IsNullOrEmpty(), () => "Поле 'Кто создал': значение не указано. Расположение: " + location);
-            if (r.CreateDate.Required == true) ApplicationError.ThrowIf(CreateDate.IsNullOrEmpty(), () => "Поле 'Дата создания': значение не указано. Расположение: " + location);
-            if (r.ModifyUser.Required == true) ApplicationError.ThrowIf(ModifyUserRef.IsNullOrEmpty(), () => "Поле 'Кто изменил': значение не указано. Расположение: " + location);
-            if (r.ModifyDate.Required == true) ApplicationError.ThrowIf(ModifyDate.IsNullOrEmpty(), () => "Поле 'Дата изменения': значение не указано. Расположение: " + location);
-            if (r.DocNo.Required == true) ApplicationError.ThrowIf((DocNo?.Trim() ?? "") == "", () => "Поле '№ документа': значение не указано. Расположение: " + location);
-            if (r.DocNo_NumberRef.Required == true) ApplicationError.ThrowIf(DocNo_NumberRef.IsNullOrEmpty(), () => "Поле 'DocNo_NumberRef': значение не указано. Расположение: " + location);
-			if (r.DocDate.Required == true) ApplicationError.ThrowIf(DocDate.IsNullOrEmpty(), () => "Поле 'Дата документа': значение не указано. Расположение: " + location);
-			if (r.TotalSumma.Required == true) ApplicationError.ThrowIf(TotalSumma.IsNullOrEmpty(), () => "Поле 'Сумма': значение не указано. Расположение: " + location);
+            if (ruleSet.Ref.Required == true) ApplicationError.ThrowIf(Ref.IsNullOrEmpty(), () => "Поле 'Ссылка': значение не указано. Расположение: " + location);
+            if (ruleSet.FamilyRef.Required == true) ApplicationError.ThrowIf(FamilyRef.IsNullOrEmpty(), () => "Поле 'FamilyRef': значение не указано. Расположение: " + location);
+            if (ruleSet.Presentation.Required == true) ApplicationError.ThrowIf((Presentation?.Trim() ?? "") == "", () => "Поле 'Заголовок': значение не указано. Расположение: " + location);
+            if (ruleSet.Hidden.Required == true) ApplicationError.ThrowIf(Hidden.IsNullOrEmpty(), () => "Поле 'Признак скрытой записи': значение не указано. Расположение: " + location);
+            if (ruleSet.Ver.Required == true) ApplicationError.ThrowIf(Ver.IsNullOrEmpty(), () => "Поле 'Ver': значение не указано. Расположение: " + location);
+            if (ruleSet.Killed.Required == true) ApplicationError.ThrowIf(Killed.IsNullOrEmpty(), () => "Поле 'Удалено': значение не указано. Расположение: " + location);
+            if (ruleSet.LabelThumbprint.Required == true) ApplicationError.ThrowIf(LabelThumbprint.IsNullOrEmpty(), () => "Поле 'Отпечаток ярлыка безопасности': значение не указано. Расположение: " + location);
+            if (ruleSet.Edition.Required == true) ApplicationError.ThrowIf(Edition.IsNullOrEmpty(), () => "Поле 'Редакция': значение не указано. Расположение: " + location);
+            if (ruleSet.CreateEditionDate.Required == true) ApplicationError.ThrowIf(CreateEditionDate.IsNullOrEmpty(), () => "Поле 'Дата создания редакции': значение не указано. Расположение: " + location);
+            if (ruleSet.CreateEditionUser.Required == true) ApplicationError.ThrowIf(CreateEditionUserRef.IsNullOrEmpty(), () => "Поле 'Кто создал редакцию': значение не указано. Расположение: " + location);
+            if (ruleSet.DraftRef.Required == true) ApplicationError.ThrowIf(DraftRef.IsNullOrEmpty(), () => "Поле 'Ссылка на черновик': значение не указано. Расположение: " + location);
+            if (ruleSet.HasDraft.Required == true) ApplicationError.ThrowIf(HasDraft.IsNullOrEmpty(), () => "Поле 'Есть черновик': значение не указано. Расположение: " + location);
+            if (ruleSet.CreateUser.Required == true) ApplicationError.ThrowIf(CreateUserRef.IsNullOrEmpty(), () => "Поле 'Кто создал': значение не указано. Расположение: " + location);
+            if (ruleSet.CreateDate.Required == true) ApplicationError.ThrowIf(CreateDate.IsNullOrEmpty(), () => "Поле 'Дата создания': значение не указано. Расположение: " + location);
+            if (ruleSet.ModifyUser.Required == true) ApplicationError.ThrowIf(ModifyUserRef.IsNullOrEmpty(), () => "Поле 'Кто изменил': значение не указано. Расположение: " + location);
+            if (ruleSet.ModifyDate.Required == true) ApplicationError.ThrowIf(ModifyDate.IsNullOrEmpty(), () => "Поле 'Дата изменения': значение не указано. Расположение: " + location);
+            if (ruleSet.DocNo.Required == true) ApplicationError.ThrowIf((DocNo?.Trim() ?? "") == "", () => "Поле '№ документа': значение не указано. Расположение: " + location);
+            if (ruleSet.DocNo_NumberRef.Required == true) ApplicationError.ThrowIf(DocNo_NumberRef.IsNullOrEmpty(), () => "Поле 'DocNo_NumberRef': значение не указано. Расположение: " + location);
+			if (ruleSet.DocDate.Required == true) ApplicationError.ThrowIf(DocDate.IsNullOrEmpty(), () => "Поле 'Дата документа': значение не указано. Расположение: " + location);
+			if (ruleSet.TotalSumma.Required == true) ApplicationError.ThrowIf(TotalSumma.IsNullOrEmpty(), () => "Поле 'Сумма': значение не указано. Расположение: " + location);
 
             // Line checks use the column rules from the same rule set. Mat is Recommended in
             // MatLine.RuleSet, so every line needs a goods item once the state is not a draft.
-            MatLine.Validate(δMatLines, r.MatLine.Columns);
+            MatLine.Validate(δMatLines, ruleSet.MatLine.Columns);
             OnValidate.Delegate?.Invoke(this, getOld, getDiff);
         }
 
