@@ -46,19 +46,19 @@ namespace Reports {
         public static Ragtime.Runtime.Resource Template = new Ragtime.Runtime.Resource("C:\\Work\\MyFirstApplication\\MyFirstApplication.Main\\Src\\Reports\\MatBal.frx");
         
         bool Ragtime.Reports.FastReport.IRuntime.Prepare(FastReport.Report report) {
-            Ragtime.Reports.FastReport.IRuntime r = this;
-            r.BeginPrepare(report);
+            Ragtime.Reports.FastReport.IRuntime runtime = this;
+            runtime.BeginPrepare(report);
             try {
-                var data = r.PrepareParameters(report);
+                var parameters = runtime.PrepareParameters(report);
                 
                 DoPrepare(report);
-                r.PrepareParameters(report);
-                r.RegisterData(report);
-                r.PrepareReport(report);
+                runtime.PrepareParameters(report);
+                runtime.RegisterData(report);
+                runtime.PrepareReport(report);
                 return true;
             }
             finally {
-                r.EndPrepare(report);
+                runtime.EndPrepare(report);
             }
         }
         
