@@ -288,8 +288,8 @@ namespace RefBooks {
 			var entity = _entity as ref_cmn_Mat;
 			var result = new ref_cmn_Mat.RuleSet();
 			if (entity != null) {
-				foreach (var i in entity.ΞTraits.GetActive(entity)) {
-					result.Traits[i.TypeId] = i.GetRuleSet();
+				foreach (var trait in entity.ΞTraits.GetActive(entity)) {
+					result.Traits[trait.TypeId] = trait.GetRuleSet();
 				}
 			}
 			result.TurnRecommendedIntoRequired();
@@ -657,8 +657,8 @@ namespace RefBooks {
 				e.Slaves = e.Slaves;
 			}); //NOSONAR
 			OnMakeNew.Add((e, sourceRef) => {
-				foreach (var i in e.Slaves) {
-					i.MakeNew();
+				foreach (var slave in e.Slaves) {
+					slave.MakeNew();
 				}
 			}); //NOSONAR
 		}

@@ -990,9 +990,9 @@ namespace Ragtime.SignSheet
 			});
 			OnMakeNew.Add((e, sourceRef) =>
 			{
-				foreach (var i in e.Slaves)
+				foreach (var slave in e.Slaves)
 				{
-					i.MakeNew();
+					slave.MakeNew();
 				}
 			});
 		}
