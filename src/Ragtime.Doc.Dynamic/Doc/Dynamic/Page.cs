@@ -2319,11 +2319,11 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 				DoBeforeLeaveDraft();
 				Ragtime.RefObject.Edition.CodeHelper.LeaveDraft(this);
 			}
-			var bulitIn = stateModel.GetBuiltInTransition(transition);
-			if (bulitIn != null)
+			var builtIn = stateModel.GetBuiltInTransition(transition);
+			if (builtIn != null)
 			{
 				var motions = new Motions(this, transitionInstance);
-				switch (bulitIn.Name)
+				switch (builtIn.Name)
 				{
 					case "Activate":
 						break;
@@ -2340,11 +2340,11 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 			{
 			}
 			_State = (PageState)toState.Value;
-			AddLog(Ragtime.StateModel.Log.SuccessTransition(transitionInstance.TransitionRef, transition, bulitIn, global::Ragtime.Security.User.Current.Ref, comment));
+			AddLog(Ragtime.StateModel.Log.SuccessTransition(transitionInstance.TransitionRef, transition, builtIn, global::Ragtime.Security.User.Current.Ref, comment));
 			Write();
-			if (bulitIn != null)
+			if (builtIn != null)
 			{
-				switch (bulitIn.Name)
+				switch (builtIn.Name)
 				{
 					case "Activate":
 						break;
