@@ -2389,11 +2389,11 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 
 	public static Metadata.StateModel GetStateModel(Page? entity)
 	{
-		var keys = StateModel.Metadata.Extend(Metadata.Id, Metadata.StateModel);
+		var result = StateModel.Metadata.Extend(Metadata.Id, Metadata.StateModel);
 		if (entity != null)
 		{
 		}
-		return keys;
+		return result;
 	}
 
 	public bool CheckState(PageState state, bool strict = true, bool throwException = true) =>
