@@ -603,24 +603,24 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 
 	private static int PlaceFirstChild(Guid parentRef)
 	{
-		var child = Table()
+		var firstOrder = Table()
 			.Where(_ => _.ParentRef == parentRef)
 			.OrderBy(_ => _.Order)
 			.Select(_ => _.Order)
 			.FirstOrDefault();
 
-		return child - 1000;
+		return firstOrder - 1000;
 	}
 
 	private static int PlaceLastChild(Guid parentRef)
 	{
-		var child = Table()
+		var lastOrder = Table()
 			.Where(_ => _.ParentRef == parentRef)
 			.OrderByDescending(_ => _.Order)
 			.Select(_ => _.Order)
 			.FirstOrDefault();
 
-		return child + 1000;
+		return lastOrder + 1000;
 	}
 
 	private static int PlaceNextSibling(Guid parentRef, Guid pageRef)
