@@ -753,7 +753,7 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 
 	private static IReadOnlyDictionary<Guid, PageLite> GetPages()
 	{
-		var pages = _Cache.GetOrCreate("Hierarchy", e =>
+		return _Cache.GetOrCreate("Hierarchy", e =>
 		{
 			using (Database.UseMarsClone())
 			{
@@ -794,7 +794,6 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 				return dictionary;
 			}
 		})!;
-		return pages;
 	}
 
 	private static IMemoryCache _Cache = new Microsoft.Extensions.Caching.Memory.MemoryCache(new MemoryCacheOptions());
