@@ -57,8 +57,8 @@ namespace Ragtime.Doc.Dynamic
 		}
 		private static void ClearCache(Guid bookRef)
 		{
-			var key = GetBookId(bookRef);
-			if (key != null)
+			var bookId = GetBookId(bookRef);
+			if (bookId != null)
 				_Cache.Remove(GetBookIdKey(bookRef));
 		}
 		public static Ragtime.Metadata.RefObject Metadata { get => Ragtime.Metadata.Cataloque.GetItem<Ragtime.Metadata.RefObject>(typeof(Book), true); }
