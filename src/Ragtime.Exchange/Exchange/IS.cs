@@ -1065,9 +1065,9 @@ namespace Ragtime.Exchange
 		[Init]
 		public static void ΞTraitsInitΞ()
 		{
-			var t = typeof(IS);
+			var type = typeof(IS);
 			
-			if(! Ragtime.RefObject.Trait.Exists(t))
+			if(! Ragtime.RefObject.Trait.Exists(type))
 				return;
 			
 			BeforeMakeNew +=
@@ -1095,10 +1095,10 @@ namespace Ragtime.Exchange
 				owner => Ragtime.RefObject.Trait.CodeHelper.Store(owner);
 			
 			BeforeDelete +=
-				(ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(t, ownerRef, getOld);
+				(ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
 			
 			AfterDelete +=
-				(ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(t, ownerRef, getOld);
+				(ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(type, ownerRef, getOld);
 				
 			BeforeKill +=
 				owner => Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);

@@ -1303,8 +1303,8 @@ namespace Ragtime.Exchange
         [Init()]
         public static void ΞTraitsInitΞ()
         {
-            var type_ = typeof(Message);
-            if (!Ragtime.RefObject.Trait.Exists(type_)) return;
+            var type = typeof(Message);
+            if (!Ragtime.RefObject.Trait.Exists(type)) return;
             BeforeMakeNew += e => e.ΞTraits.GetAll(e, true);
             OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
             OnComplete += owner => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
@@ -1313,8 +1313,8 @@ namespace Ragtime.Exchange
             OnApplyRules += owner => Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
             BeforeStore += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
             AfterStore += owner => Ragtime.RefObject.Trait.CodeHelper.Store(owner);
-            BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type_, ownerRef, getOld);
-            AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(type_, ownerRef, getOld);
+            BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
+            AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(type, ownerRef, getOld);
             BeforeKill += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
             AfterKill += owner => Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
             BeforeRevive += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);

@@ -690,8 +690,8 @@ namespace Ragtime.Doc.Dynamic
 		[Ragtime.Runtime.InitAttribute]
 		public static void ΞTraitsInitΞ()
 		{
-			var td = typeof(Book);
-			if (!Ragtime.RefObject.Trait.Exists(td)) return;
+			var type = typeof(Book);
+			if (!Ragtime.RefObject.Trait.Exists(type)) return;
 			BeforeMakeNew += _ => _.ΞTraits.GetAll(_, true);
 			OnMakeNew += (owner, sourceRef) => Ragtime.RefObject.Trait.CodeHelper.MakeNew(owner, sourceRef);
 			OnComplete += owner => Ragtime.RefObject.Trait.CodeHelper.Complete(owner);
@@ -700,8 +700,8 @@ namespace Ragtime.Doc.Dynamic
 			OnApplyRules += owner => Ragtime.RefObject.Trait.CodeHelper.ApplyRules(owner);
 			BeforeStore += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeStore(owner);
 			AfterStore += owner => Ragtime.RefObject.Trait.CodeHelper.Store(owner);
-			BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(td, ownerRef, getOld);
-			AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(td, ownerRef, getOld);
+			BeforeDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.BeforeDelete(type, ownerRef, getOld);
+			AfterDelete += (ownerRef, getOld) => Ragtime.RefObject.Trait.CodeHelper.Delete(type, ownerRef, getOld);
 			BeforeKill += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeKill(owner);
 			AfterKill += owner => Ragtime.RefObject.Trait.CodeHelper.AfterKill(owner);
 			BeforeRevive += owner => Ragtime.RefObject.Trait.CodeHelper.BeforeRevive(owner);
