@@ -29,9 +29,9 @@ public class Indexer
 		
 		// The term must match the value stored by NewPageRefField, or UpdateDocument adds a
 		// duplicate instead of replacing the old entry.
-		var i = new Term("PageRef", page.Ref.ToString());
+		var term = new Term("PageRef", page.Ref.ToString());
 		
-		Writer.UpdateDocument(i, doc);
+		Writer.UpdateDocument(term, doc);
 		// Committed at once: uncommitted changes are lost when the process ends.
 		Writer.Commit();
 	}
@@ -39,9 +39,9 @@ public class Indexer
 	public static void Remove(
 		Guid pageRef)
 	{
-		var i = new Term("PageRef", pageRef.ToString());
+		var term = new Term("PageRef", pageRef.ToString());
 		
-		Writer.DeleteDocuments(i);
+		Writer.DeleteDocuments(term);
 		Writer.Commit();
 	}
 	
