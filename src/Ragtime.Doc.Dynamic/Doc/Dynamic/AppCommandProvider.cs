@@ -12,8 +12,7 @@ namespace Ragtime.Doc.Dynamic
 		/// </summary>
 		Ragtime.Unit.Command[] IAppCommandProvider.Get()
 		{
-			var rs = Book.Records().ToArray();
-			return rs.Select( book => 
+			return Book.Records().ToArray().Select( book => 
 			{
 				var cmd = new Ragtime.Unit.Command();
 				cmd.Id = "Ragtime.Doc.Dynamic.Book." + book.Id;
