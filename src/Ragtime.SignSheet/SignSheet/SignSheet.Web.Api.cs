@@ -53,8 +53,7 @@ namespace Ragtime.SignSheet
             if (pRefs.Length == 0)
                 return new Guid[0];
 
-            var refs = Node.Records().Where(_ => _.Status == SignStatus.Await && pRefs.Contains(_.ParticipantRef)).Select(_ => _.OwnerRef).Distinct().ToArray();
-            return refs;
+            return Node.Records().Where(_ => _.Status == SignStatus.Await && pRefs.Contains(_.ParticipantRef)).Select(_ => _.OwnerRef).Distinct().ToArray();
         }
 
         [global::Ragtime.Client.UiAttribute]
