@@ -136,18 +136,18 @@ namespace Ragtime.SignSheet
             //Проверить, содержится ли в списке участников текущий пользователь
             var nodes = (sheet.Nodes.Select(a => a).Where(a => pRefs.Contains(a.ParticipantRef) && a.Action == SignAction.PreliminaryControl));
             if (nodes.Count() == 0) throw new ApplicationError("Текущий пользователь не участвует в предварительном контроле документа");
-            var flag = false;
+            var found = false;
             var node = new Node();
             foreach (var item in nodes)
             {
                 if (item.Status == SignStatus.Await)
                 {
-                    flag = true;
+                    found = true;
                     node = item;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 throw new ApplicationError("Документ не ожидает предварительного контроля со стороны текущего пользователя");
             }
@@ -198,18 +198,18 @@ namespace Ragtime.SignSheet
             //Проверить, содержится ли в списке участников текущий пользователь
             var nodes = (sheet.Nodes.Select(a => a).Where(a => pRefs.Contains(a.ParticipantRef) && a.Action == SignAction.Endorse));
             if (nodes.Count() == 0) throw new ApplicationError("Текущий пользователь не участвует в согласовании документа");
-            var flag = false;
+            var found = false;
             var node = new Node();
             foreach (var item in nodes)
             {
                 if (item.Status == SignStatus.Await)
                 {
-                    flag = true;
+                    found = true;
                     node = item;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 throw new ApplicationError("Документ не ожидает согласования со стороны текущего пользователя");
             }
@@ -251,18 +251,18 @@ namespace Ragtime.SignSheet
             //Проверить, содержится ли в списке участников текущий пользователь
             var nodes = (sheet.Nodes.Select(a => a).Where(a => pRefs.Contains(a.ParticipantRef) && a.Action == SignAction.Approve));
             if (nodes.Count() == 0) throw new ApplicationError("Текущий пользователь не участвует в утверждении документа");
-            var flag = false;
+            var found = false;
             var node = new Node();
             foreach (var item in nodes)
             {
                 if (item.Status == SignStatus.Await)
                 {
-                    flag = true;
+                    found = true;
                     node = item;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 throw new ApplicationError("Документ не ожидает утверждения со стороны текущего пользователя");
             }
@@ -292,18 +292,18 @@ namespace Ragtime.SignSheet
             //Проверить, содержится ли в списке участников текущий пользователь
             var nodes = (sheet.Nodes.Select(a => a).Where(a => pRefs.Contains(a.ParticipantRef)));
             if (nodes.Count() == 0) throw new ApplicationError("Текущий пользователь не участвует в процессе сбора подписей");
-            var flag = false;
+            var found = false;
             var node = new Node();
             foreach (var item in nodes)
             {
                 if (item.Status == SignStatus.Await)
                 {
-                    flag = true;
+                    found = true;
                     node = item;
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 throw new ApplicationError("Документ не ожидает действий со стороны текущего пользователя");
             }
