@@ -18,9 +18,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetTableData_f4aa85ff384a4338b0a5fcb3b17a06e9")]
         public static void GetTableData(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignGathering>();
-            Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> query = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), args.Parameters);
+            handler.Run(args, query);
             call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
@@ -30,9 +30,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetFilterValues_f4aa85ff384a4338b0a5fcb3b17a06e9")]
         public static void GetFilterValues(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignGathering>();
-            Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
-            object[] vals = handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> args = call.GetParam<Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> query = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), args.Parameters);
+            object[] vals = handler.Run(args, query);
             call.SetResult(vals, true);
         }
         
@@ -41,9 +41,9 @@ namespace Ragtime.Private {
         /// </summary>
         [Ragtime.DataService.MethodAttribute("SelectAll_f4aa85ff384a4338b0a5fcb3b17a06e9")]
         public static void SelectAll(Ragtime.DataService.Call call) {
-            Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
-            IQueryable<string> ids = idbq.Where(r_args.SubsetFilter).Where(r_args.UserFilter).Select(Ragtime.TableViewer.NodeId.GetSelector<Ragtime.SignSheet.SignGathering>());
+            Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> args = call.GetParam<Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> query = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), args.Parameters);
+            IQueryable<string> ids = query.Where(args.SubsetFilter).Where(args.UserFilter).Select(Ragtime.TableViewer.NodeId.GetSelector<Ragtime.SignSheet.SignGathering>());
             call.SetResult(ids.ToArray());
         }
         
@@ -54,8 +54,8 @@ namespace Ragtime.Private {
         public static void GetByNodeId(Ragtime.DataService.Call call) {
             string[] nodeIds = call.GetParam<string[]>("nodeIds");
             IQueryable<Ragtime.SignSheet.SignGathering> tbl = Ragtime.SignSheet.SignGathering.PermittedRecords();
-            IQueryable<Ragtime.SignSheet.SignGathering> idbq = tbl.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignGathering>(nodeIds));
-            call.SetResult(idbq.ToArray());
+            IQueryable<Ragtime.SignSheet.SignGathering> query = tbl.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignGathering>(nodeIds));
+            call.SetResult(query.ToArray());
         }
         
         /// <summary>
@@ -87,9 +87,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetTotals_f4aa85ff384a4338b0a5fcb3b17a06e9")]
         public static void GetTotals(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignGathering>();
-            Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> query = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), args.Parameters);
+            handler.Run(args, query);
             call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
@@ -99,9 +99,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetRowCount_f4aa85ff384a4338b0a5fcb3b17a06e9")]
         public static void GetRowCount(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignGathering> handler = new Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignGathering>();
-            Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering> idbq = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), r_args.Parameters);
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters> args = call.GetParam<Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering, Ragtime.SignSheet.SignGathering.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering> query = Ragtime.SignSheet.SignGathering.ApplyParameters(Ragtime.SignSheet.SignGathering.PermittedRecords(), args.Parameters);
+            handler.Run(args, query);
             call.SetResult(handler.Result);
         }
     }

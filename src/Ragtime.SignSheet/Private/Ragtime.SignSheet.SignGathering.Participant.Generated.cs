@@ -18,9 +18,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetTableData_3098f7af5414c33bbf6bc3aed6bdb2a7")]
         public static void GetTableData(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignGathering.Participant> handler = new Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignGathering.Participant>();
-            Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering.Participant, object> r_args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering.Participant, object> args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering.Participant> query = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
+            handler.Run(args, query);
             call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
@@ -30,9 +30,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetFilterValues_3098f7af5414c33bbf6bc3aed6bdb2a7")]
         public static void GetFilterValues(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignGathering.Participant> handler = new Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignGathering.Participant>();
-            Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering.Participant, object> r_args = call.GetParam<Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
-            object[] vals = handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering.Participant, object> args = call.GetParam<Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering.Participant> query = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
+            object[] vals = handler.Run(args, query);
             call.SetResult(vals, true);
         }
         
@@ -41,9 +41,9 @@ namespace Ragtime.Private {
         /// </summary>
         [Ragtime.DataService.MethodAttribute("SelectAll_3098f7af5414c33bbf6bc3aed6bdb2a7")]
         public static void SelectAll(Ragtime.DataService.Call call) {
-            Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering.Participant, object> r_args = call.GetParam<Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
-            IQueryable<string> ids = idbq.Where(r_args.SubsetFilter).Where(r_args.UserFilter).Select(Ragtime.TableViewer.NodeId.GetSelector<Ragtime.SignSheet.SignGathering.Participant>());
+            Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering.Participant, object> args = call.GetParam<Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering.Participant> query = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
+            IQueryable<string> ids = query.Where(args.SubsetFilter).Where(args.UserFilter).Select(Ragtime.TableViewer.NodeId.GetSelector<Ragtime.SignSheet.SignGathering.Participant>());
             call.SetResult(ids.ToArray());
         }
         
@@ -54,8 +54,8 @@ namespace Ragtime.Private {
         public static void GetByNodeId(Ragtime.DataService.Call call) {
             string[] nodeIds = call.GetParam<string[]>("nodeIds");
             IQueryable<Ragtime.SignSheet.SignGathering.Participant> tbl = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
-            IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = tbl.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignGathering.Participant>(nodeIds));
-            call.SetResult(idbq.ToArray());
+            IQueryable<Ragtime.SignSheet.SignGathering.Participant> query = tbl.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignGathering.Participant>(nodeIds));
+            call.SetResult(query.ToArray());
         }
         
         /// <summary>
@@ -87,9 +87,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetTotals_3098f7af5414c33bbf6bc3aed6bdb2a7")]
         public static void GetTotals(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignGathering.Participant> handler = new Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignGathering.Participant>();
-            Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering.Participant, object> r_args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering.Participant, object> args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering.Participant> query = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
+            handler.Run(args, query);
             call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
@@ -99,9 +99,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetRowCount_3098f7af5414c33bbf6bc3aed6bdb2a7")]
         public static void GetRowCount(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignGathering.Participant> handler = new Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignGathering.Participant>();
-            Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering.Participant, object> r_args = call.GetParam<Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
-            IQueryable<Ragtime.SignSheet.SignGathering.Participant> idbq = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering.Participant, object> args = call.GetParam<Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignGathering.Participant, object>>("args");
+            IQueryable<Ragtime.SignSheet.SignGathering.Participant> query = Ragtime.SignSheet.SignGathering.Participant.PermittedRecords();
+            handler.Run(args, query);
             call.SetResult(handler.Result);
         }
     }

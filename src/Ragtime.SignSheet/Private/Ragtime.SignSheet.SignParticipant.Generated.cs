@@ -18,9 +18,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetTableData_93b92288d54d455b825c5858abd7cb17")]
         public static void GetTableData(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignParticipant> handler = new Ragtime.TableViewer.GetTableDataHandler<Ragtime.SignSheet.SignParticipant>();
-            Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignParticipant> idbq = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), r_args.Parameters);
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> args = call.GetParam<Ragtime.TableViewer.GetTableDataArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignParticipant> query = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), args.Parameters);
+            handler.Run(args, query);
             call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
@@ -30,9 +30,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetFilterValues_93b92288d54d455b825c5858abd7cb17")]
         public static void GetFilterValues(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignParticipant> handler = new Ragtime.TableViewer.GetFilterValuesHandler<Ragtime.SignSheet.SignParticipant>();
-            Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignParticipant> idbq = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), r_args.Parameters);
-            object[] vals = handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> args = call.GetParam<Ragtime.TableViewer.GetFilterValuesArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignParticipant> query = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), args.Parameters);
+            object[] vals = handler.Run(args, query);
             call.SetResult(vals, true);
         }
         
@@ -41,9 +41,9 @@ namespace Ragtime.Private {
         /// </summary>
         [Ragtime.DataService.MethodAttribute("SelectAll_93b92288d54d455b825c5858abd7cb17")]
         public static void SelectAll(Ragtime.DataService.Call call) {
-            Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> r_args = call.GetParam<Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignParticipant> idbq = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), r_args.Parameters);
-            IQueryable<string> ids = idbq.Where(r_args.SubsetFilter).Where(r_args.UserFilter).Select(Ragtime.TableViewer.NodeId.GetSelector<Ragtime.SignSheet.SignParticipant>());
+            Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> args = call.GetParam<Ragtime.TableViewer.SelectAllArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignParticipant> query = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), args.Parameters);
+            IQueryable<string> ids = query.Where(args.SubsetFilter).Where(args.UserFilter).Select(Ragtime.TableViewer.NodeId.GetSelector<Ragtime.SignSheet.SignParticipant>());
             call.SetResult(ids.ToArray());
         }
         
@@ -54,8 +54,8 @@ namespace Ragtime.Private {
         public static void GetByNodeId(Ragtime.DataService.Call call) {
             string[] nodeIds = call.GetParam<string[]>("nodeIds");
             IQueryable<Ragtime.SignSheet.SignParticipant> tbl = Ragtime.SignSheet.SignParticipant.PermittedRecords();
-            IQueryable<Ragtime.SignSheet.SignParticipant> idbq = tbl.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignParticipant>(nodeIds));
-            call.SetResult(idbq.ToArray());
+            IQueryable<Ragtime.SignSheet.SignParticipant> query = tbl.Where(Ragtime.TableViewer.NodeId.GetFilter<Ragtime.SignSheet.SignParticipant>(nodeIds));
+            call.SetResult(query.ToArray());
         }
         
         /// <summary>
@@ -87,9 +87,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetTotals_93b92288d54d455b825c5858abd7cb17")]
         public static void GetTotals(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignParticipant> handler = new Ragtime.TableViewer.GetTotalsHandler<Ragtime.SignSheet.SignParticipant>();
-            Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignParticipant> idbq = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), r_args.Parameters);
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> args = call.GetParam<Ragtime.TableViewer.GetTotalsArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignParticipant> query = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), args.Parameters);
+            handler.Run(args, query);
             call.SetResult(handler.Result, new Ragtime.Serialization.SerializerSettings(depth: Ragtime.Serialization.SerializationDepth.Object));
         }
         
@@ -99,9 +99,9 @@ namespace Ragtime.Private {
         [Ragtime.DataService.MethodAttribute("GetRowCount_93b92288d54d455b825c5858abd7cb17")]
         public static void GetRowCount(Ragtime.DataService.Call call) {
             Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignParticipant> handler = new Ragtime.TableViewer.GetRowCountHandler<Ragtime.SignSheet.SignParticipant>();
-            Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> r_args = call.GetParam<Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
-            IQueryable<Ragtime.SignSheet.SignParticipant> idbq = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), r_args.Parameters);
-            handler.Run(r_args, idbq);
+            Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters> args = call.GetParam<Ragtime.TableViewer.GetRowCountArgs<Ragtime.SignSheet.SignParticipant, Ragtime.SignSheet.SignParticipant.Parameters>>("args");
+            IQueryable<Ragtime.SignSheet.SignParticipant> query = Ragtime.SignSheet.SignParticipant.ApplyParameters(Ragtime.SignSheet.SignParticipant.PermittedRecords(), args.Parameters);
+            handler.Run(args, query);
             call.SetResult(handler.Result);
         }
     }
