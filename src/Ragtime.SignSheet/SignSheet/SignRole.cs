@@ -222,8 +222,7 @@ namespace Ragtime.SignSheet
 		
 		private void SetHasValue(int flag, bool value = true)
 		{
-			var bit = 1 << flag;
-			ΞHasValue[bit] = value; 
+			ΞHasValue[1 << flag] = value; 
 		}
 	
 		public static ITable<SignRole> Table() => Database.GetTable<SignRole>();
