@@ -67,7 +67,7 @@ namespace Ragtime.Exchange
         title = "Запущена обработка сообщений";
         description = "Сообщения будут обрабатываться каждые(ую) " + @is.Period + " мин.";
       }
-      var message = new Log
+      var entry = new Log
       {
         Op = Service.SCHEDULED,
         TimeToLive = Log.Lifetime.Hours,
@@ -77,7 +77,7 @@ namespace Ragtime.Exchange
         LongDescription = description
       };
       // TryWrite is used so that a logging failure does not stop scheduling.
-      message.TryWrite();
+      entry.TryWrite();
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ namespace Ragtime.Exchange
           // A summary is written only when something succeeded, so idle runs add no log entries.
           if (ok_in != 0 || ok_out != 0)
           {
-            var message = new Log
+            var entry = new Log
             {
               Op = Service.PROCESS_MESSAGES,
               TimeToLive = Log.Lifetime.Hours,
@@ -138,12 +138,12 @@ namespace Ragtime.Exchange
               Description = "Обработано: " + ok_in + " входящих; " + ok_out + " исходящих",
               LongDescription = string.Format("На очередном шаге обработке успешно обработано {0} входящих и {1} исходящих сообщений", ok_in, ok_out)
             };
-            message.TryWrite();
+            entry.TryWrite();
           }
         }
         catch (Exception exception)
         {
-          var message = new Log
+          var entry = new Log
           {
             Op = Service.PROCESS_MESSAGES,
             TimeToLive = Log.Lifetime.Hours,
@@ -152,7 +152,7 @@ namespace Ragtime.Exchange
             Description = "Ошибка: " + exception.Message,
             LongDescription = "При обработке сообщений возникла ошибка\n" + exception.ToString()
           };
-          message.TryWrite();
+          entry.TryWrite();
         }
       }
       return true;
@@ -166,7 +166,7 @@ namespace Ragtime.Exchange
       @is.DoBeforeProcessIn(log);
       if (log.Count > 0)
       {
-        var message = new Log
+        var entry = new Log
         {
           Op = Service.PROCESS_MESSAGES,
           TimeToLive = Log.Lifetime.Hours,
@@ -175,7 +175,7 @@ namespace Ragtime.Exchange
           Description = "Дополнительные действия перед обработкой входящих сообщений",
           LongDescription = "Дополнительные действия перед обработкой входящих сообщений"
         };
-        message.TryWrite();
+        entry.TryWrite();
       }
     }
 
@@ -185,7 +185,7 @@ namespace Ragtime.Exchange
       @is.DoBeforeSendOut(log);
       if (log.Count > 0)
       {
-        var message = new Log
+        var entry = new Log
         {
           Op = Service.PROCESS_MESSAGES,
           TimeToLive = Log.Lifetime.Hours,
@@ -194,7 +194,7 @@ namespace Ragtime.Exchange
           Description = "Дополнительные действия перед обработкой исходящих сообщений",
           LongDescription = "Дополнительные действия перед обработкой исходящих сообщений"
         };
-        message.TryWrite();
+        entry.TryWrite();
       }
     }
 
