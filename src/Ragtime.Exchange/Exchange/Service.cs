@@ -202,9 +202,9 @@ namespace Ragtime.Exchange
     {
       int ok = 0;
       // References are fetched up front and each message is loaded again just before processing.
-      foreach (var ref_ in GetMessages(direction))
+      foreach (var messageRef in GetMessages(direction))
       {
-        if (ProcessMessage(@is, Message.Get(ref_, true)))
+        if (ProcessMessage(@is, Message.Get(messageRef, true)))
           ok++;
       }
       return ok;
