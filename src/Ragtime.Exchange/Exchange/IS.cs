@@ -108,28 +108,28 @@ namespace Ragtime.Exchange
 			if(!_ISs.TryGetValue(@ref, out Info info))
 				return null;
 			
-			IS is1 = info.Get();
-			if(is1 == null)
+			IS @is = info.Get();
+			if(@is == null)
 			{
-				is1 = info.Create();
-				is1.Ref = @ref;
-				is1.SendOut = true;
-				is1.ProcessIn = true;
-				is1.Params = is1.GetParams().ToList();
+				@is = info.Create();
+				@is.Ref = @ref;
+				@is.SendOut = true;
+				@is.ProcessIn = true;
+				@is.Params = @is.GetParams().ToList();
 				
-				if(is1.HistoryLifetime == 0)
-					is1.HistoryLifetime = 14;
+				if(@is.HistoryLifetime == 0)
+					@is.HistoryLifetime = 14;
 				
-				is1.Write();
+				@is.Write();
 			}
 			
-			if(is1.Killed)
+			if(@is.Killed)
 			{
-				is1.Killed = false;
-				is1.Write();
+				@is.Killed = false;
+				@is.Write();
 			}
 			
-			return is1;
+			return @is;
 		}
 		
 		public static IEnumerable<Guid> GetRegistered()
@@ -142,10 +142,10 @@ namespace Ragtime.Exchange
 		[Ui]
 		public string CheckParams()
 		{
-			IS is1 = Get(Ref);
-			is1.Params = Params;
+			IS @is = Get(Ref);
+			@is.Params = Params;
 			
-			return is1.DoCheckParams();
+			return @is.DoCheckParams();
 		}
 		
 		[Ui]
@@ -191,15 +191,15 @@ namespace Ragtime.Exchange
 		[Ui]
 		public static ServiceCommand[] GetServiceCommands(Guid @ref)
 		{
-			IS is1 = Get(@ref);
-			return is1.GetServiceCommands();
+			IS @is = Get(@ref);
+			return @is.GetServiceCommands();
 		}
 		
 		[Ui]
 		public static void ExecuteServiceCommand(Guid @ref, string id)
 		{
-			IS is1 = Get(@ref);
-			is1.GetServiceCommands().FirstOrDefault(_ => _.Id == id)?.Execute(is1);
+			IS @is = Get(@ref);
+			@is.GetServiceCommands().FirstOrDefault(_ => _.Id == id)?.Execute(@is);
 		}
 		
 		// Переопределяемые методы
