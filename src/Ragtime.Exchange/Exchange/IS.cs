@@ -71,26 +71,26 @@ namespace Ragtime.Exchange
 			{
 				Dictionary<Guid, IS> writeMap = Records(true).ToDictionary(a => a.Ref);
 				
-				foreach(Guid a in _ISs.Keys)
+				foreach(Guid isRef in _ISs.Keys)
 				{
-					if(!writeMap.ContainsKey(a))
-						Get(a);
+					if(!writeMap.ContainsKey(isRef))
+						Get(isRef);
 				}
 				
-				foreach(IS a in writeMap.Values)
+				foreach(IS @is in writeMap.Values)
 				{
-					if(!_ISs.ContainsKey(a.Ref))
-						a.Kill();
+					if(!_ISs.ContainsKey(@is.Ref))
+						@is.Kill();
 					else
 					{
-						Dictionary<string, Param> p = a.Params.DistinctBy(_ => _.Name).ToDictionary(_ => _.Name);
+						Dictionary<string, Param> oldParams = @is.Params.DistinctBy(_ => _.Name).ToDictionary(_ => _.Name);
 						
-						List<Param> newParams = _ISs[a.Ref].Create().GetParams().ToList();
-						foreach(Param b in newParams)
-							b.Value = p.TryGetValue(b.Name)?.Value;
+						List<Param> newParams = _ISs[@is.Ref].Create().GetParams().ToList();
+						foreach(Param param in newParams)
+							param.Value = oldParams.TryGetValue(param.Name)?.Value;
 						
-						a.Params = newParams;
-						a.Write();
+						@is.Params = newParams;
+						@is.Write();
 					}
 				}
 			}
