@@ -167,19 +167,19 @@ namespace Ragtime.Exchange
 			
 			foreach(Guid @ref in refs)
 			{
-				Message a = Message.Get(@ref);
-				if(a.Status == MessageStatus.Failed)
+				Message message = Message.Get(@ref);
+				if(message.Status == MessageStatus.Failed)
 				{
-					a.Status = MessageStatus.Pending;
-					a.RetryCount = 0;
+					message.Status = MessageStatus.Pending;
+					message.RetryCount = 0;
 					
-					a.Write();
-					isRefs.Add(a.ISRef);
+					message.Write();
+					isRefs.Add(message.ISRef);
 				}
 			}
 			
-			foreach(Guid a in isRefs)
-				QueueProcessor.Run(a);
+			foreach(Guid isRef in isRefs)
+				QueueProcessor.Run(isRef);
 		}
 		
 		[Ui]
