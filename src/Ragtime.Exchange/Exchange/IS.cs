@@ -641,12 +641,12 @@ namespace Ragtime.Exchange
 		
 		public static IS TryGet(Guid @ref, bool withTableParts = false)
 		{
-			IS a = Records(true, true).Where(_ => _.Ref == @ref).FirstOrDefault();
+			IS record = Records(true, true).Where(_ => _.Ref == @ref).FirstOrDefault();
 			
-			if(a != null && withTableParts)
-				a.LoadTableParts();
+			if(record != null && withTableParts)
+				record.LoadTableParts();
 			
-			return a;
+			return record;
 		}
 		
 		public void Write()
