@@ -33,14 +33,14 @@ namespace Ragtime.Exchange
 			}
 			catch (Exception ex)
 			{
-				var l = new Log();
-				l.Op = Service.CLEAR;
-				l.TimeToLive = Log.Lifetime.Days;
-				l.TypeRef = IS.Metadata.Id;
-				l.Description = "Ошибка: " + ex.Message;
-				l.LongDescription = "При очистке возникла ошибка\n";
-				l.LongDescription += ex.ToString();
-				l.TryWrite();
+				var entry = new Log();
+				entry.Op = Service.CLEAR;
+				entry.TimeToLive = Log.Lifetime.Days;
+				entry.TypeRef = IS.Metadata.Id;
+				entry.Description = "Ошибка: " + ex.Message;
+				entry.LongDescription = "При очистке возникла ошибка\n";
+				entry.LongDescription += ex.ToString();
+				entry.TryWrite();
 			}
 
 			return true;
@@ -81,14 +81,14 @@ namespace Ragtime.Exchange
 
 			if (c > 0)
 			{
-				var l = new Log();
-				l.Op = Service.CLEAR;
-				l.TimeToLive = Log.Lifetime.Days;
-				l.TypeRef = IS.Metadata.Id;
-				l.ObjectRef = @is.Ref;
-				l.Description = $"Удалено {c} старых сообщений";
-				l.LongDescription = l.Description;
-				l.TryWrite();
+				var entry = new Log();
+				entry.Op = Service.CLEAR;
+				entry.TimeToLive = Log.Lifetime.Days;
+				entry.TypeRef = IS.Metadata.Id;
+				entry.ObjectRef = @is.Ref;
+				entry.Description = $"Удалено {c} старых сообщений";
+				entry.LongDescription = entry.Description;
+				entry.TryWrite();
 			}
 		}
 	}
