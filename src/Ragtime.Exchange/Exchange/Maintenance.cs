@@ -59,8 +59,8 @@ namespace Ragtime.Exchange
 				.Select(_ => new { Ref = _.Ref, Revivable = _.Revivable })
 				.ToArray();
 
-			var c = 0;
-			// Per-message failures are swallowed so one bad record does not stop the rest; c
+			var removed = 0;
+			// Per-message failures are swallowed so one bad record does not stop the rest; removed
 			// counts only messages actually removed or killed.
 			foreach (var r in records)
 			{
@@ -72,21 +72,21 @@ namespace Ragtime.Exchange
 					else
 						Message.Get(r.Ref, false).Kill();
 
-					c++;
+					removed++;
 				}
 				catch
 				{
 				}
 			}
 
-			if (c > 0)
+			if (removed > 0)
 			{
 				var entry = new Log();
 				entry.Op = Service.CLEAR;
 				entry.TimeToLive = Log.Lifetime.Days;
 				entry.TypeRef = IS.Metadata.Id;
 				entry.ObjectRef = @is.Ref;
-				entry.Description = $"Удалено {c} старых сообщений";
+				entry.Description = $"Удалено {removed} старых сообщений";
 				entry.LongDescription = entry.Description;
 				entry.TryWrite();
 			}
