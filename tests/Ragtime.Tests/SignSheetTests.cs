@@ -79,36 +79,36 @@ namespace Ragtime.Tests
 			}
 		}
 
-		readonly Fixture _F;
-		public SignSheetTests(Fixture fixture) => _F = fixture;
+		readonly Fixture _Fixture;
+		public SignSheetTests(Fixture fixture) => _Fixture = fixture;
 
 		/// <summary>A way bill brought to PriceChecked.</summary>
 		string WayBill()
 		{
-			var bill = (string)_F.Write(WayBillType, new { })["Ref"];
+			var bill = (string)_Fixture.Write(WayBillType, new { })["Ref"];
 			foreach (var name in new[] { "CheckMat", "CheckPrice" })
 				Transition(WayBillType, bill, name);
 			return bill;
 		}
 
-		void Transition(Guid typeId, string @ref, string name) => _F.Program.Call("Ragtime.RefObject", "ExecuteTransition", new { typeId, @ref, name }, _F.Admin);
+		void Transition(Guid typeId, string @ref, string name) => _Fixture.Program.Call("Ragtime.RefObject", "ExecuteTransition", new { typeId, @ref, name }, _Fixture.Admin);
 
-		int State(Guid typeId, string @ref) => (int)_F.Program.Call("Ragtime.RefObject", "Get", new { typeId, @ref }, _F.Admin)["_State"];
+		int State(Guid typeId, string @ref) => (int)_Fixture.Program.Call("Ragtime.RefObject", "Get", new { typeId, @ref }, _Fixture.Admin)["_State"];
 
-		void Act(string method, string sheet, int signer) => _F.Program.Call(Sheet, method, new { sheetRef = sheet, notes = method }, _F.Users[signer]);
+		void Act(string method, string sheet, int signer) => _Fixture.Program.Call(Sheet, method, new { sheetRef = sheet, notes = method }, _Fixture.Users[signer]);
 
-		void Mailed(int signer) => Assert.Matches("(?m)^To:.*signer" + signer + "@localhost", _F.Smtp.Next());
+		void Mailed(int signer) => Assert.Matches("(?m)^To:.*signer" + signer + "@localhost", _Fixture.Smtp.Next());
 
 		/// <summary>A started sheet for the bill's Sign transition with the nodes (action, signer); the first awaited signer is mailed.</summary>
 		string Start(string bill, params (int Action, int Signer)[] nodes) => Start(bill, DateTime.Today.AddDays(3), nodes);
 
 		string Start(string bill, DateTime? plan, params (int Action, int Signer)[] nodes)
 		{
-			var sheet = (string)_F.Write(SheetType, new
+			var sheet = (string)_Fixture.Write(SheetType, new
 			{
 				DocDate = DateTime.Today, DocumentTypeId = WayBillType, DocumentTypeCaption = "Накладная", TransitionName = "Sign", TransitionCaption = "Подписать", DocumentRef = bill,
 				DatePreControlPlan = plan, DateEndorsementPlan = plan, DateApprovalPlan = plan,
-				Nodes = nodes.Select(n => new { Action = n.Action, RoleRef = _F.Role, ParticipantRef = _F.Participants[n.Signer] }).ToArray()
+				Nodes = nodes.Select(n => new { Action = n.Action, RoleRef = _Fixture.Role, ParticipantRef = _Fixture.Participants[n.Signer] }).ToArray()
 			})["Ref"];
 			Transition(SheetType, sheet, "Start");
 			Assert.Equal(1, State(SheetType, sheet)); // InProcess
@@ -121,7 +121,7 @@ namespace Ragtime.Tests
 		{
 			var bill = WayBill();
 			var sheet = Start(bill, (Approve, 0), (Approve, 1));
-			Assert.Equal(1, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
+			Assert.Equal(1, (int)_Fixture.Program.Call(Sheet, "GetMyCount", null, _Fixture.Users[0]));
 			Act("Approve", sheet, 0);
 			Mailed(1);
 			Assert.Contains("не ожидает утверждения", Assert.Throws<InvalidOperationException>(() => Act("Approve", sheet, 0)).Message); // not twice
@@ -138,8 +138,8 @@ namespace Ragtime.Tests
 			Act("Reject", sheet, 0);
 			Assert.Equal(3, State(SheetType, sheet)); // Rejected
 			Assert.Equal(0, State(WayBillType, bill)); // Draft
-			Assert.True((bool)_F.Program.Call(Sheet, "DocExists", new { documentTypeId = WayBillType, documentRef = bill }, _F.Users[0]));
-			Assert.False((bool)_F.Program.Call(Sheet, "DocExists", new { documentTypeId = WayBillType, documentRef = Guid.NewGuid() }, _F.Users[0]));
+			Assert.True((bool)_Fixture.Program.Call(Sheet, "DocExists", new { documentTypeId = WayBillType, documentRef = bill }, _Fixture.Users[0]));
+			Assert.False((bool)_Fixture.Program.Call(Sheet, "DocExists", new { documentTypeId = WayBillType, documentRef = Guid.NewGuid() }, _Fixture.Users[0]));
 		}
 
 		[Fact]
@@ -166,16 +166,16 @@ namespace Ragtime.Tests
 			Transition(SheetType, sheet, "Revoke");
 			Assert.Equal(0, State(SheetType, sheet)); // Draft
 			Assert.Equal(10, State(WayBillType, bill)); // MatChecked
-			Assert.Equal(0, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[0]));
+			Assert.Equal(0, (int)_Fixture.Program.Call(Sheet, "GetMyCount", null, _Fixture.Users[0]));
 		}
 
 		[Fact]
 		public void TheGatheringAndItsRowsShowInTheirGeneratedTables()
 		{
-			JToken Rows(string id) => _F.Program.Call("Ragtime.SignSheet.SignGathering", "GetTableData_" + id, new { args = new { startRow = 0, endRow = 100 } }, _F.Admin)["rowData"];
+			JToken Rows(string id) => _Fixture.Program.Call("Ragtime.SignSheet.SignGathering", "GetTableData_" + id, new { args = new { startRow = 0, endRow = 100 } }, _Fixture.Admin)["rowData"];
 			Assert.Equal("Sign", (string)Rows("f4aa85ff384a4338b0a5fcb3b17a06e9").Single()["Code"]);
 			Assert.Equal("Директор", (string)Rows("3098f7af5414c33bbf6bc3aed6bdb2a7").Single()["RolePresentation"]);
-			Assert.Throws<InvalidOperationException>(() => _F.Program.Call("Ragtime.SignSheet.SignGathering", "GetRowCount_f4aa85ff384a4338b0a5fcb3b17a06e9", new { args = new { } }, _F.Users[0]));
+			Assert.Throws<InvalidOperationException>(() => _Fixture.Program.Call("Ragtime.SignSheet.SignGathering", "GetRowCount_f4aa85ff384a4338b0a5fcb3b17a06e9", new { args = new { } }, _Fixture.Users[0]));
 		}
 
 		[Fact]
@@ -189,9 +189,9 @@ namespace Ragtime.Tests
 		public void ASignerWithoutTheDelegationRightDelegatesOnlyHisOwnSteps()
 		{
 			var sheet = Start(WayBill(), (Approve, 0));
-			object Delegation(int from, int to) => new { sheetRef = sheet, roleRef = _F.Role, participantRef = _F.Participants[to], position = "Зам.", oldParticipantRef = _F.Participants[from] };
-			Assert.Contains("Недостаточно прав", Assert.Throws<InvalidOperationException>(() => _F.Program.Call(Sheet, "DelegatedParticipant", Delegation(0, 1), _F.Users[1])).Message);
-			_F.Program.Call(Sheet, "DelegatedParticipant", Delegation(0, 1), _F.Users[0]);
+			object Delegation(int from, int to) => new { sheetRef = sheet, roleRef = _Fixture.Role, participantRef = _Fixture.Participants[to], position = "Зам.", oldParticipantRef = _Fixture.Participants[from] };
+			Assert.Contains("Недостаточно прав", Assert.Throws<InvalidOperationException>(() => _Fixture.Program.Call(Sheet, "DelegatedParticipant", Delegation(0, 1), _Fixture.Users[1])).Message);
+			_Fixture.Program.Call(Sheet, "DelegatedParticipant", Delegation(0, 1), _Fixture.Users[0]);
 			Mailed(1);
 			Transition(SheetType, sheet, "Revoke");
 		}
@@ -201,11 +201,11 @@ namespace Ragtime.Tests
 		{
 			var bill = WayBill();
 			var sheet = Start(bill, (Approve, 0), (Approve, 1));
-			_F.Program.Call(Sheet, "DelegatedParticipant", new { sheetRef = sheet, roleRef = _F.Role, participantRef = _F.Participants[0], position = "Зам.", oldParticipantRef = _F.Participants[1] }, _F.Admin);
+			_Fixture.Program.Call(Sheet, "DelegatedParticipant", new { sheetRef = sheet, roleRef = _Fixture.Role, participantRef = _Fixture.Participants[0], position = "Зам.", oldParticipantRef = _Fixture.Participants[1] }, _Fixture.Admin);
 			Mailed(0);
 			Act("Approve", sheet, 0);
 			Mailed(0); // the delegate, not signer1 whose step is delegated
-			Assert.Equal(0, (int)_F.Program.Call(Sheet, "GetMyCount", null, _F.Users[1]));
+			Assert.Equal(0, (int)_Fixture.Program.Call(Sheet, "GetMyCount", null, _Fixture.Users[1]));
 			Act("Approve", sheet, 0);
 			Assert.Equal(20, State(WayBillType, bill)); // Signed
 		}
@@ -213,16 +213,16 @@ namespace Ragtime.Tests
 		[Fact]
 		public void ADelegateGetsTheMailAndApprovesInsteadOfTheSigner()
 		{
-			Assert.True((bool)_F.Program.Call(Sheet, "CheckDelegationPermissions", null, _F.Admin));
-			Assert.False((bool)_F.Program.Call(Sheet, "CheckDelegationPermissions", null, _F.Users[0]));
+			Assert.True((bool)_Fixture.Program.Call(Sheet, "CheckDelegationPermissions", null, _Fixture.Admin));
+			Assert.False((bool)_Fixture.Program.Call(Sheet, "CheckDelegationPermissions", null, _Fixture.Users[0]));
 			var bill = WayBill();
 			var sheet = Start(bill, (Approve, 0));
-			_F.Program.Call(Sheet, "ResendLetterToParticipant", new { sheetRef = sheet, participantRef = _F.Participants[0] }, _F.Admin);
+			_Fixture.Program.Call(Sheet, "ResendLetterToParticipant", new { sheetRef = sheet, participantRef = _Fixture.Participants[0] }, _Fixture.Admin);
 			Mailed(0);
-			_F.Program.Call(Sheet, "DelegatedParticipant", new { sheetRef = sheet, roleRef = _F.Role, participantRef = _F.Participants[1], position = "Зам.", oldParticipantRef = _F.Participants[0] }, _F.Admin);
+			_Fixture.Program.Call(Sheet, "DelegatedParticipant", new { sheetRef = sheet, roleRef = _Fixture.Role, participantRef = _Fixture.Participants[1], position = "Зам.", oldParticipantRef = _Fixture.Participants[0] }, _Fixture.Admin);
 			Mailed(1);
 			Assert.Throws<InvalidOperationException>(() => Act("Approve", sheet, 0));
-			Assert.Equal(_F.Participants[1], (string)_F.Program.Call(Sheet, "GetParticipantNode", new { sheetRef = sheet }, _F.Users[1])["ParticipantRef"]);
+			Assert.Equal(_Fixture.Participants[1], (string)_Fixture.Program.Call(Sheet, "GetParticipantNode", new { sheetRef = sheet }, _Fixture.Users[1])["ParticipantRef"]);
 			Act("Approve", sheet, 1);
 			Assert.Equal(20, State(WayBillType, bill)); // Signed
 		}
@@ -230,9 +230,9 @@ namespace Ragtime.Tests
 		[Fact]
 		public void ACopiedSheetGetsANumberOfItsOwn()
 		{
-			var source = _F.Write(SheetType, new { DocDate = DateTime.Today, DocumentTypeId = WayBillType, DocumentTypeCaption = "Накладная", TransitionName = "Sign", TransitionCaption = "Подписать", DocumentRef = WayBill() });
-			var copy = _F.Program.Call("Ragtime.RefObject", "Create", new { typeId = SheetType, sourceRef = (string)source["Ref"] }, _F.Admin);
-			var written = _F.Write(SheetType, copy);
+			var source = _Fixture.Write(SheetType, new { DocDate = DateTime.Today, DocumentTypeId = WayBillType, DocumentTypeCaption = "Накладная", TransitionName = "Sign", TransitionCaption = "Подписать", DocumentRef = WayBill() });
+			var copy = _Fixture.Program.Call("Ragtime.RefObject", "Create", new { typeId = SheetType, sourceRef = (string)source["Ref"] }, _Fixture.Admin);
+			var written = _Fixture.Write(SheetType, copy);
 			Assert.NotEqual((string)source["DocNo"], (string)written["DocNo"]);
 		}
 	}
