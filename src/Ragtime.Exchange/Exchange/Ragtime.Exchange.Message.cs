@@ -764,16 +764,16 @@ namespace Ragtime.Exchange
 
         public static Ragtime.Exchange.Message.RuleSet GetRuleSet(object _entity)
         {
-            var entity_ = _entity as Message;
+            var entity = _entity as Message;
             var result = new Ragtime.Exchange.Message.RuleSet();
-            if (entity_ != null)
+            if (entity != null)
             {
-                foreach (var trait in entity_.ΞTraits.GetActive(entity_))
+                foreach (var trait in entity.ΞTraits.GetActive(entity))
                     result.Traits[trait.TypeId] = trait.GetRuleSet();
             }
             result.TurnRecommendedIntoRequired();
-            entity_?.DoGetRuleSet(result);
-            if (entity_?.Killed == true) result.ReadOnly();
+            entity?.DoGetRuleSet(result);
+            if (entity?.Killed == true) result.ReadOnly();
             return result;
         }
 
