@@ -287,6 +287,8 @@ namespace Ragtime.Dev
       using(WriteBlock($"private bool Compare{GetName(table)}({table.FullName} a, {table.FullName} b)", " {", "}"))
       {
         WriteLine($"var result = false;");
+        // A null record (no stored old one) differs as a whole from a non-null one.
+        WriteLine($"if(a == null || b == null) return _Result.Set({table.FullName}.Metadata, a != b);");
         // Only stored fields are compared; every comparison is still run and ORed so all changed
         // fields are recorded.
         foreach(var field in table.Fields.Where(b => b.IsStored))
