@@ -17,6 +17,7 @@ namespace Ragtime.Tests
 		const string OperationType = "c2ca2567-fd33-4b8d-996c-459e71f01fba";
 		const string DocumentType = "cc3f89d8-40ee-4a43-b2e6-6c35296334a6";
 		const string DocActionType = "fae86d91-e82c-4ee7-acdd-f78c006f02cb";
+		const string FlowType = "26236846-f738-4def-9182-43cdc570c53b";
 		const string Process = "Ragtime.BusinessAnalisys.BusinessProcess";
 		const string Operation = "Ragtime.BusinessAnalisys.Operation";
 		const string Empty = "00000000-0000-0000-0000-000000000000";
@@ -263,6 +264,16 @@ namespace Ragtime.Tests
 			var project = Call("Ragtime.RefObject", "ExecuteTransition", new { typeId = ProcessType, @ref = process, name = "MakeDraftProject" });
 			Assert.Equal(1, (int)project["_State"]);
 			Assert.True(NameReadOnly());
+		}
+
+		[Fact]
+		public void ElementsWithoutOperationGetRuleSetsAndPassValidation()
+		{
+			// A new flow, event, role and organisational unit name no operation yet; the operation is not required.
+			foreach (var typeId in new[] { FlowType, "c577ce9d-f961-4403-9086-b09ef6889fbd", "a1b1973d-0a4f-4413-bf70-807ede1ab144", "7e4fbf34-b198-4948-8113-85ff0135091f" })
+				Assert.False((bool)CallThis("Ragtime.RefObject", "GetRuleSet", new { Id = "New" }, new { typeId })["result"]["Id"]["readOnly"]);
+
+			Assert.NotEqual(Empty, (string)Write(FlowType, new { Id = "New" })["Ref"]);
 		}
 
 		[Fact]

@@ -1076,8 +1076,8 @@ namespace Ragtime.BusinessAnalisys
 		/// </metadata>
 		private void DoGetRuleSet(RuleSet ruleSet)
 		{
-			BusinessProcess process = this.Operation.Process;
-			if( process.State() != BusinessProcessState.Draft )
+			BusinessProcess process = this.Operation?.Process;
+			if( process != null && process.State() != BusinessProcessState.Draft )
 				ruleSet.ForEach(a => a.ReadOnly = true);
 		}
 		#endregion

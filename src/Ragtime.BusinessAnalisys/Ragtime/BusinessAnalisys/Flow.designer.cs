@@ -508,8 +508,8 @@ namespace Ragtime.BusinessAnalisys
 
     private void DoGetRuleSet(RuleSet ruleSet)
     {
-      var process = Operation.Process;
-      if (process.State() != BusinessProcessState.Draft)
+      var process = Operation?.Process;
+      if (process != null && process.State() != BusinessProcessState.Draft)
         ruleSet.ForEach(_ => _.ReadOnly = true);
     }
 

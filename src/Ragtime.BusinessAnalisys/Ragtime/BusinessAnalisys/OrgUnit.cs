@@ -269,8 +269,8 @@ namespace Ragtime.BusinessAnalisys
 		}
 		private void DoGetRuleSet(Ragtime.BusinessAnalisys.OrgUnit.RuleSet ruleSet)
 		{
-			BusinessProcess process = Operation.Process;
-			if(process.State() != BusinessProcessState.Draft) ruleSet.ForEach(a => a.ReadOnly = true);
+			BusinessProcess process = Operation?.Process;
+			if(process != null && process.State() != BusinessProcessState.Draft) ruleSet.ForEach(a => a.ReadOnly = true);
 		}
 		
 		[Ragtime.DataService.ServiceAttribute("Ragtime.BusinessAnalisys.OrgUnit")]

@@ -881,9 +881,9 @@ namespace Ragtime.BusinessAnalisys
 		/// <GENERATED/>
 		private void DoGetRuleSet(RuleSet ruleSet)
 		{
-			BusinessProcess business = Operation.Process;
+			BusinessProcess business = Operation?.Process;
 
-			if (business.State() != BusinessProcessState.Draft)	
+			if (business != null && business.State() != BusinessProcessState.Draft)	
 				ruleSet.ForEach(a => a.ReadOnly = true);
 		}
 		public static RuleSet GetRuleSet (object _entity)
