@@ -109,6 +109,35 @@ namespace Ragtime.Tests
 			}
 		}
 
+		// An order with editions, a table part and a state model that goes back to Draft.
+		static readonly Lazy<string> Order = new Lazy<string>(() =>
+		{
+			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".metadata");
+			File.WriteAllText(file, "<RefObject Id=\"6d1f2b3a-7c4e-4a59-8b21-0e3f5a6c7d82\" Namespace=\"Catalog\" Name=\"Order\">" +
+				"<TrackHistory>true</TrackHistory><UseEditions>true</UseEditions><TablePart Name=\"Line\" NamePlural=\"Lines\"><Field Name=\"Quantity\" Type=\"decimal\" /></TablePart>" +
+				"<StateModel><State Name=\"Draft\" Value=\"0\" /><State Name=\"Sent\" Value=\"10\" />" +
+				"<Transition Name=\"Send\" From=\"Draft\" To=\"Sent\" /><Transition Name=\"Recall\" From=\"Sent\" To=\"Draft\" /></StateModel></RefObject>");
+			try
+			{
+				return DevHost.Host.Generate(file).Backend;
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		});
+
+		static T Node<T>(Func<T, bool> match) where T : SyntaxNode =>
+			Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(Order.Value).GetRoot().DescendantNodes().OfType<T>().Single(match);
+
+		[Fact]
+		public void LoadedTablePartRowsAreLinkedToTheOwner()
+		{
+			// The loaded rows are in the list when it is linked, so each gets the order as its Owner.
+			var load = Node<Microsoft.CodeAnalysis.CSharp.Syntax.MethodDeclarationSyntax>(b => b.Identifier.Text == "LoadLines").ToString();
+			Assert.True(load.IndexOf("ΞLines = result;") < load.IndexOf("LinkLines(false);"), load);
+		}
+
 		[Fact]
 		public void UnknownRootElementIsRefused()
 		{

@@ -192,8 +192,8 @@ namespace Ragtime.Dev.TablePart {
                 result = {Entity.Name}.Records(this.Ref).ToList();
               }}
             }}
-            Link{namePlural}(false);
             {fieldName} = result;
+            Link{namePlural}(false);
           }}
         ");
       }
