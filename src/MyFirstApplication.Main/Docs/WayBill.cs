@@ -1419,9 +1419,9 @@ namespace Docs
                     }
                 }
 
-                LinkMatLines(false);
-
                 δMatLines = result;
+
+                LinkMatLines(false);
             }
         }
 

@@ -1524,9 +1524,9 @@ namespace Ragtime.Exchange
 					}
 				}
 				
-				LinkParams(false);
-				
 				ΞParams = loaded;
+				
+				LinkParams(false);
 			}
 		}
 		

@@ -1196,8 +1196,8 @@ namespace Ragtime.SignSheet
                         items = Node.Records(Ref).ToList();
                     }
                 }
-                LinkNodes(false);
                 ΞNodes = items;
+                LinkNodes(false);
             }
         }
         public void LinkNodes(bool finalize)

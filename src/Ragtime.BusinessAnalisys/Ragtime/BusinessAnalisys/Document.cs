@@ -850,8 +850,8 @@ namespace Ragtime.BusinessAnalisys
         else
           using (Data.Database.UseMarsClone())
             items = Document.StateModelState.Records(this.Ref).ToList();
-        LinkStateModelStates(false);
         ΞStateModelStates = items;
+        LinkStateModelStates(false);
       }
     }
 
@@ -884,8 +884,8 @@ namespace Ragtime.BusinessAnalisys
         else
           using (Data.Database.UseMarsClone())
             items = Document.StateModelTransition.Records(this.Ref).ToList();
-        LinkStateModelTransitions(false);
         ΞStateModelTransitions = items;
+        LinkStateModelTransitions(false);
       }
     }
 
