@@ -139,6 +139,14 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void EveryTransitionBackToDraftEntersTheDraft()
+		{
+			// Not only built-in transitions: a user transition back to Draft enters it as well.
+			var enter = Node<Microsoft.CodeAnalysis.CSharp.Syntax.IfStatementSyntax>(b => b.Condition.ToString() == "!state.Draft && newState.Draft");
+			Assert.DoesNotContain(enter.Ancestors().OfType<Microsoft.CodeAnalysis.CSharp.Syntax.IfStatementSyntax>(), b => b.Condition.ToString() == "builtInTransition != null");
+		}
+
+		[Fact]
 		public void UnknownRootElementIsRefused()
 		{
 			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".metadata");

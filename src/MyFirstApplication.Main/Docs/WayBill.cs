@@ -1782,13 +1782,13 @@ namespace Docs
                         case "SignedToPriceChecked":
                         break;
                     }
+                }
 
-                    // Returning from a non-draft state to a draft state opens a draft only after
-                    // the record is written.
-                    if (!state.Draft && newState.Draft)
-                    {
-                        global::Ragtime.RefObject.Edition.CodeHelper.EnterDraft(this, false);
-                    }
+                // Returning from a non-draft state to a draft state opens a draft only after
+                // the record is written.
+                if (!state.Draft && newState.Draft)
+                {
+                    global::Ragtime.RefObject.Edition.CodeHelper.EnterDraft(this, false);
                 }
                 if (!result.Success) throw new TransitionFailedException(result.ErrorMessage, transition);
                 OnTransition.Delegate?.Invoke(this, transition);

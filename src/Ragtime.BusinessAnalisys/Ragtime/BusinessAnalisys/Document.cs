@@ -1073,10 +1073,10 @@ namespace Ragtime.BusinessAnalisys
         Write();
         if (builtIn != null)
         {
-          if (!stateBefore.Draft && stateAfter.Draft)
-          {
-            RefObject.Edition.CodeHelper.EnterDraft<Document>(this, false);
-          }
+        }
+        if (!stateBefore.Draft && stateAfter.Draft)
+        {
+          RefObject.Edition.CodeHelper.EnterDraft<Document>(this, false);
         }
         if (!result.Success)
           throw new Ragtime.StateModel.TransitionFailedException(result.ErrorMessage, transition);

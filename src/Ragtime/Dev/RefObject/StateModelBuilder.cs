@@ -129,6 +129,7 @@ namespace Ragtime.Dev.RefObject {
             switch(builtInTransition.Name) {{
               {LINES(_.Metadata.StateModel.Transitions, transition => $"case `{transition.Name}`: DoAfter{transition.Name}Transition(comment, result); break;")}
             }}
+            }}
             {IF(_.Metadata.UseEditions, () => $@"
               if(!state.Draft && newState.Draft) {{
                 DoBeforeEnterDraft();
@@ -136,7 +137,6 @@ namespace Ragtime.Dev.RefObject {
                 DoAfterEnterDraft();
               }}
             ")}
-            }}
             if(!result.Success) 
               throw new Ragtime.StateModel.TransitionFailedException(result.ErrorMessage, transition);
             OnTransition.Delegate?.Invoke(this, transition);
