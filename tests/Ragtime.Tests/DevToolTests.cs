@@ -147,6 +147,18 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void TablesOfAnObjectAreItsMetadata()
+		{
+			var order = Ragtime.Metadata.Factory.LoadFromXml<Ragtime.Metadata.RefObject>(XElement.Parse(
+				"<RefObject Id=\"6d1f2b3a-7c4e-4a59-8b21-0e3f5a6c7d83\" Namespace=\"Catalog\" Name=\"Order\"><TablePart Name=\"Line\" /></RefObject>"));
+
+			var tables = Ragtime.Dev.TableLike.CodeAnalyzer.GetTables(order.FullName, order.Id, order).Select(b => b.entity).ToArray();
+			Assert.Equal(2, tables.Length);
+			Assert.Same(order, tables[0]);
+			Assert.Same(order.TableParts.Get("Line"), tables[1]);
+		}
+
+		[Fact]
 		public void UnknownRootElementIsRefused()
 		{
 			var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".metadata");

@@ -13,8 +13,7 @@ namespace Ragtime.Dev.TableLike
         /// </summary>
         public static IEnumerable<(string typeName, Guid id, object entity)> GetTables(string typeName, Guid id, ITableLike entity)
         {
-            // The tuple's entity slot holds the Fields collection, not the entity itself.
-            yield return (typeName, id, entity.Fields);
+            yield return (typeName, id, entity);
             foreach (var item in entity.Children)
                 foreach (var r in GetTables(typeName + "+" + item.Name, item.Id, item))
                     yield return r;
