@@ -1320,10 +1320,10 @@ namespace Ragtime.BusinessAnalisys
                             break;
                         default: break;
                     }
-                    if( !state.Draft && transitionState.Draft ) // Если мы выходим из непроекта в проект
-                    {
-                        Ragtime.RefObject.Edition.CodeHelper.EnterDraft( this, false );
-                    }
+                }
+                if( !state.Draft && transitionState.Draft ) // Если мы выходим из непроекта в проект
+                {
+                    Ragtime.RefObject.Edition.CodeHelper.EnterDraft( this, false );
                 }
                 if( !result.Success ) throw new TransitionFailedException( result.ErrorMessage, transition ); 
                 OnTransition.Delegate?.Invoke( this, transition );

@@ -2354,11 +2354,11 @@ public class Page : IRefObject, IReferencable, global::Ragtime.Security.IAny, IH
 					case "BackToActive":
 						break;
 				}
-				if (!stateInstance.Draft && toState.Draft)
-				{
-					Ragtime.RefObject.Edition.CodeHelper.EnterDraft(this, false);
-					DoAfterEnterDraft();
-				}
+			}
+			if (!stateInstance.Draft && toState.Draft)
+			{
+				Ragtime.RefObject.Edition.CodeHelper.EnterDraft(this, false);
+				DoAfterEnterDraft();
 			}
 			if (!transitionResult.Success)
 				throw new TransitionFailedException(transitionResult.ErrorMessage!, transition);
