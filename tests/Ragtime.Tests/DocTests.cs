@@ -249,6 +249,26 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void FetchedPageIsWrittenToTheLog()
+		{
+			Call("Ragtime.Doc", "fetchPage", new { id = "handbook.tides" });
+
+			// The record is written after the answer.
+			using (var db = new Npgsql.NpgsqlConnection($"Host=127.0.0.1;Database={DocProgram.Database};Username=ragtime;Password=ragtime"))
+			using (var command = new Npgsql.NpgsqlCommand("select count(*) from \"Ragtime_Log\" where \"Op\" = $1 and \"TypePresentation\" like $2", db))
+			{
+				db.Open();
+				command.Parameters.Add(new Npgsql.NpgsqlParameter { Value = Doc.Log.OpPageFetchedSuccess });
+				command.Parameters.Add(new Npgsql.NpgsqlParameter { Value = "PageId: handbook.tides;%" });
+				for (var i = 0; (long)command.ExecuteScalar() == 0; i++)
+				{
+					Assert.True(i < 50, "no log record of the fetched page");
+					System.Threading.Thread.Sleep(100);
+				}
+			}
+		}
+
+		[Fact]
 		public void BookDeniedToTheUsersRoleGivesTheNoticeUntilTheUserIsGranted()
 		{
 			var suffix = Guid.NewGuid().ToString("N");
