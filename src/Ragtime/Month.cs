@@ -8,7 +8,7 @@ namespace Ragtime
 	/// Месяцы года
 	/// </summary>
 	[GeneratedCode("Ragtime", "0")]
-	[MetadataAttribute(@"H4sIAAAAAAAACnWTTUsCQRzGv8owd983U9hVFnWhQIMk7+M66cK+yDojeVODTlEdOnSwIOieGR5SzK8w80n6Co0r6Lru3mYYfs/z/F/mb7mWizeWCfrY7RmOrcBUPAkBtnWnZdhtBVJyHcvBYkGu2NQCZy0F5tOSqqXyyVguW8rEpHJFFSdNiklaOq2q4q1U0SCoIQv3ukjHCrxEbWJYGIK63sEWauycILgy4iXUJd6VTdicj/gjv4MFeYMXqo5NOnLCO8t1rFPXIANQNnqoaWKRhLhUqCa22arYamLX81XgObIpcgcQ7NU/2YrN2JQP+T0EDWRS7CUIozXcdIP4B5uzGR+yKVv6BNLhAlXk8lHHj0885/EOzISDatc1TD/3xNbCdH5gKkWZDgKO7GfHnET0idrYD73wB7byWWWjMHMQxPwJTyOqo23aI4flzdg3vxVj37cmFw7XcZd4dz//Llqz4mP+yL4OBpsP17jQiRNQeGOLED4l/kCYQM3pH2V4Zb/HfMRmlbF+xD+LGhZiWAGF7WolNhKFf7XBhSemAwAA", true)]
+	[MetadataAttribute(@"H4sIAAAAAAAACnWSTUsCQRzGv8owd983U9hVFnWhQIMk7+M66cK+yDojeTODTpEdOnSwIOieGR5SzK8w80n6Co0r6Lru3ubP8Hue5//yt1zLxRvLBH3s9gzHVmAqnoQA27rTMuy2Aim5juVgsSBXbGqBs5YC82lJ1VL5ZCyXLWViUrmiipcmxSQtnVZV8VeqaBDUkIV7XaRjBV6iNjEsDEFd72ALNXZOEFwZ8RLqEq9kEzbnt3zM72FB3uCFqmOTjpzw3nId69Q1yACUjR5qmlgkIS4Vqolttiq2mtj1fBV4jmyK3AEEe/VPtmIzNuVD/gBBA5kUewnCaA033SD+weZsxodsypY+gXS4QBW5esdPTzzj0Y7LhHNq1zVMP/fE1sJzfuApRXkOAo7sZ8ecRIyJ2tgPvfBHtvJZZaMwcxDE/AlPI7qjbdojh+3N2De/E1vfjyYXDtdxl3i1n38Xo1nxER+zr4O95sM1LnTiBBTe2CKETyXDBWpO/yjDK/s95iMOq4z1I/5Z9LAQywoobC8rsZEo/APUaAvApQMAAA==", true)]
 	[MetadataLocation("Ragtime", "Ragtime.Month", "Ragtime.Month", @"C:\Work\Ragtime\Ragtime.PG\Main\Ragtime\Src\Types\Month.metadata")]
 	[MetadataItem(typeof(Month), "924af190-86c3-4dea-86f4-4f22aa4afcef", "")]
 	public enum Month
@@ -24,7 +24,7 @@ namespace Ragtime
 		/// <summary>
 		/// Март
 		/// </summary>
-		Marсh = 3,
+		March = 3,
 		/// <summary>
 		/// Апрель
 		/// </summary>

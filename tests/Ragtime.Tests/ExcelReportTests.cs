@@ -41,5 +41,14 @@ namespace Ragtime.Tests
 			}
 			File.Delete(fileName);
 		}
+
+		[Fact]
+		public void MonthMetadataAndEnumNameMarchInLatinLetters()
+		{
+			var month = (Metadata.Enum)Metadata.Cataloque.Initialize(typeof(Month));
+
+			Assert.Equal("March", month.Members.Single(m => m.Value == 3).Name);
+			Assert.Equal((Month)3, System.Enum.Parse<Month>("March"));
+		}
 	}
 }
