@@ -62,10 +62,8 @@ namespace Ragtime.Reports.FastReport.DataService
 			}
 			else
 			{
-				// NeedRefresh is read before the click handler runs, so a refresh that only the
-				// handler requests does not mark the click as modified.
-				modified = Report.NeedRefresh;
 				item.OnClick (null);
+				modified = Report.NeedRefresh;
 			}
 
 			if (modified)
