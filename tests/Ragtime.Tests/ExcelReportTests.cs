@@ -43,6 +43,22 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void CellStyleKeepsTheCellStyleFormatItRefersTo()
+		{
+			var fileName = Path.Combine(Path.GetTempPath(), "styles-" + System.Guid.NewGuid() + ".xlsx");
+			using (var package = Ragtime.Excel.Package.Create(fileName))
+			{
+				package.Stylesheet.AddCellStyleFormat(new CellFormat { NumberFormatId = 14, FontId = 0, FillId = 0, BorderId = 0 });
+				var format = package.Stylesheet.AddCellStyleFormat(new CellFormat { NumberFormatId = 10, FontId = 0, FillId = 0, BorderId = 0 });
+				Assert.Equal(1U, package.Stylesheet.AddCellStyle(new CellStyle { Name = "Percent", FormatId = format }));
+			}
+
+			using (var document = SpreadsheetDocument.Open(fileName, false))
+				Assert.Equal(2U, document.WorkbookPart.WorkbookStylesPart.Stylesheet.CellStyles.Elements<CellStyle>().Single(a => a.Name == "Percent").FormatId.Value);
+			File.Delete(fileName);
+		}
+
+		[Fact]
 		public void MonthMetadataAndEnumNameMarchInLatinLetters()
 		{
 			var month = (Metadata.Enum)Metadata.Cataloque.Initialize(typeof(Month));

@@ -150,10 +150,7 @@ namespace Ragtime.Excel
 		uint _NextCellStyleId = 0;
 		public uint AddCellStyle(CellStyle s)
 		{
-			s.FormatId = 0U;
-			var r = GetOrAdd(_Stylesheet.CellStyles, s, _ => _NextCellStyleId++);
-			s.FormatId = r;
-			return r;
+			return GetOrAdd(_Stylesheet.CellStyles, s, _ => _NextCellStyleId++);
 		}
 
 		internal void Save()
