@@ -97,6 +97,25 @@ namespace Ragtime.Tests
 		}
 
 		[Fact]
+		public void AdminOfANewDatabaseGetsThePasswordOfTheSetting()
+		{
+			var database = "ragtime_admin_" + Environment.ProcessId;
+			ProgramFixture.NewDatabase(database);
+			try
+			{
+				using (var program = new TestProgram("--ragtime:data:Db:Main:Database=" + database, "--ragtime:host:Id=" + database, "--ragtime:security:AdminPassword=tide"))
+				{
+					Assert.False(string.IsNullOrEmpty(Login(WaitForDatabase(program), Admin, "tide")));
+					Assert.Equal("Неверное имя пользователя или пароль", Refused(() => Login(program, Admin, "")));
+				}
+			}
+			finally
+			{
+				ProgramFixture.NewDatabase(database, drop: true);
+			}
+		}
+
+		[Fact]
 		public void ChangedPasswordWorksAtNextLoginAndOnlyTheOwnerOrSecurityMayChangeIt()
 		{
 			var admin = Login(_Program, Admin, "");

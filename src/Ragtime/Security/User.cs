@@ -173,7 +173,7 @@ namespace Ragtime.Security
 						FullName = "Администратор системы",
 						RoleRefs = new[] { new Ref<Role>(role.Ref) }
 					};
-					admin.SetPassword("");
+					admin.SetPassword(Ragtime.Configuration.Current.Data["ragtime:security:AdminPassword"]);
 					admin.Write();
 				}
 				var permissions = new PermissionSet(role.Ref);
