@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
+using Ragtime.Data;
 using Xunit;
 
 namespace Ragtime.Tests
@@ -203,5 +205,48 @@ namespace Ragtime.Tests
 			connection.Open();
 			return connection;
 		}
+	}
+
+	/// <summary>
+	/// Transactions and data definition in the test process, on the database the data-service tests use.
+	/// </summary>
+	[Collection("data service")]
+	public class DatabaseTests
+	{
+		static UseScope Use()
+		{
+			Configuration.Set(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+			{
+				["ragtime:host:Id"] = "tests",
+				["ragtime:data:Db:Main:ProviderName"] = "PostgreSQL",
+				["ragtime:data:Db:Main:Server"] = "127.0.0.1",
+				["ragtime:data:Db:Main:Database"] = "postgres",
+				["ragtime:data:Db:Main:User"] = "ragtime",
+				["ragtime:data:Db:Main:Password"] = "ragtime",
+			}));
+			return Database.Use();
+		}
+
+		[Fact]
+		public void PostponedActionRunsAfterTheOutermostCommitThoughANestedScopeEndedBefore()
+		{
+			using (Use())
+			{
+				var db = Database.Current;
+				var ran = new List<string>();
+				using (var outer = db.EnterTransaction())
+				{
+					db.DoWhenTransactionCommited(_ => ran.Add("committed"));
+					using (var nested = db.EnterTransaction())
+						nested.Commit();
+					Assert.Empty(ran);
+					outer.Commit();
+				}
+				using (db.EnterTransaction())
+					db.DoWhenTransactionCommited(_ => ran.Add("rolled back"));
+				Assert.Equal(new[] { "committed" }, ran);
+			}
+		}
+
 	}
 }

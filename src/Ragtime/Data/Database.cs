@@ -324,10 +324,10 @@ namespace Ragtime.Data
                 if (tranScope.IsoLevel != IsolationLevel.ReadCommitted && Provider.SupportsIsolationLevelChange)
                     Current.Execute("SET TRANSACTION ISOLATION LEVEL " + IsoLevelToSQL(IsolationLevel.ReadCommitted));
                 _InTransaction = false;
+                // The transaction ends by rollback, so its postponed actions never run; a nested
+                // scope disposed after its commit leaves them for the outermost commit.
+                _PostponedActions = null;
             }
-            // Postponed actions are discarded on every dispose, including the dispose that follows
-            // a successful commit, after they have already run.
-            _PostponedActions = null;
         }
 
         /// <summary>
