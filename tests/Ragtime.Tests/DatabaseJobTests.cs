@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using LinqToDB;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
 using Ragtime.Data;
@@ -248,5 +249,20 @@ namespace Ragtime.Tests
 			}
 		}
 
+		[Fact]
+		public void NotNullBinaryColumnIsAddedAndAlteredWithAnEmptyDefault()
+		{
+			using (Use())
+			{
+				var table = "binary_" + Guid.NewGuid().ToString("N");
+				Database.Execute($"create temp table \"{table}\" (\"N\" int)");
+				Database.Execute($"insert into \"{table}\" values (1)");
+				var dd = new DataDefinition(Database.Current.Provider);
+				dd.AddField(table, new ColumnDeclarationAttribute("Data", "Data", DataType.VarBinary));
+				dd.AddField(table, new ColumnDeclarationAttribute("Data", "Data", DataType.VarBinary));
+				Database.Execute($"insert into \"{table}\" (\"N\") values (2)");
+				Assert.Equal(0, Database.Execute<int>($"select sum(length(\"Data\")) from \"{table}\""));
+			}
+		}
 	}
 }

@@ -306,7 +306,7 @@ namespace Ragtime.Data {
       case DataType.Binary:
       case DataType.Blob:
         type = "bytea";
-        defaultForType = "0x";
+        defaultForType = "''";
         length = precision = scale = null;
         break;
 
@@ -387,7 +387,7 @@ namespace Ragtime.Data {
 
       case DataType.Image:
         type = "bytea";
-        defaultForType = "0x";
+        defaultForType = "''";
         length = precision = scale = null;
         break;
 
@@ -443,7 +443,7 @@ namespace Ragtime.Data {
 
       case DataType.VarBinary:
         type = "bytea";
-        defaultForType = "0x";
+        defaultForType = "''";
         length = precision = scale = null;
         break;
 
