@@ -71,11 +71,11 @@ namespace Ragtime.DataPort
 					{
 					}
 				}
-			}
 
-			// The name is forgotten even when the drop fails or the name was never tracked, so a
-			// later DropTables will not retry it.
-			_Tables.Remove(tableDbName);
+				// The name is forgotten even when the drop fails or the name was never tracked, so a
+				// later DropTables will not retry it.
+				_Tables.Remove(tableDbName);
+			}
 		}
 
 		public void DropTables()
