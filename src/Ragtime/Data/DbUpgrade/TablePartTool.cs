@@ -80,8 +80,8 @@ namespace Ragtime.Data.DbUpgrade
         public void RemoveIndex(string name) => DD.RemoveIndex(Metadata.Storage.Name, name);
 
         /// <summary>
-        /// True adds Ref and Presentation with a unique REF index on Ref. False drops both columns,
-        /// then the index.
+        /// True adds Ref and Presentation with a unique REF index on Ref. False drops the index,
+        /// then both columns.
         /// </summary>
         public void SetReferencable(bool onOff)
         {
@@ -93,9 +93,9 @@ namespace Ragtime.Data.DbUpgrade
             }
             else
             {
+                RemoveIndex("REF");
                 RemoveField("Ref");
                 RemoveField("Presentation");
-                RemoveIndex("REF");
             }
         }
 
