@@ -555,6 +555,8 @@ namespace Ragtime
 		}
 		#endregion
 
+		#if SERVER
+
 		public void Delete()
  		{
 			var filter = new Filter { ObjectRef = ObjectRef, Ref = Ref };
@@ -614,8 +616,6 @@ namespace Ragtime
 				_transactionScope.Commit();
 			}
 		}
-
-		#if SERVER
 
 		[Init]
 		static void Initialize()
