@@ -43,8 +43,8 @@ namespace Ragtime.Tests
 			public readonly string Url;
 			readonly WebApplication _App;
 
-			public Host()
-			{
+			/// <summary>The settings of the tests' own data service: the database postgres of this machine.</summary>
+			public static void Configure() =>
 				Configuration.Set(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
 				{
 					["ragtime:host:Id"] = "tests",
@@ -54,6 +54,10 @@ namespace Ragtime.Tests
 					["ragtime:data:Db:Main:User"] = "ragtime",
 					["ragtime:data:Db:Main:Password"] = "ragtime",
 				}));
+
+			public Host()
+			{
+				Configure();
 				Service.Initialize(new Runtime.Unit(new Ragtime.Unit.Reference { Name = "Ragtime.Tests" }));
 				// The core's own [Init] of Database: UseDb calls get a database scope.
 				new Runtime.Unit(new Ragtime.Unit.Reference { Name = "Ragtime" }).Invoke<Runtime.InitAttribute>(typeof(Database));

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using LinqToDB;
-using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
 using Ragtime.Data;
 using Xunit;
@@ -216,15 +215,7 @@ namespace Ragtime.Tests
 	{
 		static UseScope Use()
 		{
-			Configuration.Set(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
-			{
-				["ragtime:host:Id"] = "tests",
-				["ragtime:data:Db:Main:ProviderName"] = "PostgreSQL",
-				["ragtime:data:Db:Main:Server"] = "127.0.0.1",
-				["ragtime:data:Db:Main:Database"] = "postgres",
-				["ragtime:data:Db:Main:User"] = "ragtime",
-				["ragtime:data:Db:Main:Password"] = "ragtime",
-			}));
+			DataServiceTests.Host.Configure();
 			return Database.Use();
 		}
 
