@@ -288,8 +288,22 @@ namespace Ragtime.Tests
 			Assert.False((bool)info["Failed"]);
 			Assert.Equal("\nОбработка завершена\nУспешно обработано: 3\nНе обработано: 0", (string)JToken.Parse((string)info["Result"]));
 
-			// a long one reports what it works on while it runs, and stops when cancelled
+			// a long one reports what it works on while it runs (at most once a second), and stops when cancelled;
+			// a row that it is to write stays locked till it has run for a second, another till it is cancelled
+			Npgsql.NpgsqlConnection Hold(JToken @ref)
+			{
+				var db = new Npgsql.NpgsqlConnection($"Host=127.0.0.1;Database={ProgramFixture.Database};Username=ragtime;Password=ragtime");
+				db.Open();
+				using var command = new Npgsql.NpgsqlCommand("select 1 from \"Ragtime_Assignment\" where \"Ref\" = @ref for update", db, db.BeginTransaction());
+				command.Parameters.AddWithValue("ref", Guid.Parse((string)@ref));
+				command.ExecuteNonQuery();
+				return db;
+			}
+			using var first = Hold(refs[10]);
+			using var second = Hold(refs[20]);
 			jobId = Call("Ragtime.RefObject.BatchTransition", "Start", new { typeId = AssignmentType, refs = refs.Skip(3), transition = "Create" });
+			Thread.Sleep(1100);
+			first.Close();
 			for (var i = 0; ; i++)
 			{
 				info = (JObject)Call("Ragtime.Jobs.Manager", "GetJobInfo", new { jobId });
@@ -302,6 +316,7 @@ namespace Ragtime.Tests
 			Assert.StartsWith("Task ", (string)info["Message"]);
 			Assert.Equal(JTokenType.Null, info["Result"].Type);
 			Call("Ragtime.Jobs.Manager", "Cancel", new { jobId });
+			second.Close();
 
 			info = WaitForJob(_Program, _User, jobId);
 			Assert.True((bool)info["CancellationRequested"]);
