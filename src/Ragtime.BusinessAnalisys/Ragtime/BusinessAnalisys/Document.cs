@@ -1071,9 +1071,6 @@ namespace Ragtime.BusinessAnalisys
         this._State = (DocumentState)stateAfter.Value;
         AddLog(global::Ragtime.StateModel.Log.SuccessTransition(transitionInstance.TransitionRef, transition, builtIn, Security.User.Current.Ref, comment));
         Write();
-        if (builtIn != null)
-        {
-        }
         if (!stateBefore.Draft && stateAfter.Draft)
         {
           RefObject.Edition.CodeHelper.EnterDraft<Document>(this, false);
